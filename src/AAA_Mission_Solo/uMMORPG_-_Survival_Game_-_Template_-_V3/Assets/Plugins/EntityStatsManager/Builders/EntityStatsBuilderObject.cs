@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class EntityStatsBuilderObject : ScriptableObject
+{
+	public virtual void Build(EntityStats entity)
+	{
+
+	}
+}

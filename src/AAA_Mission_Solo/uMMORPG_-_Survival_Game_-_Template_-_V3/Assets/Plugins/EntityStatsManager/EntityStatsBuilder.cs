@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class EntityStatsBuilder : MonoBehaviour
+{
+	public virtual void Build(EntityStats entity)
+	{
+
+	}
+}

@@ -1,0 +1,25 @@
+using System;
+
+public class AIActionMappingGroundAnimalCarnivore : AIActionMappingBase<AIActionMappingGroundAnimalCarnivore>
+{
+	protected override void BuildMappings()
+	{
+		_mappings = new System.Collections.Generic.Dictionary<Type, Type>();
+
+		// Root intention, can be the root of the whole tree
+		AddRootMapping<IIntentionExplore, AIActionExploreGround>();
+		AddMapping<IIntentionWander, AIActionWanderGround>();
+		AddMapping<IIntentionMove, AIActionMoveGround>();
+		AddMapping<IIntentionNavigateToMoving, AIActionNavigateToMoving>();
+
+		AddRootMapping<IIntentionDealWithThreats, AIActionDealWithThreats>();
+		AddMapping<IIntentionFlee, AIActionFlee>();
+		AddMapping<IIntentionAttack, AIActionAttackGround>();
+
+		AddRootMapping<IIntentionMaintainNutrition, AIActionMaintainNutrition>();
+		AddMapping<IIntentionEat, AIActionCarnivoreEat>();
+
+		AddRootMapping<IIntentionRest, AIActionRestGround>();
+
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class InsideGeometryValidator : ConstructionPrefabValidatorBase
+{
+    public override bool IsValid()
+    {
+        return !PhysicsHelpers.IsInRock(transform.position, false);
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SpawnerTag : RefTrackedBehavior<SpawnerTag>
+{
+    public string SpawnTypeName = "Undefined";
+}

@@ -1,0 +1,21 @@
+using Assets.Scripts.Core;
+using Assets.Scripts.Core.Entities;
+using Assets.Scripts.Core.Networking;
+using UnityEngine;
+
+/// <summary>
+/// Fabricator
+/// </summary>
+public class FabricatorMachine : CrafterServer
+{
+    public OnOffButton OnButton;
+    public OnOffButton OffButton;
+
+    public override void Update()
+    {
+        base.Update();
+        if (OnButton && OffButton)
+        {
+        }
+    }
+}

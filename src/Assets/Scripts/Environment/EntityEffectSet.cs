@@ -1,0 +1,10 @@
+using Assets.Scripts.Core;
+
+public class IEntityEffectWrapper : IResetable
+{
+    public IEntityEffect Effect;
+
+    public void Reset()
+    {
+    }
+}

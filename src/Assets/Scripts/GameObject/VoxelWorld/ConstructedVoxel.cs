@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ConstructedVoxel : HurtMonoBehavior {
+    public GameObject rootObject;
+    public float Size = 1f;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class StarvationAmbientEffect : HurtMonoBehavior, IAmbientEffect
+{
+    public void SetLevel(float level)
+    {
+    }
+}

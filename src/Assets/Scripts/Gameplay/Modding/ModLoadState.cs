@@ -1,0 +1,8 @@
+namespace Modding
+{
+    public class ModLoadState
+    {
+		public bool Error;
+    	public string ErrorText;
+    }
+}

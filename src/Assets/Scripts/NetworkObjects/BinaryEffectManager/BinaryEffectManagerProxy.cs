@@ -1,0 +1,76 @@
+using uLink;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class BinaryEffectManagerProxy : HurtMonoBehavior, IBinaryEffectManager
+{
+    private HashSet<EEntityBinaryEffectType> _currentBinaryEffects;
+    private System.Action _invalidated;
+
+    /// <summary>
+    ///     Called when the binary effect manager has detected a change in the Entity's binary effects
+    ///     Be careful to unregister from this event as soon as possible (in OnDisable or when you exit a range with it)
+    /// </summary>
+    public System.Action Invalidated
+    {
+        get { return _invalidated; }
+        set { _invalidated = value; }
+    }
+
+    public void Reset()
+    {
+        IsDestroying = true;
+        if (_currentBinaryEffects != null)
+        {
+            _currentBinaryEffects.Clear();
+        }
+        if (Invalidated != null)
+        {
+            Invalidated();
+        }
+    }
+
+    private void OnNetInstantiate()
+    {
+        IsDestroying = false;
+    }
+
+    public bool IsDestroying { get; private set; }
+
+    public HashSet<EEntityBinaryEffectType> GetCurrentBinaryEffects()
+    {
+        return _currentBinaryEffects;
+    }
+
+    public void Awake()
+    {
+        _currentBinaryEffects = new HashSet<EEntityBinaryEffectType>();
+    }
+
+    [uLink.RPC]
+    public void RPCSyncProxyBinaryEffects(uLink.BitStream binaryEffects)
+    {
+        _currentBinaryEffects.Clear();
+        var binaryEffectCount = binaryEffects.ReadInt32();
+        for (var i = 0; i < binaryEffectCount; i++)
+        {
+            var binaryEffect = (EEntityBinaryEffectType) binaryEffects.ReadInt32();
+            _currentBinaryEffects.Add(binaryEffect);
+        }
+
+        if (Invalidated != null)
+        {
+            Invalidated();
+        }
+    }
+
+    public void OnDisable()
+    {
+        Reset();
+    }
+
+    public void OnDestroy()
+    {
+        Reset();
+    }
+}

@@ -1,0 +1,7 @@
+public class KangaWindow : VehicleWindow<KangaWindow>
+{
+    public override string WindowName
+    {
+        get { return "KangaWindow"; }
+    }
+}

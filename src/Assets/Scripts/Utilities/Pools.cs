@@ -1,0 +1,7 @@
+using System;
+using UnityEngine;
+
+public class PoolLimitAttribute : Attribute
+{
+	public int MaxPool;
+}

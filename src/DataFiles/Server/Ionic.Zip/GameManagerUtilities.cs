@@ -1,0 +1,260 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+
+using UnityEngine;
+
+using uLink;
+
+using Steamworks;
+
+using BitStream = uLink.BitStream;
+using Network = uLink.Network;
+using NetworkPlayer = uLink.NetworkPlayer;
+using NetworkView = uLink.NetworkView;
+using Debug = UnityEngine.Debug;
+using Object = UnityEngine.Object;
+
+public static class GameManagerUtilities
+{
+	public static BitStream FillServerstatusStream()
+	{
+		BitStream bitStream = new BitStream(false);
+		bitStream.WriteSingle(Singleton<DumpFPS>.Instance.GetFPS());
+		bitStream.WriteSingle(Singleton<DumpFPS>.Instance.LastMin);
+		bitStream.WriteSingle(Singleton<DumpFPS>.Instance.LastMax);
+		bitStream.WriteSingle((float)Singleton<LoadBalancer>.Instance.CycleRate);
+		bitStream.WriteSingle((float)Singleton<LoadBalancerGuaranteed>.Instance.CycleRate);
+		Dictionary<NetworkPlayer, PlayerSession> sessions = Singleton<GameManager>.Instance.GetSessions();
+		bitStream.WriteInt16((short)sessions.Count);
+		bitStream.WriteInt16((short)Network.maxConnections);
+		double value = 0.0;
+		double value2 = 0.0;
+		foreach (KeyValuePair<NetworkPlayer, PlayerSession> current in sessions)
+		{
+			bitStream.WriteUInt64(current.Value.SteamId.m_SteamID);
+			bitStream.WriteString(current.Value.Name);
+			bitStream.WriteBoolean(current.Value.IsAdmin);
+			bitStream.WriteInt32(current.Key.averagePing);
+			bitStream.WriteString(current.Key.externalIP);
+			value += current.Key.statistics.bytesReceivedPerSecond;
+			value2 += current.Key.statistics.bytesSentPerSecond;
+		}
+		bitStream.WriteDouble(value);
+		bitStream.WriteDouble(value2);
+		bitStream.WriteInt32(Singleton<HNetworkManager>.Instance.BitStreamPool.GetCountInUse());
+		bitStream.WriteUInt32(Profiler.usedHeapSize);
+		bitStream.WriteInt32(Object.FindObjectsOfType<NetworkView>().Length);
+		bitStream.WriteInt32(Object.FindObjectsOfType<AIEntity>().Length);
+		bitStream.WriteInt32(Object.FindObjectsOfType<Collider>().Length);
+		return bitStream;
+	}
+
+	public static GameManagerUtilities.ServerStatusFrame ReadServerstatusStream(BitStream stream)
+	{
+		GameManagerUtilities.ServerStatusFrame serverStatusFrame = new GameManagerUtilities.ServerStatusFrame();
+		serverStatusFrame.FPS = stream.ReadSingle();
+		serverStatusFrame.MinFrameFPS = stream.ReadSingle();
+		serverStatusFrame.MaxFrameFPS = stream.ReadSingle();
+		serverStatusFrame.LoadBalanceCycleRate = stream.ReadSingle();
+		serverStatusFrame.LoadBalanceGuaranteedCycleRate = stream.ReadSingle();
+		serverStatusFrame.ConnectionCount = (int)stream.ReadInt16();
+		serverStatusFrame.MaxConnections = (int)stream.ReadInt16();
+		serverStatusFrame.Connections = new List<GameManagerUtilities.ServerStatusFrame.ClientData>(serverStatusFrame.ConnectionCount);
+		for (int i = 0; i < serverStatusFrame.ConnectionCount; i++)
+		{
+			GameManagerUtilities.ServerStatusFrame.ClientData item = new GameManagerUtilities.ServerStatusFrame.ClientData
+			{
+				SteamId = new CSteamID(stream.ReadUInt64()),
+				PlayerName = stream.ReadString(),
+				IsAdmin = stream.ReadBoolean(),
+				Ping = stream.ReadInt32(),
+				IP = stream.ReadString()
+			};
+			serverStatusFrame.Connections.Add(item);
+		}
+		serverStatusFrame.NetworkTrafficIn = stream.ReadDouble();
+		serverStatusFrame.NetworkTrafficOut = stream.ReadDouble();
+		serverStatusFrame.BitStreamsInUse = stream.ReadInt32();
+		serverStatusFrame.UsedHeapSize = stream.ReadUInt32();
+		serverStatusFrame.NetworkedObjects = stream.ReadInt32();
+		serverStatusFrame.AIEntities = stream.ReadInt32();
+		serverStatusFrame.Colliders = stream.ReadInt32();
+		StringBuilder stringBuilder = new StringBuilder();
+		stringBuilder.AppendLine(" ---- Server Status ---- ");
+		stringBuilder.AppendLine(" FPS: " + serverStatusFrame.FPS.ToString("F") + " (" + serverStatusFrame.MinFrameFPS.ToString("F") + " - " + serverStatusFrame.MaxFrameFPS.ToString("F") + ")");
+		stringBuilder.AppendLine(" Load balancer cycle rate: " + serverStatusFrame.LoadBalanceCycleRate.ToString("F"));
+		stringBuilder.AppendLine(" Load Balance Guaranteed cycle rate: " + serverStatusFrame.LoadBalanceGuaranteedCycleRate.ToString("F"));
+		stringBuilder.AppendLine(" NetworkTrafficIn: " + serverStatusFrame.NetworkTrafficIn.ToString("F"));
+		stringBuilder.AppendLine(" NetworkTrafficOut: " + serverStatusFrame.NetworkTrafficOut.ToString("F"));
+		stringBuilder.AppendLine(" ConnectionCount: " + serverStatusFrame.ConnectionCount + " / " + serverStatusFrame.MaxConnections);
+		stringBuilder.AppendLine(" BitStreamsInUse: " + serverStatusFrame.BitStreamsInUse);
+		stringBuilder.AppendLine(" UsedHeapSize: " + serverStatusFrame.UsedHeapSize);
+		stringBuilder.AppendLine(" NetworkedObjects: " + serverStatusFrame.NetworkedObjects);
+		stringBuilder.AppendLine(" AIEntities: " + serverStatusFrame.AIEntities);
+		stringBuilder.AppendLine(" Colliders: " + serverStatusFrame.Colliders);
+		stringBuilder.AppendLine(string.Empty);
+		stringBuilder.AppendLine("    -CLIENTS- ");
+		int num = 0;
+		foreach (GameManagerUtilities.ServerStatusFrame.ClientData current in serverStatusFrame.Connections)
+		{
+			stringBuilder.AppendLine(string.Concat(new object[]
+			{
+				num,
+				":  ",
+				current.PlayerName,
+				" : ",
+				current.SteamId,
+				" / ",
+				current.IP,
+				"    ",
+				current.Ping
+			}));
+			num++;
+		}
+		stringBuilder.AppendLine(" ---- End Server Status ---- ");
+		stringBuilder.AppendLine("This text has been copied to your clipboard.");
+		string text = stringBuilder.ToString();
+		Debug.Log(text);
+		TextEditor textEditor = new TextEditor
+		{
+			text = text
+		};
+		textEditor.SelectAll();
+		textEditor.Copy();
+		return serverStatusFrame;
+	}
+
+	public static T PlayerComponent<T>() where T : Component
+	{
+		return (!(Singleton<GameManager>.Instance.FocusedPlayer == null)) ? Singleton<GameManager>.Instance.FocusedPlayer.GetComponent<T>() : ((T)((object)null));
+	}
+
+	public static string GetConfigurationPath()
+	{
+		return UnityEngine.Application.dataPath + "/config/";
+	}
+
+	public static void ExecuteFile(string autoExecPath)
+	{
+		string text = File.ReadAllText(autoExecPath, Encoding.Default);
+		if (!string.IsNullOrEmpty(text))
+		{
+			string[] array = text.Split(new string[]
+			{
+				";",
+				"\n",
+				";\n",
+				";\r\n"
+			}, StringSplitOptions.RemoveEmptyEntries);
+			string[] array2 = array;
+			for (int i = 0; i < array2.Length; i++)
+			{
+				string text2 = array2[i];
+				if (!string.IsNullOrEmpty(text2))
+				{
+					try
+					{
+						Singleton<ConsoleManager>.Instance.ExecuteCommand(text2);
+					}
+					catch (Exception)
+					{
+						Debug.LogError(string.Format("Error executing autoexec.cfg, line failed at '{0}'", text2));
+						throw;
+					}
+				}
+			}
+		}
+	}
+
+	public static void SyncPlayerEntity(BitStream playerStream, GameObject playerEnt, Vector3 spawnPosition, Quaternion spawnRotation, PlayerIdentity identity, int sceneTime, bool wasDead)
+	{
+		PlayerStatManager component = playerEnt.GetComponent<PlayerStatManager>();
+		component.AttachedIdentity = identity;
+		if (playerStream != null)
+		{
+			Inventory component2 = playerEnt.GetComponent<Inventory>();
+			component.SuspendStatTriggers(sceneTime + 10);
+			component2.ChangeCapacity(499);
+			component2.ReadItemsFromStream(playerStream);
+			playerEnt.GetComponent<FPSInputControllerServer>().ResetViewAngleServer(spawnRotation);
+			int num = playerStream.ReadInt32();
+			playerEnt.GetComponent<EquippedHandlerServer>().SelectSlotSafe(num);
+			EntityStats component3 = playerEnt.GetComponent<EntityStats>();
+			component3.ReInitialize(true);
+			try
+			{
+				component3.ReadSaveDataServer(playerStream);
+			}
+			catch (Exception exception)
+			{
+				Debug.LogException(exception);
+			}
+			if (wasDead)
+			{
+				component3.ReInitialize(false);
+			}
+			IEntityFluidEffect fluidEffect = component3.GetFluidEffect(EEntityFluidEffectType.TimeAlive);
+			fluidEffect.Reset(true);
+			fluidEffect.Think(1f);
+			component2.Invalidate(false);
+			playerEnt.GetComponent<EquippedHandlerServer>().AggressiveInvalidate();
+		}
+		playerEnt.GetComponent<WorldItemInteractServer>().OwnerIdentity = identity;
+	}
+
+	public static GameObject GetPlayerEntity(NetworkPlayer sender)
+	{
+		return sender.localData as GameObject;
+	}
+
+	public class ServerStatusFrame
+	{
+		public class ClientData
+		{
+			public CSteamID SteamId;
+
+			public string PlayerName;
+
+			public bool IsAdmin;
+
+			public bool IsConnected;
+
+			public int Ping;
+
+			public string IP;
+		}
+
+		public float FPS;
+
+		public double NetworkTrafficIn;
+
+		public double NetworkTrafficOut;
+
+		public int ConnectionCount;
+
+		public int MaxConnections;
+
+		public List<GameManagerUtilities.ServerStatusFrame.ClientData> Connections;
+
+		public float LoadBalanceCycleRate;
+
+		public int BitStreamsInUse;
+
+		public uint UsedHeapSize;
+
+		public int NetworkedObjects;
+
+		public int AIEntities;
+
+		public int Colliders;
+
+		public float LoadBalanceGuaranteedCycleRate;
+
+		public float MinFrameFPS;
+
+		public float MaxFrameFPS;
+	}
+
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class LODData
+{
+	public float Priority;
+	public float Cost;
+	public GameObject LowLOD;
+	public GameObject HighLOD;
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+public class KeepOnTerrain : MonoBehaviour
+{
+    private void Awake()
+    {
+        Destroy(this);
+    }
+}

@@ -1,0 +1,4 @@
+public interface INameKeyProvider
+{
+	string NameKey { get; }
+}

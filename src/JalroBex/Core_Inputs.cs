@@ -1,0 +1,8 @@
+internal enum EULDRHashKeys
+{
+	Up,
+	Down,
+	Left,
+	Right,
+	Pose
+}

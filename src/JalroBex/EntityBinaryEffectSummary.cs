@@ -1,0 +1,6 @@
+public struct EntityBinaryEffectSummary
+{
+	public EEntityBinaryEffectType Type;
+
+	public float ExpireTime;
+}

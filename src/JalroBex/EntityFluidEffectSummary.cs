@@ -1,0 +1,8 @@
+public struct EntityFluidEffectSummary
+{
+	public EEntityFluidEffectType Type;
+
+	public float Value;
+
+	public float Velocity;
+}

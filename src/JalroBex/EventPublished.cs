@@ -1,0 +1,1 @@
+public delegate void EventPublished(EntityEventData eventData, EntityEffectSourceData sourceData = null);

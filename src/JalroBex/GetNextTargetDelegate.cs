@@ -1,0 +1,4 @@
+using Pathfinding;
+using UnityEngine;
+
+public delegate Vector3[] GetNextTargetDelegate(Path p, Vector3 currentPosition);

@@ -1,0 +1,12 @@
+using Pathfinding;
+
+public enum GraphDebugMode
+{
+	Areas,
+	G,
+	H,
+	F,
+	Penalty,
+	Connections,
+	Tags
+}

@@ -1,0 +1,8 @@
+using Pathfinding;
+
+public enum GraphUpdateThreading
+{
+	UnityThread,
+	SeparateThread,
+	SeparateAndUnityInit
+}

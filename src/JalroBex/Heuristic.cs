@@ -1,0 +1,9 @@
+using Pathfinding;
+
+public enum Heuristic
+{
+	Manhattan,
+	DiagonalManhattan,
+	Euclidean,
+	None
+}

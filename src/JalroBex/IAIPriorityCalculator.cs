@@ -1,0 +1,4 @@
+public interface IAIPriorityCalculator
+{
+	float GetPriority();
+}

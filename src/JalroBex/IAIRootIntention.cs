@@ -1,0 +1,5 @@
+public interface IAIRootIntention : IAIIntention, IAIPriorityCalculator
+{
+	void GainFocus();
+	void LoseFocus();
+}

@@ -1,0 +1,4 @@
+public interface IAmbientEffect
+{
+	void SetLevel(float level);
+}

@@ -1,0 +1,11 @@
+using System;
+using System.Collections.Generic;
+
+public interface IBinaryEffectManager
+{
+	Action Invalidated { get; set; }
+	HashSet<EEntityBinaryEffectType> GetCurrentBinaryEffects();
+	void Reset();
+
+	bool IsDestroying { get; }
+}

@@ -1,0 +1,5 @@
+public interface IClientMachineComponent
+{
+	void SetPowered(bool powered);
+	void SendMachineMessage(EMachineMessage message, object param = null);
+}

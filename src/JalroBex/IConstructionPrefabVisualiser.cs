@@ -1,0 +1,7 @@
+public interface IConstructionPrefabVisualiser
+{
+	void SetValid(bool valid);
+	void SetAttachment(MeshTransform constructionAttachment);
+	void Reset();
+	void SetOffsetScaleOverride(float value);
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public interface ICoolantItem
+{
+	float GetCoolantSpeed();
+	float GetCoolantTemperature();
+
+	string GetMeasurementUnit();
+}

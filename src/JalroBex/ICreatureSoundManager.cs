@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public interface ICreatureSoundManager
+{
+	void PlayFootstep();
+
+	void PlayAttack();
+
+	void PlayAlert();
+
+	AudioSource GetAudioSource();
+}

@@ -1,0 +1,4 @@
+public interface IDirectorEvent
+{
+	void Trigger();
+}

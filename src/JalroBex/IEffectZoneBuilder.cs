@@ -1,0 +1,4 @@
+public interface IEffectZoneBuilder
+{
+	IEntityEffect GetEffect();
+}

@@ -1,0 +1,4 @@
+public interface IEventPublisher
+{
+	event EventPublished OnEventPublished;
+}

@@ -1,0 +1,4 @@
+public interface IEventReciever
+{
+	void HandleEvent(EntityEventData data);
+}

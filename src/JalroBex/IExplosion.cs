@@ -1,0 +1,5 @@
+public interface IExplosion
+{
+	void SetData(ExplosionConfiguration configuration);
+	void Explode();
+}

@@ -1,0 +1,8 @@
+public interface IFuelItem
+{
+	float GetBurnSpeed();
+
+	float GetBurnTemperature();
+
+	string GetMeasurementUnit();
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public interface IGenericPooledPrefab
+{
+	int GetInitialPoolSize();
+
+	string GetPrefabKey();
+
+	GameObject GetGameObject();
+}

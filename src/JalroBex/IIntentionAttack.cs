@@ -1,0 +1,4 @@
+public interface IIntentionAttack : IAIIntention
+{
+	void SetData(ITrackedObject target);
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IIntentionAttackCharacter : IAIIntention
+{
+	void SetData(ITrackedObject target);
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IIntentionAttackCharacterDirected : IAIIntention
+{
+	void SetData(ITrackedObject target, Vector3 dir);
+}

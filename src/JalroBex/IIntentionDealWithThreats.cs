@@ -1,0 +1,4 @@
+public interface IIntentionDealWithThreats : IAIIntention, IAIPriorityCalculator, IAIRootIntention
+{
+	void SetTargetExplicit(int target);
+}

@@ -1,0 +1,4 @@
+internal interface IIntentionEat : IAIIntention
+{
+	void SetData(ITrackedObject foodItemToEat);
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IIntentionFlee : IAIIntention
+{
+	void SetData(ITrackedObject enemy, Vector3 velocity, int distToFlee);
+}

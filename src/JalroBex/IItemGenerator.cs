@@ -1,0 +1,7 @@
+public interface IItemGenerator
+{
+	ItemInstance GenerateItem(double random);
+	string GetName();
+	string GetModifiers();
+	ItemInstance GetDisplayItem();
+}

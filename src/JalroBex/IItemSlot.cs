@@ -1,0 +1,6 @@
+using Assets.Scripts.Core;
+
+public interface IItemSlot
+{
+	void SetStorage(IStorable storage);
+}

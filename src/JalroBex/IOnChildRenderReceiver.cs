@@ -1,0 +1,4 @@
+public interface IOnChildRenderReceiver
+{
+	void ChildRendered();
+}

@@ -1,0 +1,4 @@
+public interface IRelationshipBuilder
+{
+	AIIRelationship GenerateRelationship(ITrackedObject uid);
+}

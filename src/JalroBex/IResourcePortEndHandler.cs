@@ -1,0 +1,4 @@
+public interface IResourcePortEndHandler
+{
+	float AcceptLiquid(ResourcePortData portData, LiquidPacket packet);
+}

@@ -1,0 +1,6 @@
+public interface IResourcePortStartHandler
+{
+	LiquidPacket GetLiquidPacket(ResourcePortData portData);
+
+	void RemoveLiquidPacket(ResourcePortData portData, LiquidPacket packet);
+}

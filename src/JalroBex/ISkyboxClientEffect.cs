@@ -1,0 +1,8 @@
+public interface ISkyboxClientEffect
+{
+	void Teardown();
+
+	void SetWeight(float weight);
+
+	void Tick(float deltaTime);
+}

@@ -1,0 +1,6 @@
+public interface ISlowUpdatable
+{
+	float SlowUpdate(float tickSizes);
+	float GetThinksPerSecond();
+	HurtMonoBehavior GetBehavior();
+}

@@ -1,0 +1,8 @@
+public interface ITooltipChemicalFormulaProvider
+{
+	string GetChemicalName();
+
+	string GetMolecularFormula();
+
+	string GetMeasurementUnit();
+}

@@ -1,0 +1,4 @@
+public interface ITooltipDamageProvider
+{
+	float GetDamage();
+}

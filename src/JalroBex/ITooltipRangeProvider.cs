@@ -1,0 +1,4 @@
+public interface ITooltipRangeProvider
+{
+	float GetRange();
+}

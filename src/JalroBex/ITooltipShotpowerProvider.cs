@@ -1,0 +1,4 @@
+public interface ITooltipShotpowerProvider
+{
+	float GetShotPower();
+}

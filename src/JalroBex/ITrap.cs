@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface ITrap
+{
+	void TriggerTrap(Collider other);
+}

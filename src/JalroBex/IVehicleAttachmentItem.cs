@@ -1,0 +1,4 @@
+public interface IVehicleAttachmentItem
+{
+	float GetDamageMultiplier();
+}

@@ -1,0 +1,6 @@
+public interface IVehicleCrash
+{
+	void StartWatching();
+
+	void StopWatching();
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface IVelocityProvider
+{
+	Vector3 GetVelocity();
+	void ApplyForce(Vector3 force);
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IWindContributor
+{
+	Vector3 GetPlayerWind();
+}

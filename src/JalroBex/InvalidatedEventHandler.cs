@@ -1,0 +1,4 @@
+using Assets.Scripts.Core;
+using System;
+
+public delegate void InvalidatedEventHandler(IStorable sender, EventArgs e);

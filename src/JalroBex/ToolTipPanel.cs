@@ -1,0 +1,19 @@
+public enum EToolTipPanel
+{
+	Title,
+	GenericMain,
+	TransitionsPanel,
+	Modifiers,
+	Damage,
+	Ammunition,
+	ChemicalFormula,
+	FuelMain,
+	DescriptionPanel,
+	Coolant,
+	VehicleAttachment,
+	Range,
+	Icon,
+	Shotpower,
+	EffectsOnConsumptionLabel,
+	Color
+}

@@ -1,0 +1,23 @@
+using System;
+
+public class RandGenerator
+{
+    private readonly Random _random;
+
+    public RandGenerator()
+    {
+        _random = new Random(Guid.NewGuid().GetHashCode());
+    }
+
+    public double Next(double max)
+    {
+        double rand = _random.NextDouble()*max;
+        return rand;
+    }
+
+    public float NextF(float max)
+    {
+        double rand = _random.NextDouble() * max;
+        return (float)rand;
+    }
+}

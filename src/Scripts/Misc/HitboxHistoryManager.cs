@@ -1,0 +1,119 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class HitboxHistoryRow
+{
+	public Vector3 Position;
+
+	public Quaternion Rotation;
+}
+
+public class HitboxHistoryContainer
+{
+	public HistoryBufferSeq<HitboxHistoryRow> History;
+
+	public Transform Transform;
+
+	public Collider Collider;
+
+	public EHitboxItem HitBox;
+}
+
+public class HitboxHistoryManager : NetworkEntityComponentBase
+{
+    private Dictionary<EHitboxItem, HitboxHistoryContainer> _hitBoxLookup;
+
+    private List<HitboxHistoryContainer> _hitBoxes;
+
+    private bool _waitingForWrite;
+
+    private int _writeTime;
+
+    public bool Verify;
+
+    private Transform _transform;
+
+    public void Awake()
+    {
+        _hitBoxLookup = new Dictionary<EHitboxItem, HitboxHistoryContainer>(new EHitboxItemComparer());
+        _hitBoxes = new List<HitboxHistoryContainer>();
+        HitboxIdentifier[] componentsInChildren = GetComponentsInChildren<HitboxIdentifier>();
+		_transform = transform;
+        for (int i = 0; i < componentsInChildren.Length; i++)
+        {
+            HitboxHistoryContainer hitboxHistoryContainer = new HitboxHistoryContainer
+            {
+                Transform = componentsInChildren[i].transform,
+                Collider = componentsInChildren[i].GetComponent<Collider>(),
+                History = new HistoryBufferSeq<HitboxHistoryRow>(),
+                HitBox = componentsInChildren[i].Item
+            };
+            _hitBoxLookup[componentsInChildren[i].Item] = hitboxHistoryContainer;
+            _hitBoxes.Add(hitboxHistoryContainer);
+        }
+    }
+
+    protected override void NetworkStart()
+    {
+        _writeTime = 0;
+        _waitingForWrite = false;
+        for (int i = 0; i < _hitBoxes.Count; i++)
+        {
+            _hitBoxes[i].History.Clear();
+        }
+    }
+
+    public Transform GetHitboxTransform(EHitboxItem item)
+    {
+        HitboxHistoryContainer hitboxHistoryContainer = _hitBoxLookup[item];
+        return hitboxHistoryContainer.Transform;
+    }
+
+    public void WriteHistory(int entityTime)
+    {
+        for (int i = 0; i < _hitBoxes.Count; i++)
+        {
+            HitboxHistoryContainer hitboxHistoryContainer = _hitBoxes[i];
+            HistoryBufferTimeContainerSeq<HitboxHistoryRow> forSave = hitboxHistoryContainer.History.GetForSave(_writeTime);
+			forSave.Data.Position = hitboxHistoryContainer.Transform.position;
+			forSave.Data.Rotation = Quaternion.identity;
+        }
+        _waitingForWrite = true;
+        _writeTime = entityTime;
+    }
+
+    public HitboxHistoryRow GetRowData(int entityTime, EHitboxItem item, out Collider outCollider)
+    {
+        HitboxHistoryContainer hitboxHistoryContainer = _hitBoxLookup[item];
+        outCollider = hitboxHistoryContainer.Collider;
+        return hitboxHistoryContainer.History.GetTime(entityTime, false);
+    }
+
+    public void ReadyForWrite()
+    {
+        if (_waitingForWrite)
+        {
+            for (int i = 0; i < _hitBoxes.Count; i++)
+            {
+                HitboxHistoryContainer hitboxHistoryContainer = _hitBoxes[i];
+                HistoryBufferTimeContainerSeq<HitboxHistoryRow> forSave = hitboxHistoryContainer.History.GetForSave(_writeTime);
+                forSave.Data.Position = hitboxHistoryContainer.Transform.position;
+                forSave.Data.Rotation = hitboxHistoryContainer.Transform.rotation;
+            }
+        }
+    }
+
+    [ContextMenu("log hitbox lookup dictionary")]
+    public void DumpHitboxLookup()
+    {
+        string text = "HitboxLookup contents:";
+        Dictionary<EHitboxItem, HitboxHistoryContainer>.Enumerator enumerator = _hitBoxLookup.GetEnumerator();
+        while (enumerator.MoveNext())
+        {
+            KeyValuePair<EHitboxItem, HitboxHistoryContainer> current = enumerator.Current;
+            text = text + "\n" + current.Key + ", " + current.Value.Transform.name;
+        }
+		text += "\nend of hitbox lookup";
+        Debug.Log(text);
+    }
+}

@@ -1,0 +1,8 @@
+public class RoachWindow : VehicleWindow<RoachWindow>
+{
+
+    public override string WindowName
+    {
+        get { return "RoachWindow"; }
+    }
+}

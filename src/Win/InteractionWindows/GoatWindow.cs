@@ -1,0 +1,7 @@
+public class GoatWindow : VehicleWindow<GoatWindow>
+{
+    public override string WindowName
+    {
+        get { return "GoatWindow"; }
+    }
+}

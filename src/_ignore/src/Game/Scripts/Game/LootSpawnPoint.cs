@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class LootSpawnPoint : RefTrackedBehavior<LootSpawnPoint>
+{
+    private void OnDrawGizmos()
+    {
+        Gizmos.DrawWireCube(transform.position, Vector3.one);
+    }
+}

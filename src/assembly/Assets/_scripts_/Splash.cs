@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class Splash : MonoBehaviour
+{
+    public Splash()
+    {
+    }
+}
