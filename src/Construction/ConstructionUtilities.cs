@@ -73,7 +73,7 @@ public static class ConstructionUtilities
 	/// Retrieves a key containing a range of 40meters x 40meters the key contains an offset to account for whether the
 	/// value is positive or negative.
 	/// </summary>
-	public static int GetOwnershipCell(Vector3 position)
+	public static int GetOwnershipCell(this Vector3 position)
 	{
 		return Mathf.FloorToInt(position.x / OWNERSHIP_GRID_SIZE) + OWNERSHIP_GRID_MAX + (Mathf.FloorToInt(position.z / OWNERSHIP_GRID_SIZE) + OWNERSHIP_GRID_MAX) * OWNERSHIP_UNSIGNED_GRID_MAX;
 	}
@@ -92,7 +92,7 @@ public static class ConstructionUtilities
 	/// Retrieves a key for the 1/4 meter grid cell of a position, the key contains an offset to account for whether the
 	/// value is positive or negative.
 	/// </summary>
-	public static long GetCell(Vector3 position)
+	public static long GetCell(this Vector3 position)
 	{
 		return Mathf.RoundToInt(position.x * GRID_SLICES) + GRID_MAX + (Mathf.RoundToInt(position.y * GRID_SLICES) + GRID_MAX) * UNSIGNED_GRID_MAX + (Mathf.RoundToInt(position.z * GRID_SLICES) + GRID_MAX) * UNSIGNED_GRID_MAX_SQUARED;
 	}
@@ -127,7 +127,7 @@ public static class ConstructionUtilities
 		return (sbyte)(Mathf.RoundToInt(Mathfx.Clamp360(euler.x + 1) / ROTATION_INTERVAL) + (Mathf.RoundToInt(Mathfx.Clamp360(euler.y) / ROTATION_INTERVAL)) * ROTATION_AXIS_STEPS + (Mathf.RoundToInt(Mathfx.Clamp360(euler.z) / ROTATION_INTERVAL)) * ROTATION_AXIS_STEPS_SQUARED);
 	}
 
-	public static Vector3 GetVectorFromCell(long key)
+	public static Vector3 GetVectorFromCell(this long key)
 	{
 		return ((new Vector3(key % UNSIGNED_GRID_MAX, key / UNSIGNED_GRID_MAX % UNSIGNED_GRID_MAX, key / UNSIGNED_GRID_MAX_SQUARED % UNSIGNED_GRID_MAX) - new Vector3(GRID_MAX, GRID_MAX, GRID_MAX)) / GRID_SLICES);
 	}
@@ -142,7 +142,7 @@ public static class ConstructionUtilities
 		return Quaternion.Euler((key % ROTATION_AXIS_STEPS)*ROTATION_INTERVAL, (key/ROTATION_AXIS_STEPS % ROTATION_AXIS_STEPS)*ROTATION_INTERVAL, (key/ROTATION_AXIS_STEPS_SQUARED % ROTATION_AXIS_STEPS)*ROTATION_INTERVAL);
 	}
 
-	public static long GetRemovalPointFromAttachmentData(AttachmentData attachmentData, bool suppressError = false)
+	public static long GetRemovalPointFromAttachmentData(this AttachmentData attachmentData, bool suppressError = false)
 	{
 		AttachmentPoint? removalPointNull = null;
 		List<AttachmentPoint> attachmentPoints = attachmentData.Prefab.GetAttachmentPoints();

@@ -32,7 +32,7 @@ public interface IEntityFluidEffect : IEventPublisher
 
 	void SetVelocity(float absoluteValue);
 
-	float AddValue(float relativeValue, EntityEffectSourceData sourceData, bool applyImpactMultipliers = false, bool applyImpactOffsets = false);
+	float AddValue(float relativeValue, EntityEffectSourceData sourceData = null, bool applyImpactMultipliers = false, bool applyImpactOffsets = false);
 
 	float GetVelocity();
 

@@ -188,7 +188,7 @@ namespace HurtworldSerialization
 		public QuaternionSerializer Rotation;
 		[XmlElement(ElementName="Properties")]
 		public AttachmentProperties Properties;
-		[XmlAttribute(AttributeName="Identifier")]
+		[XmlElement(ElementName="Identifier")]
 		public ConstructionAttachmentIdentifier Identifier;
 		[XmlAttribute(AttributeName="Type")]
 		public ushort Type;

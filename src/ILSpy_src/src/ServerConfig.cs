@@ -16,7 +16,7 @@ public class ServerConfig
 	public string GameName;
 	[XmlAttribute(AttributeName="Port")]
 	public int Port;
-	[XmlAttribute(AttributeName="Port")]
+	[XmlAttribute(AttributeName="MasterServerPort")]
 	public int MasterServerPort;
 	[XmlAttribute(AttributeName="MaxPlayers")]
 	public int MaxPlayers;

@@ -89,6 +89,71 @@ public class HitboxHistoryManager : NetworkEntityComponentBase
         return hitboxHistoryContainer.History.GetTime(entityTime, false);
     }
 
+    public bool VerifyHit(int targetHitTime, EHitboxItem item, Vector3 origin, Vector3 direction, out HitInfo hitInfo, out Vector3 offset)
+    {
+        HitboxHistoryContainer hitboxHistoryContainer;
+        if (!_hitBoxLookup.TryGetValue(item, out hitboxHistoryContainer))
+        {
+            hitInfo = default(HitInfo);
+            offset = Vector3.zero;
+            return false;
+        }
+        return VerifyContainer(hitboxHistoryContainer, targetHitTime, origin, direction, out hitInfo, out offset);
+    }
+
+    public bool VerifyHitAny(int targetHitTime, Vector3 origin, Vector3 direction, out HitInfo hitInfo, out Vector3 offset, out EHitboxItem item)
+    {
+        hitInfo = default(HitInfo);
+        offset = Vector3.zero;
+        item = EHitboxItem.None;
+        float bestDistance = float.MaxValue;
+        for (int i = 0; i < _hitBoxes.Count; i++)
+        {
+            HitInfo candidate;
+            Vector3 candidateOffset;
+            if (!VerifyContainer(_hitBoxes[i], targetHitTime, origin, direction, out candidate, out candidateOffset))
+            {
+                continue;
+            }
+            float distance = (candidate.Point - origin).sqrMagnitude;
+            if (distance < bestDistance)
+            {
+                bestDistance = distance;
+                hitInfo = candidate;
+                offset = candidateOffset;
+                item = _hitBoxes[i].HitBox;
+            }
+        }
+        return item != EHitboxItem.None;
+    }
+
+    private bool VerifyContainer(HitboxHistoryContainer container, int targetHitTime, Vector3 origin, Vector3 direction, out HitInfo hitInfo, out Vector3 offset)
+    {
+        hitInfo = default(HitInfo);
+        offset = Vector3.zero;
+        HitboxHistoryRow row = container.History.GetTime(targetHitTime, true);
+        if (row == null || container.Collider == null)
+        {
+            return false;
+        }
+        Vector3 nowPosition = container.Transform.position;
+        Quaternion nowRotation = container.Transform.rotation;
+        container.Transform.position = row.Position;
+        container.Transform.rotation = row.Rotation;
+        RaycastHit hit;
+        bool isHit = container.Collider.Raycast(new Ray(origin, direction), out hit, Mathf.Infinity);
+        container.Transform.position = nowPosition;
+        container.Transform.rotation = nowRotation;
+        if (!isHit)
+        {
+            return false;
+        }
+        hitInfo = new HitInfo(hit);
+        hitInfo.HitBox = container.HitBox;
+        offset = nowPosition - row.Position;
+        return true;
+    }
+
     public void ReadyForWrite()
     {
         if (_waitingForWrite)

@@ -62,7 +62,7 @@ public class BaseUsableDeviceClient : HurtMonoBehavior, IUsableClient
 
 	[RPC]
 	public void SyncDD(BitStream stream) {
-		DisplayData.ReadInteractionData(stream);
+		DisplayData.ReadInteractionData(stream, true);
 	}
 
     [RPC]

@@ -173,13 +173,13 @@ public class SpearItem : WeaponBaseItem<SpearItem, SpearItemEquippedState>, INet
 				{
 					return;
 				}
-				preloadedProjectile.Launch(vector2, Quaternion.LookRotation(vector), vector * _shotPower + Vector3.up * 5f, handler.gameObject, first: true, 0f);
+				preloadedProjectile.Launch(vector2, Quaternion.LookRotation(vector), vector * _shotPower + Vector3.up * 5f, handler.gameObject, true, 0f);
 				state.PreloadedProjectile = null;
 			}
 			state.Character.DisableSprintTimeout(0.5f);
 			return;
 		}
-		RaycastHit? raycastHit = WeaponBaseItem<SpearItem, SpearItemEquippedState>.RaycastScene(state, vector2, vector, _bladelength);
+		RaycastHit? raycastHit = RaycastScene(state, vector2, vector, _bladelength);
 		if (!raycastHit.HasValue)
 		{
 			return;
@@ -303,7 +303,7 @@ public class SpearItem : WeaponBaseItem<SpearItem, SpearItemEquippedState>, INet
 			IProjectile componentByInterface = gameObject.GetComponentByInterface<IProjectile>();
 			ReclaimableProjectileImpactBehavior component = gameObject.GetComponent<ReclaimableProjectileImpactBehavior>();
 			component.ReclaimItem = itemInstance.Item;
-			componentByInterface.SetData(first: false, handler.gameObject);
+			componentByInterface.SetData(false, handler.gameObject);
 			state.PreloadedProjectile = componentByInterface;
 			PreloadOwner(gameObject, handler);
 		}
@@ -400,7 +400,7 @@ public class SpearItem : WeaponBaseItem<SpearItem, SpearItemEquippedState>, INet
 			state.Character.DisableSprintTimeout(0.5f);
 			return;
 		}
-		RaycastHit? raycastHit = WeaponBaseItem<SpearItem, SpearItemEquippedState>.RaycastScene(state, vector2, vector, _bladelength);
+		RaycastHit? raycastHit = RaycastScene(state, vector2, vector, _bladelength);
 		if (!raycastHit.HasValue)
 		{
 			return;
@@ -459,7 +459,7 @@ public class SpearItem : WeaponBaseItem<SpearItem, SpearItemEquippedState>, INet
 		state.Character.HasSightedWeapon = false;
 		if (state.PreloadedProjectile != null)
 		{
-			MonoBehaviour projectile = (MonoBehaviour)state.PreloadedProjectile;
+			UnityEngine.MonoBehaviour projectile = (UnityEngine.MonoBehaviour)state.PreloadedProjectile;
 			if (Singleton<HNetworkManager>.HasInstance() && projectile != null && projectile.gameObject != null)
 			{
 				Singleton<HNetworkManager>.Instance.NetDestroy(projectile.gameObject.uLinkNetworkView());
@@ -501,7 +501,7 @@ public class SpearItem : WeaponBaseItem<SpearItem, SpearItemEquippedState>, INet
 	public void SetPreloadedProjectileOwner(EquippedHandlerBase handler, IProjectile projectile)
 	{
 		SpearItemEquippedState state = EquippedState(handler);
-		projectile.SetData(first: true, handler.gameObject);
+		projectile.SetData(true, handler.gameObject);
 		state.PreloadedProjectile = projectile;
 	}
 

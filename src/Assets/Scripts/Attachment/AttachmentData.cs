@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets.Scripts.Structure;
 using System.Collections.Generic;
 
 [System.Serializable]

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets.Scripts.Structure;
 
 [System.Serializable]
 public struct AttachmentPoint

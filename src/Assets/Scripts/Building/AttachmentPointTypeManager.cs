@@ -1,4 +1,3 @@
-using Assets.Scripts.Structure;
 using System.Collections.Generic;
 using Assets.Scripts.Utility;
 using System;

@@ -1,9 +1,7 @@
-using Server;
 using Assets.Scripts.Core;
 using System.Collections.Generic;
 using UnityEngine;
 using uLink;
-using Assets.Scripts.Util;
 
 /// <summary>
 /// Despite the name, this is actually quite performant.

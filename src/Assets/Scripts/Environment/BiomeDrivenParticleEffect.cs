@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Assets.Scripts.Core;
-using Server;
 using UnityEngine;
 
 public class BiomeDrivenParticleEffect : SlowUpdater

@@ -111,7 +111,7 @@ public class EntityStats : RefTrackedBehavior<EntityStats>, ISlowUpdatable
 	}
 
 
-	public void ReInitialize(bool isInstantiating)
+	public void ReInitialize(bool isInstantiating = false)
 	{
 		StopMetabolism();
 		//build if not initialized

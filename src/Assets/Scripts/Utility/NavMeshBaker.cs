@@ -1,4 +1,3 @@
-using Assets.Scripts.Level;
 using Modding;
 using System.Collections;
 using System.IO;

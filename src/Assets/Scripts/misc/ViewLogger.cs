@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Text;
-using Assets.Scripts.UI;
 using uLink;
 using UnityEngine;
 using Debug = UnityEngine.Debug;

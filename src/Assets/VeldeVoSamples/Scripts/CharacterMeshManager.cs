@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using VeldeVo.Scripts.Equipment;
 
 using UnityEngine;
 public class CharacterMeshManager : MonoBehaviour

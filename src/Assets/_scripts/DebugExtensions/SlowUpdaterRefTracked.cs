@@ -39,7 +39,6 @@ public class SlowUpdaterRefTracked<T> : RefTrackedBehavior<T>, ISlowUpdatable wh
     {
         base.OnNetInstantiate();
         TryRegister();
-        NetworkStart();
     }
 
     /// <summary>

@@ -18,7 +18,7 @@ public class EntityFluidEffectProxy : IEventPublisher, IEntityFluidEffect
 
 	private EEntityFluidEffectType _type;
 
-	public EntityFluidEffectProxy(EEntityFluidEffectType proxyTarget, bool applyProxyWithMods)
+	public EntityFluidEffectProxy(EEntityFluidEffectType proxyTarget, bool applyProxyWithMods = true)
 	{
 		_impactMultipliers = new Dictionary<object, FluidEffectImpactMultiplier>();
 		_impactOffsets = new Dictionary<object, float>();
@@ -149,7 +149,7 @@ public class EntityFluidEffectProxy : IEventPublisher, IEntityFluidEffect
 		return _proxyTarget;
 	}
 
-	public void AddImpactMultiplier(object sourceKey, float multiplier, bool compounding, bool applyNegative = true, bool applyPosite = true, float min = 0f, float max = 0f)
+	public void AddImpactMultiplier(object sourceKey, float multiplier, bool compounding = false, bool applyNegative = true, bool applyPosite = true, float min = float.MinValue, float max = float.MaxValue)
 	{
 		Invalidate();
 		_impactMultipliers[sourceKey] = new FluidEffectImpactMultiplier

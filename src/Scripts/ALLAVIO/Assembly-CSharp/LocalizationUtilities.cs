@@ -36,7 +36,7 @@ public static class LocalizationUtilities
         }
     }
 
-    public static string TryTranslation(string term)
+    public static string TryTranslation(this string term)
     {
         if (string.IsNullOrEmpty(term))
             return string.Empty;

@@ -1,10 +1,5 @@
 using UnityEngine;
 
-public interface IWindContributor
-{
-    Vector3 GetPlayerWind();
-}
-
 public class SkyboxClientEffectWind : SkyboxClientEffectSimple, IWindContributor
 {
     public Vector3 Wind;

@@ -188,9 +188,9 @@ public class OptionsManager : Singleton<OptionsManager>
 			DisplayIndex = ConfigurationManager.GetInt("UnitySelectMonitor", def.Graphics.DisplayIndex),
 			Fullscreen = int2bool(ConfigurationManager.GetInt("HWConfig_Fullscreen", bool2int(def.Graphics.Fullscreen))),
 			Resolution = ConfigurationManager.GetInt("HWConfig_Resolution", def.Graphics.Resolution),	
-			UISize = ConfigurationManager.GetInt("HWConfig_UISize",def.Graphics.UISize),
+			UISize = (EUISize)ConfigurationManager.GetInt("HWConfig_UISize",(int)def.Graphics.UISize),
 			TerrainDetailDensity = ConfigurationManager.GetFloat("HWConfig_TerrainDetailDensity",def.Graphics.TerrainDetailDensity),
-			RenderingPath = ConfigurationManager.GetInt("HWConfig_RenderingPath",def.Graphics.RenderingPath),
+			RenderingPath = (ERenderingPath)ConfigurationManager.GetInt("HWConfig_RenderingPath",(int)def.Graphics.RenderingPath),
 			DynamicLODBudget = ConfigurationManager.GetInt("HWConfig_DynamicLODBudget",def.Graphics.DynamicLODBudget),
 			DynamicLODBias = ConfigurationManager.GetFloat("HWConfig_DynamicLODBias",def.Graphics.DynamicLODBias)
 		};
@@ -280,11 +280,11 @@ public class OptionsManager : Singleton<OptionsManager>
 		
 		ConfigurationManager.SetInt("HWConfig_Resolution", config.Graphics.Resolution);
 		
-		ConfigurationManager.SetInt("HWConfig_UISize", config.Graphics.UISize);
+		ConfigurationManager.SetInt("HWConfig_UISize", (int)config.Graphics.UISize);
 		
 		ConfigurationManager.SetFloat("HWConfig_TerrainDetailDensity", config.Graphics.TerrainDetailDensity);
 		
-		ConfigurationManager.SetInt("HWConfig_RenderingPath", config.Graphics.RenderingPath);
+		ConfigurationManager.SetInt("HWConfig_RenderingPath", (int)config.Graphics.RenderingPath);
 		ConfigurationManager.SetInt("HWConfig_DynamicLODBudget", config.Graphics.DynamicLODBudget);
 		ConfigurationManager.SetFloat("HWConfig_DynamicLODBias", config.Graphics.DynamicLODBias);
 		

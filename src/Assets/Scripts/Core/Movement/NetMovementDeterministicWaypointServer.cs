@@ -1,4 +1,3 @@
-using Assets.Scripts.Core.Entities;
 using Pathfinding.Util;
 using UnityEngine;
 

@@ -1,6 +1,4 @@
 using Assets.Scripts.Core;
-using Assets.Scripts.Core.Entities;
-using Assets.Scripts.Core.Networking;
 using UnityEngine;
 
 /// <summary>

@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using Rewired;
 
 using Assets.Scripts.Core;
-using Assets.Scripts.Inventory;
-using Assets.Scripts.Network;
-using Assets.Scripts.Props.Equippable;
-using Assets.Scripts.Game.Weapons;
 
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using uLink;
 using UnityEngine;
 using Assets.Scripts.Core;
-using Assets.Scripts.Inventory.Blocks;
 
 public class FakeNetworkInstantiate : HurtMonoBehavior {
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using uLink;
 
-public class PlayerAnimationEventSoundManager : MonoBehaviour
+public class PlayerAnimationEventSoundManager : UnityEngine.MonoBehaviour
 {
     private PlayerAudioManager _audioManager;
     private float _lastStepTime;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using uLink;
 
-public class PlayerFPSAnimationEventSoundManager : MonoBehaviour
+public class PlayerFPSAnimationEventSoundManager : UnityEngine.MonoBehaviour
 {
     public PlayerAudioManager AudioManager;
     public GameObject FocusedPlayer;

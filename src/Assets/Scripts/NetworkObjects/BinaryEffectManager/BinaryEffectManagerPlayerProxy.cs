@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using uLink;
 
-public class BinaryEffectManagerPlayerProxy : MonoBehaviour, IBinaryEffectManager
+public class BinaryEffectManagerPlayerProxy : UnityEngine.MonoBehaviour, IBinaryEffectManager
 {
     private HashSet<EEntityBinaryEffectType> _currentBinaryEffects;
     private System.Action _invalidated;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Assets.Scripts.Core;
 using UnityEngine;
 using uLink;
-using Assets.Scripts.Common.Utils;
 
 public class WorldItemInteractServer : SlowUpdater
 {

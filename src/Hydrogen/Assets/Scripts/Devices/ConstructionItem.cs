@@ -1,6 +1,5 @@
 using System.Linq;
 
-using Assets.Scripts.Devices;
 using Assets.Scripts.Core;
 using UnityEngine;
 using System;
@@ -101,7 +100,7 @@ public class ConstructionItem : WeaponBaseItem<ConstructionItem, ConstructionIte
         Vector3 raypos;
         Vector3 dir;
 
-        if (state.Character.State.Perspective == ECharacterPerspective.FirstPerson) {
+        if (state.Character.State.Perspective == EPerspective.FirstPerson) {
             dir = state.CamPivot.rotation * Vector3.forward;
             raypos = state.CamPivot.position;
         } else {

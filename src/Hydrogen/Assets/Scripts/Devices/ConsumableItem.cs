@@ -1,4 +1,3 @@
-using Assets.Scripts.Devices;
 using Assets.Scripts.Core;
 
 public class ConsumableItemEquippedState : ItemBaseEquippedState {

@@ -1,12 +1,11 @@
 using System.Collections.Generic;
 using System.Text;
 
-using Assets.Scripts.Devices;
 using Assets.Scripts.Core;
 
 using uLink;
 
-public class CoolantItem : BaseItem<CoolantItem, object>, ICoolantItem {
+public class CoolantItem : BaseItem<CoolantItem, object>, IItem, ICoolantItem {
 	protected List<IEntityEffect> _entityEffects;
     private LocalizedComplexString _effectsString;
     private EResourceUnit _unit;

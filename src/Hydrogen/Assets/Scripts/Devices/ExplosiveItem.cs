@@ -1,5 +1,4 @@
 using Assets.Scripts.Core;
-using Assets.Scripts.Devices;
 
 public class ExplosiveItem : ThrowableItem, ITooltipDamageProvider, ITooltipRangeProvider {
     private float _damage;

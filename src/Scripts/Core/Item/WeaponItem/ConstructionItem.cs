@@ -1,6 +1,4 @@
 using UnityEngine;
-using Assets.Scripts.Network;
-using Assets.Scripts.Gui.Menu.Crafting;
 
 public class ConstructionItemEquippedState : ItemBaseEquippedState
 {

@@ -198,6 +198,18 @@ public abstract partial class WeaponBaseItem<TLeafClass, TEquippedState> : BaseI
         }, false);
     }
 
+    protected virtual void GetAntilagCastDir(EquippedHandlerBase handler, out Vector3 bulletDir, out Vector3 origin)
+    {
+        TEquippedState state = EquippedState(handler);
+        bulletDir = state.CamPivot.rotation * Vector3.forward;
+        origin = state.CamPivot.position;
+    }
+
+    protected virtual void AntilagHitGrantedServer(EquippedHandlerBase handler, HitInfo raycastHit, Vector3 nowOffset, EntityStats hitStats, EHitboxItem hitbox, Vector3 bulletDir)
+    {
+        ApplyEffects(handler, hitStats, raycastHit.Point + nowOffset, raycastHit.Normal, bulletDir, hitbox);
+    }
+
     public virtual void ClaimHit(EquippedHandlerBase handler, uLink.NetworkView target, EHitboxItem hitbox, int targetHitTime, int playerTime)
     {
         TEquippedState state = EquippedState(handler);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Assets.Fabric.Audio;
 using UnityEngine;
 
 public class UIReferenceTracker : Singleton<UIReferenceTracker>

@@ -1,4 +1,3 @@
-using Assets.Scripts.Inventory.Items;
 using UnityEngine;
 
 public class TooltipPanelBase : HurtMonoBehavior

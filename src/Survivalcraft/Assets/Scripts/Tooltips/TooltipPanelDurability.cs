@@ -1,4 +1,3 @@
-using Assets.Fabric;
 using UnityEngine;
 using UnityEngine.UI;
 

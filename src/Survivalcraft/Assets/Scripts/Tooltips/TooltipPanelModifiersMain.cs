@@ -1,4 +1,3 @@
-using Assets.Scripts.Inventory.Items;
 using UnityEngine;
 using UnityEngine.UI;
 

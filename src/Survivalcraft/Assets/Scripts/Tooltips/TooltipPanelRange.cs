@@ -1,5 +1,3 @@
-using Assets.Scripts.Inventory.Items.Weapons;
-using Assets.Scripts.Inventory.Items;
 using UnityEngine;
 using UnityEngine.UI;
 

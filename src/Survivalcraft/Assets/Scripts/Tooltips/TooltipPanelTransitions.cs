@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Assets.Scripts.Inventory.Items;
 using UnityEngine;
 using UnityEngine.UI;
 

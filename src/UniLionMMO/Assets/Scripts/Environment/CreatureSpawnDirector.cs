@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Networking;
 using UnityEngine;
 using System.Collections.Generic;
 

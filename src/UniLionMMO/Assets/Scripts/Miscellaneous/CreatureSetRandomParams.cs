@@ -5,7 +5,7 @@ using uLink;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
-public class CreatureSetRandomParams : MonoBehaviour
+public class CreatureSetRandomParams : UnityEngine.MonoBehaviour
 {
     private WaitForSeconds _yeildAmount;
     private Animator _animator;

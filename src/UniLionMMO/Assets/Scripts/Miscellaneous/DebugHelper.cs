@@ -2,6 +2,11 @@ using UnityEngine;
 
 public static class DebugHelper
 {
+    public enum Type
+    {
+        ConstructionSystem
+    }
+
     public static void Dump(this string text, int index = 0, DebugLoggingLevel level = DebugLoggingLevel.INFO)
     {
         if (Singleton<InstantDebug>.HasInstance() && !Singleton<GameManager>.Instance.HeadlessBuild)
@@ -10,7 +15,22 @@ public static class DebugHelper
         }
     }
 
-    public static void DrawCube(Vector3 origin, Vector3 extents, Quaternion rotation, Color color, float duration)
+    public static void Dump(this string text, DebugLoggingLevel level)
+    {
+        Dump(text, 0, level);
+    }
+
+    public static void Dump(this string text, Type type, DebugLoggingLevel level)
+    {
+        Dump(text, 0, level);
+    }
+
+    public static void Dump(this string text, DumpType type, DebugLoggingLevel level)
+    {
+        Dump(text, 0, level);
+    }
+
+    public static void DrawCube(Vector3 origin, Vector3 extents, Quaternion rotation, Color color, float duration = 0f)
     {
     }
 

@@ -67,7 +67,7 @@ public class FluidEventTriggerDefinition
         return System.Math.Abs(value - oldValue) > MinDelta;
     }
 
-    public FluidEventTriggerDefinition SetupStartEvent(EEntityEventType type, object data)
+    public FluidEventTriggerDefinition SetupStartEvent(EEntityEventType type, object data = null)
     {
         if (StartEvent == null)
         {
@@ -79,7 +79,7 @@ public class FluidEventTriggerDefinition
         return this;
     }
 
-    public FluidEventTriggerDefinition AlertLevel(string description, int level)
+    public FluidEventTriggerDefinition AlertLevel(string description, int level = 0)
     {
         this.SetupStartEvent(EEntityEventType.SetAlertLevel, new KeyValuePair<int, string>(level, description));
         return this;
@@ -108,9 +108,9 @@ public class FluidEventTriggerDefinition
         return this;
     }
 
-    public FluidEventTriggerDefinition SetHighPriority()
+    public FluidEventTriggerDefinition SetHighPriority(bool highPriority = true)
     {
-        HighPriority = true;
+        HighPriority = highPriority;
         return this;
     }
 
@@ -132,13 +132,13 @@ public class FluidEventTriggerDefinition
         return this;
     }
 
-    public FluidEventTriggerDefinition SetTriggerOnChange()
+    public FluidEventTriggerDefinition SetTriggerOnChange(bool triggerOnChange = true)
     {
-        TriggerOnChange = true;
+        TriggerOnChange = triggerOnChange;
         return this;
     }
 
-    public FluidEventTriggerDefinition SetupEndEvent(EEntityEventType type, object data)
+    public FluidEventTriggerDefinition SetupEndEvent(EEntityEventType type, object data = null)
     {
         if (EndEvent == null)
         {

@@ -31,6 +31,12 @@ public class FluidDerivativeTriggerDefinition
         return this;
     }
 
+    public FluidDerivativeTriggerDefinition SetCompounding()
+    {
+        _entityEffect.SetCompounding(true);
+        return this;
+    }
+
     public FluidDerivativeTriggerDefinition SetMaxValue(float value)
     {
         MaxValue = value;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using uLink;
-using Utility.RewindableComponents;
 
 [System.Serializable]
 public class CharMotorRewindDependantState

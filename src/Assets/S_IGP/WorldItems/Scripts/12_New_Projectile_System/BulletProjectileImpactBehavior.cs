@@ -102,7 +102,7 @@ public class BulletProjectileImpactBehavior : HurtMonoBehavior, IProjectileImpac
         AttachmentData attach = StructureManager.GetAttachment(hit);
         if (attach != null)
         {
-            ItemObject prefab = attach.Prefab;
+            StaticConstructionAttachment prefab = attach.Prefab;
             material = prefab.GetMaterialType();
         }
         else

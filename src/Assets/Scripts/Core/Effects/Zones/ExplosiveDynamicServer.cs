@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Assets.Scripts.Core;
-using Assets.Scripts.Core.Networking;
 using UnityEngine;
 
 public class ExplosiveDynamicServer : HurtMonoBehavior, ITrap

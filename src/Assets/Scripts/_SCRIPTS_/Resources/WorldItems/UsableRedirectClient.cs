@@ -1,7 +1,7 @@
 using UnityEngine;
 using uLink;
 
-public class UsableRedirectClient : MonoBehaviour, IUsableClient {
+public class UsableRedirectClient : UnityEngine.MonoBehaviour, IUsableClient {
 	public GameObject Target;
 	private IUsableClient _usableTarget;
 

@@ -14,7 +14,9 @@ public class EntityEffectFluid : IEntityEffect
 
 	private readonly bool _applyPositive;
 
-	private readonly bool _compounding;
+	private bool _compounding;
+
+	private readonly bool _descriptionHideValue;
 
 	private readonly float _targetMaxValue;
 
@@ -24,7 +26,7 @@ public class EntityEffectFluid : IEntityEffect
 
 	public EntityEffectSourceData OveriddenSourceData;
 
-	public EntityEffectFluid(EEntityFluidEffectType effectType, EEntityEffectFluidModifierType modifierType, float amount, float amount2 = 0f, bool compounding = false, bool applyPositive = true, bool applyNegative = true, float minValue = float.MinValue, float maxValue = float.MaxValue)
+	public EntityEffectFluid(EEntityFluidEffectType effectType, EEntityEffectFluidModifierType modifierType, float amount, float amount2 = 0f, bool compounding = false, bool applyPositive = true, bool applyNegative = true, float minValue = float.MinValue, float maxValue = float.MaxValue, bool descriptionLookAtOnly = false, bool descriptionHideValue = false, bool inPPS = true)
 	{
 		_effectType = effectType;
 		_modifierType = modifierType;
@@ -35,6 +37,7 @@ public class EntityEffectFluid : IEntityEffect
 		_applyNegative = applyNegative;
 		_targetMaxValue = maxValue;
 		_targetMinValue = minValue;
+		_descriptionHideValue = descriptionHideValue;
 	}
 
 	public EntityEffectFluid OverrideSourceData(EntityEffectSourceData data)
@@ -51,6 +54,11 @@ public class EntityEffectFluid : IEntityEffect
 	public void SetAmount2(float amount2)
 	{
 		_amount2 = amount2;
+	}
+
+	public void SetCompounding(bool compounding)
+	{
+		_compounding = compounding;
 	}
 
 	public EEntityEffectFluidModifierType GetModifierType()
@@ -159,7 +167,7 @@ public class EntityEffectFluid : IEntityEffect
 	{
 		FluidEffectDescriptionAttribute description = FluidEffectDescriptionAttribute.GetDescription(_effectType);
 		string text = LocalizationUtilities.TryTranslation(description.DescriptionTag);
-		string arg = _amount.ToString("+#;-#;0");
+		string arg = _descriptionHideValue ? string.Empty : _amount.ToString("+#;-#;0");
 		switch (_modifierType)
 		{
 		case EEntityEffectFluidModifierType.AddValuePure:

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using uLink;
-using RPC = uLink.RPCAttribute;
 using NetworkMessageInfo = uLink.NetworkMessageInfo;
 using NetworkView = uLink.NetworkView;
 using NetworkViewID = uLink.NetworkViewID;

@@ -1,0 +1,6 @@
+public enum EAIActionStatus
+{
+    Running,
+    Completed,
+    Impossible
+}

@@ -1,0 +1,5 @@
+public enum EThinkSpeed
+{
+    Normal,
+    Frame
+}

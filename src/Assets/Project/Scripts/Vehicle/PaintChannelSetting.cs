@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class PaintChannelSetting
+{
+    public Color DefaultColor;
+    public int SlotMapping;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class MaterialConfig : MonoBehaviour
+{
+	public EMaterialType Material;
+
+	public EEntityFluidEffectType MinableEffect;
+}

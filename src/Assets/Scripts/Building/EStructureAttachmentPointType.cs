@@ -1,0 +1,6 @@
+public enum EStructureAttachmentPointType
+{
+    Disabled,
+    RemovalPoint,
+    SeedItemHandle
+}

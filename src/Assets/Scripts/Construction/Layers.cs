@@ -1,0 +1,4 @@
+public enum Layers
+{
+    Stone = 21
+}

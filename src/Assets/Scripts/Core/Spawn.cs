@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class Spawn
+{
+    public Vector3 Position;
+    public float Range;
+}

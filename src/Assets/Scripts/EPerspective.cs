@@ -1,0 +1,6 @@
+public enum EPerspective
+{
+    FirstPerson = 0,
+    ThirdPerson = 1,
+    DocumentaryCam
+}

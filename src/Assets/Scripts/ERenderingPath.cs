@@ -1,0 +1,5 @@
+public enum ERenderingPath
+{
+    Forward = 0,
+    Deferred = 1
+}

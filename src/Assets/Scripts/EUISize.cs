@@ -1,0 +1,6 @@
+public enum EUISize
+{
+    Normal,
+    Enlarged,
+    Big
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class HitboxToItemSlotMapping
+{
+    public EHitboxItem Hitbox;
+    public int SlotNumber;
+}

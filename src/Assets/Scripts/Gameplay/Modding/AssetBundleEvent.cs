@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace Modding
+{
+    public delegate ushort AssetBundleEvent(AssetBundle assetBundle);
+}

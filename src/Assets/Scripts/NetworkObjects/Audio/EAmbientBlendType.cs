@@ -1,0 +1,6 @@
+public enum EAmbientBlendType
+{
+    Overlay,
+    Greedy,
+    Normalize
+}

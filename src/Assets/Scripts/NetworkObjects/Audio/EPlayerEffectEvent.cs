@@ -1,0 +1,8 @@
+public enum EPlayerEffectEvent
+{
+    Damaged,
+    Hurt,
+    HurtFinal,
+    Hungry,
+    WellFed
+}

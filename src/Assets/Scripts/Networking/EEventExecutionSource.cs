@@ -1,0 +1,9 @@
+public enum EEventExecutionSource
+{
+    StandardTickServer,
+    StandardTickClient,
+    StandardTickProxy,
+    ReplayTickServer,
+    ReplayTickClient,
+    ReplayTickNonLocal
+}

@@ -1,0 +1,5 @@
+public enum ENetworkEventExecutionTiming
+{
+    Asap,
+    OnTick
+}

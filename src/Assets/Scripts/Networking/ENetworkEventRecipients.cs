@@ -1,0 +1,9 @@
+public enum ENetworkEventRecipients
+{
+    All,
+    AllExceptProxy,
+    Clients,
+    Owner,
+    Proxy,
+    Server
+}

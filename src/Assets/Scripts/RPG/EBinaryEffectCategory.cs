@@ -1,0 +1,5 @@
+public enum EBinaryEffectCategory
+{
+	Applied,
+	Symptomatic
+}

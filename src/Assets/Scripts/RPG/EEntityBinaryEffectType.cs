@@ -1,0 +1,21 @@
+public enum EEntityBinaryEffectType
+{
+	AlwaysDissasembleable,
+	Asphyxiating,
+	BrokenLeg,
+	Burning,
+	Cold,
+	HeatStroke,
+	Hypothermia,
+	Idgaf,
+	Infamous,
+	Irradiated,
+	NoBuilding,
+	Outlaw,
+	Poisoned,
+	Snare,
+	Starving,
+	Sunscreen,
+	Trapped,
+	Wet
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class NetworkCullCellTrackerPlayerOwned : MonoBehaviour
+{
+    public NetworkCullCellTrackerServerOwned Parent;
+
+    public void SetParent(NetworkCullCellTrackerServerOwned parent)
+    {
+        Parent = parent;
+    }
+}

@@ -1,0 +1,7 @@
+public class WebkitManager : SimpleWindow<WebkitManager>
+{
+    public override string WindowName
+    {
+        get { return "NewsWindow"; }
+    }
+}

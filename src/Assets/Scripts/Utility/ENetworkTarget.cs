@@ -1,0 +1,6 @@
+public enum ENetworkTarget
+{
+    Server,
+    Owner,
+    Proxy
+}

@@ -1,0 +1,7 @@
+public enum ERelationshipTag
+{
+	Neutral,
+	Friend,
+	Enemy,
+	Food
+}

@@ -1,0 +1,6 @@
+public class ViewLogRow
+{
+	public float CreateTime;
+
+	public string Description;
+}

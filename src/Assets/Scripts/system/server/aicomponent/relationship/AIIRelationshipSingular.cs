@@ -1,0 +1,5 @@
+public interface AIIRelationshipSingular : AIIRelationship
+{
+	ITrackedObject Source { get; }
+	bool PerceivedThisTick { get; }
+}

@@ -1,0 +1,9 @@
+public enum EMaterialType
+{
+    Dirt,
+    Grass,
+    Rock,
+    Wood,
+    Snow,
+    Flesh
+}

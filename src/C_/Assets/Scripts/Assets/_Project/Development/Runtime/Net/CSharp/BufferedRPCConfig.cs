@@ -1,0 +1,6 @@
+public struct BufferedRPCConfig
+{
+    public string RPCName;
+    public bool IsReliable;
+    public BitStreamPooled Stream;
+}

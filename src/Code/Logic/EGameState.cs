@@ -1,0 +1,9 @@
+public enum EGameState
+{
+    Ready,
+    Connecting,
+    EACInit,
+    ClientPending,
+    ClientReady,
+    Hosting
+}

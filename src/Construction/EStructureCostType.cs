@@ -1,0 +1,6 @@
+public enum EStructureCostType
+{
+	Structure,
+	Machine,
+	Plant
+}

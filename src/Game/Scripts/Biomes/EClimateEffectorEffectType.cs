@@ -1,0 +1,6 @@
+public enum EClimateEffectorEffectType
+{
+    Sun,
+    Raycast,
+    LocalWind
+}

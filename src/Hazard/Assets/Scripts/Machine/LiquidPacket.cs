@@ -1,0 +1,5 @@
+public class LiquidPacket
+{
+    public EEntityFluidEffectType Type;
+    public float Amount;
+}

@@ -1,0 +1,3 @@
+public interface IIntentionMaintainNutrition : IAIIntention, IAIPriorityCalculator, IAIRootIntention
+{
+}

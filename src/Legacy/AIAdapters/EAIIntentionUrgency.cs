@@ -1,0 +1,7 @@
+public enum EAIIntentionUrgency
+{
+    Lazy,
+    Normal,
+    Urgent,
+    Leap
+}

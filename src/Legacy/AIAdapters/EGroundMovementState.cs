@@ -1,0 +1,8 @@
+public enum EGroundMovementState
+{
+    Idle,
+    Wandering,
+    AttackChase,
+    RangeAttackSetup,
+    Fleeing
+}

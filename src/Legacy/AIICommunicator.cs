@@ -1,0 +1,5 @@
+public interface AIICommunicator
+{
+    void BroadcastMessage(AIIMessage message);
+    void ReceiveMessage(AIIMessage message);
+}

@@ -1,0 +1,5 @@
+public interface AIIMessage
+{
+    int Sender { get; }
+    EAIIMessageType GetMessageType();
+}

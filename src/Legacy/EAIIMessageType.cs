@@ -1,0 +1,7 @@
+public enum EAIIMessageType
+{
+    Attacking,
+    Damaged,
+    Experience,
+    Moving
+}

@@ -1,0 +1,6 @@
+public enum EAIStateMessage
+{
+    Idle,
+    Alerted,
+    Eating
+}

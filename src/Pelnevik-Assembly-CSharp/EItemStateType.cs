@@ -1,0 +1,9 @@
+public enum EItemStateType
+{
+	Static,
+	Dynamic,
+	Conditional,
+	Identification,
+	Profile,
+	ItemWorldState
+}

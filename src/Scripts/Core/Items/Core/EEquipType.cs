@@ -1,0 +1,5 @@
+public enum EEquipType
+{
+    None,
+    Equipable
+}

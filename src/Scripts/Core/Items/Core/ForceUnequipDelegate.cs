@@ -1,0 +1,4 @@
+namespace Assets.Scripts.Core
+{
+    public delegate void ForceUnequipDelegate();
+}

@@ -1,0 +1,6 @@
+public enum EInteractionBlockedReason
+{
+    None,
+    NotBlocked,
+    NotRipeYet
+}

@@ -1,0 +1,12 @@
+public enum EInteractionVerb
+{
+    Arm,
+    Close,
+    ClosesShut,
+    Diffuse,
+    Extinguish,
+    Gather,
+    ItemIconDefer,
+    Light,
+    Open
+}

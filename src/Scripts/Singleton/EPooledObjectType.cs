@@ -1,0 +1,11 @@
+public enum EPooledObjectType
+{
+    PooledAudioSource,
+    PlayerRagdoll,
+    BorRagdoll,
+    JalvavoRagdoll,
+    JalvavoForrestRagdoll,
+    MeleeAttackRagdoll,
+    AnchorpointVisualisation,
+    AnchorpointVisualisationPipe
+}

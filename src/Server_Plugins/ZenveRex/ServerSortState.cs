@@ -1,0 +1,6 @@
+public enum ServerSortState
+{
+    Off,
+    Ascending,
+    Descending
+}

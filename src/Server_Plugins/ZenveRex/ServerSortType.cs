@@ -1,0 +1,7 @@
+public enum ServerSortType
+{
+    Ping,
+    Name,
+    Players,
+    Map
+}

@@ -1,0 +1,9 @@
+public enum ECharacterMeshBodyPart
+{
+    Head,
+    Beard,
+    Torso,
+    Hands,
+    LongLegs,
+    LowFeet
+}

@@ -1,0 +1,10 @@
+public enum EEntityEffectFluidModifierType
+{
+    AddValuePure,
+    AddValueWithMods,
+    Continuous,
+    Equalibrium,
+    ImpactMultiplier,
+    ImpactOffset,
+    SetValuePure
+}

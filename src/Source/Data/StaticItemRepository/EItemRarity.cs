@@ -1,0 +1,8 @@
+public enum EItemRarity
+{
+    Common,
+    Uncommon,
+    Rare,
+    Legendary,
+    Unique
+}

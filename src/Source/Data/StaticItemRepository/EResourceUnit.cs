@@ -1,0 +1,6 @@
+public enum EResourceUnit
+{
+    Units,
+    Grams,
+    Kilograms
+}

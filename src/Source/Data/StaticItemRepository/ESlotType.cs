@@ -1,0 +1,41 @@
+namespace Assets.Scripts.Core
+{
+    public enum ESlotType
+    {
+        None,
+        AmberSlot,
+        ArmsSlot,
+        BackpackSlot,
+        BeardMaskSlot,
+        BodySlot,
+        CoolantSlot,
+        FeetSlot,
+        FuelSlot,
+        Gasoline,
+        GoatBackpanel,
+        GoatFrontpanel,
+        GoatPaintMask,
+        HandsSlot,
+        HeadSlot,
+        KangaBackpanel,
+        KangaEngine,
+        KangaFrontpanel,
+        KangaGearbox,
+        KangaPaintMask,
+        KangaWheel,
+        LegSlot,
+        Paint,
+        QuadEngine,
+        QuadGearbox,
+        QuadWheel,
+        RoachBullBar,
+        RoachEngine,
+        RoachFrontBay,
+        RoachGearbox,
+        RoachPaintMask,
+        RoachRearBay,
+        RoachRoofBay,
+        RoachSidePanel,
+        RoachWheel
+    }
+}

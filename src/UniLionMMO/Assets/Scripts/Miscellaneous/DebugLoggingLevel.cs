@@ -1,0 +1,5 @@
+public enum DebugLoggingLevel
+{
+    INFO,
+    High
+}

@@ -1,0 +1,13 @@
+namespace Emotes
+{
+    public enum EEmoteType
+    {
+        Salute,
+        Bird,
+        HandsUp,
+        Facepalm,
+        Surrender,
+        Airhump,
+        Point
+    }
+}

@@ -1,0 +1,10 @@
+public enum EAmbientEffect
+{
+    Burning,
+    Cold,
+    Health,
+    Heat,
+    Poison,
+    Radiation,
+    Suffocation
+}

@@ -1,0 +1,23 @@
+public enum EEntityEventType
+{
+    AlertMessage,
+    ApplyEntityEffect,
+    AttentionRequired,
+    BinaryEffectAdded,
+    BinaryEffectRemoved,
+    Damaged,
+    Die,
+    Disassembled,
+    Disassembling,
+    EffectEvent,
+    EventGroup,
+    Explode,
+    Mined,
+    Overheat,
+    RemoveEntityEffect,
+    Repaired,
+    SetAlertLevel,
+    SetAmbientEffectLevel,
+    SoundEvent,
+    Unhealthy
+}

@@ -1,0 +1,23 @@
+public enum EHitboxItem
+{
+    None,
+    Body,
+    Chest,
+    Head,
+    Heart,
+    Hips,
+    LeftArm,
+    LeftCalf,
+    LeftFoot,
+    LeftForearm,
+    LeftHand,
+    LeftLeg,
+    RightArm,
+    RightCalf,
+    RightFoot,
+    RightForearm,
+    RightHand,
+    RightLeg,
+    Spine,
+    Stomach
+}

@@ -1,0 +1,7 @@
+public enum EMachineMessage
+{
+	Broken,
+	Fixed,
+	Speed,
+	Temperature
+}

@@ -1,0 +1,6 @@
+public enum ERaidDrillJamChance
+{
+	Low,
+	Medium,
+	High
+}

@@ -1,0 +1,6 @@
+public enum SimpleWindowPlacementType
+{
+    Floating,
+    SidebarLeft,
+    SidebarRight
+}
