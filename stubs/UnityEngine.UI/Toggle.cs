@@ -14,6 +14,8 @@ namespace UnityEngine.UI
 
         private bool _isOn;
 
+        public Graphic graphic;
+
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
 
         public bool isOn

@@ -336,7 +336,7 @@ public class StructureManagerServer : StructureManager
 
 	public void ForceColliderUpdate()
 	{
-		_colliderManager.RebuildDirtyMeshes(mandatory: true);
+		_colliderManager.RebuildDirtyMeshes(force: true);
 	}
 
 	public override float SlowUpdate(float tickSizes)

@@ -45,6 +45,18 @@ namespace UnityEngine
             return m_GameObject.GetComponent(type);
         }
 
+        public Component GetComponent(string type)
+        {
+            foreach (Component c in m_GameObject.GetComponents<Component>())
+            {
+                if (c.GetType().Name == type)
+                {
+                    return c;
+                }
+            }
+            return null;
+        }
+
         public T[] GetComponents<T>()
         {
             return m_GameObject.GetComponents<T>();

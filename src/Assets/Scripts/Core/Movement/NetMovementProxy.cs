@@ -118,7 +118,7 @@ public class NetMovementProxy : NetworkEntityComponentBase
         }
         state.Position = position;
         state.Direction = direction;
-        _movementAnimationInputs.SetIsGrounded(state.IsGrounded);
+        _movementAnimationInputs.SetIsGrounded(state.IsGrounded, isJumping);
         _movementAnimationInputs.SetSprinting(isSprinting);
     }
 

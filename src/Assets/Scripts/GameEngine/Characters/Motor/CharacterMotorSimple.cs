@@ -245,7 +245,7 @@ public class CharacterMotorSimple : NetworkEntityComponentBase, IVelocityProvide
       // We can leave!
       else if (InputControls.Use == true && InsideVehicle.ExitAvailable()) {
         Vector3 exitPosition;
-        bool canExit = InsideVehicle.CanExit(out exitPosition);
+        bool canExit = InsideVehicle.CanExit(out exitPosition, false);
         if (canExit == true) {
           ExitVehicle(exitPosition);
         }

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IStructureCollider
+{
+    AttachmentData GetAttachmentDataFromTri(MeshCollider meshCollider, int triIndex);
+}

@@ -1,0 +1,10 @@
+public class TileHandlerHelper : Singleton<TileHandlerHelper>
+{
+    public void ForceUpdate()
+    {
+        if (AstarPath.active != null)
+        {
+            AstarPath.active.Scan();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public struct BuildLimitCost
+{
+    public EStructureCostType Type;
+
+    public uint Cost;
+}
