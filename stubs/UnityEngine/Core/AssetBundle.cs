@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.AssetBundle (Unity engine, absent here): a bundle file is a list of assets in the plain asset format (README.md).
+// Stand-in for UnityEngine.AssetBundle (Unity engine, absent here): a bundle file is a list of assets in the plain asset format (README.md); a bundle folder holds one such file per asset.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,13 +11,19 @@ namespace UnityEngine
 
         public static AssetBundle LoadFromFile(string path)
         {
-            if (!File.Exists(path))
+            bool folder = Directory.Exists(path);
+            if (!folder && !File.Exists(path))
             {
                 Debug.LogError("Unable to open archive file: " + path);
                 return null;
             }
             var bundle = new AssetBundle { name = Path.GetFileNameWithoutExtension(path) };
-            AssetReader.Read(File.ReadAllText(path), path, bundle.name, bundle.Resolve, roots => bundle.m_Assets = roots);
+            string[] files = folder ? Directory.GetFiles(path, "*.asset.txt", SearchOption.AllDirectories) : new[] { path };
+            Array.Sort(files, StringComparer.Ordinal);
+            foreach (string file in files)
+            {
+                AssetReader.Read(File.ReadAllText(file), file, folder ? Path.GetFileName(file).Replace(".asset.txt", "") : bundle.name, bundle.Resolve, roots => bundle.m_Assets.AddRange(roots));
+            }
             return bundle;
         }
 

@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+
+// Drives the game as the Player does: GameManager on a new GameObject, frames stepped by the test.
+// A second game (server or client) runs as a real Player process.
+public static class Game
+{
+    private static int _nextPort = 13000 + Environment.ProcessId % 2000 * 10;
+    public static readonly List<string> Log = new List<string>();
+
+    static Game()
+    {
+        Application.logMessageReceived += (condition, stack, type) => { lock (Log) Log.Add(condition); };
+    }
+
+    public static int NextPort()
+    {
+        return Interlocked.Increment(ref _nextPort);
+    }
+
+    public static GameManager Start()
+    {
+        uLink.Network.Disconnect();
+        PlayerLoop.Reset();
+        lock (Log) Log.Clear();
+        new GameObject("GameManager").AddComponent<GameManager>();
+        Step(3);
+        return GameManager.Instance;
+    }
+
+    public static void Step(int frames = 1)
+    {
+        for (int i = 0; i < frames; i++)
+        {
+            PlayerLoop.Step();
+        }
+    }
+
+    public static bool StepUntil(Func<bool> done, int seconds = 20)
+    {
+        var clock = Stopwatch.StartNew();
+        while (!done())
+        {
+            if (clock.Elapsed.TotalSeconds > seconds)
+            {
+                return false;
+            }
+            PlayerLoop.Step();
+            Thread.Sleep(1);
+        }
+        return true;
+    }
+
+    public static GameManager Host(string map = "DiemensLand")
+    {
+        GameManager game = Start();
+        game.Host(NextPort(), null, map);
+        StepUntil(() => game.GameState == EGameState.Hosting);
+        return game;
+    }
+
+    public static bool Logged(string text)
+    {
+        lock (Log) return Log.Exists(l => l.Contains(text));
+    }
+
+    public static void Run(string command)
+    {
+        ConsoleManager.Instance.ExecuteCommand(command);
+    }
+
+    public static PlayerProcess Player(params string[] args)
+    {
+        return new PlayerProcess(args);
+    }
+}
+
+public sealed class PlayerProcess : IDisposable
+{
+    private readonly Process _process;
+    public readonly List<string> Output = new List<string>();
+
+    public PlayerProcess(string[] args)
+    {
+        var info = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+        info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Player.dll"));
+        foreach (string arg in args) info.ArgumentList.Add(arg);
+        _process = Process.Start(info);
+        _process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (Output) Output.Add(e.Data); };
+        _process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (Output) Output.Add(e.Data); };
+        _process.BeginOutputReadLine();
+        _process.BeginErrorReadLine();
+    }
+
+    public bool WaitFor(string text, int seconds = 30)
+    {
+        var clock = Stopwatch.StartNew();
+        while (clock.Elapsed.TotalSeconds < seconds)
+        {
+            lock (Output) if (Output.Exists(l => l.Contains(text))) return true;
+            if (_process.HasExited) return false;
+            Thread.Sleep(20);
+        }
+        return false;
+    }
+
+    public void Send(string line)
+    {
+        _process.StandardInput.WriteLine(line);
+    }
+
+    public void Dispose()
+    {
+        if (!_process.HasExited) _process.Kill(true);
+        _process.Dispose();
+    }
+}
