@@ -374,6 +374,10 @@ public class ServerDirector : Singleton<ServerDirector>
             }
         }
         this._rootRegister = Object.FindObjectOfType<LevelRootRegister>();
+        if (this._rootRegister != null)
+        {
+            ServerDirector.PlayableBounds = new Bounds(this._rootRegister.CenterOfMap, this._rootRegister.Size);
+        }
     }
 
     public void EnqueueEvent(IDirectorEvent newEvent)

@@ -25,7 +25,9 @@ public static class Game
     public static GameManager Start()
     {
         uLink.Network.Disconnect();
+        uLink.Network.current = null;
         PlayerLoop.Reset();
+        SimpleWindowManager.OnReset();
         lock (Log) Log.Clear();
         new GameObject("GameManager").AddComponent<GameManager>();
         Step(3);

@@ -3,7 +3,7 @@ using Assets.Scripts.Utility;
 using UnityEngine;
 using uLink;
 
-public class EffectZoneBuilderBinaryEffect : IEffectZoneBuilder
+public class EffectZoneBuilderBinaryEffect : HurtMonoBehavior, IEffectZoneBuilder
 {
 	public EEntityBinaryEffectType EffectType = EEntityBinaryEffectType.Idgaf;
 

@@ -1,5 +1,6 @@
-// Stand-in for the A* Pathfinding Project Seeker, Path and path modifiers (absent here): a path is the straight line from start to end, delivered at once.
+// Stand-in for the A* Pathfinding Project Seeker, Path and path modifiers (absent here): a path is the straight line from start to end, delivered on the next frame (a newer request cancels the pending one).
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using Pathfinding;
 using Pathfinding.Util;
@@ -9,6 +10,8 @@ public class Seeker : MonoBehaviour
 {
     public Action<Path> pathCallback;
 
+    private Path _pending;
+
     public Path StartPath(Vector3 start, Vector3 end)
     {
         return StartPath(start, end, null);
@@ -17,9 +20,20 @@ public class Seeker : MonoBehaviour
     public Path StartPath(Vector3 start, Vector3 end, Action<Path> callback)
     {
         var path = new Path(start, end);
-        callback?.Invoke(path);
-        pathCallback?.Invoke(path);
+        _pending = path;
+        StartCoroutine(Deliver(path, callback));
         return path;
+    }
+
+    private IEnumerator Deliver(Path path, Action<Path> callback)
+    {
+        yield return null;
+        if (_pending != path)
+        {
+            yield break;
+        }
+        _pending = null;
+        (callback ?? pathCallback)?.Invoke(path);
     }
 
     public void ReleaseClaimedPath()

@@ -507,11 +507,11 @@ public class ConsoleManager : Singleton<ConsoleManager>, IEventSystemHandler
 
                 if (splitList.Length > 3)
                 {
-                    Singleton<GameManager>.Instance.Host(port, splitList[3], splitList[2]);
+                    Singleton<GameManager>.Instance.Host(port, splitListCase[3], splitListCase[2]);
                 }
                 else if (splitList.Length > 2)
                 {
-                    Singleton<GameManager>.Instance.Host(port, null, splitList[2]);
+                    Singleton<GameManager>.Instance.Host(port, null, splitListCase[2]);
                 }
                 else if (splitList.Length == 2)
                 {
@@ -1133,7 +1133,7 @@ public class ConsoleManager : Singleton<ConsoleManager>, IEventSystemHandler
                 Debug.Log("Not connected to a server");
                 return;
             }
-            Singleton<GameManager>.Instance.ChangeLevel(splitList[1]);
+            Singleton<GameManager>.Instance.ChangeLevel(splitListCase[1]);
         }
         else if (splitList[0] == "teleport")
         {
@@ -1160,7 +1160,7 @@ public class ConsoleManager : Singleton<ConsoleManager>, IEventSystemHandler
             }
             if (splitList.Length > 1)
             {
-                StartCoroutine(Singleton<GameSerializer>.Instance.SaveServer(splitList[1], true));
+                StartCoroutine(Singleton<GameSerializer>.Instance.SaveServer(splitListCase[1], true));
             }
             else
             {
@@ -1247,7 +1247,7 @@ public class ConsoleManager : Singleton<ConsoleManager>, IEventSystemHandler
                 return;
             }
 
-            Singleton<GameManager>.Instance.LoadServer(splitList[1]);
+            Singleton<GameManager>.Instance.LoadServer(splitListCase[1]);
         }
         else if (splitList[0] == "changename")
         {

@@ -114,6 +114,7 @@ public class GameManager : Singleton<GameManager>
             GameObject anchor = new GameObject("MagicalAnchorRaycastCollider");
             anchor.transform.parent = c.transform;
             c.MagicalAnchorRaycastCollider = anchor.AddComponent<BoxCollider>();
+            c.NoBuildCube = new Mesh { bounds = new Bounds(Vector3.zero, Vector3.one) };
         });
         Create<AttachmentProximityManager>(0, a =>
         {
@@ -131,6 +132,11 @@ public class GameManager : Singleton<GameManager>
         else
         {
             Create<OptionsManager>();
+            Create<UIFocusManager>();
+            Create<AudioClipResourceLoader>();
+            Create<AudioClipManager>();
+            Create<AmbientEffectManager>();
+            Create<FirstPersonManager>(0, f => new GameObject("FirstPersonArms").AddComponent<Animator>().transform.parent = f.transform);
             Create<CameraManager>(0, c =>
             {
                 c.WorldCamera = c.gameObject.AddComponent<Camera>();
@@ -401,7 +407,7 @@ public class GameManager : Singleton<GameManager>
         }
         LoadingText = "Loading " + name;
         Debug.Log("Loading level " + name);
-        if (File.Exists(path))
+        if (File.Exists(path) || Directory.Exists(path))
         {
             _levelBundle = AssetBundle.LoadFromFile(path);
             if (_levelBundle != null)

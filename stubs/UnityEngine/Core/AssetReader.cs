@@ -145,6 +145,7 @@ namespace UnityEngine
                 return null;
             }
             var o = (Object)Activator.CreateInstance(type, true);
+            SerializedDefaults.Fill(o);
             m_Created.Add(o);
             return o;
         }
@@ -269,6 +270,10 @@ namespace UnityEngine
                 return ParseNumbers(type, v);
             }
             object instance = Activator.CreateInstance(type, true);
+            if (!type.IsValueType)
+            {
+                SerializedDefaults.Fill(instance);
+            }
             foreach (Node member in node.Children)
             {
                 SetMember(instance, member, root);

@@ -146,6 +146,10 @@ namespace UnityEngine
                 return m_Transform;
             }
             var component = (Component)Activator.CreateInstance(componentType, true);
+            if (component is MonoBehaviour)
+            {
+                SerializedDefaults.Fill(component);
+            }
             component.m_GameObject = this;
             m_Components.Add(component);
             if (!m_IsAsset && component is MonoBehaviour behaviour)

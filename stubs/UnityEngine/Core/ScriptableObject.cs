@@ -8,6 +8,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var instance = (ScriptableObject)Activator.CreateInstance(type, true);
+            SerializedDefaults.Fill(instance);
             instance.name = "";
             instance.Awaken();
             return instance;

@@ -1306,6 +1306,7 @@ public class Inventory : SlowUpdater, IComponentSerializable, IStorable
         return loot;
     }
 
+    [RPC]
     public void RPCDropAll(BitStream stream, NetworkMessageInfo info)
     {
         if (!HasAuthority(info.sender))

@@ -72,6 +72,7 @@ public class NetworkEntityManagerPlayerServer : NetworkEntityManagerBase
         EntityTime++;
         ApplyEvents(EntityTime, EEventExecutionSource.StandardTickServer);
         _movement.Tick(tickTime);
+        GetComponent<HitboxHistoryManager>().WriteHistory(EntityTime);
         _equip.Think(tickTime, ref _input);
         _interact.Think(ref _input);
     }

@@ -51,7 +51,7 @@ public class AIControlAdapterCombatMelee : HurtMonoBehavior, IAIControlCombatAda
 	    }
         
 	    // Check if we are facing direction of attack
-	    var angle = Vector2.Angle(delta, transform.forward);
+	    var angle = Vector2.Angle(delta.xz(), transform.forward.xz());
         
         // Check if the target is in the angle from creature's forward direction
 	    if (angle > RestrictAngle) // Attacker is too far to the side or behind

@@ -150,6 +150,7 @@ public class OptionsManager : Singleton<OptionsManager>
 	
 	void Start()
 	{
+		LocalizationUtilities.LoadTranslationsFromFile();
 		LoadFromPrefs(out _currentOptions);
 		
 		CommitConfiguration(_currentOptions);

@@ -14,10 +14,21 @@ public class GridManager16
 		_firstCell = firstCell;
 	}
 
+	public int CellSize
+	{
+		get { return _cellSize; }
+	}
+
 	public int GetCell(Vector3 position)
 	{
 		int x = Mathf.Clamp(Mathf.FloorToInt(position.x / _cellSize) + CELLS_PER_ROW / 2, 0, CELLS_PER_ROW - 1);
 		int z = Mathf.Clamp(Mathf.FloorToInt(position.z / _cellSize) + CELLS_PER_ROW / 2, 0, CELLS_PER_ROW - 1);
 		return _firstCell + x + z * CELLS_PER_ROW;
+	}
+
+	public Vector3 GetCellCentre(int cell)
+	{
+		int index = cell - _firstCell;
+		return new Vector3((index % CELLS_PER_ROW - CELLS_PER_ROW / 2 + 0.5f) * _cellSize, 0f, (index / CELLS_PER_ROW - CELLS_PER_ROW / 2 + 0.5f) * _cellSize);
 	}
 }

@@ -329,9 +329,14 @@ public class FPSInputController : HurtMonoBehavior
         _rotationY = -num;
     }
 
+    private void OnApplicationFocus(bool focus)
+    {
+        _hasFocus = focus;
+    }
+
     private void Start()
     {
-        _hasFocus = false;
+        _hasFocus = true; // the window has focus when the player spawns; OnApplicationFocus follows later changes
         _lastInput.DirectionVector = Vector3.forward;
         _mouseBufferX = 0f;
         _mouseBufferY = 0f;

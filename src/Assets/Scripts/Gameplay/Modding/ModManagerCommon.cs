@@ -62,7 +62,7 @@ namespace Modding
             Singleton<GameManager>.Instance.LoadingText = "Loading Shared Environment";
             string sharedEnvPath = string.Format("{0}{1}sharedenv{1}sharedenvironment.{2}.bundle", Application.dataPath, Path.DirectorySeparatorChar, ModUtilities.GetPlatformString());
             string shaderPackPath = string.Format("{0}{1}sharedenv{1}shaderpack.{2}.bundle", Application.dataPath, Path.DirectorySeparatorChar, ModUtilities.GetPlatformString());
-            LoadConcreteMod(new ConcreteModContainer(sharedEnvPath).SetSharedEnvironment(true));
+            LoadConcreteMod(new ConcreteModContainer(sharedEnvPath).AddOnLoadDelegate(UnpackAssetBundle).SetSharedEnvironment(true));
             LoadConcreteMod(new ConcreteModContainer(shaderPackPath).AddOnLoadDelegate(((bundle) =>
             {
                 Singleton<GameManager>.Instance.ShaderBundle = bundle;

@@ -163,7 +163,7 @@ public class CreatureSpawnDirector : HurtMonoBehavior, IActivityConsumer
 
             // set the prefab
             var prefabName = stream.ReadString();
-            var prefab = Resources.Load(prefabName);
+            var prefab = Singleton<RuntimeAssetManager>.Instance.LoadPrefab(prefabName);
             if (prefab == null)
             {
                 Debug.Log("Problem finding prefab: " + prefabName);

@@ -26,6 +26,7 @@ public class ExplosiveProjectileImpactBehavior : NetworkEntityComponentBase, IPr
     protected override void NetworkStart()
     {
         base.NetworkStart();
+        Initialize();
     }
 
     public Vector3 ImpactServer(HitInfo hit, Vector3 velocity, GameObject source)

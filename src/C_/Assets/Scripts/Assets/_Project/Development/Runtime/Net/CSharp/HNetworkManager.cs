@@ -733,9 +733,28 @@ using Object = UnityEngine.Object;
 
     #endregion
 
+    private int _lastNetworkTick;
+    private readonly List<NetworkEntityManagerBase> _tickedEntities = new List<NetworkEntityManagerBase>();
+
     public void Update()
     {
         BitStreamPool.EndFrame();
+        // 20 Hz network tick of the entity managers (one NetworkUpdate per scene tick; a clock jump restarts the count)
+        int now = GameManager.GetSceneTime();
+        if (now < _lastNetworkTick || now - _lastNetworkTick > 20)
+            _lastNetworkTick = now - 1;
+        for (; _lastNetworkTick < now; _lastNetworkTick++)
+        {
+            _tickedEntities.Clear();
+            var entities = RefTrackedBehavior<NetworkEntityManagerBase>.GetEnumerator();
+            while (entities.MoveNext())
+                _tickedEntities.Add(entities.Current.Value);
+            for (int i = 0; i < _tickedEntities.Count; i++)
+            {
+                if (_tickedEntities[i] != null)
+                    _tickedEntities[i].NetworkUpdate(0.05);
+            }
+        }
     }
 
     private void UpgradePlayerSubscription(NetworkPlayer player)
@@ -881,6 +900,7 @@ using Object = UnityEngine.Object;
         _partialSubscriptions.Add(player, partials);
         
         AddPlayerToGroup(player, 0);
+        AddPlayerToGroup(player, 2);
     }
 
     public void BeginDestroyPlayerObjects(NetworkPlayer player)

@@ -1,0 +1,74 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class A2_Networking
+{
+    [Pool(2)]
+    public class PooledToken
+    {
+    }
+
+    // J6: the class-instance pool hands back a released instance before it grows, then doubles; `dumpleaks` reports it.
+    [Fact]
+    public void ClassInstancePoolReusesReleasedThenGrows()
+    {
+        Game.Start();
+        ClassInstancePool pool = ClassInstancePool.Instance;
+        PooledToken first = pool.GetNewInstance<PooledToken>();
+        PooledToken second = pool.GetNewInstance<PooledToken>();
+        pool.ReleaseInstance(first);
+        Assert.Same(first, pool.GetNewInstance<PooledToken>());
+        PooledToken third = pool.GetNewInstance<PooledToken>();
+        Assert.NotSame(first, third);
+        Assert.NotSame(second, third);
+        Game.Run("dumpleaks");
+        Assert.True(Game.Logged("PooledToken : 4"));
+    }
+
+    // J7: frame leases are handed out afresh within a frame and reused after HNetworkManager ends the frame;
+    // a released long-term stream goes back cleared.
+    [Fact]
+    public void BitStreamPoolReusesLeasesEachFrame()
+    {
+        Game.Start();
+        BitStreamPool pool = HNetworkManager.Instance.BitStreamPool;
+        Game.Step();
+        BitStreamPooled lease = pool.GetFrameLease();
+        Assert.NotSame(lease, pool.GetFrameLease());
+        Game.Step();
+        Assert.Same(lease, pool.GetFrameLease());
+
+        int inUse = pool.GetCountInUse();
+        BitStreamPooled stream = pool.GetStream(true, 7);
+        stream.Stream.WriteInt32(42);
+        Assert.Equal(inUse + 1, pool.GetCountInUse());
+        pool.Release(stream);
+        Assert.Equal(inUse, pool.GetCountInUse());
+        Assert.Equal(0, stream.Stream._data.Length);
+    }
+
+    // J19 + J20: a saved object's pose, prefab name and inventory (ItemSerializer over a uLink BitStream) load into a fresh copy.
+    [Fact]
+    public void SavedObjectLoadsPoseAndItems()
+    {
+        Game.Start();
+        GameObject source = new GameObject("Crate(Clone)");
+        Inventory inventory = source.AddComponent<Inventory>();
+        GameObjectSerializer serializer = source.AddComponent<GameObjectSerializer>();
+        source.transform.position = new Vector3(1f, 2f, 3f);
+        inventory.Items[3] = new ItemInstance(GlobalItemManager.Instance.GetItem((int)EItemCode.Arrow), 12) { AuxData = 5 };
+
+        HurtworldSerialization.GameObjectSerializationContainer container = serializer.GetContainer();
+        GameObject copy = new GameObject("Crate");
+        Inventory loaded = copy.AddComponent<Inventory>();
+        copy.AddComponent<GameObjectSerializer>().LoadFromContainer(container);
+
+        Assert.Equal("Crate", container.PrefabName);
+        Assert.Equal(new Vector3(1f, 2f, 3f), copy.transform.position);
+        Assert.Equal((int)EItemCode.Arrow, loaded.Items[3].Item.ItemId);
+        Assert.Equal(12, loaded.Items[3].StackSize);
+        Assert.Equal(5, loaded.Items[3].AuxData);
+        Assert.Equal(1, loaded.Items.Count(i => i != null));
+    }
+}

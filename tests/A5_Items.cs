@@ -1,0 +1,220 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Assets.Scripts.Core;
+using UnityEngine;
+using Xunit;
+
+public class A5_Items
+{
+    [Fact]
+    public void ItemTableIsBuiltAtStart()
+    {
+        Game.Start();
+        Dictionary<int, IItem> items = GlobalItemManager.Instance.GetItems();
+        Assert.Equal(274, items.Count);
+        Assert.All(items, kv => Assert.Equal(kv.Key, kv.Value.ItemId));
+        Assert.Equal("Items/Wood Log", GlobalItemManager.Instance.GetItem((int)EItemCode.Wood).GetNameKey());
+        Assert.Null(GlobalItemManager.Instance.GetItem(19999));
+    }
+
+    [Fact]
+    public void LootRollGivesOnlyItemsOfItsTable()
+    {
+        Game.Host();
+        var seen = new HashSet<EItemCode>();
+        for (int i = 0; i < 200; i++)
+        {
+            List<ItemInstance> loot = LootCalculator.Instance.RollConfig(ELootConfig.PropLootConfig_TreeStump);
+            Assert.NotEmpty(loot);
+            foreach (ItemInstance item in loot)
+            {
+                seen.Add((EItemCode)item.Item.ItemId);
+                Assert.True(item.StackSize >= 1);
+            }
+        }
+        Assert.Equal(new HashSet<EItemCode> { EItemCode.Wood, EItemCode.Coal }, seen);
+    }
+
+    [Fact]
+    public void EveryLootTableRollsKnownItems()
+    {
+        Game.Host();
+        foreach (ELootConfig config in Enum.GetValues(typeof(ELootConfig)))
+        {
+            for (int i = 0; i < 20; i++)
+            {
+                foreach (ItemInstance item in LootCalculator.Instance.RollConfig(config))
+                {
+                    Assert.True(item.Item != null, config + " rolls an item missing from the item table");
+                    Assert.True(item.StackSize > 0, config + " rolls an empty stack");
+                }
+            }
+        }
+    }
+
+    [Fact]
+    public void DroppedItemLiesInTheWorldAsOneSlot()
+    {
+        Game.Host();
+        ItemInstance wood = GlobalItemManager.Instance.ConstructItem(EItemCode.Wood, 7);
+        GameObject dropped = GlobalItemManager.SpawnWorldItem(wood, Vector3.zero, Vector3.zero);
+        Game.Step(3);
+        Inventory storage = dropped.GetComponent<Inventory>();
+        Assert.Equal(1, storage.Capacity);
+        Assert.Same(wood, storage.GetSlot(0));
+    }
+
+    // A dedicated server (Player process) and this process as its client, joined and spawned.
+    private static PlayerProcess Server(bool admin = true)
+    {
+        int port = Game.NextPort();
+        string exec = "host " + port + (admin ? ";addadmin " + Steamworks.SteamUser.GetSteamID().m_SteamID : "");
+        PlayerProcess server = _srv = Game.Player("-batchmode", "-nographics", "-exec", exec);
+        Assert.True(server.WaitFor("Game state Ready -> Hosting", 60));
+        GameManager game = Game.Start();
+        Game.Run("connect 127.0.0.1:" + port);
+        bool ready = Game.StepUntil(() => game.GameState == EGameState.ClientReady, 60);
+        System.IO.File.WriteAllLines("/tmp/w3i/last-server.log", server.Output.ToArray());
+        lock (Game.Log) System.IO.File.WriteAllLines("/tmp/w3i/last-client.log", Game.Log.ToArray());
+        Assert.True(ready);
+        return server;
+    }
+
+    private static PlayerProcess _srv;
+    private static PlayerInventory Mine()
+    {
+        lock (_srv.Output) System.IO.File.WriteAllLines("/tmp/w3i/last-server.log", _srv.Output.ToArray());
+        lock (Game.Log) System.IO.File.WriteAllLines("/tmp/w3i/last-client.log", Game.Log.ToArray());
+        return GameManager.Instance.FocusedPlayer.GetComponent<PlayerInventory>();
+    }
+
+    private static void Give(EItemCode item, int count)
+    {
+        int before = Mine().CountItem((int)item);
+        Game.Run("g " + (int)item + " " + count);
+        Assert.True(Game.StepUntil(() => Mine().CountItem((int)item) == before + count, 20));
+    }
+
+    [Fact]
+    public void GiveCommandFillsFullStacksIntoTheInventory()
+    {
+        using (Server())
+        {
+            int max = GlobalItemManager.Instance.GetItem((int)EItemCode.Wood).MaxStackSize;
+            Give(EItemCode.Wood, max * 2 + 3);
+            PlayerInventory inventory = Mine();
+            Assert.Equal(max, inventory.GetSlot(0).StackSize);
+            Assert.Equal(max, inventory.GetSlot(1).StackSize);
+            Assert.Equal(3, inventory.GetSlot(2).StackSize);
+            Assert.Equal(26, inventory.Capacity);
+        }
+    }
+
+    [Fact]
+    public void GiveCommandIsRefusedToNonAdmins()
+    {
+        using (Server(admin: false))
+        {
+            Game.Run("g " + (int)EItemCode.Wood + " 5");
+            Game.StepUntil(() => false, 3);
+            Assert.Equal(0, Mine().CountItem((int)EItemCode.Wood));
+        }
+    }
+
+    [Fact]
+    public void SplitMoveAndSlotRules()
+    {
+        using (Server())
+        {
+            Give(EItemCode.Wood, 10);
+            PlayerInventory inventory = Mine();
+            inventory.SplitSlot(0);
+            Assert.True(Game.StepUntil(() => inventory.GetSlot(1) != null && inventory.GetSlot(0).StackSize == 5));
+            Game.StepUntil(() => false, 2); Mine();
+            inventory.MoveItem(inventory, 17, 1);
+            Assert.True(Game.StepUntil(() => inventory.GetSlot(17) != null && inventory.GetSlot(1) == null));
+            Assert.Equal(5, inventory.GetSlot(17).StackSize);
+            inventory.MoveItem(inventory, 17, 0);
+            Assert.True(Game.StepUntil(() => inventory.GetSlot(0) == null && inventory.GetSlot(17) != null && inventory.GetSlot(17).StackSize == 10));
+            // wood is no head gear: the move into the head slot is refused and the stack stays
+            inventory.MoveItem(inventory, 8, 17);
+            Game.StepUntil(() => false, 2);
+            Assert.Null(inventory.GetSlot(8));
+            Assert.Equal(10, inventory.GetSlot(17).StackSize);
+        }
+    }
+
+    [Fact]
+    public void DroppedSlotBecomesAWorldItem()
+    {
+        using (Server())
+        {
+            Give(EItemCode.Wood, 10);
+            PlayerInventory inventory = Mine();
+            inventory.DropSlot(0, inventory.transform.position, Vector3.forward);
+            Assert.True(Game.StepUntil(() => UnityEngine.Object.FindObjectOfType<BaseUsableDeviceClient>() != null
+                && UnityEngine.Object.FindObjectOfType<BaseUsableDeviceClient>().DisplayData.ItemStackSize == 10));
+            Assert.Equal(EItemCode.Wood, UnityEngine.Object.FindObjectOfType<BaseUsableDeviceClient>().DisplayData.ItemIcon);
+            Assert.Null(inventory.GetSlot(0));
+        }
+    }
+
+    [Fact]
+    public void HandcraftingConsumesMaterialsAndGivesTheProduct()
+    {
+        using (Server())
+        {
+            Give(EItemCode.Wood, 10);
+            Give(EItemCode.Flint, 5);
+            PlayerInventory inventory = Mine();
+            CrafterProxy crafter = inventory.GetComponent<CrafterProxy>();
+            RecipeCollection recipes = WorkbenchRecipeBuilder.GetRecipeCollection(EWorkbenchRecipeGroup.Handcraft);
+            ushort hatchet = 3;
+            Assert.Equal(EItemCode.StoneHatchet, ((ItemGeneratorStatic)recipes.GetRecipeByIndex(hatchet).Generator).ItemId);
+            crafter.SetRecipeIndex(hatchet);
+            crafter.StartCraftingSelected();
+            Assert.True(Game.StepUntil(() => crafter.ItemQueue.Count == 1));
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Flint) == 0));
+            Assert.Equal(5, inventory.CountItem((int)EItemCode.Wood));
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.StoneHatchet) == 1, 20));
+            Assert.True(Game.StepUntil(() => crafter.ItemQueue.Count == 0));
+            // no flint left: refused, nothing taken, nothing queued
+            crafter.StartCraftingSelected();
+            Game.StepUntil(() => false, 2);
+            Assert.Empty(crafter.ItemQueue);
+            Assert.Equal(5, inventory.CountItem((int)EItemCode.Wood));
+        }
+    }
+
+    [Fact]
+    public void CancelledCraftRefundsItsMaterials()
+    {
+        using (Server())
+        {
+            Give(EItemCode.Wood, 20);
+            PlayerInventory inventory = Mine();
+            CrafterProxy crafter = inventory.GetComponent<CrafterProxy>();
+            crafter.SetRecipeIndex(0);
+            crafter.StartCraftingSelected();
+            Assert.True(Game.StepUntil(() => crafter.ItemQueue.Count == 1 && inventory.CountItem((int)EItemCode.Wood) == 0));
+            crafter.ClientCancelItem(0);
+            Assert.True(Game.StepUntil(() => crafter.ItemQueue.Count == 0 && inventory.CountItem((int)EItemCode.Wood) == 20));
+            Assert.Equal(0, inventory.CountItem((int)EItemCode.Workbench));
+        }
+    }
+
+    [Fact]
+    public void DeathDropsTheBackpackIntoALootCache()
+    {
+        using (Server())
+        {
+            Give(EItemCode.Wood, 10);
+            PlayerInventory inventory = Mine();
+            inventory.MoveItem(inventory, 17, 0);
+            Assert.True(Game.StepUntil(() => inventory.GetSlot(17) != null));
+            Game.Run("kill");
+            Assert.True(Game.StepUntil(() => UnityEngine.Object.FindObjectOfType<GenericDeviceUsableInterfaceClient>() != null));
+        }
+    }
+}
