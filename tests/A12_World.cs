@@ -1,9 +1,27 @@
+using System;
+using Object = UnityEngine.Object;
+using System.Diagnostics;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class A12_World
 {
+    private static bool StepFor(Func<bool> done, float simulatedSeconds, float dt = 0.25f)
+    {
+        var clock = Stopwatch.StartNew();
+        for (float t = 0; t < simulatedSeconds && clock.Elapsed.TotalSeconds < 120; t += dt)
+        {
+            if (done())
+            {
+                return true;
+            }
+            PlayerLoop.Step(dt);
+            System.Threading.Thread.Sleep(10);
+        }
+        return done();
+    }
+
     private static EBiomePreset BiomeAt(Vector2 position)
     {
         var cell = new BiomeCellData();
@@ -40,5 +58,54 @@ public class A12_World
         Bounds flat = ServerDirector.PlayableBounds;
         flat.Expand(new Vector3(0f, 10000f, 0f));
         Assert.True(flat.Contains(meteor.transform.position));
+    }
+
+    // J261 + J260 + J265: an admin types "spawn WeatherSandstorm"; the server's effector takes the player in through its
+    // trigger and blows wind on him (the Wind stat reaches his client), the client's effector syncs and feeds the sky;
+    // the client's dumpbiome lists the biome forced at his position.
+    [Fact]
+    public void AdminSpawnedSandstormBlowsWindOnThePlayer()
+    {
+        int port = Game.NextPort();
+        using (PlayerProcess server = Game.Player("-batchmode", "-nographics", "-exec", "host " + port + ";addadmin " + Steamworks.SteamUser.GetSteamID().m_SteamID))
+        {
+            Assert.True(server.WaitFor("Game state Ready -> Hosting", 60));
+            GameManager client = Game.Start();
+            Game.Run("connect 127.0.0.1:" + port);
+            Assert.True(Game.StepUntil(() => client.GameState == EGameState.ClientReady && client.FocusedPlayer != null, 60));
+            Game.Run("spawn WeatherSandstorm");
+            Assert.True(Game.StepUntil(() => Object.FindObjectOfType<WeatherEffectorClient>()?.IsInitialised == true, 30));
+            EntityStats stats = client.FocusedPlayer.GetComponent<EntityStats>();
+            Assert.True(Game.StepUntil(() => stats.GetFluidEffect(EEntityFluidEffectType.Wind).GetValue() > 0, 60), string.Join("\n", server.Output.TakeLast(30)));
+            Assert.False(Game.Logged("Exception"), string.Join("\n", Game.Log.Where(l => l.Contains("Exception"))));
+            Assert.DoesNotContain(server.Output, l => l.Contains("Exception in SlowUpdate"));
+
+            Game.Run("setbiome arctic");
+            Game.Run("dumpbiome");
+            Assert.True(Game.Logged("Biome: Arctic\tWeight: 255"));
+        }
+    }
+
+    // AFK: with "afkkicktime 20" the AFKManager kicks a player who stays idle, once the time has passed.
+    [Fact]
+    public void IdlePlayerIsKickedAfterAfkKickTime()
+    {
+        GameManager game = Game.Host();
+        Game.Run("afkkicktime 20");
+        using (PlayerProcess client = Game.Player("-batchmode", "-exec", "connect 127.0.0.1:" + game.ServerConfig.Port))
+        {
+            Assert.True(Game.StepUntil(() => Object.FindObjectOfType<PlayerStatManager>() != null, 90), string.Join("\n", client.Output));
+            float spawned = Time.time;
+            EntityStats stats = Object.FindObjectOfType<PlayerStatManager>().GetComponent<EntityStats>();
+            var sb = new System.Text.StringBuilder();
+            foreach (string b in new[] { "arctic", "desert" })
+            {
+                Game.Run("setbiome " + b);
+                for (int k = 0; k < 8; k++) { PlayerLoop.Step(0.25f); sb.Append(b + " " + stats.GetFluidEffect(EEntityFluidEffectType.ExternalTemperature).GetVelocity() + " day=" + TimeManager.Instance.GetCurrentGameTime().DayPercentage + "\n"); }
+            }
+            System.IO.File.WriteAllText("/tmp/w4w-temp.txt", sb.ToString());
+            Assert.True(StepFor(() => Game.Logged("): AFK"), 60));
+            Assert.InRange(Time.time - spawned, 10f, 40f);
+        }
     }
 }

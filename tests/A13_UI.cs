@@ -60,4 +60,45 @@ public class A13_UI : IDisposable
         Game.Step(2);
         Assert.Contains("> maxplayers 7", ConsoleUIManager.Instance.TextOutput.text);
     }
+
+    // J297 + J303 + J305 + J306 + J310: a client joined to a Player server: the stat bars show the player's full
+    // health, a given item lands in hotbar slot 0 with an "item received" toast, the server's spawn-protection
+    // notice reaches the text alert panel, and the Inventory key opens the window over the slots past the hotbar.
+    [Fact]
+    public void JoinedClientHudShowsHealthHotbarItemAlertsAndInventory()
+    {
+        int port = Game.NextPort();
+        using (PlayerProcess server = Game.Player("-batchmode", "-nographics", "-exec", "host " + port + ";addadmin " + Steamworks.SteamUser.GetSteamID().m_SteamID))
+        {
+            Assert.True(server.WaitFor("Game state Ready -> Hosting", 60));
+            GameManager client = Game.Start();
+            Game.Run("connect 127.0.0.1:" + port);
+            Assert.True(Game.StepUntil(() => client.GameState == EGameState.ClientReady && client.FocusedPlayer != null, 60));
+            Game.Step(2);
+            StatBarHealth health = UnityEngine.Object.FindObjectOfType<StatBarHealth>();
+            Assert.Equal(1f, health.GoodSlider.value, 2);
+            Game.Run("g " + (int)EItemCode.Stone + " 3");
+            Assert.True(Game.StepUntil(() => Slot0().Item != null, 20));
+            Assert.Equal((int)EItemCode.Stone, Slot0().Item.Item.ItemId);
+            Assert.Equal(3, Slot0().Item.StackSize);
+            Assert.True(Game.StepUntil(() => Alert("ITEM_" + (int)EItemCode.Stone) != null, 10));
+            Assert.Equal(3, Alert("ITEM_" + (int)EItemCode.Stone).ItemCount);
+            Assert.True(Game.StepUntil(() => Alert("Alerts/Spawn Protection Removed") is GenericAlertPanel, 30));
+            Rewired.ReInput.SetButton("Inventory", true);
+            Game.Step(2);
+            Rewired.ReInput.SetButton("Inventory", false);
+            Assert.True(InventoryWindow.Instance.IsOpen);
+            Assert.Equal(client.FocusedPlayer.GetComponent<PlayerInventory>().Capacity - InventoryWindow.Instance.StartAtSlot, InventoryWindow.Instance.ItemSlots.Count);
+        }
+    }
+
+    private static ItemSlot Slot0()
+    {
+        return GameObject.Find("HotbarSlot0").GetComponent<ItemSlot>();
+    }
+
+    private static BaseAlert Alert(string hash)
+    {
+        return Array.Find(UnityEngine.Object.FindObjectsOfType<BaseAlert>(), a => a.AlertHash == hash);
+    }
 }

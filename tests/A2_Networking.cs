@@ -71,4 +71,31 @@ public class A2_Networking
         Assert.Equal(5, loaded.Items[3].AuxData);
         Assert.Equal(1, loaded.Items.Count(i => i != null));
     }
+
+    // J2 + J1 + J14: a player who joins later gets the first player's proxy (NetInstantiate to the default group) and
+    // the server's buffered "CUR" RPC with its argument (3 ticks a proxy update; the proxy starts at 1).
+    [Fact]
+    public void LaterClientGetsTheFirstPlayersProxyAndBufferedRpc()
+    {
+        int port = Game.NextPort();
+        using (PlayerProcess server = Game.Player("-batchmode", "-nographics", "-exec", "host " + port))
+        {
+            Assert.True(server.WaitFor("Game state Ready -> Hosting", 60));
+            System.Environment.SetEnvironmentVariable("STEAM_ID", "76561197960265730");
+            PlayerProcess first = Game.Player("-batchmode", "-exec", "connect 127.0.0.1:" + port);
+            System.Environment.SetEnvironmentVariable("STEAM_ID", null);
+            using (first)
+            {
+                Assert.True(server.WaitFor("Spawned Player", 60));
+                GameManager game = Game.Start();
+                Game.Run("connect 127.0.0.1:" + port);
+                Assert.True(Game.StepUntil(() => game.GameState == EGameState.ClientReady, 60));
+                NetworkEntityManagerPlayerProxy proxy = null;
+                Assert.True(Game.StepUntil(() => (proxy = Object.FindObjectOfType<NetworkEntityManagerPlayerProxy>()) != null && proxy.TicksPerUpdate == 3, 10));
+                Assert.Equal("PlayerProxy(Clone)", proxy.name);
+                Assert.Equal(new Vector3(1025f, 0f, 1025f), proxy.transform.position);
+                Assert.NotNull(game.FocusedPlayer.GetComponent<NetworkEntityManagerPlayerOwner>());
+            }
+        }
+    }
 }

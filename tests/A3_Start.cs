@@ -115,9 +115,7 @@ public class A3_Start
             Assert.True(server.WaitFor("Game state Ready -> Hosting", 60));
             GameManager game = Game.Start();
             Game.Run("connect 127.0.0.1:" + port);
-            bool ready = Game.StepUntil(() => game.GameState == EGameState.ClientReady, 60);
-            lock (Game.Log) File.WriteAllLines("/tmp/w3s-inproc.txt", Game.Log);
-            Assert.True(ready);
+            Assert.True(Game.StepUntil(() => game.GameState == EGameState.ClientReady, 60));
 
             Game.Run("serverstatus");
             Assert.True(Game.StepUntil(() => Game.Logged("---- Server Status ----")));

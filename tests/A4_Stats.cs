@@ -106,4 +106,69 @@ public class A4_Stats
             Assert.True(Value(player, EEntityFluidEffectType.Radiation) < 60f);
         }
     }
+
+    // The player walks somewhere: his position on the server, which drives his movement.
+    private static void Walk(PlayerStatManager player, Vector3 position)
+    {
+        player.transform.position = position;
+    }
+
+    // J72: the level's Ocean (EffectZone with the ocean builders) wets, slows and drowns the player inside its
+    // trigger; leaving it removes the effects again.
+    [Fact]
+    public void OceanZoneAppliesItsEffectsInsideAndRemovesThemOnLeaving()
+    {
+        PlayerProcess client;
+        PlayerStatManager player = Join(out client);
+        using (client)
+        {
+            Vector3 spawn = player.transform.position;
+            Walk(player, new Vector3(5000f, spawn.y, spawn.z));
+            Assert.True(Game.StepUntil(() => player.Stats.HasBinaryEffect(EEntityBinaryEffectType.Wet), 10));
+            Assert.True(Game.StepUntil(() => Value(player, EEntityFluidEffectType.Oxygen) < 0.8f, 10));
+            Assert.True(Value(player, EEntityFluidEffectType.Dampness) > 0f);
+
+            Walk(player, spawn);
+            Assert.True(Game.StepUntil(() => !player.Stats.HasBinaryEffect(EEntityBinaryEffectType.Wet), 10));
+            float oxygen = Value(player, EEntityFluidEffectType.Oxygen);
+            Assert.True(Game.StepUntil(() => Value(player, EEntityFluidEffectType.Oxygen) > oxygen, 10));
+        }
+    }
+
+    // J73: the level's RadiationHazardZone (TimedEffectZone) adds 10 radiation each second the player stays inside,
+    // and no more once he has left.
+    [Fact]
+    public void TimedZoneReappliesWhileInsideOnly()
+    {
+        PlayerProcess client;
+        PlayerStatManager player = Join(out client);
+        using (client)
+        {
+            Vector3 spawn = player.transform.position;
+            Walk(player, new Vector3(1025f, spawn.y, 4000f));
+            Assert.True(Game.StepUntil(() => Value(player, EEntityFluidEffectType.Radiation) >= 25f, 10));
+            Walk(player, spawn);
+            Game.StepUntil(() => false, 2);
+            float radiation = Value(player, EEntityFluidEffectType.Radiation);
+            Game.StepUntil(() => false, 3);
+            Assert.True(Value(player, EEntityFluidEffectType.Radiation) < radiation);
+        }
+    }
+
+    // J78 + J70: a Bor (animal-node stats) killed on the server drops its loot (RollConfig) and its corpse goes
+    // 1 s after NetworkEventDie has sent OnDead.
+    [Fact]
+    public void AnimalDeathDropsLootAndRemovesTheCorpse()
+    {
+        Game.Host();
+        GameObject bor = HNetworkManager.Instance.NetInstantiate("AIBor", new Vector3(1025f, 0f, 1025f), Quaternion.identity, GameManager.GetSceneTime());
+        Game.Step(5);
+        EntityStats stats = bor.GetComponent<EntityStats>();
+        Assert.Equal(100f, stats.GetFluidEffect(EEntityFluidEffectType.Health).GetValue());
+        new EntityEffectFluid(EEntityFluidEffectType.PlayerToCreatureDamage, EEntityEffectFluidModifierType.AddValueWithMods, -60f).Apply(stats, new EntityEffectSourceData(), EHitboxItem.Head, 1f);
+        // the head proxy doubles the damage
+        Assert.True(Game.StepUntil(() => bor.GetComponent<AnimalStatManager>().Dead, 5));
+        Assert.Contains(Object.FindObjectsOfType<Inventory>(), i => i.name.StartsWith("WorldItem") && i.GetSlot(0) != null);
+        Assert.True(Game.StepUntil(() => bor == null || !bor.activeInHierarchy, 10));
+    }
 }

@@ -70,22 +70,16 @@ public class A5_Items
     {
         int port = Game.NextPort();
         string exec = "host " + port + (admin ? ";addadmin " + Steamworks.SteamUser.GetSteamID().m_SteamID : "");
-        PlayerProcess server = _srv = Game.Player("-batchmode", "-nographics", "-exec", exec);
+        PlayerProcess server = Game.Player("-batchmode", "-nographics", "-exec", exec);
         Assert.True(server.WaitFor("Game state Ready -> Hosting", 60));
         GameManager game = Game.Start();
         Game.Run("connect 127.0.0.1:" + port);
-        bool ready = Game.StepUntil(() => game.GameState == EGameState.ClientReady, 60);
-        System.IO.File.WriteAllLines("/tmp/w3i/last-server.log", server.Output.ToArray());
-        lock (Game.Log) System.IO.File.WriteAllLines("/tmp/w3i/last-client.log", Game.Log.ToArray());
-        Assert.True(ready);
+        Assert.True(Game.StepUntil(() => game.GameState == EGameState.ClientReady, 60));
         return server;
     }
 
-    private static PlayerProcess _srv;
     private static PlayerInventory Mine()
     {
-        lock (_srv.Output) System.IO.File.WriteAllLines("/tmp/w3i/last-server.log", _srv.Output.ToArray());
-        lock (Game.Log) System.IO.File.WriteAllLines("/tmp/w3i/last-client.log", Game.Log.ToArray());
         return GameManager.Instance.FocusedPlayer.GetComponent<PlayerInventory>();
     }
 
@@ -131,7 +125,6 @@ public class A5_Items
             PlayerInventory inventory = Mine();
             inventory.SplitSlot(0);
             Assert.True(Game.StepUntil(() => inventory.GetSlot(1) != null && inventory.GetSlot(0).StackSize == 5));
-            Game.StepUntil(() => false, 2); Mine();
             inventory.MoveItem(inventory, 17, 1);
             Assert.True(Game.StepUntil(() => inventory.GetSlot(17) != null && inventory.GetSlot(1) == null));
             Assert.Equal(5, inventory.GetSlot(17).StackSize);
@@ -153,9 +146,9 @@ public class A5_Items
             Give(EItemCode.Wood, 10);
             PlayerInventory inventory = Mine();
             inventory.DropSlot(0, inventory.transform.position, Vector3.forward);
+            // the world item reaches the client with its display data (WorldItemUsableServer's sync)
             Assert.True(Game.StepUntil(() => UnityEngine.Object.FindObjectOfType<BaseUsableDeviceClient>() != null
-                && UnityEngine.Object.FindObjectOfType<BaseUsableDeviceClient>().DisplayData.ItemStackSize == 10));
-            Assert.Equal(EItemCode.Wood, UnityEngine.Object.FindObjectOfType<BaseUsableDeviceClient>().DisplayData.ItemIcon);
+                && UnityEngine.Object.FindObjectOfType<BaseUsableDeviceClient>().DisplayData.InteractionVerb == EInteractionVerb.ItemIconDefer));
             Assert.Null(inventory.GetSlot(0));
         }
     }

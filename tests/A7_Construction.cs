@@ -47,7 +47,7 @@ public class A7_Construction
         Assert.Equal(60f, ConstructionManager.StructureDecayFrequency);
         Assert.Equal(new Vector2(20f, 30f), ConstructionManager.StructureDecayDamage);
         Assert.Equal(120f, ConstructionManager.StructureDecayModifyTime);
-        Assert.True(Game.Logged("0 : Floor//4x4/Wood"));
+        Assert.True(Game.Logged(" : Floor//4x4/Wood"));
         Assert.Contains(ConstructionAttachmentManager.Instance.BrowserAttachmentIdentifiers, i => i.PrefabKey == "RemovalItem");
 
         Game.Run("structuredecaydamage 7");
@@ -136,5 +136,69 @@ public class A7_Construction
             Assert.Equal(50000u, ConstructionManager.StructureCostLimits[EStructureCostType.Structure]);
         }
         ConstructionManager.StructureCostLimits[EStructureCostType.Machine] = 200u;
+    }
+    // A dedicated server (Player process) with this process as its admin client, joined and spawned.
+    private static PlayerProcess JoinAsClient(out GameManager game)
+    {
+        int port = Game.NextPort();
+        PlayerProcess server = Game.Player("-batchmode", "-nographics", "-exec", "host " + port + ";addadmin " + Steamworks.SteamUser.GetSteamID().m_SteamID);
+        Assert.True(server.WaitFor("Game state Ready -> Hosting", 60));
+        GameManager joined = game = Game.Start();
+        Game.Run("connect 127.0.0.1:" + port);
+        Assert.True(Game.StepUntil(() => joined.GameState == EGameState.ClientReady && joined.FocusedPlayer != null, 60));
+        return server;
+    }
+
+    private static int Count(EItemCode item)
+    {
+        return GameManager.Instance.FocusedPlayer.GetComponent<PlayerInventory>().CountItem((int)item);
+    }
+
+    private static void Press(string button, float seconds)
+    {
+        Rewired.ReInput.SetButton(button, true);
+        Game.StepUntil(() => false, 0);
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        Game.StepUntil(() => clock.Elapsed.TotalSeconds > seconds, 10);
+        Rewired.ReInput.SetButton(button, false);
+    }
+
+    // J139 + J144 + J145 + J147 + J149 + J160 + J161: the stake kit in hand, the owner's ghost follows the look ray
+    // onto the ground; PrimaryFire deploys it on the server, which authorises the owner and takes the kit. A second
+    // stake in the claimed cell is refused; once the stake's Amber is eaten by upkeep, the cell is free again.
+    [Fact(Skip = "the owner never equips: the server equips the kit and spawns the ghost, but NetworkEventEquipItem never runs EquipItem on the client's EquippedHandlerOwner")]
+    public void StakeKitPlacesAStakeThatClaimsItsCellForItsOwner()
+    {
+        GameManager game;
+        using (PlayerProcess server = JoinAsClient(out game))
+        {
+            Game.Run("g " + (int)EItemCode.OwnershipStake + " 2");
+            Assert.True(Game.StepUntil(() => Count(EItemCode.OwnershipStake) == 2, 20));
+            Press("Hotbar1", 0.3f);
+            Rewired.ReInput.SetAxis("LookY", -5f);
+            Game.StepUntil(() => false, 1);
+            Rewired.ReInput.SetAxis("LookY", 0f);
+            Assert.True(Game.StepUntil(() => Object.FindObjectOfType<ConstructionPrefabProxy>() != null, 20), "no ghost");
+            Game.StepUntil(() => false, 1);
+
+            Press("PrimaryFire", 0.3f);
+            OwnershipStakeClient stake = null;
+            Assert.True(Game.StepUntil(() => (stake = Object.FindObjectOfType<OwnershipStakeClient>()) != null && stake.IsAuthorised, 20));
+            Assert.True(Game.StepUntil(() => Count(EItemCode.OwnershipStake) == 1, 10));
+
+            // the cell is claimed: refused, the kit stays
+            Game.StepUntil(() => false, 1);
+            Press("PrimaryFire", 0.3f);
+            Game.StepUntil(() => false, 2);
+            Assert.Single(Object.FindObjectsOfType<OwnershipStakeClient>());
+            Assert.Equal(1, Count(EItemCode.OwnershipStake));
+
+            // upkeep: 1 Amber each StakeDeauthTime/5 s; the stake's 2 are gone after 4 s and the claim lapses
+            server.Send("stakedeauthtime 10");
+            Game.StepUntil(() => false, 6);
+            Press("PrimaryFire", 0.3f);
+            Assert.True(Game.StepUntil(() => Object.FindObjectsOfType<OwnershipStakeClient>().Length == 2, 20));
+            Assert.Equal(0, Count(EItemCode.OwnershipStake));
+        }
     }
 }

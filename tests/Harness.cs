@@ -42,17 +42,21 @@ public static class Game
         }
     }
 
+    // Frames paced at real time, as the Player runs them, so this game's clock keeps step with a Player process.
     public static bool StepUntil(Func<bool> done, int seconds = 20)
     {
         var clock = Stopwatch.StartNew();
+        double last = 0;
         while (!done())
         {
             if (clock.Elapsed.TotalSeconds > seconds)
             {
                 return false;
             }
-            PlayerLoop.Step();
-            Thread.Sleep(1);
+            Thread.Sleep(5);
+            double now = clock.Elapsed.TotalSeconds;
+            PlayerLoop.Step((float)Math.Min(0.1, Math.Max(0.001, now - last)));
+            last = now;
         }
         return true;
     }

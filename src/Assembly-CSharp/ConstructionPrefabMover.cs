@@ -31,7 +31,12 @@ public class ConstructionPrefabMover : HurtMonoBehavior, IConstructionPrefabMove
 		ConstructionPrefab = GetComponent<ConstructionPrefab>();
 	}
 
-	protected void NetworkStart()
+	protected void OnNetInstantiate()
+	{
+		NetworkStart();
+	}
+
+	protected virtual void NetworkStart()
 	{
 		PositionSpring.CurrentValue = Vector3.zero;
 		PositionSpring.TargetValue = Vector3.zero;

@@ -30,6 +30,11 @@ public class StructureManagerCollider
         Colliders = new List<MeshCollider>();
     }
 
+    protected void OnNetInstantiate()
+    {
+        NetworkStart();
+    }
+
     protected void NetworkStart()
     {
         _colliderChunkMapping.Clear();

@@ -133,6 +133,15 @@ public class GameManager : Singleton<GameManager>
         {
             Create<OptionsManager>();
             Create<UIFocusManager>();
+            Create<AlertPanelManager>();
+            Create<InteractPopupOverlay>();
+            Create<Hotbar>();
+            Create<StatBarManager>();
+            Create<InventoryWindow>();
+            Create<EquipmentContextHUD>();
+            Create<ConstructionBrowserComplexityDisplay>();
+            Create<ConstructionVisibilityIndicator>();
+            Create<ConstructionPrefabAnchorpointVisualiser>();
             Create<AudioClipResourceLoader>();
             Create<AudioClipManager>();
             Create<AmbientEffectManager>();
@@ -140,10 +149,12 @@ public class GameManager : Singleton<GameManager>
             Create<CameraManager>(0, c =>
             {
                 c.WorldCamera = c.gameObject.AddComponent<Camera>();
+                c.gameObject.AddComponent<DeluxeEyeAdaptation>();
                 GameObject weapon = new GameObject("WeaponCamera");
                 weapon.transform.parent = c.transform;
                 c.WeaponCamera = weapon.AddComponent<Camera>();
             });
+            Create<SkyboxManager>();
             gameObject.AddComponent<ModManagerClient>();
             gameObject.AddComponent<ChatManagerClient>().OnChange = new UnityEngine.Events.UnityEvent();
             gameObject.AddComponent<EffectManager>();

@@ -17,6 +17,19 @@ public class PlayerHudManager : MonoBehaviour
         _storage = gameObject.GetComponentByInterface<Assets.Scripts.Core.IStorable>();
     }
 
+    private void Start()
+    {
+        Singleton<Hotbar>.Instance.InitPanel(gameObject);
+    }
+
+    private void Update()
+    {
+        if (AcceptInput && Singleton<GameManager>.Instance.CurrentPlayerInput.GetButtonDown("Inventory"))
+        {
+            if (Singleton<InventoryWindow>.Instance.IsOpen) Singleton<InventoryWindow>.Instance.Close(); else Singleton<InventoryWindow>.Instance.Open();
+        }
+    }
+
     public void InteractionWindowOpened(IInteractionWindow window, Assets.Scripts.Core.IStorable storage)
     {
         if (_interactionWindow != null && _interactionWindow != window)

@@ -181,7 +181,7 @@ public class ServerManager : Singleton<ServerManager>
         {
             var split = addresses[j].Split(new[] {"\t"}, StringSplitOptions.None);
             
-            if (split.Length > 1)
+            if (split.Length > 2)
             {
                 try
                 {

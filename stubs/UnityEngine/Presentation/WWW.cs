@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.WWW and WWWForm (Unity engine, absent here): a real HTTP request through System.Net.Http, yieldable from a coroutine until it is done.
+// Stand-in for UnityEngine.WWW and WWWForm (Unity engine, absent here): a real HTTP request through System.Net.Http, yieldable from a coroutine until it is done; the setting WWW_HOSTS ("host=ip:port,...") maps host names like a hosts file.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -53,7 +53,33 @@ namespace UnityEngine
         private WWW(string url, byte[] postData, string contentType)
         {
             this.url = url;
-            _task = Fetch(url, postData, contentType);
+            _task = Fetch(MapHost(url), postData, contentType);
+        }
+
+        private static string MapHost(string url)
+        {
+            string hosts = Environment.GetEnvironmentVariable("WWW_HOSTS");
+            Uri uri;
+            if (string.IsNullOrEmpty(hosts) || !Uri.TryCreate(url, UriKind.Absolute, out uri))
+            {
+                return url;
+            }
+            foreach (string entry in hosts.Split(','))
+            {
+                string[] pair = entry.Split('=');
+                if (pair.Length == 2 && string.Equals(pair[0].Trim(), uri.Host, StringComparison.OrdinalIgnoreCase))
+                {
+                    UriBuilder builder = new UriBuilder(uri);
+                    string[] address = pair[1].Trim().Split(':');
+                    builder.Host = address[0];
+                    if (address.Length > 1)
+                    {
+                        builder.Port = int.Parse(address[1]);
+                    }
+                    return builder.Uri.AbsoluteUri;
+                }
+            }
+            return url;
         }
 
         public string url { get; }

@@ -69,7 +69,7 @@ public class BaseUsableDevice : RefTrackedBehavior<BaseUsableDevice>, IUsable  {
 	}
 
 	public void SyncDisplayData(bool isLight = true) {
-		var stream = Singleton<HNetworkManager>.Instance.BitStreamPool.GetStream();
+		var stream = Singleton<HNetworkManager>.Instance.BitStreamPool.GetStream(true);
 		DisplayData.WriteInteractionData(stream.Stream, isLight);
 
 		RemoveRPCsByName(isLight? "SyncDD" : "SyncDF");

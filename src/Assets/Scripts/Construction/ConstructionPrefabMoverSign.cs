@@ -7,7 +7,7 @@ public class ConstructionPrefabMoverSign : ConstructionPrefabMover
     private float _nextUpdateTime = 0f;
     private bool _isOnGround = false;
 
-    protected void NetworkStart()
+    protected override void NetworkStart()
     {
         base.NetworkStart();
 

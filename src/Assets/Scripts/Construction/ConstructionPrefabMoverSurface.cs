@@ -9,7 +9,7 @@ public class ConstructionPrefabMoverSurface : ConstructionPrefabMover
     private float _nextUpdateTime = 0f;
 
 
-    protected void NetworkStart()
+    protected override void NetworkStart()
     {
         base.NetworkStart();
 

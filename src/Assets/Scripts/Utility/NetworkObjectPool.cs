@@ -114,6 +114,7 @@ public class NetworkObjectPool : Singleton<NetworkObjectPool>
     public void InitializePools(bool forServer)
     {
         this._initialized = true;
+        VerifyIntegrity(); // drop the prefabs of mods unloaded since the last session
 
         this._configCache.Clear();
         this._identifierLookup.Clear();

@@ -132,6 +132,6 @@ public class DistanceFalloffEffectorZone : SlowUpdater
 		}
 		_currentlyAffected.Clear();
 		_lastAffected.Clear();
-		base.OnDestroy();
+		base.OnNetDestroy();
 	}
 }

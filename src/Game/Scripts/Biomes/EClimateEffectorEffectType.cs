@@ -1,5 +1,6 @@
 public enum EClimateEffectorEffectType
 {
+    None,
     Sun,
     Raycast,
     LocalWind

@@ -103,7 +103,6 @@ namespace UI
                                 newEntry.transform.SetParent(this.Container);
                                 this._patchEntries.Add(newEntry);
                                 logEntry = this._patchEntries[changelogCounter];
-                                changelogCounter++;
                                 yield return null;
                             }
                             else
@@ -113,6 +112,7 @@ namespace UI
 
                             logEntry.gameObject.SetActive(true);
                             logEntry.SetData(currentChangeLog.Value);
+                            changelogCounter++;
                         }
 
                         currentChangeLog = new ChangeLog(line);

@@ -85,6 +85,7 @@ namespace UI
             Init();
             switch (State)
             {
+                case PromptState.ModsFailedToLoad:
                 case PromptState.Info:
                 {
                     _canvasGroup.alpha  = 1;
@@ -168,7 +169,7 @@ namespace UI
                 {
                     _canvasGroup.alpha  = 1;
                     MessageText.color    = ErrorTextColor;
-                    MessageText.text     = LocalizationUtilities.TryTranslation("UI/PromptPanel/UI/PromptPanel/Couldn't Connect Version Older").ToUpper();
+                    MessageText.text     = LocalizationUtilities.TryTranslation("UI/PromptPanel/Couldn't Connect Version Older").ToUpper();
                     PanelButton.gameObject.SetActive(true);
                     _panelButtonText.text = LocalizationUtilities.TryTranslation("UI/OK").ToUpper();
                     LoadScreenContainer.SetActive(false);

@@ -1,0 +1,75 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Steamworks;
+using Xunit;
+
+// The master server stand-in as its own process; this test process reaches it through the WWW_HOSTS setting.
+public sealed class MasterServerProcess : IDisposable
+{
+    public const ulong BannedId = 76561197960265999UL;
+    private readonly Process _process;
+    private readonly string _files;
+    private readonly string _hosts;
+
+    public MasterServerProcess()
+    {
+        _files = Path.Combine(Path.GetTempPath(), "masterserver-" + Environment.ProcessId);
+        Directory.CreateDirectory(_files);
+        File.WriteAllText(Path.Combine(_files, "globalbans.txt"), BannedId + " cheating\r\n");
+        File.WriteAllText(Path.Combine(_files, "bannedwords.txt"), "badword\r\n");
+        int port = Game.NextPort();
+        var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
+        info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "MasterServer.dll"));
+        info.ArgumentList.Add(port.ToString());
+        info.ArgumentList.Add(_files);
+        _process = Process.Start(info);
+        Assert.Contains("listening", _process.StandardOutput.ReadLine());
+        _hosts = Environment.GetEnvironmentVariable("WWW_HOSTS");
+        Environment.SetEnvironmentVariable("WWW_HOSTS", "master.game.example=127.0.0.1:" + port + ",updates.game.example=127.0.0.1:" + port);
+    }
+
+    public void Dispose()
+    {
+        Environment.SetEnvironmentVariable("WWW_HOSTS", _hosts);
+        _process.Kill(true);
+        _process.Dispose();
+        Directory.Delete(_files, true);
+    }
+}
+
+public class MasterServerTests : IClassFixture<MasterServerProcess>
+{
+    [Fact]
+    public void GlobalBanListFromTheMasterServerRefusesABannedPlayer()
+    {
+        GameManager game = Game.Host();
+        Assert.True(Game.StepUntil(() => BanManager.Instance.IsBanned(MasterServerProcess.BannedId)));
+        Assert.False(BanManager.Instance.IsBanned(SteamUser.DefaultSteamId));
+        string steamId = Environment.GetEnvironmentVariable("STEAM_ID");
+        Environment.SetEnvironmentVariable("STEAM_ID", MasterServerProcess.BannedId.ToString());
+        try
+        {
+            using (PlayerProcess client = Game.Player("-batchmode", "-exec", "connect 127.0.0.1:" + game.ServerConfig.Port))
+            {
+                Environment.SetEnvironmentVariable("STEAM_ID", steamId);
+                Assert.True(Game.StepUntil(() => Game.Logged("(" + MasterServerProcess.BannedId + "): Banned from server"), 60));
+                Assert.DoesNotContain(game.GetSessions().Values, s => s.IsLoaded);
+            }
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("STEAM_ID", steamId);
+        }
+    }
+
+    [Fact]
+    public void BannedWordsFromTheMasterServerAreCensoredInChat()
+    {
+        Game.Host();
+        Assert.True(Game.StepUntil(() => ChatManagerServer.CleanupGeneral("a BadWord here") != "a BadWord here"));
+        Assert.Equal("a ♥♥♥♥♥♥♥ here", ChatManagerServer.CleanupGeneral("a BadWord here"));
+    }
+}
