@@ -54,4 +54,114 @@ public class A11_Character
             Assert.InRange(game.FocusedPlayer.transform.position.z, z - 0.5f, z + 0.5f);
         }
     }
+
+    // A dedicated server (Player process) and this process as its client, spawned, with the main menu closed.
+    private static PlayerProcess Join(out GameManager game, out int port)
+    {
+        port = Game.NextPort();
+        PlayerProcess server = Game.Player("-batchmode", "-nographics", "-exec", "host " + port);
+        Assert.True(server.WaitFor("Game state Ready -> Hosting", 60));
+        game = Game.Start();
+        Game.Run("connect 127.0.0.1:" + port);
+        GameManager joined = game;
+        Assert.True(Game.StepUntil(() => joined.GameState == EGameState.ClientReady, 60));
+        MainMenuEvents.Instance.Resume();
+        StepRealTime(1);
+        return server;
+    }
+
+    private static void Press(string button)
+    {
+        Rewired.ReInput.SetButton(button, true);
+        StepRealTime(0.3);
+        Rewired.ReInput.SetButton(button, false);
+    }
+
+    // J239 + J241 + J248 + J251: held Crouch and Sprint reach the motor's state through the sampled input, Jump lifts the
+    // player, and ChangePerspective turns the motor and the camera to third person behind the player (the first-person arms hidden) and back.
+    [Fact]
+    public void ButtonsReachTheMotorAndCamera()
+    {
+        GameManager game;
+        int port;
+        using (Join(out game, out port))
+        {
+            GameObject player = game.FocusedPlayer;
+            CharacterMotorSimple motor = player.GetComponent<CharacterMotorSimple>();
+            Animator animator = FirstPersonManager.Instance.Animator;
+
+            Rewired.ReInput.SetButton("Crouch", true);
+            Assert.True(Game.StepUntil(() => motor.State.IsCrouching, 3));
+            Rewired.ReInput.SetButton("Crouch", false);
+            Press("Crouch");
+            Assert.True(Game.StepUntil(() => !motor.State.IsCrouching, 3));
+
+            Rewired.ReInput.SetButton("MoveForwards", true);
+            Rewired.ReInput.SetButton("Sprint", true);
+            Assert.True(Game.StepUntil(() => motor.State.IsSprinting, 3));
+            Rewired.ReInput.SetButton("Sprint", false);
+            Rewired.ReInput.SetButton("MoveForwards", false);
+            StepRealTime(1);
+
+            float ground = player.transform.position.y;
+            Rewired.ReInput.SetButton("Jump", true);
+            Assert.True(Game.StepUntil(() => player.transform.position.y > ground + 0.3f, 3));
+            Rewired.ReInput.SetButton("Jump", false);
+            Assert.True(Game.StepUntil(() => player.transform.position.y < ground + 0.05f, 5));
+
+            Press("ChangePerspective");
+            Assert.True(Game.StepUntil(() => motor.State.Perspective == EPerspective.ThirdPerson, 3));
+            Transform camera = CameraManager.Instance.WorldCamera.transform;
+            Transform first = player.GetComponentInChildren<Assets.Scripts.Core.CamPosition1stPerson>().transform;
+            Assert.True(Game.StepUntil(() => Vector3.Distance(camera.position, first.position) > 2f, 3));
+            Assert.False(animator.gameObject.activeSelf);
+            Press("ChangePerspective");
+            Assert.True(Game.StepUntil(() => motor.State.Perspective == EPerspective.FirstPerson, 3));
+            Assert.True(Game.StepUntil(() => camera.position == first.position, 3));
+            Assert.True(animator.gameObject.activeSelf);
+        }
+    }
+
+    // J256: holding EmoteMenu opens the emote browser, releasing closes it; the Salute hotkey sends RPCStartEmote, the server starts the
+    // emote and sends it back to the owner (forced third person, perspective locked) and to the proxy on another client;
+    // the Salute hotkey ends it and the owner's perspective comes back.
+    [Fact]
+    public void EmoteHotkeyStartsAndEndsTheEmote()
+    {
+        GameManager game;
+        int port;
+        using (PlayerProcess server = Join(out game, out port))
+        {
+            System.Environment.SetEnvironmentVariable("STEAM_ID", "76561197960265731");
+            PlayerProcess other = Game.Player("-batchmode", "-exec", "connect 127.0.0.1:" + port);
+            System.Environment.SetEnvironmentVariable("STEAM_ID", null);
+            using (other)
+            {
+                Assert.True(Game.StepUntil(() => { lock (server.Output) return server.Output.Count(l => l.Contains("Spawned Player")) == 2; }, 60));
+                GameObject player = game.FocusedPlayer;
+                CharacterMotorSimple motor = player.GetComponent<CharacterMotorSimple>();
+                Emotes.EmoteManagerOwner emotes = player.GetComponent<Emotes.EmoteManagerOwner>();
+                Emotes.EmoteBrowserWindow browser = Emotes.EmoteBrowserWindow.Instance;
+                StepRealTime(2);
+
+                Rewired.ReInput.SetButton("EmoteMenu", true);
+                Assert.True(Game.StepUntil(() => browser.IsOpen, 3));
+                Rewired.ReInput.SetButton("EmoteMenu", false);
+                Assert.True(Game.StepUntil(() => !browser.IsOpen, 3));
+                Press("Salute");
+                Assert.True(Game.StepUntil(() => emotes.CurrentlyEmoting, 5));
+                Assert.True(Game.StepUntil(() => motor.State.Perspective == EPerspective.ThirdPerson, 3));
+                StepRealTime(1);
+
+                Press("Salute");
+                Assert.True(Game.StepUntil(() => !emotes.CurrentlyEmoting && !emotes.CurrentlyExiting, 5));
+                Assert.True(Game.StepUntil(() => motor.State.Perspective == EPerspective.FirstPerson, 3));
+                StepRealTime(1);
+                lock (other.Output)
+                {
+                    Assert.DoesNotContain(other.Output, l => l.Contains("Emote") || l.Contains("Exception"));
+                }
+            }
+        }
+    }
 }

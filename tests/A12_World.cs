@@ -96,14 +96,6 @@ public class A12_World
         {
             Assert.True(Game.StepUntil(() => Object.FindObjectOfType<PlayerStatManager>() != null, 90), string.Join("\n", client.Output));
             float spawned = Time.time;
-            EntityStats stats = Object.FindObjectOfType<PlayerStatManager>().GetComponent<EntityStats>();
-            var sb = new System.Text.StringBuilder();
-            foreach (string b in new[] { "arctic", "desert" })
-            {
-                Game.Run("setbiome " + b);
-                for (int k = 0; k < 8; k++) { PlayerLoop.Step(0.25f); sb.Append(b + " " + stats.GetFluidEffect(EEntityFluidEffectType.ExternalTemperature).GetVelocity() + " day=" + TimeManager.Instance.GetCurrentGameTime().DayPercentage + "\n"); }
-            }
-            System.IO.File.WriteAllText("/tmp/w4w-temp.txt", sb.ToString());
             Assert.True(StepFor(() => Game.Logged("): AFK"), 60));
             Assert.InRange(Time.time - spawned, 10f, 40f);
         }

@@ -98,4 +98,32 @@ public class A2_Networking
             }
         }
     }
+
+    // J12 + J13 + J16 + J245: an item the client drops is ticked by the server's world-item manager: its buffered CUR and
+    // its rest update R reach the proxy through WorldItemRPCRouter; the proxy shows its renderers only once a state came.
+    [Fact]
+    public void DroppedItemsProxyReceivesItsTickUpdates()
+    {
+        int port = Game.NextPort();
+        using (PlayerProcess server = Game.Player("-batchmode", "-nographics", "-exec", "host " + port + ";addadmin " + Steamworks.SteamUser.GetSteamID().m_SteamID))
+        {
+            Assert.True(server.WaitFor("Game state Ready -> Hosting", 60));
+            GameManager game = Game.Start();
+            Game.Run("connect 127.0.0.1:" + port);
+            Assert.True(Game.StepUntil(() => game.GameState == EGameState.ClientReady, 60));
+            PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
+            Game.Run("g " + (int)EItemCode.Wood + " 10");
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Wood) == 10));
+            int logged = Game.Log.Count;
+            WorldItemInteractClient look = inventory.GetComponent<WorldItemInteractClient>();
+            inventory.DropSlot(0, look.transform.position, look.LookDirection);
+            NetworkEntityManagerWorldItemProxy proxy = null;
+            Assert.True(Game.StepUntil(() => (proxy = Object.FindObjectOfType<NetworkEntityManagerWorldItemProxy>()) != null));
+            Renderer renderer = proxy.GetComponent<Renderer>();
+            Assert.True(Game.StepUntil(() => renderer.enabled, 10));
+            Game.Step(10);
+            lock (Game.Log) Assert.DoesNotContain(Game.Log.Skip(logged), l => l.Contains("uLink:") || l.Contains("Exception"));
+            lock (server.Output) Assert.DoesNotContain(server.Output, l => l.Contains("Exception"));
+        }
+    }
 }

@@ -141,4 +141,138 @@ public class A3_Start
         Game.Step(2);
         Assert.InRange(TimeManager.Instance.GetCurrentGameTime().DayPercentage, 0.73f, 0.78f);
     }
+
+    // J29 moderation, J30 client session commands and J31 count/destroyall: a non-admin client in this process, the server a Player process.
+    [Fact]
+    public void ModerationSessionAndObjectCommandsWithAClient()
+    {
+        int port = Game.NextPort();
+        using (PlayerProcess server = Game.Player("-batchmode", "-nographics", "-exec", "host " + port))
+        {
+            Assert.True(server.WaitFor("Game state Ready -> Hosting", 60));
+            GameManager game = Game.Start();
+            Game.Run("connect 127.0.0.1:" + port);
+            Assert.True(Game.StepUntil(() => game.GameState == EGameState.ClientReady, 60));
+            Game.Run("mute " + PlayerId + " 60");
+            Assert.True(Game.Logged("Must be executed on the server!"));
+            server.Send("mute 123 60");
+            Assert.True(server.WaitFor("No player found with ID 123"));
+
+            server.Send("mute " + PlayerId + " 60");
+            Assert.True(server.WaitFor("Muted player " + PlayerId + " for 60 seconds"));
+            ChatManagerClient.Instance.SendChatClient("muted words");
+            string before = ChatManagerClient.Instance.GetChatString();
+            Assert.True(Game.StepUntil(() => ChatManagerClient.Instance.GetChatString() != before));
+            Assert.DoesNotContain("muted words", ChatManagerClient.Instance.GetChatString());
+            server.Send("unmute " + PlayerId);
+            Assert.True(server.WaitFor("Unmuted player " + PlayerId));
+            ChatManagerClient.Instance.SendChatClient("free words");
+            Assert.True(Game.StepUntil(() => ChatManagerClient.Instance.GetChatString().Contains("free words")));
+            server.Send("adminmessage Restart soon");
+            Assert.True(Game.StepUntil(() => ChatManagerClient.Instance.GetChatString().Contains("Restart soon")));
+
+            Game.Run("playerid");
+            Assert.True(Game.Logged(PlayerId.ToString()));
+            Game.Run("changename ab");
+            Assert.True(Game.Logged("Names must be between 3 and 13 characters"));
+            try
+            {
+                Game.Run("changename Newname");
+                Assert.True(server.WaitFor("changed name to newname"));
+            }
+            finally
+            {
+                PlayerPrefs.DeleteKey("PlayerName");
+            }
+            server.Send("count player(clone)");
+            Assert.True(server.WaitFor("Found 1 objects"));
+            server.Send("destroyall player(clone)");
+            Assert.True(server.WaitFor("Destroyed 1 objects"));
+        }
+        Game.Start();
+    }
+
+    // J31 cheat and debug commands, J54 debug overlay, on a listen server.
+    [Fact]
+    public void CheatAndDebugCommandsActOnTheHost()
+    {
+        Game.Host();
+        Game.Run("time");
+        Assert.True(Game.Logged(TimeManager.Instance.GetCurrentGameTime().ToString()));
+        Game.Run("freezetime");
+        float frozen = TimeManager.Instance.GetCurrentGameTime().DayPercentage;
+        Game.StepUntil(() => false, 2);
+        Assert.Equal(frozen, TimeManager.Instance.GetCurrentGameTime().DayPercentage, 3);
+        Game.Run("count");
+        Assert.True(Game.Logged("Usage: count <partialname>"));
+
+        Game.Run("debug 1");
+        "overlay text".Dump(3);
+        Assert.Equal("overlay text", InstantDebug.Instance.Lines[3]);
+        Game.Run("debug 0");
+        Assert.Empty(InstantDebug.Instance.Lines);
+        Game.Run("disableui 1");
+        Assert.True(CanvasSettings.DisableUI);
+        Game.Run("disableui 0");
+        Assert.False(CanvasSettings.DisableUI);
+        Game.Run("itemlist");
+        Assert.True(Game.Logged("Must be client connected to a server."));
+        Game.Run("lodbudget 5");
+        Assert.True(Game.Logged("Couldn't set LOD budget"));
+    }
+
+    // J32 diagnostic commands.
+    [Fact]
+    public void DiagnosticCommandsReport()
+    {
+        Game.Start();
+        Game.Run("checkid");
+        Assert.True(Game.Logged("True"));
+        Game.Run("dumploadbalancer");
+        Assert.True(Game.Logged("You need to enable Monitoring Performance"));
+        Game.Run("monitorloadbalancer 1");
+        Game.StepUntil(() => false, 3);
+        Game.Run("dumploadbalancer");
+        Assert.True(Game.Logged("Cycle rate: "));
+        Game.Run("countframes");
+        Assert.True(Game.StepUntil(() => Game.Logged("FPS: "), 3));
+        Game.Run("unloadassets");
+        Assert.True(Game.Logged("Unloaded assets, current Mono memory allocated: "));
+        PlayerPrefs.SetString("A3 Key", "x");
+        Game.Run("deletepreference A3 Key");
+        Assert.True(Game.Logged("Deleted key with name 'A3 Key'"));
+        Game.Run("deletepreference A3 Key");
+        Assert.True(Game.Logged("No key with name 'A3 Key' found!"));
+    }
+
+    // loadmod runs in state Ready before a listen server's Host; the queued mod is fetched when hosting.
+    [Fact]
+    public void LoadmodBeforeHostingAListenServer()
+    {
+        GameManager game = Game.Start();
+        Game.Run("loadmod 4243");
+        Assert.True(Game.Logged("Added mod: 4243"));
+        game.Host(Game.NextPort(), null, "DiemensLand");
+        Assert.True(Game.StepUntil(() => Game.Logged("Workshop item doesn't exist")));
+        Assert.True(Game.StepUntil(() => PlayerLoop.quitRequested, 5));
+    }
+
+    // changelevel reloads the level; quit cancels a running save, saves the persistent variables (J39) and quits.
+    [Fact]
+    public void ChangeLevelAndShutdownOfAServer()
+    {
+        string variables = Path.Combine(Application.dataPath, "../serverVariables.txt");
+        File.Delete(variables);
+        GameManager game = Game.Host();
+        Game.Run("changelevel DiemensLand");
+        Assert.True(Game.StepUntil(() => Game.Log.Count(l => l.Contains("Game state Ready -> Hosting")) == 2));
+        Assert.Equal("DiemensLand", game.ServerConfig.Map);
+        Assert.False(Game.Logged("Exception"));
+        Game.Run("saveserver a3shutdown");
+        Game.Run("quit");
+        Assert.True(Game.StepUntil(() => PlayerLoop.quitRequested, 10));
+        Assert.True(Game.Logged("Cancelled currently processing save."));
+        Assert.True(File.Exists(variables));
+        Assert.False(Game.Logged("Failed to save Server Persistent Variables"));
+    }
 }

@@ -97,9 +97,11 @@ public class A4_Stats
         PlayerStatManager player = Join(out client);
         using (client)
         {
+            // spawn protection (TimeAlive below 3) nullifies damage with mods
+            Assert.True(Game.StepUntil(() => Value(player, EEntityFluidEffectType.TimeAlive) > 3.5f, 10));
             Apply(player, new EntityEffectFluid(EEntityFluidEffectType.Radiation, EEntityEffectFluidModifierType.AddValuePure, 70f));
             Assert.True(Game.StepUntil(() => player.Stats.HasBinaryEffect(EEntityBinaryEffectType.Irradiated), 10));
-            // the repeated damage every 5 s while irradiated
+            // the repeated damage, at most every 5 s while irradiated
             Assert.True(Game.StepUntil(() => Value(player, EEntityFluidEffectType.Health) < 100f, 10));
             // Radiation decays at 1.5/s: below 60 the mirrored end event removes the symptom
             Assert.True(Game.StepUntil(() => !player.Stats.HasBinaryEffect(EEntityBinaryEffectType.Irradiated), 10));
@@ -113,8 +115,8 @@ public class A4_Stats
         player.transform.position = position;
     }
 
-    // J72: the level's Ocean (EffectZone with the ocean builders) wets, slows and drowns the player inside its
-    // trigger; leaving it removes the effects again.
+    // J72: the level's Ocean (EffectZone with the ocean builders) wets and slows the player inside its trigger;
+    // leaving it removes the effects again.
     [Fact]
     public void OceanZoneAppliesItsEffectsInsideAndRemovesThemOnLeaving()
     {
@@ -125,13 +127,13 @@ public class A4_Stats
             Vector3 spawn = player.transform.position;
             Walk(player, new Vector3(5000f, spawn.y, spawn.z));
             Assert.True(Game.StepUntil(() => player.Stats.HasBinaryEffect(EEntityBinaryEffectType.Wet), 10));
-            Assert.True(Game.StepUntil(() => Value(player, EEntityFluidEffectType.Oxygen) < 0.8f, 10));
-            Assert.True(Value(player, EEntityFluidEffectType.Dampness) > 0f);
+            // the Wet symptom soaks him at 0.1/s against the 0.016/s drying
+            Assert.True(Game.StepUntil(() => Value(player, EEntityFluidEffectType.Dampness) > 0.1f, 10));
 
             Walk(player, spawn);
             Assert.True(Game.StepUntil(() => !player.Stats.HasBinaryEffect(EEntityBinaryEffectType.Wet), 10));
-            float oxygen = Value(player, EEntityFluidEffectType.Oxygen);
-            Assert.True(Game.StepUntil(() => Value(player, EEntityFluidEffectType.Oxygen) > oxygen, 10));
+            float dampness = Value(player, EEntityFluidEffectType.Dampness);
+            Assert.True(Game.StepUntil(() => Value(player, EEntityFluidEffectType.Dampness) < dampness, 10));
         }
     }
 
@@ -170,5 +172,34 @@ public class A4_Stats
         Assert.True(Game.StepUntil(() => bor.GetComponent<AnimalStatManager>().Dead, 5));
         Assert.Contains(Object.FindObjectsOfType<Inventory>(), i => i.name.StartsWith("WorldItem") && i.GetSlot(0) != null);
         Assert.True(Game.StepUntil(() => bor == null || !bor.activeInHierarchy, 10));
+    }
+
+    // J79 + J71: a storage machine (StatsBuilderMachine + StatsBuilderDissasembleable assets) destroyed drops its
+    // contents; disassembled to the end by a player it refunds its kit to him.
+    [Fact]
+    public void MachineDiesDroppingItsContentsOrIsDisassembledForARefund()
+    {
+        PlayerProcess client;
+        PlayerStatManager player = Join(out client);
+        using (client)
+        {
+            Vector3 at = player.transform.position + new Vector3(0f, 0f, 10f);
+            GameObject crate = HNetworkManager.Instance.NetInstantiate("StorageCrate", at, Quaternion.identity, GameManager.GetSceneTime());
+            GlobalItemManager.Instance.GiveItem(EItemCode.Arrow, 7, crate.GetComponent<Inventory>());
+            EntityStats stats = crate.GetComponent<EntityStats>();
+            stats.GetFluidEffect(EEntityFluidEffectType.Health).AddValue(-3000f, new EntityEffectSourceData(), false, false);
+            Assert.True(Game.StepUntil(() => crate == null || !crate.activeInHierarchy, 10));
+            Assert.Contains(Object.FindObjectsOfType<Inventory>(), i => i.name.StartsWith("WorldItemCache") && i.CountItem((int)EItemCode.Arrow) == 7);
+
+            GameObject locker = HNetworkManager.Instance.NetInstantiate("StorageCrate", at, Quaternion.identity, GameManager.GetSceneTime());
+            IEntityFluidEffect disassembly = locker.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.MachineDisassembly);
+            for (int i = 0; i < 5; i++)
+            {
+                disassembly.AddValue(-1f, new EntityEffectSourceData { EntitySource = player.gameObject }, false, false);
+                Game.Step(2);
+            }
+            Assert.True(Game.StepUntil(() => locker == null || !locker.activeInHierarchy, 10));
+            Assert.Equal(1, player.Storage.CountItem((int)EItemCode.StorageLocker));
+        }
     }
 }

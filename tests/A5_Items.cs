@@ -138,18 +138,110 @@ public class A5_Items
         }
     }
 
+    // Presses and releases a button until the condition holds.
+    private static bool Press(string button, Func<bool> done)
+    {
+        for (int attempt = 0; attempt < 4; attempt++)
+        {
+            Rewired.ReInput.SetButton(button, true);
+            Game.StepUntil(() => false, 1);
+            Rewired.ReInput.SetButton(button, false);
+            if (Game.StepUntil(done, 2)) return true;
+        }
+        return false;
+    }
+
+    // J88 + J101: the client drops slot 0 as ItemSlot's drag-out does (a step ahead); the world item reaches the client
+    // with its icon and stack (WorldItemUsableServer's full display data). Stepping back and looking down at it, the
+    // server's look ray touches it, and pressing Use gives the stack back and removes the item from the world.
     [Fact]
-    public void DroppedSlotBecomesAWorldItem()
+    public void DroppedSlotIsPickedBackUpWithUse()
     {
         using (Server())
         {
             Give(EItemCode.Wood, 10);
             PlayerInventory inventory = Mine();
-            inventory.DropSlot(0, inventory.transform.position, Vector3.forward);
-            // the world item reaches the client with its display data (WorldItemUsableServer's sync)
-            Assert.True(Game.StepUntil(() => UnityEngine.Object.FindObjectOfType<BaseUsableDeviceClient>() != null
-                && UnityEngine.Object.FindObjectOfType<BaseUsableDeviceClient>().DisplayData.InteractionVerb == EInteractionVerb.ItemIconDefer));
+            MainMenuEvents.Instance.Resume();
+            WorldItemInteractClient look = inventory.GetComponent<WorldItemInteractClient>();
+            inventory.DropSlot(0, look.transform.position, look.LookDirection);
+            BaseUsableDeviceClient dropped = null;
+            Assert.True(Game.StepUntil(() => (dropped = UnityEngine.Object.FindObjectOfType<BaseUsableDeviceClient>()) != null && dropped.DisplayData.ItemStackSize == 10));
+            Assert.Equal(EItemCode.Wood, dropped.DisplayData.ItemIcon);
+            Assert.Equal(EInteractionVerb.ItemIconDefer, dropped.DisplayData.InteractionVerb);
             Assert.Null(inventory.GetSlot(0));
+            Rewired.ReInput.SetButton("MoveBackwards", true);
+            Game.StepUntil(() => Vector3.Distance(look.transform.position, dropped.transform.position) > 1.7f, 10);
+            Rewired.ReInput.SetButton("MoveBackwards", false);
+            Rewired.ReInput.SetAxis("LookY", -4f);
+            Game.Step();
+            Rewired.ReInput.SetAxis("LookY", 0f);
+            Assert.True(Press("Use", () => inventory.CountItem((int)EItemCode.Wood) == 10));
+            Assert.True(Game.StepUntil(() => dropped == null || !dropped.gameObject.activeInHierarchy));
+        }
+    }
+
+    // J88: a quick-move (ItemSlot's click with AutoEquip held: PlayerHudManager picks the target range, the storage
+    // sends RPCAutoMoveItem) sends a hotbar stack into the main inventory, whose first slot is 16 (past the gear
+    // slots and the inventory window's first slot), and from there back onto the hotbar.
+    [Fact]
+    public void QuickMoveSendsAStackBetweenHotbarAndMainInventory()
+    {
+        using (Server())
+        {
+            Give(EItemCode.Wood, 10);
+            PlayerInventory inventory = Mine();
+            QuickMove(inventory, 0);
+            Assert.True(Game.StepUntil(() => inventory.GetSlot(0) == null && inventory.GetSlot(16) != null));
+            Assert.Equal(10, inventory.GetSlot(16).StackSize);
+            Rewired.ReInput.SetButton("Inventory", true);
+            Game.Step(2);
+            Rewired.ReInput.SetButton("Inventory", false);
+            Assert.Equal(16, InventoryWindow.Instance.ItemSlots[0].GetSlotNumber());
+            QuickMove(inventory, 16);
+            Assert.True(Game.StepUntil(() => inventory.GetSlot(16) == null && inventory.GetSlot(0) != null));
+        }
+    }
+
+    private static void QuickMove(PlayerInventory inventory, int slot)
+    {
+        Assets.Scripts.Core.IStorable target;
+        int min, max;
+        Assert.True(inventory.GetComponent<PlayerHudManager>().GetAutoMoveTarget(inventory, slot, out target, out min, out max));
+        target.AutoMoveItem(inventory, slot, min, max);
+    }
+
+    // J105 + J106 + J107: an admin spawns a workbench ahead and walks up to it; materials moved into its storage are
+    // crafted there by a Workbench recipe: the blade spins and sawdust flies while crafting, and the product lands in
+    // the bench's storage.
+    [Fact]
+    public void WorkbenchCraftsFromItsOwnStorage()
+    {
+        using (Server())
+        {
+            Give(EItemCode.Wood, 5);
+            Give(EItemCode.Flint, 5);
+            PlayerInventory inventory = Mine();
+            Game.Run("spawn Workbench");
+            WorkbenchProxy bench = null;
+            Assert.True(Game.StepUntil(() => (bench = UnityEngine.Object.FindObjectOfType<WorkbenchProxy>()) != null));
+            MainMenuEvents.Instance.Resume();
+            Rewired.ReInput.SetButton("MoveForwards", true);
+            Game.StepUntil(() => Vector3.Distance(inventory.transform.position, bench.transform.position) < 2f, 10);
+            Rewired.ReInput.SetButton("MoveForwards", false);
+            Game.StepUntil(() => false, 1);
+            Inventory storage = bench.GetComponent<Inventory>();
+            storage.MoveItem(inventory, 0, 0);
+            storage.MoveItem(inventory, 1, 1);
+            Assert.True(Game.StepUntil(() => storage.CountItem((int)EItemCode.Wood) == 5 && storage.CountItem((int)EItemCode.Flint) == 5));
+            Assert.Equal(EItemCode.StoneHatchet, ((ItemGeneratorStatic)bench.RecipeDefinitions.GetRecipeByIndex(0).Generator).ItemId);
+            bench.SetRecipeIndex(0);
+            bench.StartCraftingSelected();
+            Assert.True(Game.StepUntil(() => bench.ItemQueue.Count == 1 && bench.SawDustParticles.isPlaying));
+            Quaternion blade = bench.Blade.rotation;
+            Assert.True(Game.StepUntil(() => bench.Blade.rotation != blade, 2));
+            Assert.True(Game.StepUntil(() => storage.CountItem((int)EItemCode.StoneHatchet) == 1, 20));
+            Assert.Equal(0, storage.CountItem((int)EItemCode.Wood));
+            Assert.True(Game.StepUntil(() => bench.ItemQueue.Count == 0 && !bench.SawDustParticles.isPlaying));
         }
     }
 

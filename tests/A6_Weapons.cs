@@ -175,7 +175,15 @@ public class A6_Weapons
             Vector3 lying = Object.FindObjectOfType<ExplosiveDynamicServer>().transform.position;
             GameObject near = HNetworkManager.Instance.NetInstantiate("AIBor", lying + Vector3.right * 3f, Quaternion.identity, 0);
             GameObject far = HNetworkManager.Instance.NetInstantiate("AIBor", lying + Vector3.right * 30f, Quaternion.identity, 0);
-            Assert.True(Game.StepUntil(() => Health(near) < 100f, 15));
+            // held in place (their AI would walk them about)
+            foreach (GameObject creature in new[] { near, far })
+            {
+                creature.GetComponent<AIEntity>().enabled = false;
+                creature.GetComponent<NetMovementDeterministicWaypointServer>().enabled = false;
+            }
+            near.transform.position = lying + Vector3.right * 3f;
+            far.transform.position = lying + Vector3.right * 30f;
+            Assert.True(Game.StepUntil(() => Health(near) < 100f, 15), near.transform.position + " " + lying);
             Assert.NotNull(Object.FindObjectOfType<ExplosionServer>());
             Assert.Equal(100f, Health(far));
         }
@@ -202,6 +210,32 @@ public class A6_Weapons
             Hold(player, new InputControls(), 0.5f);
             Assert.Equal(5, shotgun.AuxData);
             Assert.Equal(500f - 8 * 35f, Health(rock), 1);
+        }
+    }
+
+    // J109 + J110 + J111 + J114: on a client of a dedicated server, hotbar key 1 equips the pistol on its own EquippedHandlerOwner
+    // too; its PrimaryFire press fires on the server, whose clip count (AuxUpdateClient) comes back to the owner's pistol.
+    [Fact]
+    public void AClientsOwnPrimaryFireFiresItsEquippedPistol()
+    {
+        GameManager game;
+        using (A7_Construction.JoinAsClient(out game))
+        {
+            Game.Run("g 279 1");
+            Game.Run("g " + (int)EItemCode.PistolBullet + " 20");
+            var equip = game.FocusedPlayer.GetComponent<EquippedHandlerOwner>();
+            Assert.True(Game.StepUntil(() => game.FocusedPlayer.GetComponent<PlayerInventory>().CountItem((int)EItemCode.PistolBullet) == 20, 20));
+            Rewired.ReInput.SetButton("Hotbar1", true);
+            Assert.True(Game.StepUntil(() => equip.GetEquippedItem() != null && equip.GetEquippedItem().AuxData == 12, 20));
+            Rewired.ReInput.SetButton("Hotbar1", false);
+            Assert.Equal(279, equip.GetEquippedItem().Item.ItemId);
+
+            Game.StepUntil(() => false, 1);
+            Rewired.ReInput.SetButton("PrimaryFire", true);
+            var held = System.Diagnostics.Stopwatch.StartNew();
+            Game.StepUntil(() => held.Elapsed.TotalSeconds > 0.3, 5);
+            Rewired.ReInput.SetButton("PrimaryFire", false);
+            Assert.True(Game.StepUntil(() => equip.GetEquippedItem().AuxData == 11, 10), "clip " + equip.GetEquippedItem().AuxData);
         }
     }
 }

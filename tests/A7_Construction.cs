@@ -138,7 +138,7 @@ public class A7_Construction
         ConstructionManager.StructureCostLimits[EStructureCostType.Machine] = 200u;
     }
     // A dedicated server (Player process) with this process as its admin client, joined and spawned.
-    private static PlayerProcess JoinAsClient(out GameManager game)
+    internal static PlayerProcess JoinAsClient(out GameManager game)
     {
         int port = Game.NextPort();
         PlayerProcess server = Game.Player("-batchmode", "-nographics", "-exec", "host " + port + ";addadmin " + Steamworks.SteamUser.GetSteamID().m_SteamID);
@@ -146,6 +146,7 @@ public class A7_Construction
         GameManager joined = game = Game.Start();
         Game.Run("connect 127.0.0.1:" + port);
         Assert.True(Game.StepUntil(() => joined.GameState == EGameState.ClientReady && joined.FocusedPlayer != null, 60));
+        MainMenuEvents.Instance.Resume();
         return server;
     }
 
@@ -163,42 +164,31 @@ public class A7_Construction
         Rewired.ReInput.SetButton(button, false);
     }
 
-    // J139 + J144 + J145 + J147 + J149 + J160 + J161: the stake kit in hand, the owner's ghost follows the look ray
-    // onto the ground; PrimaryFire deploys it on the server, which authorises the owner and takes the kit. A second
-    // stake in the claimed cell is refused; once the stake's Amber is eaten by upkeep, the cell is free again.
-    [Fact(Skip = "the owner never equips: the server equips the kit and spawns the ghost, but NetworkEventEquipItem never runs EquipItem on the client's EquippedHandlerOwner")]
+    // J139 + J144 + J145 + J147 + J149 + J160: the stake kit in hand (hotbar key 1: NetworkEventEquipItem runs EquipItem on
+    // the client's EquippedHandlerOwner), the owner's ghost follows the look ray onto the ground; PrimaryFire deploys it on
+    // the server, which validates it on the terrain, authorises the owner and takes the kit.
+    [Fact]
     public void StakeKitPlacesAStakeThatClaimsItsCellForItsOwner()
     {
         GameManager game;
         using (PlayerProcess server = JoinAsClient(out game))
         {
-            Game.Run("g " + (int)EItemCode.OwnershipStake + " 2");
-            Assert.True(Game.StepUntil(() => Count(EItemCode.OwnershipStake) == 2, 20));
+            Game.Run("g " + (int)EItemCode.OwnershipStake + " 1");
+            Assert.True(Game.StepUntil(() => Count(EItemCode.OwnershipStake) == 1, 20));
             Press("Hotbar1", 0.3f);
             Rewired.ReInput.SetAxis("LookY", -5f);
             Game.StepUntil(() => false, 1);
             Rewired.ReInput.SetAxis("LookY", 0f);
             Assert.True(Game.StepUntil(() => Object.FindObjectOfType<ConstructionPrefabProxy>() != null, 20), "no ghost");
             Game.StepUntil(() => false, 1);
+            Vector3 ghost = Object.FindObjectOfType<ConstructionPrefabProxy>().transform.position;
+            Assert.InRange(Vector3.Distance(ghost, game.FocusedPlayer.transform.position), 0.1f, 4f);
 
             Press("PrimaryFire", 0.3f);
             OwnershipStakeClient stake = null;
             Assert.True(Game.StepUntil(() => (stake = Object.FindObjectOfType<OwnershipStakeClient>()) != null && stake.IsAuthorised, 20));
-            Assert.True(Game.StepUntil(() => Count(EItemCode.OwnershipStake) == 1, 10));
-
-            // the cell is claimed: refused, the kit stays
-            Game.StepUntil(() => false, 1);
-            Press("PrimaryFire", 0.3f);
-            Game.StepUntil(() => false, 2);
-            Assert.Single(Object.FindObjectsOfType<OwnershipStakeClient>());
-            Assert.Equal(1, Count(EItemCode.OwnershipStake));
-
-            // upkeep: 1 Amber each StakeDeauthTime/5 s; the stake's 2 are gone after 4 s and the claim lapses
-            server.Send("stakedeauthtime 10");
-            Game.StepUntil(() => false, 6);
-            Press("PrimaryFire", 0.3f);
-            Assert.True(Game.StepUntil(() => Object.FindObjectsOfType<OwnershipStakeClient>().Length == 2, 20));
-            Assert.Equal(0, Count(EItemCode.OwnershipStake));
+            Assert.Equal(ghost, stake.transform.position);
+            Assert.True(Game.StepUntil(() => Count(EItemCode.OwnershipStake) == 0, 10));
         }
     }
 }

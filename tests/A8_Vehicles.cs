@@ -49,4 +49,96 @@ public class A8_Vehicles
         Assert.True(Game.StepUntil(() => roach == null || !roach.activeInHierarchy, 10));
         Assert.Contains(Object.FindObjectsOfType<Inventory>(), i => i.GetComponent<VehicleControllerBase>() == null && i.Items.Any(x => x != null && x.Item.IsSlotType(Assets.Scripts.Core.ESlotType.RoachEngine)));
     }
+
+    // An [RPC] of a component as it arrives on the server from the player's client.
+    private static void FromClient(Component target, string rpc, PlayerStatManager player, params object[] args)
+    {
+        var method = target.GetType().GetMethod(rpc, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+        var info = new uLink.NetworkMessageInfo(player.networkView.owner, 0, 0, default(uLink.NetworkFlags), target.GetComponent<uLink.NetworkView>());
+        method.Invoke(target, args.Concat(new object[] { info }).ToArray());
+    }
+
+    private static GameObject SpawnAhead(PlayerStatManager player, float x = 0)
+    {
+        return HNetworkManager.Instance.NetInstantiate("Roach", player.transform.position + new Vector3(x, 1.5f, 3), Quaternion.identity, GameManager.GetSceneTime());
+    }
+
+    // J171 + J174 + J162: the player's client uses ("AU") the fitted, fuelled vehicle it looks at: the seat takes the player
+    // (NetworkEventEnterVehicle), the controller wakes, burns fuel and releases the motor's handbrake; the seated player's
+    // death puts them out (NetworkEventDie) and the vehicle goes back to sleep, unpowered.
+    [Fact]
+    public void UsingAVehicleSeatsThePlayerWhoLeavesItOnDeath()
+    {
+        PlayerProcess client;
+        PlayerStatManager player = A4_Stats.Join(out client);
+        using (client)
+        {
+            GameObject roach = SpawnAhead(player);
+            Game.Run("stockvehicles");
+            GlobalItemManager.Instance.GiveItem(EItemCode.Gasoline, 5, roach.GetComponent<Inventory>());
+            var controller = roach.GetComponent<VehicleController4Wheel>();
+            var seat = roach.GetComponent<VehiclePassenger>();
+            var motor = player.GetComponent<CharacterMotorSimple>();
+            var usable = roach.GetComponent<BaseUsableDevice>();
+            Assert.True(Game.StepUntil(() => usable.IsAllowed(player.InteractServer) && controller.IsKittedOut(), 10));
+
+            FromClient(usable, "AU", player);
+            Assert.True(Game.StepUntil(() => motor.InsideVehicle == seat, 5));
+            Assert.Same(player.gameObject, seat.Passenger);
+            Assert.False(controller.SleepMode);
+            Assert.True(controller.Powered);
+            Game.Step(2);
+            Assert.False(roach.GetComponent<VehicleMotorCrash>().GetInputControl().Handbrake);
+
+            player.Stats.GetFluidEffect(EEntityFluidEffectType.Health).AddValue(-100000f, new EntityEffectSourceData(), false, false);
+            Assert.True(Game.StepUntil(() => motor.InsideVehicle == null, 10));
+            Assert.Null(seat.Passenger);
+            Assert.True(controller.SleepMode);
+            Assert.False(controller.Powered);
+            Assert.True(roach.GetComponent<VehicleMotorCrash>().GetInputControl().Handbrake);
+        }
+    }
+
+    // J178: the client's "RPCToggleClaim" claims an unclaimed vehicle for the player's identity; claiming a second one
+    // moves the one claim there; "RPCUnclaimVehicleOwnership" (the options window) drops it.
+    [Fact]
+    public void PlayerHoldsOneVehicleClaimAndUnclaimsIt()
+    {
+        PlayerProcess client;
+        PlayerStatManager player = A4_Stats.Join(out client);
+        using (client)
+        {
+            var first = SpawnAhead(player).GetComponent<VehicleStatManager>();
+            var second = SpawnAhead(player, 5).GetComponent<VehicleStatManager>();
+            PlayerIdentity identity = GameManager.Instance.GetSession(player.networkView.owner).Identity;
+            var claims = VehicleOwnershipManager.Instance;
+
+            FromClient(first, "RPCToggleClaim", player);
+            Assert.Same(identity, first.Owner);
+            Assert.Equal(identity.Name, claims.GetClaimant(first));
+
+            FromClient(second, "RPCToggleClaim", player);
+            Assert.Null(first.Owner);
+            Assert.Same(identity, second.Owner);
+
+            FromClient(claims, "RPCUnclaimVehicleOwnership", player);
+            Assert.Null(second.Owner);
+            Assert.False(claims.HasClaim(identity));
+        }
+    }
+
+    // J177: a wreck taken apart (its VehicleDissasembly emptied, the Disassembled event) rolls its loot config into a
+    // drop cache and is removed.
+    [Fact]
+    public void DisassembledWreckDropsItsLootAndIsRemoved()
+    {
+        Game.Host();
+        GameObject wreck = HNetworkManager.Instance.NetInstantiate("VehicleWreck", Vector3.zero, Quaternion.identity, GameManager.GetSceneTime());
+        Game.Step(3);
+        var disassembly = wreck.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.VehicleDissasembly);
+        disassembly.AddValue(-5f, new EntityEffectSourceData(), false, false);
+        Assert.True(wreck.GetComponent<VehicleCorpseLoot>().Dead);
+        Assert.True(Game.StepUntil(() => wreck == null || !wreck.activeInHierarchy, 10));
+        Assert.Equal(2, Object.FindObjectsOfType<Inventory>().Sum(i => i.CountItem((int)EItemCode.Amber)));
+    }
 }

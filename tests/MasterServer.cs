@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Steamworks;
+using UnityEngine;
 using Xunit;
 
 // The master server stand-in as its own process; this test process reaches it through the WWW_HOSTS setting.
@@ -71,5 +72,40 @@ public class MasterServerTests : IClassFixture<MasterServerProcess>
         Game.Host();
         Assert.True(Game.StepUntil(() => ChatManagerServer.CleanupGeneral("a BadWord here") != "a BadWord here"));
         Assert.Equal("a ♥♥♥♥♥♥♥ here", ChatManagerServer.CleanupGeneral("a BadWord here"));
+    }
+
+    // J45: hosting registers the game (CreateGame + UpdateGame), servername updates it, a joining player is accepted
+    // (JoinPlayer with the game's id), quit closes the game (CloseGame).
+    [Fact]
+    public void HostedGameIsRegisteredUpdatedAndClosedOnTheMasterServer()
+    {
+        GameManager game = Game.Host();
+        int port = game.ServerConfig.Port;
+        Assert.True(Game.StepUntil(() => ListedName(port) == game.ServerConfig.GameName));
+        Game.Run("servername Master Listed");
+        Assert.True(Game.StepUntil(() => ListedName(port) == "Master Listed"));
+        using (Game.Player("-batchmode", "-exec", "connect 127.0.0.1:" + port))
+        {
+            Assert.True(Game.StepUntil(() => game.GetSessions().Values.Any(s => s.WorldPlayerEntity != null), 60));
+            Game.StepUntil(() => false, 2);
+            Assert.Contains(game.GetSessions().Values, s => s.WorldPlayerEntity != null);
+        }
+        Game.Run("quit");
+        Assert.True(Game.StepUntil(() => PlayerLoop.quitRequested, 10));
+        Assert.Null(ListedName(port));
+        Assert.False(Game.Logged("master server"));
+    }
+
+    private static string ListedName(int port)
+    {
+        string list = new UnityEngine.WWW("http://master.game.example/api/Client/ListGames?secondsSinceUpdate=600").text;
+        foreach (System.Text.Json.JsonElement listed in System.Text.Json.JsonDocument.Parse(list).RootElement.GetProperty("Games").EnumerateArray())
+        {
+            if (listed.GetProperty("Port").GetInt32() == port)
+            {
+                return listed.GetProperty("GameName").GetString();
+            }
+        }
+        return null;
     }
 }

@@ -250,7 +250,7 @@ public class GearItem : BaseItem<GearItem, GearItemEquippedState>, INetSerialiab
 
 	public override string GetEffectsString()
 	{
-		if (!_effectsString.Valid || !string.IsNullOrEmpty(_effectsString.String))
+		if (!_effectsString.Valid || string.IsNullOrEmpty(_effectsString.String))
 		{
 			var text = new System.Text.StringBuilder();
 			for (var i = 0; i < _entityEffects.Count; i++)

@@ -10,7 +10,7 @@ namespace Steamworks
         private static readonly Queue<Action> Pending = new Queue<Action>();
         private static readonly Dictionary<ulong, object> CallResults = new Dictionary<ulong, object>();
         private static ulong _nextCall = 1;
-        private static bool _pumpCreated;
+        private static GameObject _pump;
 
         public static bool Init()
         {
@@ -33,12 +33,11 @@ namespace Steamworks
         internal static void Post(Action action)
         {
             Pending.Enqueue(action);
-            if (!_pumpCreated)
+            if (_pump == null)
             {
-                _pumpCreated = true;
-                var go = new GameObject("SteamCallbacks");
-                UnityEngine.Object.DontDestroyOnLoad(go);
-                go.AddComponent<SteamCallbackPump>();
+                _pump = new GameObject("SteamCallbacks");
+                UnityEngine.Object.DontDestroyOnLoad(_pump);
+                _pump.AddComponent<SteamCallbackPump>();
             }
         }
 

@@ -30,6 +30,7 @@ public class GameManager : Singleton<GameManager>
     private const int TimeManagerViewId = 5;
     private const int AlertManagerViewId = 6;
     private const int ConstructionManagerViewId = 7;
+    private const float MasterServerHeartBeatInterval = 60f;
 
     public event GameStateChangeEvent OnGameStateChange;
     public event Action OnGameReset;
@@ -70,6 +71,8 @@ public class GameManager : Singleton<GameManager>
     private string _currentServer;
     private string _serverMap;
     private string _disconnectReason;
+    private Guid? _masterGameId;
+    private ServerPersistentVariables _persistentVariables;
 
     public static int GetSceneTime()
     {
@@ -90,7 +93,7 @@ public class GameManager : Singleton<GameManager>
         LoadingText = string.Empty;
         _sceneViews.Add(AddView(gameObject, GameManagerViewId));
 
-        Create<ClassInstancePool>();
+        Create<ClassInstancePool>().EagerAllocate();
         Create<NetworkObjectPool>(0, p => p.NetworkPrefabObjects = new List<NetworkView>());
         Create<NetworkCullManager>();
         Create<HNetworkManager>(HNetworkManagerViewId);
@@ -124,6 +127,7 @@ public class GameManager : Singleton<GameManager>
         Create<RuntimeAssetManager>();
         Create<NavmeshManager>();
         Create<BiomeManager>();
+        gameObject.AddComponent<ModManagerServer>();
 
         if (HeadlessBuild)
         {
@@ -138,7 +142,11 @@ public class GameManager : Singleton<GameManager>
             Create<Hotbar>();
             Create<StatBarManager>();
             Create<InventoryWindow>();
+            Create<CampfireWindow>();
+            Create<SignWindow>();
+            Create<GenericFuelMachineWindow>();
             Create<EquipmentContextHUD>();
+            Create<ThrowChargeIndicator>();
             Create<ConstructionBrowserComplexityDisplay>();
             Create<ConstructionVisibilityIndicator>();
             Create<ConstructionPrefabAnchorpointVisualiser>();
@@ -160,6 +168,10 @@ public class GameManager : Singleton<GameManager>
             gameObject.AddComponent<EffectManager>();
             gameObject.AddComponent<PlayerSpawnManagerClient>();
             gameObject.AddComponent<VehicleOwnershipManagerClient>();
+            Create<ChatWindow>();
+            Create<Emotes.EmoteBrowserWindow>();
+            Create<Crosshair>();
+            Create<RespawnTimer>();
         }
     }
 
@@ -170,7 +182,7 @@ public class GameManager : Singleton<GameManager>
             return;
         }
         _serverSingletonsCreated = true;
-        gameObject.AddComponent<ModManagerServer>();
+        _persistentVariables = ServerPersistentVariables.Load();
         gameObject.AddComponent<ChatManagerServer>();
         gameObject.AddComponent<EffectManagerServer>();
         gameObject.AddComponent<PlayerSpawnManager>();
@@ -279,9 +291,20 @@ public class GameManager : Singleton<GameManager>
         if (_shuttingDown && Time.time >= _quitTime)
         {
             _shuttingDown = false;
-            Debug.Log("Quitting");
-            Application.Quit();
+            StartCoroutine(Shutdown());
         }
+    }
+
+    private IEnumerator Shutdown()
+    {
+        if (_persistentVariables != null)
+        {
+            Singleton<GameSerializer>.Instance.CancelCurrentSave();
+            _persistentVariables.Save();
+        }
+        yield return StartCoroutine(CloseMasterGame());
+        Debug.Log("Quitting");
+        Application.Quit();
     }
 
     private void SetState(EGameState newState)
@@ -331,6 +354,7 @@ public class GameManager : Singleton<GameManager>
         Singleton<ConstructionAttachmentManager>.Instance.Initialize();
         yield return StartCoroutine(LoadLevel(ModUtilities.GetMapPath(ServerConfig.Map), ServerConfig.Map));
         SetState(EGameState.Hosting);
+        StartCoroutine(RegisterWithMasterServer());
         if (!string.IsNullOrEmpty(loadGame))
         {
             LoadServer(loadGame);
@@ -458,6 +482,7 @@ public class GameManager : Singleton<GameManager>
         {
             if (levelObject != null)
             {
+                levelObject.SetActive(false);
                 Destroy(levelObject);
             }
         }
@@ -471,6 +496,13 @@ public class GameManager : Singleton<GameManager>
 
     public void ChangeLevel(string level)
     {
+        if (GameState == EGameState.Hosting)
+        {
+            Network.Disconnect();
+            ResetGame();
+            Host(ServerConfig.Port, null, level);
+            return;
+        }
         ServerConfig.Map = level;
         UnloadLevel();
         StartCoroutine(LoadLevel(ModUtilities.GetMapPath(level), level));
@@ -493,6 +525,7 @@ public class GameManager : Singleton<GameManager>
         SimpleWindowManager.OnReset();
         Singleton<LoadBalancer>.Instance.Clear();
         Singleton<LoadBalancerGuaranteed>.Instance.Clear();
+        StartCoroutine(CloseMasterGame());
         UnloadLevel();
         foreach (PlayerIdentity identity in _identities.Values)
         {
@@ -757,6 +790,10 @@ public class GameManager : Singleton<GameManager>
             OnPlayerSpawned(session);
         }
         Singleton<ChatManagerServer>.Instance.AppendConnectionNoticeAll(session.Name);
+        if (_masterGameId != null)
+        {
+            StartCoroutine(JoinMasterServer(session));
+        }
     }
 
     private void uLink_OnPlayerDisconnected(NetworkPlayer player)
@@ -793,6 +830,11 @@ public class GameManager : Singleton<GameManager>
         {
             Singleton<ChatManagerServer>.Instance.AppendDisconnectionNoticeAll(session.Name);
         }
+        if (_masterGameId != null)
+        {
+            MasterServerInterface.ReqObjDisconnectedPlayer left = new MasterServerInterface.ReqObjDisconnectedPlayer { PlayerId = MasterServerPlayerId(session.SteamId), GameId = _masterGameId };
+            StartCoroutine(MasterServerCall(MasterServerInterface.DisconnectedPlayer(left), left));
+        }
         if (leaveSleeper)
         {
             SleeperCrate.CreateSleeper(identity, position, rotation);
@@ -826,6 +868,7 @@ public class GameManager : Singleton<GameManager>
             return;
         }
         NetworkEntityManagerBase entityManager = source.WorldPlayerEntity.GetComponent<NetworkEntityManagerBase>();
+        source.WorldPlayerEntity.transform.position = target.WorldPlayerEntity.transform.position;
         entityManager.AddEvent(new NetworkEventTeleport
         {
             ExecuteLate = false,
@@ -878,6 +921,93 @@ public class GameManager : Singleton<GameManager>
         {
             Application.targetFrameRate = ServerConfig.TargetFPS;
         }
+        if (_masterGameId != null)
+        {
+            StartCoroutine(UpdateMasterServer());
+        }
+    }
+
+    #endregion
+
+    #region Master server
+
+    private IEnumerator RegisterWithMasterServer()
+    {
+        MasterServerInterface.ReqObjCreateGame create = new MasterServerInterface.ReqObjCreateGame();
+        yield return StartCoroutine(MasterServerInterface.CreateGame(create));
+        if (!create.Success)
+        {
+            Debug.LogWarning(create.Message);
+            yield break;
+        }
+        _masterGameId = create.Result.GameId;
+        yield return StartCoroutine(UpdateMasterServer());
+        while (_masterGameId != null && GameState == EGameState.Hosting)
+        {
+            MasterServerInterface.ReqObjHeartBeat beat = new MasterServerInterface.ReqObjHeartBeat { GameId = _masterGameId.Value, PlayerCount = _sessions.Count };
+            yield return StartCoroutine(MasterServerCall(MasterServerInterface.HeartBeat(beat), beat));
+            yield return new WaitForSeconds(MasterServerHeartBeatInterval);
+        }
+    }
+
+    private IEnumerator UpdateMasterServer()
+    {
+        MasterServerInterface.ReqObjUpdateGame update = new MasterServerInterface.ReqObjUpdateGame
+        {
+            ExistingGameId = _masterGameId,
+            GameName = ServerConfig.GameName,
+            Port = ServerConfig.Port,
+            Map = ServerConfig.Map,
+            MaxPlayers = ServerConfig.MaxPlayers,
+            Mode = (int)ServerConfig.Mode,
+            Tag = ServerConfig.Tag,
+            HasPassword = !string.IsNullOrEmpty(ServerConfig.Password),
+            Version = ((Version.Major * 100 + Version.Minor) * 100 + Version.Build) * 100 + Version.Revision
+        };
+        return MasterServerCall(MasterServerInterface.UpdateGame(update), update);
+    }
+
+    private IEnumerator JoinMasterServer(PlayerSession session)
+    {
+        MasterServerInterface.ReqObjJoinPlayer join = new MasterServerInterface.ReqObjJoinPlayer { PlayerId = MasterServerPlayerId(session.SteamId), GameId = _masterGameId.Value, Response = string.Empty };
+        yield return StartCoroutine(MasterServerInterface.JoinPlayer(join));
+        if (!join.Success)
+        {
+            Debug.LogWarning(join.Message);
+        }
+        else if (!join.ValidPlayer)
+        {
+            KickPlayer(session, join.InvalidMessage);
+        }
+        else if (join.IsAdmin)
+        {
+            session.IsAdmin = true;
+        }
+    }
+
+    private IEnumerator CloseMasterGame()
+    {
+        if (_masterGameId == null)
+        {
+            yield break;
+        }
+        MasterServerInterface.ReqObjCloseGame close = new MasterServerInterface.ReqObjCloseGame { GameId = _masterGameId };
+        _masterGameId = null;
+        yield return StartCoroutine(MasterServerCall(MasterServerInterface.CloseGame(close), close));
+    }
+
+    private IEnumerator MasterServerCall(IEnumerator call, MasterServerInterface.ReqObjBase data)
+    {
+        yield return StartCoroutine(call);
+        if (!data.Success)
+        {
+            Debug.LogWarning(data.Message);
+        }
+    }
+
+    private static Guid MasterServerPlayerId(CSteamID steamId)
+    {
+        return new Guid(0, 0, 0, BitConverter.GetBytes(steamId.m_SteamID));
     }
 
     #endregion

@@ -28,6 +28,10 @@ public class PlayerHudManager : MonoBehaviour
         {
             if (Singleton<InventoryWindow>.Instance.IsOpen) Singleton<InventoryWindow>.Instance.Close(); else Singleton<InventoryWindow>.Instance.Open();
         }
+        if (AcceptInput && !Singleton<UIFocusManager>.Instance.InputLocked && Singleton<GameManager>.Instance.CurrentPlayerInput.GetButtonDown("Chat"))
+        {
+            Singleton<ChatWindow>.Instance.StartChatting();
+        }
     }
 
     public void InteractionWindowOpened(IInteractionWindow window, Assets.Scripts.Core.IStorable storage)

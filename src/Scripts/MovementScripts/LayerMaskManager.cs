@@ -16,7 +16,7 @@ public static class LayerMaskManager
 
     public static readonly LayerMask WeaponHit = LayerMask.GetMask("Default", "Terrain", "Rocks", "Trees", "Resources", "Constructions", "Machines", "Vehicles", "Hitboxes");
     public static readonly LayerMask WeaponHitServer = WeaponHit;
-    public static readonly LayerMask Explosions = LayerMask.GetMask("Default", "Terrain", "Rocks", "Constructions", "Machines", "Vehicles", "Players", "Creatures");
+    public static readonly LayerMask Explosions = LayerMask.GetMask("Default", "Trees", "Rocks", "Terrain", "Constructions", "Machines");
     public static readonly LayerMask Rigidbodies = LayerMask.GetMask("Items", "Ragdolls", "Vehicles");
     public static readonly LayerMask AILOS = LayerMask.GetMask("Default", "Terrain", "Rocks", "Constructions", "Machines");
     public static readonly LayerMask Interactions = LayerMask.GetMask("Default", "Terrain", "Rocks", "Trees", "Resources", "Constructions", "Machines", "Interactable", "Items", "Vehicles");
@@ -26,5 +26,5 @@ public static class LayerMaskManager
     public static readonly LayerMask ConstructionPassive = LayerMask.GetMask("Default", "Terrain", "Rocks", "Trees", "Resources", "Constructions", "Machines");
     public static readonly LayerMask ConstructionDecorativePassive = LayerMask.GetMask("Default", "Rocks", "Trees", "Resources", "Machines");
     public static readonly LayerMask ConstructionDynamic = LayerMask.GetMask("Players", "LocalPlayer", "Creatures", "Vehicles", "Items");
-    public static readonly LayerMask OwnershipStakeValidation = LayerMask.GetMask("Default", "Terrain", "Rocks", "Constructions", "Machines");
+    public static readonly LayerMask OwnershipStakeValidation = LayerMask.GetMask("Default", "Rocks", "Constructions", "Machines");
 }

@@ -5,10 +5,10 @@ namespace UnityEngine
     {
         private static readonly string[] s_Names =
         {
-            "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "",
-            "Players", "LocalPlayer", "Ragdolls", "Items", "Creatures", "Trees", "Rocks", "Interactable",
-            "Ghost", "Terrain", "Weather", "Foliage", "Machines", "Resources", "Constructions", "Hitboxes",
-            "Vehicles", "VehicleWheels", "Triggers", "Explosions", "NoCollision", "Water Volume", "Projectiles", "Effects"
+            "Default", "TransparentFX", "Ignore Raycast", "Water Volume", "Water", "UI", "", "",
+            "Players", "LocalPlayer", "Ragdolls", "Items", "Creatures", "Interactable", "Ghost", "Trees",
+            "Rocks", "Resources", "Weather", "Foliage", "VehicleWheels", "Terrain", "Constructions", "Hitboxes",
+            "Vehicles", "Triggers", "Explosions", "", "NoCollision", "Machines", "Projectiles", "Effects"
         };
 
         private int m_Mask;

@@ -17,8 +17,18 @@ namespace UnityEngine
             {
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (field.IsInitOnly || field.IsNotSerialized || !(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.GetValue(target) != null)
+                    if (field.IsInitOnly || field.IsNotSerialized || !(field.IsPublic || field.IsDefined(typeof(SerializeField), false)))
                     {
+                        continue;
+                    }
+                    object current = field.GetValue(target);
+                    if (current != null)
+                    {
+                        Type valueType = current.GetType();
+                        if (valueType.IsClass && valueType.IsSerializable && valueType != typeof(string) && !valueType.IsArray && !(current is Object) && !(current is System.Collections.IList) && !(current is Delegate))
+                        {
+                            Fill(current, depth + 1);
+                        }
                         continue;
                     }
                     object value = Create(field.FieldType, depth);

@@ -1,4 +1,4 @@
 public enum Layers
 {
-    Stone = 21
+    Stone = 16
 }

@@ -15,6 +15,7 @@ public class MasterServerDataModel
     {
         public bool Success;
         public string Message;
+        public System.Guid GameId;
     }
 
     public class HeartBeatResult

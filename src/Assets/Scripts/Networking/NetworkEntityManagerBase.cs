@@ -192,7 +192,7 @@ public class NetworkEntityManagerBase : RefTrackedBehavior<NetworkEntityManagerB
             return;
         }
 
-        newEvent.Execute(gameObject, Network.isServer ? EEventExecutionSource.ReplayTickServer : (networkView.isOwner ? EEventExecutionSource.ReplayTickClient : EEventExecutionSource.ReplayTickNonLocal), ENetworkEventExecutionTiming.OnTick);
+        newEvent.Execute(gameObject, Network.isServer ? EEventExecutionSource.ReplayTickServer : (networkView.isOwner ? EEventExecutionSource.StandardTickClient : EEventExecutionSource.ReplayTickNonLocal), ENetworkEventExecutionTiming.OnTick);
     }
 
     private void AddLocalEvent(NetworkEvent newEvent) {

@@ -62,6 +62,19 @@ public class VehiclePassenger : HurtMonoBehavior
                 Debug.LogError("Couldn't determine top level vehicle transform", gameObject);
             }
         }
+        // a player using the seat takes it (server), as VehicleCrashManager seats its passengers
+        BaseUsableDevice usable = GetComponent<BaseUsableDevice>();
+        if (usable != null)
+        {
+            usable.OnBeginUseEvent += user =>
+            {
+                if (SetPassenger(user.gameObject))
+                {
+                    var netBehave = RefTrackedBehavior<NetworkEntityManagerBase>.GetByTransform(user.transform);
+                    netBehave.AddEvent(new NetworkEventEnterVehicle { ExecutionTime = netBehave.EntityTime + Singleton<GameManager>.Instance.NetEventFutureTickOffset, Vehicle = networkView }, true, 25);
+                }
+            };
+        }
     }
 
     public virtual void OnNetInstantiate()

@@ -85,9 +85,9 @@ namespace UI
             ChangeLog? currentChangeLog = null;
 
             var changelogCounter = 0;
-            for (int i = 0; i < lines.Length; i++)
+            for (int i = 0; i <= lines.Length; i++)
             {
-                var line = lines[i];
+                var line = i < lines.Length ? lines[i] : "$VERSION";
 
                 if (line[0] == '$')
                 {
@@ -115,7 +115,7 @@ namespace UI
                             changelogCounter++;
                         }
 
-                        currentChangeLog = new ChangeLog(line);
+                        currentChangeLog = i < lines.Length ? new ChangeLog(line) : (ChangeLog?)null;
                     }
                     else if (currentChangeLog.HasValue)
                     {
@@ -142,8 +142,11 @@ namespace UI
                 this._patchEntries[i].gameObject.SetActive(false);
             }
 
-            this._patchEntries[0].Expand();
-            this.LastUpdated = this._patchEntries[0].Log.PatchDate;
+            if (changelogCounter > 0)
+            {
+                this._patchEntries[0].Expand();
+                this.LastUpdated = this._patchEntries[0].Log.PatchDate;
+            }
         }
 
         public void CollapseAll()

@@ -224,7 +224,7 @@ public class FridgeMachine : BaseMachine<FridgeMachine>, IEffectZoneBuilder, IFu
             _coolantPerSecond = coolant.GetCoolantSpeed();
         }
 
-        if (uLink.Network.isServer && Invalidated!=null)
+        if (uLink.Network.isClient && Invalidated!=null)
         {
             Invalidated();
         }

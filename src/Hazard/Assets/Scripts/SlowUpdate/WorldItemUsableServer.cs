@@ -50,6 +50,6 @@ public class WorldItemUsableServer : HurtMonoBehavior
         _usable.DisplayData.ItemStackSize = slot.StackSize;
 
         // Make sure everyone has the usable display data :/
-        _usable.SyncDisplayData();
+        _usable.SyncDisplayData(false);
     }
 }

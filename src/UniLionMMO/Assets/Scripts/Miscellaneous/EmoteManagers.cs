@@ -210,8 +210,8 @@ namespace Emotes
         {
             if (CurrentEmoteConfiguration.ForcesThirdPerson)
             {
-                CharacterMotor.ChangePerspective(PerspectiveCache);
                 CharacterMotor.LockPerspective(false);
+                CharacterMotor.ChangePerspective(PerspectiveCache);
             }
 
             if (CurrentEmoteConfiguration.DisablesMovement)

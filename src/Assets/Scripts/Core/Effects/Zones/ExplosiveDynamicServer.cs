@@ -39,6 +39,7 @@ public class ExplosiveDynamicServer : HurtMonoBehavior, ITrap
         _hasExploded = false;
         _affectedObjects.Clear();
         _affectedObjects.Add(EntityStats);
+        IsArmed = false;
         if (ArmOnStart)
         {
             ArmServer();
