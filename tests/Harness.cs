@@ -27,6 +27,7 @@ public static class Game
         uLink.Network.Disconnect();
         uLink.Network.current = null;
         PlayerLoop.Reset();
+        Rewired.ReInput.Reset();
         SimpleWindowManager.OnReset();
         lock (Log) Log.Clear();
         new GameObject("GameManager").AddComponent<GameManager>();

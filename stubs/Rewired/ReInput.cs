@@ -81,6 +81,12 @@ namespace Rewired
             players.GetPlayer(playerId).SetAxisState(action, value);
         }
 
+        // Test setter: forget the players (their pressed buttons and input delegates), as a fresh start of the game.
+        public static void Reset()
+        {
+            players.Clear();
+        }
+
         public sealed class MappingHelper
         {
             private static readonly string[] ButtonNames =
@@ -160,6 +166,11 @@ namespace Rewired
                     _players[playerId] = player;
                 }
                 return player;
+            }
+
+            internal void Clear()
+            {
+                _players.Clear();
             }
         }
     }
