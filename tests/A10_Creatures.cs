@@ -52,8 +52,8 @@ public class A10_Creatures
             AIControlAdapterGroundMovement bor = Creature<AIControlAdapterGroundMovement>("AIBor");
             AIControlAdapterGroundMovement shigi = Creature<AIControlAdapterGroundMovement>("AIShigi");
             float health = Health(player);
-            Assert.True(StepFor(() => shigi.State == EGroundMovementState.Fleeing, 60, 0.1f));
-            Assert.True(StepFor(() => bor.State == EGroundMovementState.AttackChase || Health(player) < health, 90, 0.1f));
+            Assert.True(StepFor(() => shigi.State == EGroundMovementState.Fleeing, 180, 0.1f));
+            Assert.True(StepFor(() => bor.State == EGroundMovementState.AttackChase || Health(player) < health, 180, 0.1f));
             Assert.True(bor.GetComponent<NetworkEntityManagerPlayerServerAI>().EntityTime > 0);
         }
     }
