@@ -140,12 +140,7 @@ public class A7_Construction
     // A dedicated server (Player process) with this process as its admin client, joined and spawned.
     internal static PlayerProcess JoinAsClient(out GameManager game)
     {
-        int port = Game.NextPort();
-        PlayerProcess server = Game.Player("-batchmode", "-nographics", "-exec", "host " + port + ";addadmin " + Steamworks.SteamUser.GetSteamID().m_SteamID);
-        Assert.True(server.WaitFor("Game state Ready -> Hosting", 60));
-        GameManager joined = game = Game.Start();
-        Game.Run("connect 127.0.0.1:" + port);
-        Assert.True(Game.StepUntil(() => joined.GameState == EGameState.ClientReady && joined.FocusedPlayer != null, 60));
+        PlayerProcess server = Game.JoinAsAdminClient(out game);
         MainMenuEvents.Instance.Resume();
         return server;
     }

@@ -33,17 +33,6 @@ public class A9_Devices
     }
 
     // A dedicated server (Player process) with this process as its admin client, joined and spawned.
-    private static PlayerProcess JoinAsClient(out GameManager game)
-    {
-        int port = Game.NextPort();
-        PlayerProcess server = Game.Player("-batchmode", "-nographics", "-exec", "host " + port + ";addadmin " + Steamworks.SteamUser.GetSteamID().m_SteamID);
-        Assert.True(server.WaitFor("Game state Ready -> Hosting", 60));
-        GameManager joined = game = Game.Start();
-        Game.Run("connect 127.0.0.1:" + port);
-        Assert.True(Game.StepUntil(() => joined.GameState == EGameState.ClientReady && joined.FocusedPlayer != null, 60));
-        return server;
-    }
-
     // Presses and releases a button until the condition holds (one press may only end the current use).
     private static bool Press(string button, System.Func<bool> done)
     {
@@ -64,7 +53,7 @@ public class A9_Devices
     public void UsingADoorOpensItForTheClientAndClosesItAgain()
     {
         GameManager game;
-        using (PlayerProcess server = JoinAsClient(out game))
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
         {
             Game.Run("spawn WoodDoor");
             DoorSingleClient door = null;
@@ -162,7 +151,7 @@ public class A9_Devices
     public void CampfireLitFromItsWindowBurnsItsFuelAndWarmsThePlayer()
     {
         GameManager game;
-        using (PlayerProcess server = JoinAsClient(out game))
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
         {
             Game.Run("g " + (int)EItemCode.Wood + " 1");
             Game.Run("spawn Campfire");
@@ -198,7 +187,7 @@ public class A9_Devices
     public void FridgeSwitchedOnFromItsWindowBurnsCoolantAndChillsThePlayer()
     {
         GameManager game;
-        using (PlayerProcess server = JoinAsClient(out game))
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
         {
             Game.Run("g " + (int)EItemCode.CrudeCoolant + " 1");
             Game.Run("spawn Fridge");
@@ -232,7 +221,7 @@ public class A9_Devices
     public void HeldUseArmsC4WhichExplodesOnTimeOrIsDefusedBackIntoTheInventory()
     {
         GameManager game;
-        using (PlayerProcess server = JoinAsClient(out game))
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
         {
             PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
             MainMenuEvents.Instance.Resume();
@@ -266,7 +255,7 @@ public class A9_Devices
     public void SignWindowSetsTheLabelUpTo100Characters()
     {
         GameManager game;
-        using (PlayerProcess server = JoinAsClient(out game))
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
         {
             Game.Run("spawn Sign");
             SignProxy sign = null;
@@ -309,7 +298,7 @@ public class A9_Devices
     public void WalkingIntoASpawnerTrapSpawnsItsPrefabAndRemovesTheTrap()
     {
         GameManager game;
-        using (PlayerProcess server = JoinAsClient(out game))
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
         {
             Game.Run("spawn SpawnerTrap");
             GameObject trap = null;

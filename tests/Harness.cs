@@ -70,6 +70,18 @@ public static class Game
         return game;
     }
 
+    // A server Player process with this process's Steam id as admin, and this game joined to it as a client.
+    public static PlayerProcess JoinAsAdminClient(out GameManager game)
+    {
+        int port = NextPort();
+        PlayerProcess server = Player("-batchmode", "-nographics", "-exec", "host " + port + ";addadmin " + Steamworks.SteamUser.GetSteamID().m_SteamID);
+        Xunit.Assert.True(server.WaitFor("Game state Ready -> Hosting", 60));
+        GameManager joined = game = Start();
+        Run("connect 127.0.0.1:" + port);
+        Xunit.Assert.True(StepUntil(() => joined.GameState == EGameState.ClientReady && joined.FocusedPlayer != null, 60));
+        return server;
+    }
+
     public static bool Logged(string text)
     {
         lock (Log) return Log.Exists(l => l.Contains(text));
