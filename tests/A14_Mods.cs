@@ -40,6 +40,23 @@ public class A14_Mods : IDisposable
         ModManagerServer.IgnoreSharedEnvironment = false;
     }
 
+    // J335: the level's root registers as the level root; a root that freezes time stops the clock at its time of day.
+    [Fact]
+    public void LevelRootRegistersAndFreezesTime()
+    {
+        Game.Host();
+        LevelRootRegister root = Singleton<RuntimeAssetManager>.Instance.LevelRoot;
+        Assert.StartsWith("DiemensLand", root.name);
+        var frozen = new GameObject("FrozenLevel");
+        frozen.SetActive(false);
+        LevelRootRegister register = frozen.AddComponent<LevelRootRegister>();
+        register.FreezeTime = true;
+        register.TimeOfDay = 0.5f;
+        frozen.SetActive(true);
+        Assert.Equal(43200f, Singleton<TimeManager>.Instance.InitialTimeOffset);
+        Assert.Equal(9.999999E+06f, Singleton<TimeManager>.Instance.DayLength);
+    }
+
     [Fact]
     public void ServerStartLoadsSharedEnvironmentAndDefaultDependencyMod()
     {
