@@ -6,21 +6,6 @@ using Xunit;
 
 public class A10_Creatures
 {
-    private static bool StepFor(Func<bool> done, float simulatedSeconds, float dt = 0.25f)
-    {
-        var clock = Stopwatch.StartNew();
-        for (float t = 0; t < simulatedSeconds && clock.Elapsed.TotalSeconds < 120; t += dt)
-        {
-            if (done())
-            {
-                return true;
-            }
-            PlayerLoop.Step(dt);
-            System.Threading.Thread.Sleep(10);
-        }
-        return done();
-    }
-
     private static T Creature<T>(string prefab) where T : Component
     {
         return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.name.StartsWith(prefab));
@@ -43,7 +28,7 @@ public class A10_Creatures
             GameObject player = UnityEngine.Object.FindObjectOfType<PlayerStatManager>().gameObject;
             Assert.Null(Creature<AIEntity>("AI"));
 
-            Assert.True(StepFor(() => Creature<AIEntity>("AIBor") != null && Creature<AIEntity>("AIShigi") != null, 90));
+            Assert.True(Game.StepFor(() => Creature<AIEntity>("AIBor") != null && Creature<AIEntity>("AIShigi") != null, 90));
             foreach (AIEntity creature in UnityEngine.Object.FindObjectsOfType<AIEntity>())
             {
                 Assert.InRange(Vector3.Distance(creature.transform.position.Flatten(), player.transform.position.Flatten()), 0f, 150f);
@@ -52,9 +37,48 @@ public class A10_Creatures
             AIControlAdapterGroundMovement bor = Creature<AIControlAdapterGroundMovement>("AIBor");
             AIControlAdapterGroundMovement shigi = Creature<AIControlAdapterGroundMovement>("AIShigi");
             float health = Health(player);
-            Assert.True(StepFor(() => shigi.State == EGroundMovementState.Fleeing, 180, 0.1f));
-            Assert.True(StepFor(() => bor.State == EGroundMovementState.AttackChase || Health(player) < health, 180, 0.1f));
+            Assert.True(Game.StepFor(() => shigi.State == EGroundMovementState.Fleeing, 180, 0.1f));
+            Assert.True(Game.StepFor(() => bor.State == EGroundMovementState.AttackChase || Health(player) < health, 180, 0.1f));
             Assert.True(bor.GetComponent<NetworkEntityManagerPlayerServerAI>().EntityTime > 0);
+        }
+    }
+
+    // A pack hunter (Tokar), a flyer (Rafaga) and a ranged hostile spawn by the director near a player: the Rafaga's aerial
+    // wander aims at a point at its altitude; the Tokar's pack hunt hands over to its ranged attack, which fires a projectile;
+    // the hostile closes to range and its attack behaviour launches one too; the client's refreshai asks each creature
+    // for its buffered events.
+    [Fact]
+    public void FlyerWandersAndRangedCreaturesShoot()
+    {
+        Game.Host();
+        using (PlayerProcess client = Game.Player("-batchmode", "-exec", "connect 127.0.0.1:" + GameManager.Instance.ServerConfig.Port))
+        {
+            Assert.True(Game.StepUntil(() => UnityEngine.Object.FindObjectOfType<PlayerStatManager>() != null, 90), string.Join("\n", client.Output));
+            Assert.True(Game.StepFor(() => Creature<AIEntity>("AITokar") != null && Creature<AIEntity>("AIRafaga") != null && Creature<AIEntity>("AIRangedHostile") != null, 90));
+
+            CharacterMotorAerialSimple rafaga = Creature<CharacterMotorAerialSimple>("AIRafaga");
+            Assert.True(Game.StepFor(() => rafaga.AimTarget.y > 0.3f, 30, 0.1f));
+            Assert.True(rafaga.IsCurrentlyGrounded);
+
+            client.Send("refreshai");
+            bool spear = false;
+            Assert.True(Game.StepFor(() => (spear |= Creature<NetworkEntityManagerProjectileServer>("SpearProjectile") != null) && Game.Logged("Fire pos:"), 500, 0.2f), "spear " + spear);
+            Assert.False(Game.Logged(" RQ "));
+        }
+    }
+
+    // A hosting server quits: the spawn director leaves the activity grid before the grid is destroyed.
+    [Fact]
+    public void ServerQuitsCleanly()
+    {
+        using (PlayerProcess server = Game.Player("-batchmode", "-nographics", "-exec", "host " + Game.NextPort()))
+        {
+            Assert.True(server.WaitFor("Game state Ready -> Hosting", 60));
+            server.Send("quit");
+            Assert.True(server.WaitFor("Quitting"));
+            server.WaitFor("exited", 30);
+            System.Threading.Thread.Sleep(500);
+            lock (server.Output) Assert.DoesNotContain(server.Output.Skip(server.Output.FindIndex(l => l.Contains("Quitting"))), l => l.Contains("Exception"));
         }
     }
 }

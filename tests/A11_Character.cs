@@ -55,11 +55,11 @@ public class A11_Character
         }
     }
 
-    // A dedicated server (Player process) and this process as its client, spawned, with the main menu closed.
+    // A dedicated server (Player process) and this process as its client (an admin), spawned, with the main menu closed.
     private static PlayerProcess Join(out GameManager game, out int port)
     {
         port = Game.NextPort();
-        PlayerProcess server = Game.Player("-batchmode", "-nographics", "-exec", "host " + port);
+        PlayerProcess server = Game.Player("-batchmode", "-nographics", "-exec", "host " + port + ";addadmin " + Steamworks.SteamUser.GetSteamID().m_SteamID);
         Assert.True(server.WaitFor("Game state Ready -> Hosting", 60));
         game = Game.Start();
         Game.Run("connect 127.0.0.1:" + port);
@@ -70,15 +70,9 @@ public class A11_Character
         return server;
     }
 
-    private static void Press(string button)
-    {
-        Rewired.ReInput.SetButton(button, true);
-        StepRealTime(0.3);
-        Rewired.ReInput.SetButton(button, false);
-    }
-
-    // J239 + J241 + J248 + J251: held Crouch and Sprint reach the motor's state through the sampled input, Jump lifts the
-    // player, and ChangePerspective turns the motor and the camera to third person behind the player (the first-person arms hidden) and back.
+    // J239 + J241 + J248 + J251 + J257: held Crouch and Sprint reach the motor's state through the sampled input, Jump lifts the
+    // player and its landing plays the SoftFall sound on the player's footstep source, and ChangePerspective turns the motor and
+    // the camera to third person behind the player (the first-person arms hidden) and back.
     [Fact]
     public void ButtonsReachTheMotorAndCamera()
     {
@@ -93,7 +87,8 @@ public class A11_Character
             Rewired.ReInput.SetButton("Crouch", true);
             Assert.True(Game.StepUntil(() => motor.State.IsCrouching, 3));
             Rewired.ReInput.SetButton("Crouch", false);
-            Press("Crouch");
+            StepRealTime(0.3);
+            Game.Press("Crouch");
             Assert.True(Game.StepUntil(() => !motor.State.IsCrouching, 3));
 
             Rewired.ReInput.SetButton("MoveForwards", true);
@@ -104,18 +99,21 @@ public class A11_Character
             StepRealTime(1);
 
             float ground = player.transform.position.y;
+            AudioSource footsteps = player.GetComponent<PlayerAudioManager>().FootstepSource;
+            Assert.False(footsteps.isPlaying);
             Rewired.ReInput.SetButton("Jump", true);
             Assert.True(Game.StepUntil(() => player.transform.position.y > ground + 0.3f, 3));
             Rewired.ReInput.SetButton("Jump", false);
             Assert.True(Game.StepUntil(() => player.transform.position.y < ground + 0.05f, 5));
+            Assert.True(Game.StepUntil(() => footsteps.isPlaying, 3));
 
-            Press("ChangePerspective");
+            Game.Press("ChangePerspective");
             Assert.True(Game.StepUntil(() => motor.State.Perspective == EPerspective.ThirdPerson, 3));
             Transform camera = CameraManager.Instance.WorldCamera.transform;
             Transform first = player.GetComponentInChildren<Assets.Scripts.Core.CamPosition1stPerson>().transform;
             Assert.True(Game.StepUntil(() => Vector3.Distance(camera.position, first.position) > 2f, 3));
             Assert.False(animator.gameObject.activeSelf);
-            Press("ChangePerspective");
+            Game.Press("ChangePerspective");
             Assert.True(Game.StepUntil(() => motor.State.Perspective == EPerspective.FirstPerson, 3));
             Assert.True(Game.StepUntil(() => camera.position == first.position, 3));
             Assert.True(animator.gameObject.activeSelf);
@@ -124,7 +122,7 @@ public class A11_Character
 
     // J256: holding EmoteMenu opens the emote browser, releasing closes it; the Salute hotkey sends RPCStartEmote, the server starts the
     // emote and sends it back to the owner (forced third person, perspective locked) and to the proxy on another client;
-    // the Salute hotkey ends it and the owner's perspective comes back.
+    // the Salute hotkey ends it and the owner's perspective comes back. An emote button clicked in the open browser starts that emote.
     [Fact]
     public void EmoteHotkeyStartsAndEndsTheEmote()
     {
@@ -148,12 +146,12 @@ public class A11_Character
                 Assert.True(Game.StepUntil(() => browser.IsOpen, 3));
                 Rewired.ReInput.SetButton("EmoteMenu", false);
                 Assert.True(Game.StepUntil(() => !browser.IsOpen, 3));
-                Press("Salute");
+                Game.Press("Salute");
                 Assert.True(Game.StepUntil(() => emotes.CurrentlyEmoting, 5));
                 Assert.True(Game.StepUntil(() => motor.State.Perspective == EPerspective.ThirdPerson, 3));
                 StepRealTime(1);
 
-                Press("Salute");
+                Game.Press("Salute");
                 Assert.True(Game.StepUntil(() => !emotes.CurrentlyEmoting && !emotes.CurrentlyExiting, 5));
                 Assert.True(Game.StepUntil(() => motor.State.Perspective == EPerspective.FirstPerson, 3));
                 StepRealTime(1);
@@ -161,6 +159,46 @@ public class A11_Character
                 {
                     Assert.DoesNotContain(other.Output, l => l.Contains("Emote") || l.Contains("Exception"));
                 }
+
+                Rewired.ReInput.SetButton("EmoteMenu", true);
+                Assert.True(Game.StepUntil(() => browser.IsOpen, 3));
+                browser.EmoteButtonPressed((int)Emotes.EEmoteType.HandsUp); // the HandsUp button's click
+                Assert.False(browser.IsOpen);
+                Rewired.ReInput.SetButton("EmoteMenu", false);
+                Assert.True(Game.StepUntil(() => emotes.CurrentlyEmoting, 5));
+            }
+        }
+    }
+
+    // J245 + J251: on this client, the proxy of another player that the admin's "teleport" moves sets its animator's Speed from
+    // the interpolated movement; "lowlod 1" swaps the proxy to its low-detail model (the high one parked).
+    [Fact]
+    public void AProxysAnimatorFollowsItsMovementAndLowLod()
+    {
+        GameManager game;
+        int port;
+        using (PlayerProcess server = Join(out game, out port))
+        {
+            const string Other = "76561197960265731";
+            System.Environment.SetEnvironmentVariable("STEAM_ID", Other);
+            PlayerProcess other = Game.Player("-batchmode", "-exec", "connect 127.0.0.1:" + port);
+            System.Environment.SetEnvironmentVariable("STEAM_ID", null);
+            using (other)
+            {
+                CharacterAnimationInputs proxy = null;
+                Assert.True(Game.StepUntil(() => (proxy = Object.FindObjectsOfType<CharacterAnimationInputs>().FirstOrDefault(a => !a.IsOwner)) != null, 60));
+                Rewired.ReInput.SetButton("MoveForwards", true);
+                StepRealTime(2);
+                Rewired.ReInput.SetButton("MoveForwards", false);
+                Assert.True(proxy.HighAnimator.GetFloat("Speed") < 0.1f);
+
+                Game.Run("teleport " + Other + " " + Steamworks.SteamUser.GetSteamID().m_SteamID);
+                Assert.True(Game.StepUntil(() => proxy.HighAnimator.GetFloat("Speed") > 1f, 10));
+                Assert.True(Game.StepUntil(() => Vector3.Distance(proxy.transform.position, game.FocusedPlayer.transform.position) < 1f, 10));
+
+                Assert.True(proxy.HighLodBase.gameObject.activeInHierarchy && !proxy.LowLodBase.gameObject.activeInHierarchy);
+                Game.Run("lowlod 1");
+                Assert.True(Game.StepUntil(() => proxy.LowLodBase.gameObject.activeInHierarchy && !proxy.HighLodBase.gameObject.activeInHierarchy, 3));
             }
         }
     }

@@ -7,21 +7,6 @@ using Xunit;
 
 public class A12_World
 {
-    private static bool StepFor(Func<bool> done, float simulatedSeconds, float dt = 0.25f)
-    {
-        var clock = Stopwatch.StartNew();
-        for (float t = 0; t < simulatedSeconds && clock.Elapsed.TotalSeconds < 120; t += dt)
-        {
-            if (done())
-            {
-                return true;
-            }
-            PlayerLoop.Step(dt);
-            System.Threading.Thread.Sleep(10);
-        }
-        return done();
-    }
-
     private static EBiomePreset BiomeAt(Vector2 position)
     {
         var cell = new BiomeCellData();
@@ -96,8 +81,40 @@ public class A12_World
         {
             Assert.True(Game.StepUntil(() => Object.FindObjectOfType<PlayerStatManager>() != null, 90), string.Join("\n", client.Output));
             float spawned = Time.time;
-            Assert.True(StepFor(() => Game.Logged("): AFK"), 60));
+            Assert.True(Game.StepFor(() => Game.Logged("): AFK"), 60));
             Assert.InRange(Time.time - spawned, 10f, 40f);
+        }
+    }
+
+    // J272 + J273 + J265 + J277 + J275 + J276: on a client of a dedicated server the music fades in at ClientReady and the biome
+    // ambience follows the biome at the player ("setbiome arctic" on the client: snow loops); "setbiome desert" typed on the server
+    // warms its players (the ExternalTemperature rate reaches the owner; typed on a client it forces only that client's own biome
+    // map). Walking into a spawned poison trap poisons the player: each poison damage shows the damage overlay (TakeDamage RPC),
+    // and once health is down to 75 its client-side trigger sets the Health ambient level, whose handler fades in.
+    [Fact]
+    public void ServerBiomeAndPoisonReachTheOwnersStatsAndScreenEffects()
+    {
+        GameManager client;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out client))
+        {
+            Assert.True(Game.StepUntil(() => Non3DSoundManager.Instance.GetComponentsInChildren<AudioSource>().Any(s => s.isPlaying && s.clip.name == "Blank"), 10));
+            Game.Run("setbiome arctic");
+            Assert.True(Game.StepUntil(() => Non3DSoundManager.Instance.GetComponentsInChildren<AudioSource>().Any(s => s.isPlaying && s.clip.name.StartsWith("AmbientBiomeSnow")), 10));
+            EntityStats stats = client.FocusedPlayer.GetComponent<EntityStats>();
+            server.Send("setbiome desert");
+            Assert.True(Game.StepUntil(() => stats.GetFluidEffect(EEntityFluidEffectType.ExternalTemperature).GetVelocity() >= 5f, 20));
+
+            Game.Run("spawn PoisonTrap");
+            Game.StepUntil(() => false, 2);
+            MainMenuEvents.Instance.Resume();
+            Rewired.ReInput.SetButton("MoveForwards", true);
+            Assert.True(Game.StepUntil(() => stats.GetFluidEffect(EEntityFluidEffectType.Toxin).GetValue() > 10f, 10));
+            Rewired.ReInput.SetButton("MoveForwards", false);
+            Assert.True(Game.StepUntil(() => DamageEffect.Instance.DirectionlessDamage.gameObject.activeSelf, 15));
+            AmplifyColorEffect lut = CameraManager.Instance.WeaponCamera.GetComponent<AmplifyColorEffect>();
+            Assert.Equal(0f, lut.BlendAmount);
+            Assert.True(Game.StepUntil(() => lut.BlendAmount > 0.5f, 30), "health " + stats.GetFluidEffect(EEntityFluidEffectType.Health).GetValue());
+            Assert.False(Game.Logged("Exception"), string.Join("\n", Game.Log.Where(l => l.Contains("Exception"))));
         }
     }
 }

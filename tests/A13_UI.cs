@@ -14,7 +14,7 @@ public class A13_UI : IDisposable
     public void Dispose()
     {
         if (Directory.Exists(Translations)) Directory.Delete(Translations, true);
-        PlayerPrefs.DeleteKey("HWConfig_Language");
+        foreach (string key in new[] { "HWConfig_Language", "HWConfig_FoV", "HWConfig_InputBehaviour", "HWConfig_KeyboardMapping", "HWConfig_MouseMapping" }) PlayerPrefs.DeleteKey(key);
         PlayerPrefs.Save();
     }
 
@@ -62,8 +62,8 @@ public class A13_UI : IDisposable
         Assert.Contains("> maxplayers 7", ConsoleUIManager.Instance.TextOutput.text);
     }
 
-    // J297 + J303 + J305 + J306 + J310: a client joined to a Player server: the stat bars show the player's full
-    // health, a given item lands in hotbar slot 0 with an "item received" toast, the server's spawn-protection
+    // J297 + J303 + J305 + J306 + J308 + J309 + J310: a client joined to a Player server: the stat bars show the player's full
+    // health, a given item lands in hotbar slot 0 (hovered: its tooltip panels after the delay) with an "item received" toast, the server's spawn-protection
     // notice reaches the text alert panel, and the Inventory key opens the window over the slots past the hotbar.
     [Fact]
     public void JoinedClientHudShowsHealthHotbarItemAlertsAndInventory()
@@ -82,6 +82,12 @@ public class A13_UI : IDisposable
             Assert.True(Game.StepUntil(() => Slot0().Item != null, 20));
             Assert.Equal((int)EItemCode.Stone, Slot0().Item.Item.ItemId);
             Assert.Equal(3, Slot0().Item.StackSize);
+            Slot0().OnPointerEnter(null);
+            Assert.True(Game.StepUntil(() => ItemTooltip.Instance.gameObject.activeSelf, 5));
+            Assert.Contains("STONE", ItemTooltip.Instance.GetComponentInChildren<TooltipTitlePanel>().TitleText.text);
+            Assert.Equal("3/" + Slot0().Item.Item.MaxStackSize, ItemTooltip.Instance.GetComponentInChildren<TooltipGenericMainPanel>().StackSize.text);
+            Slot0().OnPointerExit(null);
+            Assert.False(ItemTooltip.Instance.gameObject.activeSelf);
             Assert.True(Game.StepUntil(() => Alert("ITEM_" + (int)EItemCode.Stone) != null, 10));
             Assert.Equal(3, Alert("ITEM_" + (int)EItemCode.Stone).ItemCount);
             Assert.True(Game.StepUntil(() => Alert("Alerts/Spawn Protection Removed") is GenericAlertPanel, 30));
@@ -125,6 +131,96 @@ public class A13_UI : IDisposable
         }
     }
 
+    // J314: the inventory window's hand-craft button opens the crafting window over the player's recipes; the hatchet's
+    // recipe button selects it (product shown), Craft queues it (a queue row), the materials go and the hatchet comes.
+    [Fact]
+    public void InventoryOpensHandCraftingWindowThatCraftsTheSelectedRecipe()
+    {
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
+        {
+            PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
+            Game.Run("g " + (int)EItemCode.Wood + " 5");
+            Game.Run("g " + (int)EItemCode.Flint + " 5");
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Flint) == 5, 20));
+            Press("Inventory");
+            InventoryWindow.Instance.ToggleHandCraft();
+            CrafterWindow window = CrafterWindow.Instance;
+            Assert.True(window.IsOpen);
+            Button[] recipes = window.RecipeContainer.GetComponentsInChildren<Button>(true);
+            Assert.Equal(window.Crafter.RecipeDefinitions.GetRecipeCount(), recipes.Length);
+            recipes[3].onClick.Invoke();
+            Assert.True(Game.StepUntil(() => window.TargetItemSprite.Item.Item.ItemId == (int)EItemCode.StoneHatchet, 10));
+            window.CraftButtonPressed();
+            Assert.True(Game.StepUntil(() => window.QueueContainer.GetComponentsInChildren<WorkbenchQueueItemDisplay>().Length == 1, 10));
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.StoneHatchet) == 1, 20));
+            Assert.Equal(0, inventory.CountItem((int)EItemCode.Flint));
+            Assert.True(Game.StepUntil(() => window.QueueContainer.GetComponentsInChildren<WorkbenchQueueItemDisplay>().Length == 0, 10));
+        }
+    }
+
+    // J311 + J319: an ownership stake ahead of the admin's client: using it opens the OwnershipStakeWindow, its amber slot
+    // over the stake's storage; Authorize sends the player's claim and the server's authorised list comes back.
+    [Fact]
+    public void OwnershipStakeWindowAuthorizesThePlayer()
+    {
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
+        {
+            Game.Run("spawn OwnershipStake");
+            OwnershipStakeClient stake = null;
+            Assert.True(Game.StepUntil(() => (stake = UnityEngine.Object.FindObjectOfType<OwnershipStakeClient>()) != null, 20));
+            MainMenuEvents.Instance.Resume();
+            A9_Devices.Approach(stake.transform);
+            OwnershipStakeWindow window = OwnershipStakeWindow.Instance;
+            for (int i = 0; i < 4 && !window.IsOpen; i++)
+            {
+                Rewired.ReInput.SetButton("Use", true);
+                Game.StepUntil(() => false, 1);
+                Rewired.ReInput.SetButton("Use", false);
+                Game.StepUntil(() => window.IsOpen, 2);
+            }
+            Assert.True(window.IsOpen);
+            Assert.Same(stake.Storage, window.AmberSlot.Storage);
+            Assert.False(stake.IsAuthorised);
+            window.ToggleAuthorize();
+            Assert.True(Game.StepUntil(() => stake.IsAuthorised && window.AuthorizedPlayersLabel.text != string.Empty, 10));
+        }
+    }
+
+    // J294 + J295: the main menu's options window: the FoV slider moved, and Reload rebound (a left click on its button
+    // listens for the next key: T); Apply saves both (HWConfig_*) and the next start loads them.
+    [Fact]
+    public void OptionsWindowAppliesFieldOfViewAndReboundKeyKeptOverRestart()
+    {
+        Game.Start();
+        MainMenuEvents.Instance.OpenOptions();
+        OptionsMenu menu = OptionsMenu.Instance;
+        Game.Step(2);
+        Slider fov = menu.GraphicsContainer.GetComponentInChildren<Slider>();
+        Assert.Equal(90f, fov.value);
+        fov.value = 75f;
+        menu.GraphicsToggle.isOn = false;
+        menu.ControlsToggle.isOn = true;
+        Game.Step(2);
+        OptionsControlAssigner reload = Array.Find(menu.ControlsContainer.GetComponentsInChildren<OptionsControlAssigner>(), a => a.DescriptiveName == "Reload");
+        OptionsAssignerButton button = reload.GetComponentInChildren<OptionsAssignerButton>();
+        Assert.Equal("R", button.GetComponentInChildren<Text>().text);
+        button.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left });
+        Game.Step();
+        Assert.True(menu.ControlManager.InputListenerPrompt.activeSelf);
+        GameManager.Instance.CurrentPlayerInput.controllers.Keyboard.pressedKey = KeyCode.T;
+        Game.Step(2);
+        Assert.False(menu.ControlManager.ListeningForMapping);
+        Assert.Equal("T", button.GetComponentInChildren<Text>().text);
+        menu.Apply();
+        Assert.False(menu.IsOpen);
+
+        Game.Start();
+        Assert.Equal(75f, OptionsManager.Instance.CurrentOptions.Graphics.FoV);
+        Assert.Equal(KeyCode.T, GameManager.Instance.CurrentPlayerInput.controllers.maps.GetFirstElementMapWithAction("Reload", true).keyCode);
+    }
+
     private static void Press(string action)
     {
         Rewired.ReInput.SetButton(action, true);
@@ -144,7 +240,7 @@ public class A13_UI : IDisposable
     }
 }
 
-// J288: the main menu's changelog, fetched from the master server stand-in: every version block shown (the last too),
+// The main menu's parts fed by the master server stand-in. J288: the changelog: every version block shown (the last too),
 // the menu badge until the window is opened, and an empty changelog shows nothing without failing.
 public class A13_UIChangelog : IClassFixture<MasterServerProcess>
 {
@@ -176,5 +272,40 @@ public class A13_UIChangelog : IClassFixture<MasterServerProcess>
         Assert.Empty(UI.ChangeLogWindow.Instance.Container.GetComponentsInChildren<ChangelogPatchEntry>(true));
         Assert.False(Game.Logged("Exception"));
         PlayerPrefs.DeleteKey("hw_changelogLastChecked");
+    }
+
+    // J289 + J290: the menu's server browser: the refresh (the Steam list is empty here) completes and the servers the master
+    // server lists with weights are shown, official ones first; the Name header sorts them ascending, then descending;
+    // an entry's tooltip shows its wipe times (none known: "-") and address.
+    [Fact]
+    public void ServerBrowserListsServersOfficialFirstAndSortsByName()
+    {
+        string folder = Path.GetDirectoryName(Served);
+        File.WriteAllText(Path.Combine(folder, "serverweights.csv"), "127.0.0.1:30001\t5\tZulu\r\n127.0.0.1:30002\t3\tAlpha\r\n127.0.0.1:30003\t1\tMike\r\n");
+        File.WriteAllText(Path.Combine(folder, "officialservers.txt"), "127.0.0.1:30003\r\n");
+        Game.Start();
+        MainMenuEvents.Instance.OpenServerBrowser();
+        ServerBrowserWindow window = ServerBrowserWindow.Instance;
+        Assert.True(Game.StepUntil(() => ServerNames(window).Length == 3 && ServerManager.Instance.IsOfficial("127.0.0.1:30003"), 20));
+        Game.Step(2);
+        SortServerListButton byName = window.GetComponentInChildren<SortServerListButton>();
+        byName.OnPointerClick(null);
+        Game.Step(2);
+        Assert.Equal(new[] { "Mike", "Alpha", "Zulu" }, ServerNames(window));
+        byName.OnPointerClick(null);
+        Game.Step(2);
+        Assert.Equal(new[] { "Mike", "Zulu", "Alpha" }, ServerNames(window));
+        Assert.EndsWith("▼", byName.GetComponentInChildren<Text>().text);
+        MenuTooltipWipe wipe = window.EntryContainer.GetComponentInChildren<MenuTooltipWipe>();
+        wipe.OnPointerEnter(null);
+        Assert.True(MenuTooltipManager.Instance.Container.gameObject.activeSelf);
+        Assert.EndsWith("-\n127.0.0.1:30003", MenuTooltipManager.Instance.Text.text);
+        wipe.OnPointerExit(null);
+        Assert.False(MenuTooltipManager.Instance.Container.gameObject.activeSelf);
+    }
+
+    private static string[] ServerNames(ServerBrowserWindow window)
+    {
+        return Array.ConvertAll(window.EntryContainer.GetComponentsInChildren<ServerListEntry>(), e => e.ServerName.text);
     }
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -200,6 +201,64 @@ public class A4_Stats
             }
             Assert.True(Game.StepUntil(() => locker == null || !locker.activeInHierarchy, 10));
             Assert.Equal(1, player.Storage.CountItem((int)EItemCode.StorageLocker));
+        }
+    }
+
+    // J66 + J67 + J74: players beside a campfire the admin's client lights catch fire. The server syncs the other
+    // player's Burning to his proxy here (RPCSyncProxyBinaryEffects through PlayerProxyRPCRouter), whose fire visual
+    // lights, and the admin's own to his EffectManagerPlayerOwner through the owner stream; put out, the effector zone
+    // removes the heat and both lose the effect.
+    [Fact]
+    public void BinaryEffectsReachTheOwnerAndOtherPlayersProxies()
+    {
+        int port = Game.NextPort();
+        using (PlayerProcess server = Game.Player("-batchmode", "-nographics", "-exec", "host " + port + ";addadmin " + Steamworks.SteamUser.GetSteamID().m_SteamID))
+        {
+            Assert.True(server.WaitFor("Game state Ready -> Hosting", 60));
+            System.Environment.SetEnvironmentVariable("STEAM_ID", "76561197960265732");
+            PlayerProcess other = Game.Player("-batchmode", "-exec", "connect 127.0.0.1:" + port);
+            System.Environment.SetEnvironmentVariable("STEAM_ID", null);
+            using (other)
+            {
+                Assert.True(server.WaitFor("Spawned Player", 60));
+                GameManager game = Game.Start();
+                Game.Run("connect 127.0.0.1:" + port);
+                Assert.True(Game.StepUntil(() => game.GameState == EGameState.ClientReady && game.FocusedPlayer != null, 60));
+                BinaryEffectManagerPlayerProxy proxy = null;
+                Assert.True(Game.StepUntil(() => (proxy = Object.FindObjectOfType<BinaryEffectManagerPlayerProxy>()) != null, 60));
+                EffectManagerPlayerOwner owner = game.FocusedPlayer.GetComponent<EffectManagerPlayerOwner>();
+                PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
+                Game.Run("g " + (int)EItemCode.Wood + " 1");
+                Game.Run("spawn Campfire");
+                CampfireMachine campfire = null;
+                Assert.True(Game.StepUntil(() => (campfire = Object.FindObjectOfType<CampfireMachine>()) != null && inventory.CountItem((int)EItemCode.Wood) == 1, 20));
+                MainMenuEvents.Instance.Resume();
+                A9_Devices.Approach(campfire.transform);
+                for (int i = 0; i < 4 && !CampfireWindow.Instance.IsOpen; i++)
+                {
+                    Rewired.ReInput.SetButton("Use", true);
+                    Game.StepUntil(() => false, 1);
+                    Rewired.ReInput.SetButton("Use", false);
+                    Game.StepUntil(() => CampfireWindow.Instance.IsOpen, 2);
+                }
+                Inventory storage = campfire.GetComponent<Inventory>();
+                storage.MoveItem(inventory, 0, 0);
+                Assert.True(Game.StepUntil(() => storage.CountItem((int)EItemCode.Wood) == 1, 5));
+                int logged = Game.Log.Count;
+                CampfireWindow.Instance.TogglePower();
+                Assert.True(Game.StepUntil(() => proxy.GetCurrentBinaryEffects().Contains(EEntityBinaryEffectType.Burning), 10));
+                Assert.True(Game.StepUntil(() => owner.GetCurrentBinaryEffects().Contains(EEntityBinaryEffectType.Burning), 10));
+                // J67: the proxy's BinaryEffectProxyParticleSystem takes a pooled fire and emits from it
+                ParticlePooledEffect fire = Object.FindObjectOfType<ParticlePooledEffect>();
+                Assert.True(fire != null && fire.GetParticleSystem().emission.enabled);
+
+                CampfireWindow.Instance.TogglePower();
+                Assert.True(Game.StepUntil(() => !proxy.GetCurrentBinaryEffects().Contains(EEntityBinaryEffectType.Burning), 10));
+                Assert.True(Game.StepUntil(() => !owner.GetCurrentBinaryEffects().Contains(EEntityBinaryEffectType.Burning), 10));
+                Assert.True(Game.StepUntil(() => Object.FindObjectOfType<ParticlePooledEffect>() == null, 5));
+                // the owner has no receiver for the proxies' sync
+                lock (Game.Log) Assert.DoesNotContain(Game.Log.Skip(logged), l => l.Contains("uLink:"));
+            }
         }
     }
 }

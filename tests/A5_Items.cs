@@ -138,19 +138,6 @@ public class A5_Items
         }
     }
 
-    // Presses and releases a button until the condition holds.
-    private static bool Press(string button, Func<bool> done)
-    {
-        for (int attempt = 0; attempt < 4; attempt++)
-        {
-            Rewired.ReInput.SetButton(button, true);
-            Game.StepUntil(() => false, 1);
-            Rewired.ReInput.SetButton(button, false);
-            if (Game.StepUntil(done, 2)) return true;
-        }
-        return false;
-    }
-
     // J88 + J101: the client drops slot 0 as ItemSlot's drag-out does (a step ahead); the world item reaches the client
     // with its icon and stack (WorldItemUsableServer's full display data). Stepping back and looking down at it, the
     // server's look ray touches it, and pressing Use gives the stack back and removes the item from the world.
@@ -175,7 +162,7 @@ public class A5_Items
             Rewired.ReInput.SetAxis("LookY", -4f);
             Game.Step();
             Rewired.ReInput.SetAxis("LookY", 0f);
-            Assert.True(Press("Use", () => inventory.CountItem((int)EItemCode.Wood) == 10));
+            Assert.True(Game.Press("Use", () => inventory.CountItem((int)EItemCode.Wood) == 10));
             Assert.True(Game.StepUntil(() => dropped == null || !dropped.gameObject.activeInHierarchy));
         }
     }

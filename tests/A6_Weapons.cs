@@ -238,4 +238,170 @@ public class A6_Weapons
             Assert.True(Game.StepUntil(() => equip.GetEquippedItem().AuxData == 11, 10), "clip " + equip.GetEquippedItem().AuxData);
         }
     }
+
+    // J115: the automatic rifle keeps firing while Primary is held, each bullet taking its Damage off the rock in front; letting go stops it.
+    [Fact]
+    public void AnAutomaticRifleFiresWhileTheTriggerIsHeld()
+    {
+        PlayerProcess client;
+        PlayerStatManager player = A4_Stats.Join(out client);
+        using (client)
+        {
+            var equip = player.GetComponent<EquippedHandlerServer>();
+            GlobalItemManager.Instance.GiveItem(GlobalItemManager.Instance.GetItem(98), 1, player.Storage);
+            GlobalItemManager.Instance.GiveItem(EItemCode.ARBullet, 30, player.Storage);
+            Hold(player, new InputControls { Hotbar1 = true }, 4.5f);
+            ItemInstance rifle = equip.GetEquippedItem();
+            Assert.Equal(30, rifle.AuxData);
+            GameObject rock = RockAhead(player, 10f);
+            Hold(player, new InputControls { Primary = true }, 0.3f);
+            Hold(player, new InputControls(), 0.5f);
+            int fired = 30 - rifle.AuxData;
+            Assert.InRange(fired, 3, 10);
+            Assert.Equal(500f - 20f * fired, Health(rock), 1);
+        }
+    }
+
+    // J121 + J113: the machine wrench takes disassembly steps off a crate (the owner's charge bar shows what is left), but inside the cell of a stake that has not authorised its holder
+    // the hit is refused.
+    [Fact]
+    public void TheMachineWrenchDisassemblesOnlyWhereItsHolderMayBuild()
+    {
+        PlayerProcess client;
+        PlayerStatManager player = A4_Stats.Join(out client);
+        using (client)
+        {
+            GlobalItemManager.Instance.GiveItem(GlobalItemManager.Instance.GetItem(314), 1, player.Storage);
+            Hold(player, new InputControls { Hotbar1 = true }, 1f);
+            Transform pivot = player.GetComponentInChildren<Assets.Scripts.Core.CamPivot>().transform;
+            GameObject crate = HNetworkManager.Instance.NetInstantiate("StorageCrate", pivot.position + pivot.forward * 1.5f + Vector3.down * 0.5f, Quaternion.identity, 0);
+            var steps = crate.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.MachineDisassembly);
+            Hold(player, new InputControls { Primary = true }, 1.5f);
+            Assert.True(steps.GetValue() < 5f, "steps " + steps.GetValue());
+
+            float left = steps.GetValue();
+            HNetworkManager.Instance.NetInstantiate("OwnershipStake", crate.transform.position + Vector3.down * 2f, Quaternion.identity, 0);
+            Hold(player, new InputControls { Primary = true }, 1.5f);
+            Assert.Equal(left, steps.GetValue());
+            // the owner's client took the charge bar event (NetworkEventSetChargeTimer) and the alert without fault
+            lock (client.Output) Assert.DoesNotContain(client.Output, l => l.Contains("Exception"));
+        }
+    }
+
+    private static void Press(string button, float seconds)
+    {
+        Rewired.ReInput.SetButton(button, true);
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        Game.StepUntil(() => clock.Elapsed.TotalSeconds > seconds, 10);
+        Rewired.ReInput.SetButton(button, false);
+    }
+
+    // A dedicated server (Player process), this game joined to it as an admin client with the item in hand (a second client, Player
+    // process, brought onto it by "teleport" after it walked off the spawn point, and this one stepped back to face it); then the attack
+    // holds PrimaryFire and the other player must die, within 10 s of being brought: a claim checked against its pose 10 s before
+    // (the oldest history) would miss. Returns whether the attacker's hit marker flashed (PS/PF "ArrowHit" from the server).
+    private static bool AttackAnotherPlayer(int item, string more, bool atHead = false)
+    {
+        int port = Game.NextPort();
+        ulong me = Steamworks.SteamUser.GetSteamID().m_SteamID;
+        using (PlayerProcess server = Game.Player("-batchmode", "-nographics", "-exec", "host " + port + ";addadmin " + me))
+        {
+            Assert.True(server.WaitFor("Game state Ready -> Hosting", 60));
+            GameManager game = Game.Start();
+            Game.Run("connect 127.0.0.1:" + port);
+            Assert.True(Game.StepUntil(() => game.GameState == EGameState.ClientReady && game.FocusedPlayer != null, 60));
+            MainMenuEvents.Instance.Resume();
+            System.Environment.SetEnvironmentVariable("STEAM_ID", "76561197960265731");
+            PlayerProcess other = Game.Player("-batchmode", "-exec", "connect 127.0.0.1:" + port);
+            System.Environment.SetEnvironmentVariable("STEAM_ID", null);
+            using (other)
+            {
+                NetworkEntityManagerPlayerProxy target = null;
+                Assert.True(Game.StepUntil(() => (target = Object.FindObjectOfType<NetworkEntityManagerPlayerProxy>()) != null, 60));
+                Game.Run("g " + item + " 1");
+                Game.Run(more);
+                var equip = game.FocusedPlayer.GetComponent<EquippedHandlerOwner>();
+                Rewired.ReInput.SetButton("Hotbar1", true);
+                Assert.True(Game.StepUntil(() => equip.GetEquippedItem() != null, 20));
+                Rewired.ReInput.SetButton("Hotbar1", false);
+                Press("MoveForwards", 1.5f);
+                Game.Run("teleport 76561197960265731 " + me);
+                var since = System.Diagnostics.Stopwatch.StartNew();
+                Assert.True(Game.StepUntil(() => Vector3.Distance(target.transform.position, game.FocusedPlayer.transform.position) < 0.5f, 20));
+                Press("MoveBackwards", 1f);
+                Assert.InRange(Vector3.Distance(target.transform.position, game.FocusedPlayer.transform.position), 0.8f, 2.5f);
+                if (atHead) // high on the head: a hit just above the chest box starts its next cast inside it, a chest claim at (0,0,0)
+                    A9_Devices.Look((target.transform.Find("HitboxHead").position + Vector3.up * 0.2f - game.FocusedPlayer.GetComponentInChildren<Assets.Scripts.Core.CamPivot>().transform.position).normalized.y);
+
+                var marker = Object.FindObjectOfType<CrosshairHitIndicator>();
+                bool marked = false;
+                Rewired.ReInput.SetButton("PrimaryFire", true);
+                Assert.True(Game.StepUntil(() => { marked |= marker.AlphaValue > 0; return target.transform.position.y < -1000f; }, 20), "target at " + target.transform.position);
+                Rewired.ReInput.SetButton("PrimaryFire", false);
+                Assert.True(since.Elapsed.TotalSeconds < 9.5, "died " + since.Elapsed.TotalSeconds + " s after being brought");
+                // the owner's own effects (fire, material sound and puff on impact) ran without fault
+                lock (Game.Log) Assert.DoesNotContain(Game.Log, l => l.Contains("Exception"));
+                return marked;
+            }
+        }
+    }
+
+    // J112 + J119 + J128: the owner's spear thrust at another player's proxy claims the hit (NetworkEventClaimAntilagHit, at the tick the
+    // proxy showed); the server verifies it against that player's hitbox history and the thrust kills it.
+    [Fact]
+    public void AClientsMeleeHitClaimOnAnotherPlayerIsVerified()
+    {
+        AttackAnotherPlayer(226, "g " + (int)EItemCode.Stone + " 1");
+    }
+
+    // J114 + J124 + J128: the owner's own rifle bullets hit another player's proxy and claim the hits ("ClaimHit" RPC, at the tick the
+    // proxy showed); the server verifies them against that player's hitbox history and the bullets kill it. J257: aimed at the
+    // head, a head hit sends the shooter "PS" (ArrowHit), which flashes its hit marker.
+    [Fact]
+    public void AClientsBulletHitClaimOnAnotherPlayerIsVerified()
+    {
+        Assert.True(AttackAnotherPlayer(98, "g " + (int)EItemCode.ARBullet + " 30", true), "no hit marker");
+    }
+
+    // J99: the admin's client moves a paint can into its Roach's paint slot and applies it (the vehicle window's "ApplyPaint" RPC); the
+    // server moves it to the painted gear slot, whose gear event equips it on the client's RoachProxy with its paintable mesh manager.
+    [Fact]
+    public void AClientPaintsItsVehicle()
+    {
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
+        {
+            Game.Run("spawn Roach");
+            Game.Run("g " + (int)EItemCode.Paint001 + " 1");
+            VehicleClientSimple roach = null;
+            Assert.True(Game.StepUntil(() => (roach = Object.FindObjectOfType<VehicleClientSimple>()) != null, 20));
+            MainMenuEvents.Instance.Resume();
+            A9_Devices.Approach(roach.transform);
+            var inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
+            var storage = roach.GetComponent<Inventory>();
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Paint001) == 1, 10));
+            storage.MoveItem(inventory, 5, System.Array.FindIndex(inventory.Items, i => i != null && i.Item.ItemId == (int)EItemCode.Paint001));
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Paint001) == 0, 10));
+            roach.ApplyPaint();
+            var gear = roach.GetComponent<EquippedHandlerProxy>().EquippedGearState;
+            Assert.True(Game.StepUntil(() => gear.TryGetValue(6, out object state) && state is PaintItemEquippedState, 10));
+            Assert.Same(roach.GetComponent<VehicleAttachmentManager>(), ((PaintItemEquippedState)gear[6]).MeshManager);
+        }
+    }
+
+    // A meteor aimed at a rock explodes on it without fault: its ExplosiveProjectileImpactBehavior finds the rock's stats in its radius
+    // (meteors carry no entity effects of their own).
+    [Fact]
+    public void AMeteorExplodesOnARock()
+    {
+        Game.Host();
+        Vector3 at = new Vector3(1025f, 0.5f, 1030f);
+        HNetworkManager.Instance.NetInstantiate("StoneNode", at, Quaternion.identity, 0);
+        ServerDirector.PlayableBounds = new Bounds(at, Vector3.zero);
+        GameObject meteor = HNetworkManager.Instance.NetInstantiate("Meteor", at + Vector3.up * 200f, Quaternion.identity, GameManager.GetSceneTime());
+        var impact = meteor.GetComponent<ExplosiveProjectileImpactBehavior>();
+        Assert.True(Game.StepUntil(() => impact.IsDone(), 20), meteor.transform.position.ToString());
+        Game.Step(3);
+        Assert.False(Game.Logged("Exception"));
+    }
 }

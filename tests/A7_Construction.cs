@@ -106,7 +106,7 @@ public class A7_Construction
         Assert.True(Game.StepUntil(() => Game.Logged("Writing to disk completed"), 20));
 
         int port = Game.NextPort();
-        using (PlayerProcess host = Game.Player("-batchmode", "-nographics", "-exec", "savepath " + folder + ";host " + port + " diemensland a7save"))
+        using (PlayerProcess host = Game.Player("-batchmode", "-nographics", "-exec", "savepath " + folder + ";host " + port + " DiemensLand a7save"))
         {
             Assert.True(host.WaitFor("-> Hosting", 60));
             GameManager client = Game.Start();
@@ -150,40 +150,117 @@ public class A7_Construction
         return GameManager.Instance.FocusedPlayer.GetComponent<PlayerInventory>().CountItem((int)item);
     }
 
-    private static void Press(string button, float seconds)
-    {
-        Rewired.ReInput.SetButton(button, true);
-        Game.StepUntil(() => false, 0);
-        var clock = System.Diagnostics.Stopwatch.StartNew();
-        Game.StepUntil(() => clock.Elapsed.TotalSeconds > seconds, 10);
-        Rewired.ReInput.SetButton(button, false);
-    }
-
     // J139 + J144 + J145 + J147 + J149 + J160: the stake kit in hand (hotbar key 1: NetworkEventEquipItem runs EquipItem on
     // the client's EquippedHandlerOwner), the owner's ghost follows the look ray onto the ground; PrimaryFire deploys it on
-    // the server, which validates it on the terrain, authorises the owner and takes the kit.
+    // the server, which validates it on the terrain, authorises the owner and takes the kit. A second stake in the cell the
+    // first one claims is refused while the first still holds Amber; once its upkeep has eaten the Amber (stakedeauthtime 5:
+    // one a second) the cell is free and the second stake is built.
     [Fact]
-    public void StakeKitPlacesAStakeThatClaimsItsCellForItsOwner()
+    public void StakeKitClaimsItsCellUntilItsUpkeepRunsOut()
     {
         GameManager game;
         using (PlayerProcess server = JoinAsClient(out game))
         {
-            Game.Run("g " + (int)EItemCode.OwnershipStake + " 1");
-            Assert.True(Game.StepUntil(() => Count(EItemCode.OwnershipStake) == 1, 20));
-            Press("Hotbar1", 0.3f);
+            Game.Run("g " + (int)EItemCode.OwnershipStake + " 2");
+            Assert.True(Game.StepUntil(() => Count(EItemCode.OwnershipStake) == 2, 20));
+            Game.Press("Hotbar1", 0.3f);
             Rewired.ReInput.SetAxis("LookY", -5f);
             Game.StepUntil(() => false, 1);
             Rewired.ReInput.SetAxis("LookY", 0f);
             Assert.True(Game.StepUntil(() => Object.FindObjectOfType<ConstructionPrefabProxy>() != null, 20), "no ghost");
             Game.StepUntil(() => false, 1);
-            Vector3 ghost = Object.FindObjectOfType<ConstructionPrefabProxy>().transform.position;
-            Assert.InRange(Vector3.Distance(ghost, game.FocusedPlayer.transform.position), 0.1f, 4f);
+            Vector3 placed = Object.FindObjectOfType<ConstructionPrefabProxy>().transform.position;
+            Assert.InRange(Vector3.Distance(placed, game.FocusedPlayer.transform.position), 0.1f, 4f);
+            Game.Press("PrimaryFire", 0.3f);
+            OwnershipStakeClient first = null;
+            Assert.True(Game.StepUntil(() => (first = Object.FindObjectOfType<OwnershipStakeClient>()) != null && first.IsAuthorised, 20));
+            Assert.Equal(placed, first.transform.position);
+            Assert.True(Game.StepUntil(() => Count(EItemCode.OwnershipStake) == 1, 10));
 
-            Press("PrimaryFire", 0.3f);
-            OwnershipStakeClient stake = null;
-            Assert.True(Game.StepUntil(() => (stake = Object.FindObjectOfType<OwnershipStakeClient>()) != null && stake.IsAuthorised, 20));
-            Assert.Equal(ghost, stake.transform.position);
-            Assert.True(Game.StepUntil(() => Count(EItemCode.OwnershipStake) == 0, 10));
+            Game.Press("Hotbar2", 0.3f);
+            ConstructionPrefabProxy ghost = null;
+            Rewired.ReInput.SetAxis("LookX", 5f);
+            Assert.True(Game.StepUntil(() => (ghost = Object.FindObjectOfType<ConstructionPrefabProxy>()) != null && ghost.transform.position != Vector3.zero && Vector3.Distance(ghost.transform.position, first.transform.position) > 0.8f, 20), "ghost did not move");
+            Rewired.ReInput.SetAxis("LookX", 0f);
+            Game.StepUntil(() => false, 1);
+            Game.Press("PrimaryFire", 0.3f);
+            Assert.False(Game.StepUntil(() => Count(EItemCode.OwnershipStake) == 0, 3));
+
+            server.Send("stakedeauthtime 5");
+            Rewired.ReInput.SetButton("PrimaryFire", true);
+            Assert.True(Game.StepUntil(() => Count(EItemCode.OwnershipStake) == 0, 20));
+            Rewired.ReInput.SetButton("PrimaryFire", false);
+            Assert.True(Game.StepUntil(() => Object.FindObjectsOfType<OwnershipStakeClient>().Length == 2, 10));
+        }
+    }
+
+    // A dedicated server (Player process) loading a save with a floor 3 m behind the spawn point (its Foundation point 1 m
+    // ahead of it), this process joined as its admin client, looking down.
+    private static PlayerProcess JoinOverFloorPoint(out GameManager game)
+    {
+        string folder = NewSaveFolder();
+        Game.Host();
+        Game.Run("savepath " + folder);
+        PlaceFloor(new Vector3(1025f, 0f, 1022f));
+        Game.Run("saveserver a7floor");
+        Assert.True(Game.StepUntil(() => Game.Logged("Writing to disk completed"), 20));
+        int port = Game.NextPort();
+        PlayerProcess server = Game.Player("-batchmode", "-nographics", "-exec", "savepath " + folder + ";host " + port + " DiemensLand a7floor;addadmin " + Steamworks.SteamUser.GetSteamID().m_SteamID);
+        Assert.True(server.WaitFor("Game state Ready -> Hosting", 60));
+        GameManager joined = game = Game.Start();
+        Game.Run("connect 127.0.0.1:" + port);
+        Assert.True(Game.StepUntil(() => joined.GameState == EGameState.ClientReady && joined.FocusedPlayer != null, 60));
+        MainMenuEvents.Instance.Resume();
+        Rewired.ReInput.SetAxis("LookY", -5f);
+        Game.StepUntil(() => false, 2);
+        Rewired.ReInput.SetAxis("LookY", 0f);
+        return server;
+    }
+
+    // J140 + J141 + J144 + J145 + J148 + J149 + J150 + J153: the hammer opens the browser on the first entry (a wood floor);
+    // its ghost snaps to the saved floor's Foundation point and PrimaryFire builds a second floor there for 5 planks.
+    // NextCategory (with the ConstructionMenu key held) moves the browser to the removal tool, which aims at the new
+    // floors' collider on the client (the stand-in's hits carry no triangle, so the chunk's first piece is picked);
+    // PrimaryFire removes that piece on the server and gives its planks back; NextCategory again cycles back to the floor.
+    [Fact]
+    public void HammerBuildsAFloorSnappedToAnotherAndTheRemovalToolTakesItBack()
+    {
+        GameManager game;
+        using (PlayerProcess server = JoinOverFloorPoint(out game))
+        {
+            Vector3 point = new Vector3(1025f, 0f, 1026f);
+            Game.Run("g " + (int)EItemCode.ConstructionHammer + " 1");
+            Assert.True(Game.StepUntil(() => Count(EItemCode.ConstructionHammer) == 1, 20));
+            Game.Run("g " + (int)EItemCode.WoodPlank + " 5");
+            Assert.True(Game.StepUntil(() => Count(EItemCode.WoodPlank) == 5, 20));
+            Game.Press("Hotbar1", 0.3f);
+            ConstructionBrowserWindow browser = ConstructionBrowserWindow.Instance;
+            Assert.True(Game.StepUntil(() => browser.IsOpen && Object.FindObjectOfType<ConstructionPrefabProxy>() != null, 20), "no browser or ghost");
+            Assert.Equal("Floor//4x4/Wood", browser.CurrentIdentifier.ToString());
+            Assert.True(Game.StepUntil(() => Object.FindObjectOfType<ConstructionPrefabProxy>().transform.position == point, 20), "no snap");
+
+            Game.Press("PrimaryFire", 0.3f);
+            StructureManager structure = ConstructionManager.Instance.GetStructureCellManager(point);
+            Assert.True(Game.StepUntil(() => structure.GetAttachmentCount() == 2 && Count(EItemCode.WoodPlank) == 0, 20));
+            Assert.Contains(structure.DeploymentData, d => d.AttachmentPosition == point);
+
+            Rewired.ReInput.SetButton("ConstructionMenu", true);
+            Game.StepUntil(() => browser.IsShowing, 5);
+            Game.Press("NextCategory", 0.3f);
+            Game.StepUntil(() => browser.CurrentIdentifier.PrefabKey == "RemovalItem", 5);
+            Rewired.ReInput.SetButton("ConstructionMenu", false);
+            Assert.Equal("RemovalItem///", browser.CurrentIdentifier.ToString());
+            Assert.True(Game.StepUntil(() => Object.FindObjectOfType<RemovalConstructionItemProxy>() != null, 20), "no removal tool");
+            Game.StepUntil(() => false, 1);
+            Game.Press("PrimaryFire", 0.3f);
+            Assert.True(Game.StepUntil(() => structure.GetAttachmentCount() == 1 && Count(EItemCode.WoodPlank) == 5, 20));
+
+            Rewired.ReInput.SetButton("ConstructionMenu", true);
+            Game.StepUntil(() => browser.IsShowing, 5);
+            Game.Press("NextCategory", 0.3f);
+            Assert.True(Game.StepUntil(() => browser.CurrentIdentifier.PrefabKey == "Floor", 5), "the prefab keys do not cycle");
+            Rewired.ReInput.SetButton("ConstructionMenu", false);
+            Assert.Equal("Floor//4x4/Wood", browser.CurrentIdentifier.ToString());
         }
     }
 }

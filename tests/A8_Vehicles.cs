@@ -88,14 +88,14 @@ public class A8_Vehicles
             Assert.False(controller.SleepMode);
             Assert.True(controller.Powered);
             Game.Step(2);
-            Assert.False(roach.GetComponent<VehicleMotorCrash>().GetInputControl().Handbrake);
+            Assert.False(roach.GetComponent<VehicleMotor4Wheel>().GetInputControl().Handbrake);
 
             player.Stats.GetFluidEffect(EEntityFluidEffectType.Health).AddValue(-100000f, new EntityEffectSourceData(), false, false);
             Assert.True(Game.StepUntil(() => motor.InsideVehicle == null, 10));
             Assert.Null(seat.Passenger);
             Assert.True(controller.SleepMode);
             Assert.False(controller.Powered);
-            Assert.True(roach.GetComponent<VehicleMotorCrash>().GetInputControl().Handbrake);
+            Assert.True(roach.GetComponent<VehicleMotor4Wheel>().GetInputControl().Handbrake);
         }
     }
 
@@ -140,5 +140,70 @@ public class A8_Vehicles
         Assert.True(wreck.GetComponent<VehicleCorpseLoot>().Dead);
         Assert.True(Game.StepUntil(() => wreck == null || !wreck.activeInHierarchy, 10));
         Assert.Equal(2, Object.FindObjectsOfType<Inventory>().Sum(i => i.CountItem((int)EItemCode.Amber)));
+    }
+
+    // J162 + J164 + J165 + J167 + J168 + J171 + J174 on the client: the admin's client spawns a Roach (its RoachProxy here),
+    // the server console stocks it, the client moves gasoline into it and uses it: the enter event seats the client's own
+    // player in the proxy's seat, the fuelled vehicle powers up ("UpdateStateClient"), held MoveForwards throttles the
+    // four-wheel motor, whose state ("S") reaches the client; Use once the exit is available puts the player out.
+    [Fact]
+    public void ClientFuelsUsesDrivesAndLeavesTheVehicle()
+    {
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
+        {
+            Game.Run("spawn Roach");
+            Game.Run("g " + (int)EItemCode.Gasoline + " 5");
+            VehicleClientSimple roach = null;
+            Assert.True(Game.StepUntil(() => (roach = Object.FindObjectOfType<VehicleClientSimple>()) != null, 20));
+            server.Send("stockvehicles");
+            MainMenuEvents.Instance.Resume();
+            A9_Devices.Approach(roach.transform);
+            var inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Gasoline) == 5, 10));
+            int slot = System.Array.FindIndex(inventory.Items, i => i != null && i.Item.ItemId == (int)EItemCode.Gasoline);
+            roach.GetComponent<Inventory>().MoveItem(inventory, 3, slot);
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Gasoline) == 0, 10));
+
+            var motor = game.FocusedPlayer.GetComponent<CharacterMotorSimple>();
+            Assert.True(Game.Press("Use", () => motor.InsideVehicle == roach.DriverSeat));
+            Assert.Same(roach.transform, motor.transform.parent);
+            Assert.True(Game.StepUntil(() => roach.Powered, 5));
+            Rewired.ReInput.SetButton("MoveForwards", true);
+            bool throttled = Game.StepUntil(() => roach.ThrottleAmount > 0.5f && roach.EngineRPM > 0, 5);
+            Rewired.ReInput.SetButton("MoveForwards", false);
+            Assert.True(throttled);
+
+            Assert.True(Game.Press("Use", () => motor.InsideVehicle == null));
+            Assert.Null(motor.transform.parent);
+            Assert.False(roach.Powered);
+        }
+    }
+
+    // J172: the Roach's unsafe-entry seat refuses a player whose head space above it is blocked (a rock over it), and
+    // takes them once the rock is moved away.
+    [Fact]
+    public void SeatRefusesThePlayerWhileItsHeadSpaceIsBlocked()
+    {
+        PlayerProcess client;
+        PlayerStatManager player = A4_Stats.Join(out client);
+        using (client)
+        {
+            GameObject roach = SpawnAhead(player);
+            GameObject rock = HNetworkManager.Instance.NetInstantiate("StoneNode", roach.transform.position + new Vector3(0, 1.5f, 0), Quaternion.identity, GameManager.GetSceneTime());
+            var seat = roach.GetComponent<VehiclePassenger>();
+            var usable = roach.GetComponent<BaseUsableDevice>();
+            Assert.True(Game.StepUntil(() => usable.IsAllowed(player.InteractServer), 10));
+
+            FromClient(usable, "AU", player);
+            Game.Step(5);
+            Assert.Null(seat.Passenger);
+            Assert.Null(player.GetComponent<CharacterMotorSimple>().InsideVehicle);
+
+            rock.transform.position += new Vector3(0, 10, 0);
+            FromClient(usable, "AEU", player);
+            FromClient(usable, "AU", player);
+            Assert.True(Game.StepUntil(() => player.GetComponent<CharacterMotorSimple>().InsideVehicle == seat, 5));
+        }
     }
 }

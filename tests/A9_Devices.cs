@@ -100,6 +100,24 @@ public class A9_Devices
         Assert.Contains(Object.FindObjectsOfType<Inventory>(), i => i.CountItem((int)EItemCode.Arrow) == 5);
     }
 
+    // J204: with sleepersenabled 0 a disconnecting player leaves a DisabledSleeper: it holds their items for their return
+    // but has no stats to be hit.
+    [Fact]
+    public void WithSleepersDisabledADisconnectLeavesAnUnhittableSleeper()
+    {
+        PlayerProcess client;
+        PlayerStatManager player = A4_Stats.Join(out client);
+        Game.Run("sleepersenabled 0");
+        GlobalItemManager.Instance.GiveItem(EItemCode.Arrow, 5, player.Storage);
+        PlayerIdentity identity = GameManager.Instance.GetSession(player.networkView.owner).Identity;
+        client.Dispose();
+        SleeperCrate sleeper = null;
+        Assert.True(Game.StepUntil(() => (sleeper = Object.FindObjectOfType<SleeperCrate>()) != null, 20));
+        Assert.Same(sleeper, identity.Sleeper);
+        Assert.Null(sleeper.GetComponent<EntityStats>());
+        Assert.Equal(5, sleeper.GetComponent<Inventory>().CountItem((int)EItemCode.Arrow));
+    }
+
     // Holds a button down until the condition holds, pressing again if the hold did not start a use.
     private static bool Hold(string button, System.Func<bool> done)
     {
@@ -115,20 +133,20 @@ public class A9_Devices
     }
 
     // Walks the client's player up to a device the admin's "spawn" placed ahead, then looks down at its centre from
-    // the eyes, 1 m up (the client touches usables within 3 m of the eyes).
-    private static void Approach(Transform device)
+    // the eyes (the client touches usables within 3 m of the eyes).
+    internal static void Approach(Transform device)
     {
         Transform player = GameManager.Instance.FocusedPlayer.transform;
         Rewired.ReInput.SetButton("MoveForwards", true);
         Game.StepUntil(() => Vector2.Distance(new Vector2(player.position.x, player.position.z), new Vector2(device.position.x, device.position.z)) < 2.5f, 10);
         Rewired.ReInput.SetButton("MoveForwards", false);
         Game.Step(10);
-        Look((device.position - player.position - Vector3.up).normalized.y);
+        Look((device.position - player.GetComponentInChildren<Assets.Scripts.Core.CamPivot>().transform.position).normalized.y);
     }
 
     // Tilts the client's view to the given height of its look direction (0 looks ahead, where the admin's "spawn" places
     // things).
-    private static void Look(float y)
+    internal static void Look(float y)
     {
         WorldItemInteractClient view = GameManager.Instance.FocusedPlayer.GetComponent<WorldItemInteractClient>();
         float sign = 1f;
@@ -211,6 +229,182 @@ public class A9_Devices
             Assert.True(Game.StepUntil(() => heat.GetValue() < warm - 20, 10));
             window.TogglePower();
             Assert.True(Game.StepUntil(() => !fridge.GetPowered(), 5));
+        }
+    }
+
+    // J194: the drill kit in hand (hotbar 1) places its ghost on the ground and PrimaryFire deploys a drill; used, it opens
+    // the GenericFuelMachineWindow; switched on with a log in its fuel slot it rolls its loot into its storage every
+    // SpawnTime s and stops when the log is burnt.
+    [Fact]
+    public void DrillPlacedFromItsKitDrillsLootUntilItsFuelRunsOut()
+    {
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
+        {
+            PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
+            Game.Run("g " + (int)EItemCode.AutomaticDrill + " 1");
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.AutomaticDrill) == 1, 20));
+            Game.Run("g " + (int)EItemCode.Wood + " 1");
+            MainMenuEvents.Instance.Resume();
+            Assert.True(Press("Hotbar1", () => Object.FindObjectOfType<ConstructionPrefabProxy>() != null));
+            Look(-0.6f);
+            Game.StepUntil(() => false, 1);
+            DrillMachine drill = null;
+            Assert.True(Press("PrimaryFire", () => (drill = Object.FindObjectOfType<DrillMachine>()) != null));
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.AutomaticDrill) == 0, 10));
+
+            Approach(drill.transform);
+            GenericFuelMachineWindow window = GenericFuelMachineWindow.Instance;
+            Assert.True(Press("Use", () => window.IsOpen));
+            Inventory storage = drill.GetComponent<Inventory>();
+            storage.MoveItem(inventory, 0, Enumerable.Range(0, inventory.Capacity).First(i => inventory.GetSlot(i) != null && inventory.GetSlot(i).Item.ItemId == (int)EItemCode.Wood));
+            Assert.True(Game.StepUntil(() => storage.CountItem((int)EItemCode.Wood) == 1, 5));
+            window.TogglePower();
+            Assert.True(Game.StepUntil(() => drill.GetPowered() && storage.CountItem((int)EItemCode.Wood) == 0, 5));
+            Assert.True(Game.StepUntil(() => Enumerable.Range(1, storage.Capacity - 1).Any(i => storage.GetSlot(i) != null), 15));
+            Assert.True(Game.StepUntil(() => !drill.GetPowered(), 45));
+        }
+    }
+
+    // J210: the level's wild spawners on a listening server: the MultiSpawner waits out its InitialWaitTime, then puts stone
+    // nodes on its GroundMarker ground, up to its limit; the ResourceSpawner spawns plain local shrubs there; the
+    // SpawnerGroup spawns through its child once its wait and interval have passed, up to its limit of one.
+    [Fact]
+    public void WildSpawnersFillTheirMarkedGroundAfterTheirInitialWait()
+    {
+        Game.Host();
+        MultiSpawner rocks = Object.FindObjectOfType<MultiSpawner>();
+        ResourceSpawner shrubs = Object.FindObjectOfType<ResourceSpawner>();
+        System.Func<int> nodes = () => rocks.GetComponentsInChildren<ResourceNode>().Length;
+        Assert.False(Game.StepUntil(() => nodes() > 0, 3));
+        Assert.True(Game.StepUntil(() => nodes() == rocks.SpawnedLimit, 30));
+        Assert.False(Game.StepUntil(() => nodes() > rocks.SpawnedLimit, 3));
+        Assert.All(rocks.GetComponentsInChildren<ResourceNode>(), n => Assert.InRange(Vector3.Distance(n.transform.position, rocks.Spawns[0].Position), 0f, 40f));
+        Assert.Equal(4, shrubs.GetComponentsInChildren<Transform>().Count(t => t.name == "Shrub(Clone)"));
+        SpawnerGroup group = Object.FindObjectOfType<SpawnerGroup>();
+        Assert.True(Game.StepUntil(() => group.GetComponentsInChildren<ResourceNode>().Length == 1, 10));
+        Assert.False(Game.StepUntil(() => group.GetComponentsInChildren<ResourceNode>().Length > 1, 6));
+    }
+
+    // J205: a planted owrong on a listening server cannot be gathered until its MaxGrowthTime has passed (game time,
+    // checked on its slow update), then offers Gather; killed, it is removed.
+    [Fact]
+    public void PlantRipensAfterItsGrowthTimeAndIsRemovedWhenKilled()
+    {
+        Game.Host();
+        GameObject plant = HNetworkManager.Instance.NetInstantiate("Owrong", new Vector3(1100, 0, 1100), Quaternion.identity, GameManager.GetSceneTime());
+        var usable = plant.GetComponent<GrowingPlantUsable>();
+        float planted = Time.time;
+        System.Action<float> grow = until => { while (Time.time < planted + until) { PlayerLoop.Step(2f); System.Threading.Thread.Sleep(5); } Game.StepUntil(() => false, 2); };
+        grow(590f);
+        Assert.Equal(EInteractionBlockedReason.NotRipeYet, usable.DisplayData.BlockedReason);
+        grow(610f);
+        Assert.Equal(EInteractionBlockedReason.None, usable.DisplayData.BlockedReason);
+        Assert.Equal(EInteractionVerb.Gather, usable.DisplayData.InteractionVerb);
+
+        plant.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.Health).AddValue(-1000f, new EntityEffectSourceData(), false, false);
+        Assert.True(Game.StepUntil(() => plant == null || !plant.activeInHierarchy, 5));
+    }
+
+    // J199 + J200: a raid drill ahead of the admin's client: used, it opens the RaidDrillWindow; its power button without
+    // fuel is refused; with gasoline in its fuel slot it starts ("RaidDrillTogglePower"), the target RPM slider sets its
+    // speed ("SetTargetRPM") and the server's state ("RaidDrillUpdateStateClient") shows it burning fuel, spinning at
+    // that RPM and heating up; the button stops it again.
+    [Fact]
+    public void RaidDrillStartedFromItsWindowSpinsAtTheTargetRpm()
+    {
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
+        {
+            PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
+            Game.Run("g " + (int)EItemCode.Gasoline + " 1");
+            Game.Run("spawn RaidDrill");
+            RaidDrillMachineClient drill = null;
+            Assert.True(Game.StepUntil(() => (drill = Object.FindObjectOfType<RaidDrillMachineClient>()) != null, 20));
+            MainMenuEvents.Instance.Resume();
+            Approach(drill.transform);
+            RaidDrillWindow window = RaidDrillWindow.Instance;
+            Assert.True(Press("Use", () => window.IsOpen));
+            window.TogglePowered();
+            Assert.True(Game.StepUntil(() => System.Array.Exists(Object.FindObjectsOfType<BaseAlert>(), a => a.AlertHash == "Alerts/Insufficient Fuel"), 5));
+            Assert.False(drill.GetPowered());
+
+            Inventory storage = drill.GetComponent<Inventory>();
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Gasoline) == 1, 10));
+            storage.MoveItem(inventory, 0, Enumerable.Range(0, inventory.Capacity).First(i => inventory.GetSlot(i) != null && inventory.GetSlot(i).Item.ItemId == (int)EItemCode.Gasoline));
+            Assert.True(Game.StepUntil(() => storage.CountItem((int)EItemCode.Gasoline) == 1, 5));
+            window.TogglePowered();
+            Assert.True(Game.StepUntil(() => drill.GetPowered() && drill.NextFuelConsumption > 0 && storage.CountItem((int)EItemCode.Gasoline) == 0, 5));
+            window.TargetRPMSlider.GetComponent<UnityEngine.UI.Slider>().value = 60f;
+            Assert.True(Game.StepUntil(() => drill.TargetRpm == 60f && drill.RPM > 55f && drill.Temperature > 0f, 10));
+            window.TogglePowered();
+            Assert.True(Game.StepUntil(() => !drill.GetPowered(), 5));
+        }
+    }
+
+    // J199: a raid drill destroyed on a listening server falls apart: its bit, motor and base drop beside it, and it goes.
+    [Fact]
+    public void DestroyedRaidDrillDropsItsPartsAndGoes()
+    {
+        Game.Host();
+        GameObject drill = HNetworkManager.Instance.NetInstantiate("RaidDrill", new Vector3(1100, 0, 1100), Quaternion.identity, GameManager.GetSceneTime());
+        Game.Step(3);
+        drill.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.Health).AddValue(-100000f, new EntityEffectSourceData(), false, false);
+        Assert.True(Game.StepUntil(() => drill == null || !drill.activeInHierarchy, 5));
+        var dropped = Object.FindObjectsOfType<WorldItemUsableServer>().Select(w => w.GetComponent<Inventory>().GetSlot(0).Item.ItemId).ToList();
+        Assert.Contains((int)EItemCode.RaidDrillBit, dropped);
+        Assert.Contains((int)EItemCode.RaidDrillMotor, dropped);
+        Assert.Contains((int)EItemCode.RaidDrillBase, dropped);
+    }
+
+    // J211: with a player on, the level's LootSpawner (after its InitialWaitTime) puts a loot cache, filled from its loot
+    // config, on the ground under each of its LootSpawnPoints, one per point and no more than its limit.
+    [Fact]
+    public void LootSpawnerPutsFilledCachesAtItsSpawnPointsOncePlayersAreOn()
+    {
+        PlayerProcess client;
+        A4_Stats.Join(out client);
+        using (client)
+        {
+            LootSpawner spawner = Object.FindObjectOfType<LootSpawner>();
+            System.Func<Inventory[]> caches = () => spawner.GetComponentsInChildren<Inventory>();
+            Assert.False(Game.StepUntil(() => caches().Length > 0, 30));
+            Assert.True(Game.StepUntil(() => caches().Length == 2, 60));
+            Assert.False(Game.StepUntil(() => caches().Length > 2, 3));
+            Assert.All(caches(), c => Assert.True(c.CountItem((int)EItemCode.Stone) > 0));
+            Assert.True(Vector3.Distance(caches()[0].transform.position, caches()[1].transform.position) > 3f);
+            GlobalItemManager.Instance.GiveItem(EItemCode.IronOre, 1, caches()[0]);
+            Game.StepUntil(() => false, 3);
+            Assert.False(Game.Logged("Exception in SlowUpdate"));
+        }
+    }
+
+    // J205 (client): owrong seeds in hand (hotbar 1) plant an owrong on the ground ahead (PrimaryFire); the client shows
+    // its first stage, then each in turn, the last (ripe) once MaxGrowthTime has passed on its clock (stepped fast here).
+    [Fact]
+    public void SeedsPlantAnOwrongThatShowsItsStagesAsItGrows()
+    {
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
+        {
+            PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
+            Game.Run("g " + (int)EItemCode.OwrongSeeds + " 1");
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.OwrongSeeds) == 1, 20));
+            MainMenuEvents.Instance.Resume();
+            Assert.True(Press("Hotbar1", () => Object.FindObjectOfType<ConstructionPrefabProxy>() != null));
+            Look(-0.6f);
+            Game.StepUntil(() => false, 1);
+            GrowingPlantClient plant = null;
+            Assert.True(Press("PrimaryFire", () => (plant = Object.FindObjectOfType<GrowingPlantClient>()) != null));
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.OwrongSeeds) == 0, 10));
+            Assert.True(plant.Stages[0].activeSelf && !plant.Stages[2].activeSelf);
+            float planted = Time.time;
+            foreach (int stage in new[] { 1, 2 })
+            {
+                while (Time.time < planted + 150f + 300f * stage) { PlayerLoop.Step(1f); System.Threading.Thread.Sleep(2); }
+                Game.StepUntil(() => false, 2);
+                Assert.True(plant.Stages[stage].activeSelf && !plant.Stages[stage - 1].activeSelf);
+            }
         }
     }
 
@@ -324,6 +518,102 @@ public class A9_Devices
             GameObject trap = HNetworkManager.Instance.NetInstantiate("SpawnerTrap", player.transform.position, Quaternion.identity, GameManager.GetSceneTime());
             Game.StepUntil(() => false, 2);
             Assert.False(trap.GetComponent<SpawnerTrapServer>().Triggered);
+        }
+    }
+
+    // J206: a Medusa vine at the player's feet on a listening server (no creatures about, as its growth is stepped fast):
+    // a player who hits it is hit back at once; its trigger and poison zone stay off until it is ripe (MaxGrowthTime,
+    // game time), then the player inside is hit and poisoned.
+    [Fact]
+    public void MedusaVineHitsBackAndOnceRipeHitsAndPoisonsThePlayerTouchingIt()
+    {
+        PlayerProcess client;
+        PlayerStatManager player = A4_Stats.Join(out client);
+        using (client)
+        {
+            Object.Destroy(Object.FindObjectOfType<CreatureSpawnDirector>().gameObject);
+            GameObject vine = HNetworkManager.Instance.NetInstantiate("MedusaVine", player.transform.position, Quaternion.identity, GameManager.GetSceneTime());
+            float planted = Time.time;
+            Assert.True(Game.StepUntil(() => player.Stats.GetFluidEffect(EEntityFluidEffectType.TimeAlive).GetValue() > 4f, 10));
+            IEntityFluidEffect health = player.Stats.GetFluidEffect(EEntityFluidEffectType.Health);
+            IEntityFluidEffect toxin = player.Stats.GetFluidEffect(EEntityFluidEffectType.Toxin);
+            float before = health.GetValue();
+            vine.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.Health).AddValue(-10f, new EntityEffectSourceData { EntitySource = player.gameObject }, false, false);
+            Assert.True(health.GetValue() < before);
+            System.Func<int> hits = () => { lock (Game.Log) return Game.Log.Count(l => l == "Applying hitback"); };
+            Assert.Equal(1, hits());
+
+            while (Time.time < planted + 590f) { PlayerLoop.Step(0.5f); System.Threading.Thread.Sleep(1); }
+            Game.StepUntil(() => false, 2);
+            Assert.Equal(1, hits());
+            Assert.Equal(0f, toxin.GetValue());
+            while (Time.time < planted + 610f) { PlayerLoop.Step(0.5f); System.Threading.Thread.Sleep(1); }
+            Assert.True(Game.StepUntil(() => hits() == 2 && toxin.GetValue() > 0f, 5));
+        }
+    }
+
+    // J199: the raid drill kit in hand (hotbar 1) puts its ghost on the wall looked at (a door's leaf ahead) and
+    // PrimaryFire deploys a raid drill there, facing into the wall; the kit is used up.
+    [Fact]
+    public void RaidDrillKitPlacesADrillFacingTheWallLookedAt()
+    {
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
+        {
+            PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
+            Game.Run("g " + (int)EItemCode.RaidDrill + " 1");
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.RaidDrill) == 1, 20));
+            Game.Run("spawn WoodDoor");
+            DoorSingleClient door = null;
+            Assert.True(Game.StepUntil(() => (door = Object.FindObjectOfType<DoorSingleClient>()) != null, 20));
+            MainMenuEvents.Instance.Resume();
+            Approach(door.transform);
+            Assert.True(Press("Hotbar1", () => Object.FindObjectOfType<ConstructionPrefabProxy>() != null));
+            Game.StepUntil(() => false, 1);
+            RaidDrillMachineClient drill = null;
+            Assert.True(Press("PrimaryFire", () => (drill = Object.FindObjectOfType<RaidDrillMachineClient>()) != null));
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.RaidDrill) == 0, 10));
+            Vector3 away = drill.transform.position - inventory.transform.position;
+            Assert.True(Vector3.Dot(drill.transform.forward, new Vector3(away.x, 0f, away.z).normalized) > 0.7f);
+        }
+    }
+
+    // J313 + J89: a player killed with playerlootmode 3 leaves a cache of their items; back from the respawn, using it
+    // opens the RemoteStorage window with a slot per cache slot; a quick-move (AutoEquip click) on the arrows' slot
+    // takes them back, and the emptied cache goes.
+    [Fact]
+    public void DeathCacheOpensInTheRemoteStorageWindowAndGivesItsItemsBack()
+    {
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
+        {
+            PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
+            Game.Run("playerlootmode 3");
+            Game.Run("g " + (int)EItemCode.Arrow + " 5");
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Arrow) == 5, 20));
+            Game.Run("kill");
+            Inventory cache = null;
+            Assert.True(Game.StepUntil(() => (cache = Object.FindObjectsOfType<Inventory>().FirstOrDefault(i => i.name.StartsWith("WorldItemCache"))) != null, 20));
+            CanvasGroup timer = RespawnTimer.Instance.GetComponent<CanvasGroup>();
+            Assert.True(Game.StepUntil(() => timer.alpha == 1f, 20));
+            Assert.True(Game.StepUntil(() => timer.alpha == 0f, 40));
+            Game.StepUntil(() => false, 2);
+            MainMenuEvents.Instance.Resume();
+            Rewired.ReInput.SetButton("MoveBackwards", true);
+            Game.StepUntil(() => (inventory.transform.position - cache.transform.position).sqrMagnitude > 9f, 10);
+            Rewired.ReInput.SetButton("MoveBackwards", false);
+            Approach(cache.transform);
+            Look(-0.55f);
+            RemoteStorageWindow window = RemoteStorageWindow.Instance;
+            Assert.True(Press("Use", () => window.IsOpen));
+            ItemSlot slot = null;
+            Assert.True(Game.StepUntil(() => (slot = window._itemSlots.Select(s => s.GetComponent<ItemSlot>()).FirstOrDefault(s => s.gameObject.activeSelf && s.Item != null && s.Item.Item.ItemId == (int)EItemCode.Arrow)) != null, 10));
+            Assert.Equal(cache.Capacity, window._itemSlots.Count(s => s.activeSelf));
+            Rewired.ReInput.SetButton("AutoEquip", true);
+            slot.OnPointerUp(new UnityEngine.EventSystems.PointerEventData(null) { pointerId = -1 });
+            Rewired.ReInput.SetButton("AutoEquip", false);
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Arrow) == 5, 10));
+            Assert.True(Game.StepUntil(() => cache == null || !cache.gameObject.activeInHierarchy, 10));
         }
     }
 }

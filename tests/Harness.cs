@@ -62,6 +62,44 @@ public static class Game
         return true;
     }
 
+    // Simulated time in steps of dt (a game without a Player process to keep pace with), at most two real minutes.
+    public static bool StepFor(Func<bool> done, float simulatedSeconds, float dt = 0.25f)
+    {
+        var clock = Stopwatch.StartNew();
+        for (float t = 0; t < simulatedSeconds && clock.Elapsed.TotalSeconds < 120; t += dt)
+        {
+            if (done())
+            {
+                return true;
+            }
+            PlayerLoop.Step(dt);
+            Thread.Sleep(10);
+        }
+        return done();
+    }
+
+    // Holds a button for a while of real time.
+    public static void Press(string button, float seconds = 0.3f)
+    {
+        Rewired.ReInput.SetButton(button, true);
+        var clock = Stopwatch.StartNew();
+        StepUntil(() => clock.Elapsed.TotalSeconds > seconds, 10);
+        Rewired.ReInput.SetButton(button, false);
+    }
+
+    // Presses a button until the condition holds (at most a second a press, so that a use is not held on past it).
+    public static bool Press(string button, Func<bool> done)
+    {
+        for (int attempt = 0; attempt < 4; attempt++)
+        {
+            Rewired.ReInput.SetButton(button, true);
+            bool held = StepUntil(done, 1);
+            Rewired.ReInput.SetButton(button, false);
+            if (held || StepUntil(done, 2)) return true;
+        }
+        return false;
+    }
+
     public static GameManager Host(string map = "DiemensLand")
     {
         GameManager game = Start();

@@ -1,4 +1,4 @@
-// Stand-in for Rewired.Player (one input player, absent here): button and axis state set by ReInput.SetButton/SetAxis, input event delegates, controllers and their maps.
+// Stand-in for Rewired.Player (one input player, absent here): button and axis state set by ReInput.SetButton/SetAxis, input event delegates, controllers and their maps; Keyboard.pressedKey is a test setter polled once.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -230,9 +230,13 @@ namespace Rewired
 
     public sealed class Keyboard
     {
+        public UnityEngine.KeyCode pressedKey;
+
         public ControllerPollingInfo PollForFirstKey()
         {
-            return default(ControllerPollingInfo);
+            var key = pressedKey;
+            pressedKey = UnityEngine.KeyCode.None;
+            return new ControllerPollingInfo { success = key != UnityEngine.KeyCode.None, controllerType = ControllerType.Keyboard, elementIdentifierId = (int)key, elementIdentifierName = key.ToString(), keyboardKey = key };
         }
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Events.UnityEvent and UnityEvent<T...> (Unity engine, absent here): a real invocation list.
+// Stand-in for UnityEngine.Events.UnityEvent and UnityEvent<T...> (Unity engine, absent here): a real invocation list, plus the persistent calls a prefab sets.
 using System;
 using System.Collections.Generic;
 
@@ -8,6 +8,7 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         private readonly List<Delegate> _calls = new List<Delegate>();
+        private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
         protected void AddCall(Delegate call)
         {
@@ -24,6 +25,10 @@ namespace UnityEngine.Events
 
         protected Delegate[] Calls()
         {
+            foreach (PersistentCall call in m_PersistentCalls)
+            {
+                call.m_Target.GetType().GetMethod(call.m_MethodName, Type.EmptyTypes).Invoke(call.m_Target, null);
+            }
             return _calls.ToArray();
         }
 
@@ -31,6 +36,13 @@ namespace UnityEngine.Events
         {
             _calls.Clear();
         }
+    }
+
+    [Serializable]
+    public class PersistentCall
+    {
+        public Object m_Target;
+        public string m_MethodName;
     }
 
     [Serializable]

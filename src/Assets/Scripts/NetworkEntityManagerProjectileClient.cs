@@ -174,7 +174,7 @@ public class NetworkEntityManagerProjectileClient : HurtMonoBehavior, IProjectil
                     if (hitIdentifier != null)
                     {
                         UnreliableRPC("ClaimHit", uLink.RPCMode.Server, hitIdentifier.NetworkView.viewID, hitIdentifier.Item,
-                            _ticksSinceLaunch-1,1, nearestRay.Value.point, _launchPosition);
+                            _ticksSinceLaunch-1, hitIdentifier.NetworkView.GetComponent<NetworkEntityManagerBase>().EntityTime, nearestRay.Value.point, _launchPosition);
                     }
                 }
                 _clientPosition = nearestRay.Value.point;

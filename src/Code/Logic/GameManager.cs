@@ -118,6 +118,7 @@ public class GameManager : Singleton<GameManager>
             anchor.transform.parent = c.transform;
             c.MagicalAnchorRaycastCollider = anchor.AddComponent<BoxCollider>();
             c.NoBuildCube = new Mesh { bounds = new Bounds(Vector3.zero, Vector3.one) };
+            c.OwnershipCellVisualisation = new GameObject("OwnershipCellVisualisation").AddComponent<OwnershipCellVisualisation>();
         });
         Create<AttachmentProximityManager>(0, a =>
         {
@@ -139,12 +140,17 @@ public class GameManager : Singleton<GameManager>
             Create<UIFocusManager>();
             Create<AlertPanelManager>();
             Create<InteractPopupOverlay>();
+            Create<ItemTooltip>();
             Create<Hotbar>();
             Create<StatBarManager>();
             Create<InventoryWindow>();
             Create<CampfireWindow>();
             Create<SignWindow>();
             Create<GenericFuelMachineWindow>();
+            Create<RaidDrillWindow>();
+            Create<CrafterWindow>();
+            Create<OwnershipStakeWindow>();
+            Create<RemoteStorageWindow>();
             Create<EquipmentContextHUD>();
             Create<ThrowChargeIndicator>();
             Create<ConstructionBrowserComplexityDisplay>();
@@ -161,11 +167,14 @@ public class GameManager : Singleton<GameManager>
                 GameObject weapon = new GameObject("WeaponCamera");
                 weapon.transform.parent = c.transform;
                 c.WeaponCamera = weapon.AddComponent<Camera>();
+                weapon.AddComponent<AmplifyColorEffect>();
             });
             Create<SkyboxManager>();
+            Create<Non3DSoundManager>();
             gameObject.AddComponent<ModManagerClient>();
             gameObject.AddComponent<ChatManagerClient>().OnChange = new UnityEngine.Events.UnityEvent();
-            gameObject.AddComponent<EffectManager>();
+            EffectManager effects = gameObject.AddComponent<EffectManager>();
+            effects.MaterialImpacts = effects.MaterialImpactsLarge = Instantiate(Resources.Load<GameObject>("MaterialImpacts")).GetComponents<OneShotParticleEffect>();
             gameObject.AddComponent<PlayerSpawnManagerClient>();
             gameObject.AddComponent<VehicleOwnershipManagerClient>();
             Create<ChatWindow>();
@@ -469,6 +478,10 @@ public class GameManager : Singleton<GameManager>
         if (Network.isServer && Singleton<RuntimeAssetManager>.Instance.LevelRoot != null)
         {
             Singleton<RuntimeAssetManager>.Instance.LoadNavmesh();
+        }
+        if (!HeadlessBuild && !ConstructionBrowserWindow.HasInstance())
+        {
+            Create<ConstructionBrowserWindow>();
         }
         if (OnLevelLoadFinish != null)
         {

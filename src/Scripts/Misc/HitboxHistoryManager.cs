@@ -141,7 +141,8 @@ public class HitboxHistoryManager : NetworkEntityComponentBase
         container.Transform.position = row.Position;
         container.Transform.rotation = row.Rotation;
         RaycastHit hit;
-        bool isHit = container.Collider.Raycast(new Ray(origin, direction), out hit, Mathf.Infinity);
+        // the claim's line through the origin (melee claims cast from the blade's tip, projectiles from before the hit)
+        bool isHit = container.Collider.Raycast(new Ray(origin, direction), out hit, Mathf.Infinity) || container.Collider.Raycast(new Ray(origin, -direction), out hit, Mathf.Infinity);
         container.Transform.position = nowPosition;
         container.Transform.rotation = nowRotation;
         if (!isHit)

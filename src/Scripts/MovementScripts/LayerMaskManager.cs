@@ -18,7 +18,7 @@ public static class LayerMaskManager
     public static readonly LayerMask WeaponHitServer = WeaponHit;
     public static readonly LayerMask Explosions = LayerMask.GetMask("Default", "Trees", "Rocks", "Terrain", "Constructions", "Machines");
     public static readonly LayerMask Rigidbodies = LayerMask.GetMask("Items", "Ragdolls", "Vehicles");
-    public static readonly LayerMask AILOS = LayerMask.GetMask("Default", "Terrain", "Rocks", "Constructions", "Machines");
+    public static readonly LayerMask AILOS = LayerMask.GetMask("Default", "Terrain", "Rocks", "Constructions", "Machines", "Players");
     public static readonly LayerMask Interactions = LayerMask.GetMask("Default", "Terrain", "Rocks", "Trees", "Resources", "Constructions", "Machines", "Interactable", "Items", "Vehicles");
     public static readonly LayerMask Weather = LayerMask.GetMask("Default", "Terrain", "Rocks", "Constructions", "Machines");
 

@@ -240,13 +240,14 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var list = new List<T>();
-            CollectInChildren(m_Transform, includeInactive, list, false);
+            CollectInChildren(m_Transform, includeInactive, list, false, true);
             return list.ToArray();
         }
 
-        private static bool CollectInChildren<T>(Transform t, bool includeInactive, List<T> list, bool firstOnly)
+        // The object asked is searched even when inactive (as Unity's GetComponentsInChildren does); its inactive children are not.
+        private static bool CollectInChildren<T>(Transform t, bool includeInactive, List<T> list, bool firstOnly, bool self = false)
         {
-            if (!includeInactive && !t.m_GameObject.activeInHierarchy)
+            if (!includeInactive && !self && !t.m_GameObject.activeInHierarchy)
             {
                 return false;
             }

@@ -116,8 +116,9 @@ namespace UnityEngine
 
         private static void DestroyAll()
         {
-            foreach (GameObject go in s_Objects.ToArray())
+            for (int i = s_Objects.Count - 1; i >= 0; i--)
             {
+                GameObject go = s_Objects[i];
                 if (!go.m_Destroyed && go.m_Transform.m_Parent == null)
                 {
                     DestroyNow(go);

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.AudioSource, AudioClip and AudioHighPassFilter (Unity engine, absent here): hold their settings and playing state by clip length and Time; no sound is made.
+// Stand-in for UnityEngine.AudioSource, AudioClip and AudioHighPassFilter (Unity engine, absent here): hold their settings and playing state (Play and one-shots) by clip length and Time; no sound is made.
 namespace UnityEngine
 {
     public sealed class AudioClip : Object
@@ -23,6 +23,7 @@ namespace UnityEngine
     {
         private bool _playing;
         private float _start;
+        private AudioClip _oneShot;
 
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
@@ -37,7 +38,8 @@ namespace UnityEngine
         {
             get
             {
-                if (_playing && !loop && clip != null && Time.time >= _start + clip.length / Mathf.Max(Mathf.Abs(pitch), 0.01f))
+                AudioClip playing = _oneShot ?? clip;
+                if (_playing && (_oneShot != null || !loop) && playing != null && Time.time >= _start + playing.length / Mathf.Max(Mathf.Abs(pitch), 0.01f))
                 {
                     _playing = false;
                 }
@@ -52,12 +54,19 @@ namespace UnityEngine
 
         public void PlayDelayed(float delay)
         {
+            _oneShot = null;
             _playing = clip != null;
             _start = Time.time + delay;
         }
 
         public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
         {
+            if (clip != null && !isPlaying)
+            {
+                _oneShot = clip;
+                _playing = true;
+                _start = Time.time;
+            }
         }
 
         public void Stop()

@@ -652,7 +652,7 @@ public class EntityStats : RefTrackedBehavior<EntityStats>, ISlowUpdatable
 		}
 
 		this.RemoveRPCsByName("RPCSyncProxyBinaryEffects");
-		this.RPCS("RPCSyncProxyBinaryEffects", uLink.RPCMode.OthersBuffered, true, s);
+		this.RPCS("RPCSyncProxyBinaryEffects", uLink.RPCMode.OthersExceptOwnerBuffered, true, s);
 	}
 	
 	private bool TryRemoveBinaryEffect(EEntityBinaryEffectType effectType)

@@ -64,6 +64,7 @@ public class PlayerAudioManager : HurtMonoBehavior
 
         switch (code)
         {
+            case EPlayerEffectEvent.Hurt:
             case EPlayerEffectEvent.Damaged:
                 FootstepSource.PlayOneShot(Singleton<AudioClipManager>.Instance.GetRandomClipFromGroup(ESoundGroupType.PlayerOuch), 0.7f);
                 break;

@@ -192,7 +192,7 @@ public abstract partial class WeaponBaseItem<TLeafClass, TEquippedState> : BaseI
         handler.AddEquipNetworkEvent(new NetworkEventClaimAntilagHit
         {
             Hitbox = hitInfo.Item,
-            HitTime = 0,
+            HitTime = nv.GetComponent<NetworkEntityManagerBase>().EntityTime,
             ExecutionTime = state.EntityManager.EntityTime,
             Target = nv.viewID
         }, false);

@@ -69,7 +69,7 @@ public class AIActionAttackGround : AIBaseAction, IAIIntention, IIntentionAttack
             return EThinkSpeed.Normal;
         }
 
-        if (_moveAdapter.State != EGroundMovementState.AttackChase)
+        if (_moveAdapter.State != EGroundMovementState.AttackChase && _moveAdapter.State != EGroundMovementState.RangeAttackSetup)
         {
             _moveAdapter.AttackTarget(targetObject);
         }

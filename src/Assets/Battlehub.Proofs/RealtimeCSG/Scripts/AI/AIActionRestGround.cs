@@ -1,20 +1,12 @@
-using UnityEngine;
-
 /// <summary>
 /// Root that gets tired over time, then stops and lies down for a while.
 /// </summary>
-public class AIActionRestGround : AIBaseAction, IAIIntention, IIntentionRest
+public class AIActionRestGround : AIActionRestBase
 {
-    private const float TimeToTired = 180f;
-    private const float RestDuration = 30f;
-
-    private float _lastRest;
-    private float _restTimer;
-    private bool _resting;
     private IAIControlAdapter _adapter;
     private AIControlAdapterGroundMovement _groundAdapter;
 
-    public AIActionRestGround()
+    public AIActionRestGround() : base(180f)
     {
     }
 
@@ -23,24 +15,11 @@ public class AIActionRestGround : AIBaseAction, IAIIntention, IIntentionRest
         base.Initialize(entity);
         _adapter = _entity.gameObject.GetComponentByInterface<IAIControlAdapter>();
         _groundAdapter = _entity.GetComponent<AIControlAdapterGroundMovement>();
-        _lastRest = Time.time + Random.Range(0f, TimeToTired);
-        _resting = false;
     }
 
-    public float GetPriority()
+    public override void GainFocus()
     {
-        if (_resting)
-        {
-            return 1.5f;
-        }
-        return Time.time - _lastRest > TimeToTired ? 1.5f : 0f;
-    }
-
-    public void GainFocus()
-    {
-        _status = EAIActionStatus.Running;
-        _restTimer = 0f;
-        _resting = true;
+        base.GainFocus();
         if (_adapter != null)
         {
             _adapter.Stop();
@@ -51,43 +30,17 @@ public class AIActionRestGround : AIBaseAction, IAIIntention, IIntentionRest
         }
     }
 
-    public void LoseFocus()
-    {
-        StopResting();
-    }
-
     public override EThinkSpeed Think(float deltaTime)
     {
-        _restTimer += deltaTime;
-        if (_restTimer >= RestDuration)
-        {
-            StopResting();
-        }
-        return EThinkSpeed.Normal;
+        return Rest(deltaTime);
     }
 
-    public override void OnDestroy()
+    protected override void StopResting()
     {
-        _resting = false;
-        base.OnDestroy();
-    }
-
-    protected override string GetDebugMessage()
-    {
-        return string.Format("Resting:{0} {1}", _resting, _restTimer.ToString("F"));
-    }
-
-    private void StopResting()
-    {
-        if (!_resting)
-        {
-            return;
-        }
-        _resting = false;
-        _lastRest = Time.time;
-        if (_groundAdapter)
+        if (_resting && _groundAdapter)
         {
             _groundAdapter.TriggerStateServer(EAIStateMessage.Idle);
         }
+        base.StopResting();
     }
 }

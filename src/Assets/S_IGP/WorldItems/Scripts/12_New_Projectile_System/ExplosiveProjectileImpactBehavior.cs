@@ -16,6 +16,7 @@ public class ExplosiveProjectileImpactBehavior : NetworkEntityComponentBase, IPr
     public ExplosiveProjectileImpactBehavior()
     {
         _effectSource = new EntityEffectSourceData();
+        EntityEffects = new List<IEntityEffect>();
     }
 
     public void Initialize()
