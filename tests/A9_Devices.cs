@@ -32,6 +32,20 @@ public class A9_Devices
         Assert.True(Game.Logged("format is: sleepersenabled <0/1>"));
     }
 
+    // A dedicated server (Player process) with this process as its admin client, joined and spawned.
+    // Presses and releases a button until the condition holds (one press may only end the current use).
+    private static bool Press(string button, System.Func<bool> done)
+    {
+        for (int attempt = 0; attempt < 4; attempt++)
+        {
+            Rewired.ReInput.SetButton(button, true);
+            Game.StepUntil(() => false, 1);
+            Rewired.ReInput.SetButton(button, false);
+            if (Game.StepUntil(done, 2)) return true;
+        }
+        return false;
+    }
+
     // J181 + J182 + J183 + J185: a door spawned ahead of the player, who resumes from the menu and presses Use: the
     // client's AU reaches the server's BaseUsableDevice (touched by the server's raycast), DoorSingleServer toggles and
     // "DOP" opens it on the client; using it again closes it.
@@ -45,9 +59,9 @@ public class A9_Devices
             DoorSingleClient door = null;
             Assert.True(Game.StepUntil(() => (door = Object.FindObjectOfType<DoorSingleClient>()) != null, 20));
             MainMenuEvents.Instance.Resume();
-            Assert.True(Game.Press("Use", () => door.IsOpen));
+            Assert.True(Press("Use", () => door.IsOpen));
             Assert.Equal(EInteractionVerb.Close, door.GetComponent<BaseUsableDeviceClient>().DisplayData.InteractionVerb);
-            Assert.True(Game.Press("Use", () => !door.IsOpen));
+            Assert.True(Press("Use", () => !door.IsOpen));
         }
     }
 
@@ -65,29 +79,21 @@ public class A9_Devices
         }
     }
 
-    // A joined player holding 5 arrows disconnects after the command: the sleeper left for their identity holds the arrows.
-    private static SleeperCrate SleeperOfDisconnected(string command, out PlayerIdentity identity)
-    {
-        PlayerProcess client;
-        PlayerStatManager player = A4_Stats.Join(out client);
-        Game.Run(command);
-        GlobalItemManager.Instance.GiveItem(EItemCode.Arrow, 5, player.Storage);
-        PlayerIdentity owner = identity = GameManager.Instance.GetSession(player.networkView.owner).Identity;
-        client.Dispose();
-        SleeperCrate sleeper = null;
-        Assert.True(Game.StepUntil(() => (sleeper = Object.FindObjectOfType<SleeperCrate>()) != null, 20));
-        Assert.Same(sleeper, owner.Sleeper);
-        Assert.Equal(5, sleeper.GetComponent<Inventory>().CountItem((int)EItemCode.Arrow));
-        return sleeper;
-    }
-
     // J204: a living player who disconnects leaves a sleeper holding their items; killing it drops them and
     // clears the sleeper from the identity.
     [Fact]
     public void DisconnectLeavesASleeperThatDropsTheItemsWhenKilled()
     {
-        PlayerIdentity identity;
-        SleeperCrate sleeper = SleeperOfDisconnected("playerlootmode 3", out identity);
+        PlayerProcess client;
+        PlayerStatManager player = A4_Stats.Join(out client);
+        Game.Run("playerlootmode 3");
+        GlobalItemManager.Instance.GiveItem(EItemCode.Arrow, 5, player.Storage);
+        PlayerIdentity identity = GameManager.Instance.GetSession(player.networkView.owner).Identity;
+        client.Dispose();
+        SleeperCrate sleeper = null;
+        Assert.True(Game.StepUntil(() => (sleeper = Object.FindObjectOfType<SleeperCrate>()) != null, 20));
+        Assert.Same(sleeper, identity.Sleeper);
+        Assert.Equal(5, sleeper.GetComponent<Inventory>().CountItem((int)EItemCode.Arrow));
 
         sleeper.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.Health).AddValue(-100000f, new EntityEffectSourceData(), false, false);
         Assert.True(Game.StepUntil(() => identity.Sleeper == null && (sleeper == null || !sleeper.gameObject.activeInHierarchy), 10));
@@ -99,9 +105,17 @@ public class A9_Devices
     [Fact]
     public void WithSleepersDisabledADisconnectLeavesAnUnhittableSleeper()
     {
-        PlayerIdentity identity;
-        SleeperCrate sleeper = SleeperOfDisconnected("sleepersenabled 0", out identity);
+        PlayerProcess client;
+        PlayerStatManager player = A4_Stats.Join(out client);
+        Game.Run("sleepersenabled 0");
+        GlobalItemManager.Instance.GiveItem(EItemCode.Arrow, 5, player.Storage);
+        PlayerIdentity identity = GameManager.Instance.GetSession(player.networkView.owner).Identity;
+        client.Dispose();
+        SleeperCrate sleeper = null;
+        Assert.True(Game.StepUntil(() => (sleeper = Object.FindObjectOfType<SleeperCrate>()) != null, 20));
+        Assert.Same(sleeper, identity.Sleeper);
         Assert.Null(sleeper.GetComponent<EntityStats>());
+        Assert.Equal(5, sleeper.GetComponent<Inventory>().CountItem((int)EItemCode.Arrow));
     }
 
     // Holds a button down until the condition holds, pressing again if the hold did not start a use.
@@ -163,7 +177,7 @@ public class A9_Devices
             Assert.True(Game.StepUntil(() => (campfire = Object.FindObjectOfType<CampfireMachine>()) != null, 20));
             MainMenuEvents.Instance.Resume();
             Approach(campfire.transform);
-            Assert.True(Game.Press("Use", () => CampfireWindow.Instance.IsOpen));
+            Assert.True(Press("Use", () => CampfireWindow.Instance.IsOpen));
             CampfireWindow.Instance.TogglePower();
             Assert.True(Game.StepUntil(() => System.Array.Exists(Object.FindObjectsOfType<BaseAlert>(), a => a.AlertHash == "Alerts/Insufficient Fuel"), 5));
             Assert.False(campfire.GetPowered());
@@ -200,7 +214,7 @@ public class A9_Devices
             MainMenuEvents.Instance.Resume();
             Approach(fridge.transform);
             GenericFuelMachineWindow window = GenericFuelMachineWindow.Instance;
-            Assert.True(Game.Press("Use", () => window.IsOpen));
+            Assert.True(Press("Use", () => window.IsOpen));
             Assert.Equal(2, Object.FindObjectsOfType<MachineDisplayBar>().Length);
 
             PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
@@ -232,16 +246,16 @@ public class A9_Devices
             Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.AutomaticDrill) == 1, 20));
             Game.Run("g " + (int)EItemCode.Wood + " 1");
             MainMenuEvents.Instance.Resume();
-            Assert.True(Game.Press("Hotbar1", () => Object.FindObjectOfType<ConstructionPrefabProxy>() != null));
+            Assert.True(Press("Hotbar1", () => Object.FindObjectOfType<ConstructionPrefabProxy>() != null));
             Look(-0.6f);
             Game.StepUntil(() => false, 1);
             DrillMachine drill = null;
-            Assert.True(Game.Press("PrimaryFire", () => (drill = Object.FindObjectOfType<DrillMachine>()) != null));
+            Assert.True(Press("PrimaryFire", () => (drill = Object.FindObjectOfType<DrillMachine>()) != null));
             Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.AutomaticDrill) == 0, 10));
 
             Approach(drill.transform);
             GenericFuelMachineWindow window = GenericFuelMachineWindow.Instance;
-            Assert.True(Game.Press("Use", () => window.IsOpen));
+            Assert.True(Press("Use", () => window.IsOpen));
             Inventory storage = drill.GetComponent<Inventory>();
             storage.MoveItem(inventory, 0, Enumerable.Range(0, inventory.Capacity).First(i => inventory.GetSlot(i) != null && inventory.GetSlot(i).Item.ItemId == (int)EItemCode.Wood));
             Assert.True(Game.StepUntil(() => storage.CountItem((int)EItemCode.Wood) == 1, 5));
@@ -310,7 +324,7 @@ public class A9_Devices
             MainMenuEvents.Instance.Resume();
             Approach(drill.transform);
             RaidDrillWindow window = RaidDrillWindow.Instance;
-            Assert.True(Game.Press("Use", () => window.IsOpen));
+            Assert.True(Press("Use", () => window.IsOpen));
             window.TogglePowered();
             Assert.True(Game.StepUntil(() => System.Array.Exists(Object.FindObjectsOfType<BaseAlert>(), a => a.AlertHash == "Alerts/Insufficient Fuel"), 5));
             Assert.False(drill.GetPowered());
@@ -377,11 +391,11 @@ public class A9_Devices
             Game.Run("g " + (int)EItemCode.OwrongSeeds + " 1");
             Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.OwrongSeeds) == 1, 20));
             MainMenuEvents.Instance.Resume();
-            Assert.True(Game.Press("Hotbar1", () => Object.FindObjectOfType<ConstructionPrefabProxy>() != null));
+            Assert.True(Press("Hotbar1", () => Object.FindObjectOfType<ConstructionPrefabProxy>() != null));
             Look(-0.6f);
             Game.StepUntil(() => false, 1);
             GrowingPlantClient plant = null;
-            Assert.True(Game.Press("PrimaryFire", () => (plant = Object.FindObjectOfType<GrowingPlantClient>()) != null));
+            Assert.True(Press("PrimaryFire", () => (plant = Object.FindObjectOfType<GrowingPlantClient>()) != null));
             Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.OwrongSeeds) == 0, 10));
             Assert.True(plant.Stages[0].activeSelf && !plant.Stages[2].activeSelf);
             float planted = Time.time;
@@ -444,7 +458,7 @@ public class A9_Devices
             Approach(sign.transform);
             foreach (string label in new[] { "Keep out", new string('x', 101) })
             {
-                Assert.True(Game.Press("Use", () => SignWindow.Instance.IsOpen));
+                Assert.True(Press("Use", () => SignWindow.Instance.IsOpen));
                 SignWindow.Instance.LabelEdit.text = label;
                 SignWindow.Instance.Close();
                 Game.StepUntil(() => sign.Label == label, 5);
@@ -554,10 +568,10 @@ public class A9_Devices
             Assert.True(Game.StepUntil(() => (door = Object.FindObjectOfType<DoorSingleClient>()) != null, 20));
             MainMenuEvents.Instance.Resume();
             Approach(door.transform);
-            Assert.True(Game.Press("Hotbar1", () => Object.FindObjectOfType<ConstructionPrefabProxy>() != null));
+            Assert.True(Press("Hotbar1", () => Object.FindObjectOfType<ConstructionPrefabProxy>() != null));
             Game.StepUntil(() => false, 1);
             RaidDrillMachineClient drill = null;
-            Assert.True(Game.Press("PrimaryFire", () => (drill = Object.FindObjectOfType<RaidDrillMachineClient>()) != null));
+            Assert.True(Press("PrimaryFire", () => (drill = Object.FindObjectOfType<RaidDrillMachineClient>()) != null));
             Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.RaidDrill) == 0, 10));
             Vector3 away = drill.transform.position - inventory.transform.position;
             Assert.True(Vector3.Dot(drill.transform.forward, new Vector3(away.x, 0f, away.z).normalized) > 0.7f);
@@ -591,7 +605,7 @@ public class A9_Devices
             Approach(cache.transform);
             Look(-0.55f);
             RemoteStorageWindow window = RemoteStorageWindow.Instance;
-            Assert.True(Game.Press("Use", () => window.IsOpen));
+            Assert.True(Press("Use", () => window.IsOpen));
             ItemSlot slot = null;
             Assert.True(Game.StepUntil(() => (slot = window._itemSlots.Select(s => s.GetComponent<ItemSlot>()).FirstOrDefault(s => s.gameObject.activeSelf && s.Item != null && s.Item.Item.ItemId == (int)EItemCode.Arrow)) != null, 10));
             Assert.Equal(cache.Capacity, window._itemSlots.Count(s => s.activeSelf));
