@@ -33,7 +33,8 @@ public class A9_Devices
     }
 
     // A dedicated server (Player process) with this process as its admin client, joined and spawned.
-    // Presses and releases a button until the condition holds (one press may only end the current use).
+    // Presses and releases a button until the condition holds and keeps holding (one press may only end the current
+    // use; a window the client opens closes again when the server denies the use).
     private static bool Press(string button, System.Func<bool> done)
     {
         for (int attempt = 0; attempt < 4; attempt++)
@@ -41,7 +42,7 @@ public class A9_Devices
             Rewired.ReInput.SetButton(button, true);
             Game.StepUntil(() => false, 1);
             Rewired.ReInput.SetButton(button, false);
-            if (Game.StepUntil(done, 2)) return true;
+            if (Game.StepUntil(done, 2) && !Game.StepUntil(() => !done(), 1)) return true;
         }
         return false;
     }
