@@ -44,7 +44,7 @@ public class A10_Creatures
     }
 
     // A pack hunter (Tokar), a flyer (Rafaga) and a ranged hostile spawn by the director near a player: the Rafaga's aerial
-    // wander aims at a point at its altitude; the Tokar's pack hunt hands over to its ranged attack, which fires a projectile;
+    // wander aims at a point at its altitude and its adapter's flaps lift it off the ground; the Tokar's pack hunt hands over to its ranged attack, which fires a projectile;
     // the hostile closes to range and its attack behaviour launches one too; the client's refreshai asks each creature
     // for its buffered events.
     [Fact]
@@ -58,7 +58,7 @@ public class A10_Creatures
 
             CharacterMotorAerialSimple rafaga = Creature<CharacterMotorAerialSimple>("AIRafaga");
             Assert.True(Game.StepFor(() => rafaga.AimTarget.y > 0.3f, 30, 0.1f));
-            Assert.True(rafaga.IsCurrentlyGrounded);
+            Assert.True(Game.StepFor(() => rafaga.CurrentAltitude > 1f, 30, 0.1f));
 
             client.Send("refreshai");
             bool spear = false;

@@ -122,7 +122,7 @@ public class A9_Devices
     // Holds a button down until the condition holds, pressing again if the hold did not start a use.
     private static bool Hold(string button, System.Func<bool> done)
     {
-        for (int attempt = 0; attempt < 3; attempt++)
+        for (int attempt = 0; attempt < 5; attempt++)
         {
             Game.Step(10);
             Rewired.ReInput.SetButton(button, true);

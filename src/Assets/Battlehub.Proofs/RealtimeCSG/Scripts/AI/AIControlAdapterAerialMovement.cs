@@ -81,6 +81,8 @@ public class AIControlAdapterAerialMovement : HurtMonoBehavior, IAIControlAdapte
     public void Update()
     {
         _controls.DirectionVector.Normalize();
+        _motor.InputControls = _controls;
+        _motor.Simulate(Time.deltaTime);
     }
 
     public void Drop()
