@@ -145,7 +145,8 @@ public class A8_Vehicles
     // J162 + J164 + J165 + J167 + J168 + J171 + J174 on the client: the admin's client spawns a Roach (its RoachProxy here),
     // the server console stocks it, the client moves gasoline into it and uses it: the enter event seats the client's own
     // player in the proxy's seat, the fuelled vehicle powers up ("UpdateStateClient"), held MoveForwards throttles the
-    // four-wheel motor, whose state ("S") reaches the client; Use once the exit is available puts the player out.
+    // four-wheel motor, whose wheel forces drive it forwards, and its state ("S") reaches the client; Use once the exit is
+    // available puts the player out.
     [Fact]
     public void ClientFuelsUsesDrivesAndLeavesTheVehicle()
     {
@@ -169,8 +170,9 @@ public class A8_Vehicles
             Assert.True(Game.Press("Use", () => motor.InsideVehicle == roach.DriverSeat));
             Assert.Same(roach.transform, motor.transform.parent);
             Assert.True(Game.StepUntil(() => roach.Powered, 5));
+            Vector3 parked = roach.transform.position;
             Rewired.ReInput.SetButton("MoveForwards", true);
-            bool throttled = Game.StepUntil(() => roach.ThrottleAmount > 0.5f && roach.EngineRPM > 0, 5);
+            bool throttled = Game.StepUntil(() => roach.ThrottleAmount > 0.5f && roach.EngineRPM > 0 && Vector3.Dot(roach.transform.position - parked, roach.transform.forward) > 3f, 10);
             Rewired.ReInput.SetButton("MoveForwards", false);
             Assert.True(throttled);
 

@@ -55,6 +55,7 @@ namespace UnityEngine
                 {
                     RunStarts();
                     RunMessage(b => b.m_FixedUpdate);
+                    Rigidbody.Simulate(Time.fixedDeltaTime);
                     PhysicsTriggers.Step();
                     ResumeCoroutines(WaitKind.FixedUpdate);
                 }

@@ -187,7 +187,7 @@ namespace UnityEngine
             Vector3 c = origin + dir * best;
             point = ClosestPoint(c);
             Vector3 n = c - point;
-            if (n.sqrMagnitude < 1e-12f)
+            if (n.sqrMagnitude < 1e-6f)
             {
                 Vector3 inner = isBox ? center : ClosestOnSegment(p0, p1, c);
                 n = c - inner;

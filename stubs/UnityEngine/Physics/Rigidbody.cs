@@ -1,11 +1,15 @@
-// Stand-in for UnityEngine.Rigidbody (Unity engine, absent here): body state and forces changing velocity; nothing simulates it.
+// Stand-in for UnityEngine.Rigidbody (Unity engine, absent here): body state and forces changing velocity; a body rests until
+// a force sets it moving, then each fixed step gravity, drag and its velocity move it, stopped by what it runs into; torques
+// do not turn it.
 using System;
 
 namespace UnityEngine
 {
     public class Rigidbody : Component
     {
+        private const float Skin = 0.05f;
         private bool m_Sleeping;
+        private bool m_Moving;
 
         public Vector3 velocity { get; set; }
         public Vector3 angularVelocity { get; set; }
@@ -61,6 +65,7 @@ namespace UnityEngine
         public void Sleep()
         {
             m_Sleeping = true;
+            m_Moving = false;
             velocity = Vector3.zero;
             angularVelocity = Vector3.zero;
         }
@@ -86,6 +91,7 @@ namespace UnityEngine
             if (isKinematic) return;
             velocity += Change(force, mode);
             m_Sleeping = false;
+            m_Moving = true;
         }
 
         public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force)
@@ -135,6 +141,33 @@ namespace UnityEngine
         public Vector3 GetRelativePointVelocity(Vector3 relativePoint)
         {
             return GetPointVelocity(transform.TransformPoint(relativePoint));
+        }
+
+        internal static void Simulate(float dt)
+        {
+            foreach (Rigidbody body in PlayerLoop.FindLive(typeof(Rigidbody)))
+            {
+                if (body.m_Moving && !body.m_Sleeping && !body.isKinematic && body.gameObject.activeInHierarchy)
+                {
+                    body.Integrate(dt);
+                }
+            }
+        }
+
+        private void Integrate(float dt)
+        {
+            if (useGravity) velocity += Physics.gravity * dt;
+            velocity *= Mathf.Clamp01(1f - drag * dt);
+            Vector3 step = velocity * dt;
+            foreach (RaycastHit hit in Physics.RaycastAll(worldCenterOfMass, step.normalized, step.magnitude + Skin, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
+            {
+                if (!hit.transform.IsChildOf(transform) && hit.distance < step.magnitude + Skin)
+                {
+                    step = step.normalized * Mathf.Max(0f, hit.distance - Skin);
+                    velocity = Vector3.ProjectOnPlane(velocity, hit.normal);
+                }
+            }
+            transform.position += step;
         }
 
         private Vector3 Change(Vector3 amount, ForceMode mode)

@@ -109,7 +109,7 @@ public class CustomWheelCollider : MonoBehaviour
         }
 
         float dt = Time.fixedDeltaTime;
-        float compressionSpeed = dt > 0f ? (Output.SuspensionCompression - _lastCompression) / dt : 0f;
+        float compressionSpeed = dt > 0f && _lastCompression > 0f ? (Output.SuspensionCompression - _lastCompression) / dt : 0f;
         _lastCompression = Output.SuspensionCompression;
 
         float spring = (Output.SuspensionCompression - Input.AntiRollCompressionAmount * 0.5f) * SuspensionSpring
