@@ -231,10 +231,7 @@ public class A6_Weapons
             Assert.Equal(279, equip.GetEquippedItem().Item.ItemId);
 
             Game.StepUntil(() => false, 1);
-            Rewired.ReInput.SetButton("PrimaryFire", true);
-            var held = System.Diagnostics.Stopwatch.StartNew();
-            Game.StepUntil(() => held.Elapsed.TotalSeconds > 0.3, 5);
-            Rewired.ReInput.SetButton("PrimaryFire", false);
+            Game.Press("PrimaryFire");
             Assert.True(Game.StepUntil(() => equip.GetEquippedItem().AuxData == 11, 10), "clip " + equip.GetEquippedItem().AuxData);
         }
     }
@@ -288,14 +285,6 @@ public class A6_Weapons
         }
     }
 
-    private static void Press(string button, float seconds)
-    {
-        Rewired.ReInput.SetButton(button, true);
-        var clock = System.Diagnostics.Stopwatch.StartNew();
-        Game.StepUntil(() => clock.Elapsed.TotalSeconds > seconds, 10);
-        Rewired.ReInput.SetButton(button, false);
-    }
-
     // A dedicated server (Player process), this game joined to it as an admin client with the item in hand (a second client, Player
     // process, brought onto it by "teleport" after it walked off the spawn point, and this one stepped back to face it); then the attack
     // holds PrimaryFire and the other player must die, within 10 s of being brought: a claim checked against its pose 10 s before
@@ -324,11 +313,11 @@ public class A6_Weapons
                 Rewired.ReInput.SetButton("Hotbar1", true);
                 Assert.True(Game.StepUntil(() => equip.GetEquippedItem() != null, 20));
                 Rewired.ReInput.SetButton("Hotbar1", false);
-                Press("MoveForwards", 1.5f);
+                Game.Press("MoveForwards", 1.5f);
                 Game.Run("teleport 76561197960265731 " + me);
                 var since = System.Diagnostics.Stopwatch.StartNew();
                 Assert.True(Game.StepUntil(() => Vector3.Distance(target.transform.position, game.FocusedPlayer.transform.position) < 0.5f, 20));
-                Press("MoveBackwards", 1f);
+                Game.Press("MoveBackwards", 1f);
                 Assert.InRange(Vector3.Distance(target.transform.position, game.FocusedPlayer.transform.position), 0.8f, 2.5f);
                 if (atHead) // high on the head: a hit just above the chest box starts its next cast inside it, a chest claim at (0,0,0)
                     A9_Devices.Look((target.transform.Find("HitboxHead").position + Vector3.up * 0.2f - game.FocusedPlayer.GetComponentInChildren<Assets.Scripts.Core.CamPivot>().transform.position).normalized.y);

@@ -85,15 +85,8 @@ public class A9_Devices
     [Fact]
     public void DisconnectLeavesASleeperThatDropsTheItemsWhenKilled()
     {
-        PlayerProcess client;
-        PlayerStatManager player = A4_Stats.Join(out client);
-        Game.Run("playerlootmode 3");
-        GlobalItemManager.Instance.GiveItem(EItemCode.Arrow, 5, player.Storage);
-        PlayerIdentity identity = GameManager.Instance.GetSession(player.networkView.owner).Identity;
-        client.Dispose();
-        SleeperCrate sleeper = null;
-        Assert.True(Game.StepUntil(() => (sleeper = Object.FindObjectOfType<SleeperCrate>()) != null, 20));
-        Assert.Same(sleeper, identity.Sleeper);
+        PlayerIdentity identity;
+        SleeperCrate sleeper = DisconnectWithArrows("playerlootmode 3", out identity);
         Assert.Equal(5, sleeper.GetComponent<Inventory>().CountItem((int)EItemCode.Arrow));
 
         sleeper.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.Health).AddValue(-100000f, new EntityEffectSourceData(), false, false);
@@ -106,17 +99,25 @@ public class A9_Devices
     [Fact]
     public void WithSleepersDisabledADisconnectLeavesAnUnhittableSleeper()
     {
+        PlayerIdentity identity;
+        SleeperCrate sleeper = DisconnectWithArrows("sleepersenabled 0", out identity);
+        Assert.Null(sleeper.GetComponent<EntityStats>());
+        Assert.Equal(5, sleeper.GetComponent<Inventory>().CountItem((int)EItemCode.Arrow));
+    }
+
+    // A joined player, after the console command, holds 5 arrows and disconnects: returns the sleeper the identity keeps.
+    private static SleeperCrate DisconnectWithArrows(string command, out PlayerIdentity identity)
+    {
         PlayerProcess client;
         PlayerStatManager player = A4_Stats.Join(out client);
-        Game.Run("sleepersenabled 0");
+        Game.Run(command);
         GlobalItemManager.Instance.GiveItem(EItemCode.Arrow, 5, player.Storage);
-        PlayerIdentity identity = GameManager.Instance.GetSession(player.networkView.owner).Identity;
+        identity = GameManager.Instance.GetSession(player.networkView.owner).Identity;
         client.Dispose();
         SleeperCrate sleeper = null;
         Assert.True(Game.StepUntil(() => (sleeper = Object.FindObjectOfType<SleeperCrate>()) != null, 20));
         Assert.Same(sleeper, identity.Sleeper);
-        Assert.Null(sleeper.GetComponent<EntityStats>());
-        Assert.Equal(5, sleeper.GetComponent<Inventory>().CountItem((int)EItemCode.Arrow));
+        return sleeper;
     }
 
     // Holds a button down until the condition holds, pressing again if the hold did not start a use.

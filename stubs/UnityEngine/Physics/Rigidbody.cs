@@ -2,14 +2,15 @@
 // a force sets it moving, then each fixed step gravity, drag and its velocity move it, stopped by what it runs into; torques
 // do not turn it.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public class Rigidbody : Component
     {
         private const float Skin = 0.05f;
+        private static readonly HashSet<Rigidbody> s_Moving = new HashSet<Rigidbody>();
         private bool m_Sleeping;
-        private bool m_Moving;
 
         public Vector3 velocity { get; set; }
         public Vector3 angularVelocity { get; set; }
@@ -65,7 +66,7 @@ namespace UnityEngine
         public void Sleep()
         {
             m_Sleeping = true;
-            m_Moving = false;
+            s_Moving.Remove(this);
             velocity = Vector3.zero;
             angularVelocity = Vector3.zero;
         }
@@ -91,7 +92,7 @@ namespace UnityEngine
             if (isKinematic) return;
             velocity += Change(force, mode);
             m_Sleeping = false;
-            m_Moving = true;
+            s_Moving.Add(this);
         }
 
         public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force)
@@ -145,9 +146,10 @@ namespace UnityEngine
 
         internal static void Simulate(float dt)
         {
-            foreach (Rigidbody body in PlayerLoop.FindLive(typeof(Rigidbody)))
+            s_Moving.RemoveWhere(body => body.m_Destroyed);
+            foreach (Rigidbody body in new List<Rigidbody>(s_Moving))
             {
-                if (body.m_Moving && !body.m_Sleeping && !body.isKinematic && body.gameObject.activeInHierarchy)
+                if (!body.isKinematic && body.gameObject.activeInHierarchy)
                 {
                     body.Integrate(dt);
                 }
