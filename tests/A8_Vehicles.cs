@@ -145,8 +145,8 @@ public class A8_Vehicles
     // J162 + J164 + J165 + J167 + J168 + J171 + J174 on the client: the admin's client spawns a Roach (its RoachProxy here),
     // the server console stocks it, the client moves gasoline into it and uses it: the enter event seats the client's own
     // player in the proxy's seat, the fuelled vehicle powers up ("UpdateStateClient"), held MoveForwards throttles the
-    // four-wheel motor, whose wheel forces drive it forwards, and its state ("S") reaches the client; Use once the exit is
-    // available puts the player out.
+    // four-wheel motor, whose wheel forces drive it forwards, held StrafeRight steers it to the right while it stays upright,
+    // and its state ("S") reaches the client; Use once the exit is available puts the player out.
     [Fact]
     public void ClientFuelsUsesDrivesAndLeavesTheVehicle()
     {
@@ -173,8 +173,14 @@ public class A8_Vehicles
             Vector3 parked = roach.transform.position;
             Rewired.ReInput.SetButton("MoveForwards", true);
             bool throttled = Game.StepUntil(() => roach.ThrottleAmount > 0.5f && roach.EngineRPM > 0 && Vector3.Dot(roach.transform.position - parked, roach.transform.forward) > 3f, 10);
-            Rewired.ReInput.SetButton("MoveForwards", false);
             Assert.True(throttled);
+            Vector3 heading = roach.transform.forward;
+            Rewired.ReInput.SetButton("StrafeRight", true);
+            bool turned = Game.StepUntil(() => Vector3.SignedAngle(heading, roach.transform.forward, Vector3.up) > 30f, 10);
+            Rewired.ReInput.SetButton("StrafeRight", false);
+            Rewired.ReInput.SetButton("MoveForwards", false);
+            Assert.True(turned);
+            Assert.True(Vector3.Dot(roach.transform.up, Vector3.up) > 0.9f);
 
             Assert.True(Game.Press("Use", () => motor.InsideVehicle == null));
             Assert.Null(motor.transform.parent);

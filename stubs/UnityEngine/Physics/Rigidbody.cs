@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Rigidbody (Unity engine, absent here): body state and forces changing velocity; a body rests until
-// a force sets it moving, then each fixed step gravity, drag and its velocity move it, stopped by what it runs into; torques
-// do not turn it.
+// a force sets it moving, then each fixed step gravity, drag and its velocity move it, stopped by what it runs into, and its
+// angular velocity turns it about its centre of mass.
 using System;
 using System.Collections.Generic;
 
@@ -110,6 +110,7 @@ namespace UnityEngine
             if (isKinematic) return;
             angularVelocity += Change(torque, mode);
             m_Sleeping = false;
+            s_Moving.Add(this);
         }
 
         public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
@@ -170,6 +171,14 @@ namespace UnityEngine
                 }
             }
             transform.position += step;
+
+            angularVelocity *= Mathf.Clamp01(1f - angularDrag * dt);
+            angularVelocity = Vector3.ClampMagnitude(angularVelocity, maxAngularVelocity);
+            if (freezeRotation || angularVelocity.sqrMagnitude < 1e-8f) return;
+            Vector3 pivot = worldCenterOfMass;
+            Quaternion turn = Quaternion.AngleAxis(angularVelocity.magnitude * dt * Mathf.Rad2Deg, angularVelocity.normalized);
+            transform.rotation = turn * transform.rotation;
+            transform.position = pivot + turn * (transform.position - pivot);
         }
 
         private Vector3 Change(Vector3 amount, ForceMode mode)
