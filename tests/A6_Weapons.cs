@@ -352,7 +352,7 @@ public class A6_Weapons
         Assert.True(AttackAnotherPlayer(98, "g " + (int)EItemCode.ARBullet + " 30", true), "no hit marker");
     }
 
-    // J99: the admin's client moves a paint can into its Roach's paint slot and applies it (the vehicle window's "ApplyPaint" RPC); the
+    // J99: the admin's client opens its Roach's window, moves a paint can into the paint slot and applies it ("ApplyPaint"); the
     // server moves it to the painted gear slot, whose gear event equips it on the client's RoachProxy with its paintable mesh manager.
     [Fact]
     public void AClientPaintsItsVehicle()
@@ -365,13 +365,14 @@ public class A6_Weapons
             VehicleClientSimple roach = null;
             Assert.True(Game.StepUntil(() => (roach = Object.FindObjectOfType<VehicleClientSimple>()) != null, 20));
             MainMenuEvents.Instance.Resume();
-            A9_Devices.Approach(roach.transform);
+            A9_Devices.Approach(roach.transform.Find("RearBay"));
             var inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
             var storage = roach.GetComponent<Inventory>();
             Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Paint001) == 1, 10));
+            Assert.True(Game.Press("Use", () => RoachWindow.Instance.IsOpen));
             storage.MoveItem(inventory, 5, System.Array.FindIndex(inventory.Items, i => i != null && i.Item.ItemId == (int)EItemCode.Paint001));
             Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Paint001) == 0, 10));
-            roach.ApplyPaint();
+            RoachWindow.Instance.ApplyPaint();
             var gear = roach.GetComponent<EquippedHandlerProxy>().EquippedGearState;
             Assert.True(Game.StepUntil(() => gear.TryGetValue(6, out object state) && state is PaintItemEquippedState, 10));
             Assert.Same(roach.GetComponent<VehicleAttachmentManager>(), ((PaintItemEquippedState)gear[6]).MeshManager);

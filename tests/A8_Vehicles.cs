@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class A8_Vehicles
@@ -60,7 +61,7 @@ public class A8_Vehicles
 
     private static GameObject SpawnAhead(PlayerStatManager player, float x = 0)
     {
-        return HNetworkManager.Instance.NetInstantiate("Roach", player.transform.position + new Vector3(x, 1.5f, 3), Quaternion.identity, GameManager.GetSceneTime());
+        return HNetworkManager.Instance.NetInstantiate("Roach", player.transform.position + new Vector3(x, 1f, 3), Quaternion.identity, GameManager.GetSceneTime());
     }
 
     // J171 + J174 + J162: the player's client uses ("AU") the fitted, fuelled vehicle it looks at: the seat takes the player
@@ -79,7 +80,7 @@ public class A8_Vehicles
             var controller = roach.GetComponent<VehicleController4Wheel>();
             var seat = roach.GetComponent<VehiclePassenger>();
             var motor = player.GetComponent<CharacterMotorSimple>();
-            var usable = roach.GetComponent<BaseUsableDevice>();
+            var usable = roach.transform.Find("Door").GetComponent<BaseUsableDevice>();
             Assert.True(Game.StepUntil(() => usable.IsAllowed(player.InteractServer) && controller.IsKittedOut(), 10));
 
             FromClient(usable, "AU", player);
@@ -142,8 +143,10 @@ public class A8_Vehicles
         Assert.Equal(2, Object.FindObjectsOfType<Inventory>().Sum(i => i.CountItem((int)EItemCode.Amber)));
     }
 
-    // J162 + J164 + J165 + J167 + J168 + J171 + J174 on the client: the admin's client spawns a Roach (its RoachProxy here),
-    // the server console stocks it, the client moves gasoline into it and uses it: the enter event seats the client's own
+    // J162 + J164 + J165 + J167 + J168 + J171 + J174 + J179 on the client: the admin's client spawns a Roach (its RoachProxy
+    // here), the server console stocks it; using its rear bay opens the RoachWindow, through which the client moves
+    // gasoline into it and claims it (the claimer's name shown); using its door (a nested view set by "IV") seats the
+    // client: the enter event seats the client's own
     // player in the proxy's seat, the fuelled vehicle powers up ("UpdateStateClient"), held MoveForwards throttles the
     // four-wheel motor, whose wheel forces drive it forwards, held StrafeRight steers it to the right while it stays upright,
     // and its state ("S") reaches the client; Use once the exit is available puts the player out.
@@ -159,13 +162,19 @@ public class A8_Vehicles
             Assert.True(Game.StepUntil(() => (roach = Object.FindObjectOfType<VehicleClientSimple>()) != null, 20));
             server.Send("stockvehicles");
             MainMenuEvents.Instance.Resume();
-            A9_Devices.Approach(roach.transform);
+            A9_Devices.Approach(roach.transform.Find("RearBay"));
             var inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
             Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Gasoline) == 5, 10));
+            Assert.True(Game.Press("Use", () => RoachWindow.Instance.IsOpen));
             int slot = System.Array.FindIndex(inventory.Items, i => i != null && i.Item.ItemId == (int)EItemCode.Gasoline);
             roach.GetComponent<Inventory>().MoveItem(inventory, 3, slot);
             Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Gasoline) == 0, 10));
+            RoachWindow.Instance.ToggleClaim();
+            Text claim = RoachWindow.Instance.ClaimText;
+            Assert.True(Game.StepUntil(() => roach.ClientClaimed && claim.text == roach.ClientClaimString && claim.text.Length > 0, 10));
+            RoachWindow.Instance.Close();
 
+            A9_Devices.Approach(roach.transform.Find("Door"));
             var motor = game.FocusedPlayer.GetComponent<CharacterMotorSimple>();
             Assert.True(Game.Press("Use", () => motor.InsideVehicle == roach.DriverSeat));
             Assert.Same(roach.transform, motor.transform.parent);
@@ -200,7 +209,7 @@ public class A8_Vehicles
             GameObject roach = SpawnAhead(player);
             GameObject rock = HNetworkManager.Instance.NetInstantiate("StoneNode", roach.transform.position + new Vector3(0, 1.5f, 0), Quaternion.identity, GameManager.GetSceneTime());
             var seat = roach.GetComponent<VehiclePassenger>();
-            var usable = roach.GetComponent<BaseUsableDevice>();
+            var usable = roach.transform.Find("Door").GetComponent<BaseUsableDevice>();
             Assert.True(Game.StepUntil(() => usable.IsAllowed(player.InteractServer), 10));
 
             FromClient(usable, "AU", player);

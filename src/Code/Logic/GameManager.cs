@@ -151,6 +151,7 @@ public class GameManager : Singleton<GameManager>
             Create<CrafterWindow>();
             Create<OwnershipStakeWindow>();
             Create<RemoteStorageWindow>();
+            Create<RoachWindow>();
             Create<EquipmentContextHUD>();
             Create<ThrowChargeIndicator>();
             Create<ConstructionBrowserComplexityDisplay>();

@@ -62,10 +62,14 @@ public class VehiclePassenger : HurtMonoBehavior
                 Debug.LogError("Couldn't determine top level vehicle transform", gameObject);
             }
         }
-        // a player using the seat takes it (server), as VehicleCrashManager seats its passengers
-        BaseUsableDevice usable = GetComponent<BaseUsableDevice>();
-        if (usable != null)
+        // a player using the seat, or a usable beneath it with a nested view of its own (a door), takes it (server), as
+        // VehicleCrashManager seats its passengers
+        foreach (BaseUsableDevice usable in GetComponentsInChildren<BaseUsableDevice>())
         {
+            if (usable.transform.GetComponentInAncestors<VehiclePassenger>() != this)
+            {
+                continue;
+            }
             usable.OnBeginUseEvent += user =>
             {
                 if (SetPassenger(user.gameObject))
