@@ -369,7 +369,7 @@ public class A6_Weapons
             var inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
             var storage = roach.GetComponent<Inventory>();
             Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Paint001) == 1, 10));
-            Assert.True(Game.Press("Use", () => RoachWindow.Instance.IsOpen));
+            Assert.True(A9_Devices.Press("Use", () => RoachWindow.Instance.IsOpen));
             storage.MoveItem(inventory, 5, System.Array.FindIndex(inventory.Items, i => i != null && i.Item.ItemId == (int)EItemCode.Paint001));
             Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Paint001) == 0, 10));
             RoachWindow.Instance.ApplyPaint();

@@ -165,7 +165,7 @@ public class A8_Vehicles
             A9_Devices.Approach(roach.transform.Find("RearBay"));
             var inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
             Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Gasoline) == 5, 10));
-            Assert.True(Game.Press("Use", () => RoachWindow.Instance.IsOpen));
+            Assert.True(A9_Devices.Press("Use", () => RoachWindow.Instance.IsOpen));
             int slot = System.Array.FindIndex(inventory.Items, i => i != null && i.Item.ItemId == (int)EItemCode.Gasoline);
             roach.GetComponent<Inventory>().MoveItem(inventory, 3, slot);
             Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Gasoline) == 0, 10));
@@ -221,6 +221,34 @@ public class A8_Vehicles
             FromClient(usable, "AEU", player);
             FromClient(usable, "AU", player);
             Assert.True(Game.StepUntil(() => player.GetComponent<CharacterMotorSimple>().InsideVehicle == seat, 5));
+        }
+    }
+
+    // J175 + J176: once the seated driver's Roach rolls past 80 degrees, its AttachedBodyCrash has the crash manager throw
+    // the driver into a crash body ("CrashVehicle", a seat that can't be left); lying still on open ground, the body gets
+    // them up, puts them out and removes itself.
+    [Fact]
+    public void RolledVehicleThrowsItsDriverIntoACrashBodyThatGetsThemUp()
+    {
+        PlayerProcess client;
+        PlayerStatManager player = A4_Stats.Join(out client);
+        using (client)
+        {
+            GameObject roach = SpawnAhead(player);
+            var usable = roach.transform.Find("Door").GetComponent<BaseUsableDevice>();
+            var motor = player.GetComponent<CharacterMotorSimple>();
+            Assert.True(Game.StepUntil(() => usable.IsAllowed(player.InteractServer), 10));
+            FromClient(usable, "AU", player);
+            Assert.True(Game.StepUntil(() => motor.InsideVehicle != null, 5));
+            Game.StepFor(() => false, 2f);
+            Assert.Same(roach.GetComponent<VehiclePassenger>(), motor.InsideVehicle);
+
+            roach.transform.rotation = Quaternion.Euler(0, 0, 100);
+            VehiclePassengerCrash crash = null;
+            Assert.True(Game.StepUntil(() => (crash = motor.InsideVehicle as VehiclePassengerCrash) != null, 5));
+            GameObject body = crash.gameObject;
+            Assert.Null(roach.GetComponent<VehiclePassenger>().Passenger);
+            Assert.True(Game.StepUntil(() => motor.InsideVehicle == null && body == null, 15));
         }
     }
 }

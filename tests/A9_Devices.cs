@@ -35,7 +35,7 @@ public class A9_Devices
     // A dedicated server (Player process) with this process as its admin client, joined and spawned.
     // Presses and releases a button until the condition holds and keeps holding (one press may only end the current
     // use; a window the client opens closes again when the server denies the use).
-    private static bool Press(string button, System.Func<bool> done)
+    internal static bool Press(string button, System.Func<bool> done)
     {
         for (int attempt = 0; attempt < 4; attempt++)
         {
