@@ -251,4 +251,21 @@ public class A8_Vehicles
             Assert.True(Game.StepUntil(() => motor.InsideVehicle == null && body == null, 15));
         }
     }
+
+    // J180: the admin's client draws its vehicles within its LOD budget (PlayerOwnerLODManager on its own player): five
+    // Roaches show their high detail under the options' budget; under `lodbudget 10` the options' bias (0.8) keeps high
+    // detail for four of them and the last gets its low detail.
+    [Fact]
+    public void ClientDrawsItsVehiclesWithinItsLodBudget()
+    {
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
+        {
+            for (int i = 0; i < 5; i++) Game.Run("spawn Roach");
+            SimpleVehicleLOD[] lods = null;
+            Assert.True(Game.StepUntil(() => (lods = Object.FindObjectsOfType<SimpleVehicleLOD>()).Length == 5 && lods.All(l => l.HighLOD[0].activeSelf && !l.LowLOD[0].activeSelf), 20));
+            Game.Run("lodbudget 10");
+            Assert.True(Game.StepUntil(() => lods.Count(l => l.HighLOD[0].activeSelf) == 4 && lods.Count(l => l.LowLOD[0].activeSelf) == 1, 10));
+        }
+    }
 }
