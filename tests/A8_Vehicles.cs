@@ -64,6 +64,14 @@ public class A8_Vehicles
         return HNetworkManager.Instance.NetInstantiate("Roach", player.transform.position + new Vector3(x, 1f, 3), Quaternion.identity, GameManager.GetSceneTime());
     }
 
+    // The Roach's door usable, once the server sees the player's look touching it.
+    private static BaseUsableDevice TouchedDoor(GameObject roach, PlayerStatManager player)
+    {
+        var usable = roach.transform.Find("Door").GetComponent<BaseUsableDevice>();
+        Assert.True(Game.StepUntil(() => usable.IsAllowed(player.InteractServer), 10));
+        return usable;
+    }
+
     // J171 + J174 + J162: the player's client uses ("AU") the fitted, fuelled vehicle it looks at: the seat takes the player
     // (NetworkEventEnterVehicle), the controller wakes, burns fuel and releases the motor's handbrake; the seated player's
     // death puts them out (NetworkEventDie) and the vehicle goes back to sleep, unpowered.
@@ -80,8 +88,8 @@ public class A8_Vehicles
             var controller = roach.GetComponent<VehicleController4Wheel>();
             var seat = roach.GetComponent<VehiclePassenger>();
             var motor = player.GetComponent<CharacterMotorSimple>();
-            var usable = roach.transform.Find("Door").GetComponent<BaseUsableDevice>();
-            Assert.True(Game.StepUntil(() => usable.IsAllowed(player.InteractServer) && controller.IsKittedOut(), 10));
+            var usable = TouchedDoor(roach, player);
+            Assert.True(Game.StepUntil(() => controller.IsKittedOut(), 10));
 
             FromClient(usable, "AU", player);
             Assert.True(Game.StepUntil(() => motor.InsideVehicle == seat, 5));
@@ -209,8 +217,7 @@ public class A8_Vehicles
             GameObject roach = SpawnAhead(player);
             GameObject rock = HNetworkManager.Instance.NetInstantiate("StoneNode", roach.transform.position + new Vector3(0, 1.5f, 0), Quaternion.identity, GameManager.GetSceneTime());
             var seat = roach.GetComponent<VehiclePassenger>();
-            var usable = roach.transform.Find("Door").GetComponent<BaseUsableDevice>();
-            Assert.True(Game.StepUntil(() => usable.IsAllowed(player.InteractServer), 10));
+            var usable = TouchedDoor(roach, player);
 
             FromClient(usable, "AU", player);
             Game.Step(5);
@@ -235,10 +242,8 @@ public class A8_Vehicles
         using (client)
         {
             GameObject roach = SpawnAhead(player);
-            var usable = roach.transform.Find("Door").GetComponent<BaseUsableDevice>();
             var motor = player.GetComponent<CharacterMotorSimple>();
-            Assert.True(Game.StepUntil(() => usable.IsAllowed(player.InteractServer), 10));
-            FromClient(usable, "AU", player);
+            FromClient(TouchedDoor(roach, player), "AU", player);
             Assert.True(Game.StepUntil(() => motor.InsideVehicle != null, 5));
             Game.StepFor(() => false, 2f);
             Assert.Same(roach.GetComponent<VehiclePassenger>(), motor.InsideVehicle);
