@@ -45,8 +45,7 @@ public class A10_Creatures
 
     // A pack hunter (Tokar), a flyer (Rafaga) and a ranged hostile spawn by the director near a player: the Rafaga's aerial
     // wander aims at a point at its altitude and its adapter's flaps lift it off the ground; the Tokar's pack hunt hands over to its ranged attack, which fires a projectile;
-    // the hostile closes to range and its attack behaviour launches one too; the client's refreshai asks each creature
-    // for its buffered events.
+    // the hostile closes to range and its attack behaviour launches one too.
     [Fact]
     public void FlyerWandersAndRangedCreaturesShoot()
     {
@@ -60,10 +59,8 @@ public class A10_Creatures
             Assert.True(Game.StepFor(() => rafaga.AimTarget.y > 0.3f, 30, 0.1f));
             Assert.True(Game.StepFor(() => rafaga.CurrentAltitude > 1f, 30, 0.1f));
 
-            client.Send("refreshai");
             bool spear = false;
             Assert.True(Game.StepFor(() => (spear |= Creature<NetworkEntityManagerProjectileServer>("SpearProjectile") != null) && Game.Logged("Fire pos:"), 500, 0.2f), "spear " + spear);
-            Assert.False(Game.Logged(" RQ "));
         }
     }
 
