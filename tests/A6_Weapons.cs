@@ -365,6 +365,7 @@ public class A6_Weapons
             VehicleClientSimple roach = null;
             Assert.True(Game.StepUntil(() => (roach = Object.FindObjectOfType<VehicleClientSimple>()) != null, 20));
             MainMenuEvents.Instance.Resume();
+            Game.StepUntil(() => false, 2); // the spawned player's view is reset a moment later; aim after it
             A9_Devices.Approach(roach.transform.Find("RearBay"));
             var inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
             var storage = roach.GetComponent<Inventory>();

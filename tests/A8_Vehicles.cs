@@ -61,7 +61,7 @@ public class A8_Vehicles
 
     private static GameObject SpawnAhead(PlayerStatManager player, float x = 0)
     {
-        return HNetworkManager.Instance.NetInstantiate("Roach", player.transform.position + new Vector3(x, 1f, 3), Quaternion.identity, GameManager.GetSceneTime());
+        return HNetworkManager.Instance.NetInstantiate("Roach", player.transform.position + new Vector3(x, 0.5f, 3), Quaternion.identity, GameManager.GetSceneTime());
     }
 
     // The Roach's door usable, once the server sees the player's look touching it.
@@ -170,6 +170,7 @@ public class A8_Vehicles
             Assert.True(Game.StepUntil(() => (roach = Object.FindObjectOfType<VehicleClientSimple>()) != null, 20));
             server.Send("stockvehicles");
             MainMenuEvents.Instance.Resume();
+            Game.StepUntil(() => false, 2); // the spawned player's view is reset a moment later; aim after it
             A9_Devices.Approach(roach.transform.Find("RearBay"));
             var inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
             Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Gasoline) == 5, 10));
