@@ -364,13 +364,10 @@ public class A6_Weapons
             Game.Run("g " + (int)EItemCode.Paint001 + " 1");
             VehicleClientSimple roach = null;
             Assert.True(Game.StepUntil(() => (roach = Object.FindObjectOfType<VehicleClientSimple>()) != null, 20));
-            MainMenuEvents.Instance.Resume();
-            Game.StepUntil(() => false, 2); // the spawned player's view is reset a moment later; aim after it
-            A9_Devices.Approach(roach.transform.Find("RearBay"));
             var inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
             var storage = roach.GetComponent<Inventory>();
             Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Paint001) == 1, 10));
-            Assert.True(A9_Devices.Press("Use", () => RoachWindow.Instance.IsOpen));
+            A8_Vehicles.OpenWindow(roach);
             storage.MoveItem(inventory, 5, System.Array.FindIndex(inventory.Items, i => i != null && i.Item.ItemId == (int)EItemCode.Paint001));
             Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Paint001) == 0, 10));
             RoachWindow.Instance.ApplyPaint();

@@ -64,6 +64,15 @@ public class A8_Vehicles
         return HNetworkManager.Instance.NetInstantiate("Roach", player.transform.position + new Vector3(x, 0.5f, 3), Quaternion.identity, GameManager.GetSceneTime());
     }
 
+    // The admin's client resumes, walks up to its Roach's rear bay and uses it until the server keeps the RoachWindow open.
+    internal static void OpenWindow(VehicleClientSimple roach)
+    {
+        MainMenuEvents.Instance.Resume();
+        Game.StepUntil(() => false, 2); // the spawned player's view is reset a moment later; aim after it
+        A9_Devices.Approach(roach.transform.Find("RearBay"));
+        Assert.True(A9_Devices.Press("Use", () => RoachWindow.Instance.IsOpen));
+    }
+
     // The Roach's door usable, once the server sees the player's look touching it.
     private static BaseUsableDevice TouchedDoor(GameObject roach, PlayerStatManager player)
     {
@@ -169,12 +178,9 @@ public class A8_Vehicles
             VehicleClientSimple roach = null;
             Assert.True(Game.StepUntil(() => (roach = Object.FindObjectOfType<VehicleClientSimple>()) != null, 20));
             server.Send("stockvehicles");
-            MainMenuEvents.Instance.Resume();
-            Game.StepUntil(() => false, 2); // the spawned player's view is reset a moment later; aim after it
-            A9_Devices.Approach(roach.transform.Find("RearBay"));
             var inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
             Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Gasoline) == 5, 10));
-            Assert.True(A9_Devices.Press("Use", () => RoachWindow.Instance.IsOpen));
+            OpenWindow(roach);
             int slot = System.Array.FindIndex(inventory.Items, i => i != null && i.Item.ItemId == (int)EItemCode.Gasoline);
             roach.GetComponent<Inventory>().MoveItem(inventory, 3, slot);
             Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Gasoline) == 0, 10));

@@ -4,7 +4,7 @@ public class NestedNetworkViews : HurtMonoBehavior
 {
     public NetworkView[] Views;
 
-    // Server: each nested view (a vehicle's seat) gets a view id of its own in its root's group, and the clients' copy
+    // Server: each nested view (a vehicle's door) gets a view id of its own in its root's group, and the clients' copy
     // is told them by "IV", buffered for clients that see the root later.
     public void OnNetInstantiate()
     {
