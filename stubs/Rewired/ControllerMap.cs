@@ -1,4 +1,4 @@
-// Stand-in for Rewired controller maps (KeyboardMap/MouseMap, ActionElementMap, ElementAssignment; absent here): bindings held in memory, with an XML round trip.
+// Stand-in for Rewired controller maps (KeyboardMap/MouseMap, ActionElementMap, ElementAssignment; absent here): bindings held in memory (the defaults from the game's data), with an XML round trip.
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
@@ -218,47 +218,28 @@ namespace Rewired
 
         protected abstract string ElementName(int elementIdentifierId, KeyCode key);
 
-        protected void Bind(string actionName, int elementIdentifierId, KeyCode key, ControllerElementType elementType)
-        {
-            _elements.Add(new ActionElementMap
-            {
-                actionId = ReInput.mapping.GetAction(actionName).id,
-                elementType = elementType,
-                elementIdentifierId = elementIdentifierId,
-                elementIdentifierName = ElementName(elementIdentifierId, key),
-                keyCode = key
-            });
-        }
-
+        // The default map of a controller: the game's default bindings of that controller (ReInput.mapping's data).
         internal static ControllerMap CreateDefault(ControllerType controllerType)
         {
-            if (controllerType == ControllerType.Mouse)
+            ControllerMap map = controllerType == ControllerType.Mouse ? new MouseMap() : (ControllerMap)new KeyboardMap();
+            foreach (string[] f in ReInput.mapping.DefaultBindings)
             {
-                var mouse = new MouseMap();
-                mouse.Bind("LookX", 0, KeyCode.None, ControllerElementType.Axis);
-                mouse.Bind("LookY", 1, KeyCode.None, ControllerElementType.Axis);
-                mouse.Bind("Scroll", 2, KeyCode.None, ControllerElementType.Axis);
-                mouse.Bind("PrimaryFire", 3, KeyCode.None, ControllerElementType.Button);
-                mouse.Bind("SecondaryFire", 4, KeyCode.None, ControllerElementType.Button);
-                return mouse;
+                if (f[3] != map.controllerType.ToString())
+                {
+                    continue;
+                }
+                KeyCode key = map is KeyboardMap ? Enum.Parse<KeyCode>(f[4]) : KeyCode.None;
+                int elementIdentifierId = map is KeyboardMap ? (int)key : int.Parse(f[4]);
+                map._elements.Add(new ActionElementMap
+                {
+                    actionId = int.Parse(f[0]),
+                    elementType = f[2] == "Axis" ? ControllerElementType.Axis : ControllerElementType.Button,
+                    elementIdentifierId = elementIdentifierId,
+                    elementIdentifierName = map.ElementName(elementIdentifierId, key),
+                    keyCode = key
+                });
             }
-            var keyboard = new KeyboardMap();
-            var keys = new[]
-            {
-                ("MoveForwards", KeyCode.W), ("MoveBackwards", KeyCode.S), ("StrafeLeft", KeyCode.A), ("StrafeRight", KeyCode.D),
-                ("Jump", KeyCode.Space), ("Crouch", KeyCode.LeftControl), ("Sprint", KeyCode.LeftShift), ("Use", KeyCode.E),
-                ("Reload", KeyCode.R), ("DropItem", KeyCode.G), ("PickupAll", KeyCode.F), ("Chat", KeyCode.Return),
-                ("TextChat", KeyCode.Return), ("ChangePerspective", KeyCode.V), ("Hotbar1", KeyCode.Alpha1),
-                ("Hotbar2", KeyCode.Alpha2), ("Hotbar3", KeyCode.Alpha3), ("Hotbar4", KeyCode.Alpha4), ("Hotbar5", KeyCode.Alpha5),
-                ("Hotbar6", KeyCode.Alpha6), ("Hotbar7", KeyCode.Alpha7), ("Hotbar8", KeyCode.Alpha8), ("EmoteMenu", KeyCode.B),
-                ("ConstructionMenu", KeyCode.Q), ("NextCategory", KeyCode.Tab), ("NextSubcategory", KeyCode.X),
-                ("NextSize", KeyCode.C), ("NextMaterial", KeyCode.Z), ("Debug", KeyCode.F1)
-            };
-            foreach (var (action, key) in keys)
-            {
-                keyboard.Bind(action, (int)key, key, ControllerElementType.Button);
-            }
-            return keyboard;
+            return map;
         }
     }
 

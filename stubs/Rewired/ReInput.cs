@@ -1,6 +1,9 @@
-// Stand-in for Rewired.ReInput (input manager, absent here): the action table, input behaviours, players, and the test setters SetButton/SetAxis (nothing is pressed unless a test presses it).
+// Stand-in for Rewired.ReInput (input manager, absent here): the action table (read from the game's data), input behaviours, players, and the test setters SetButton/SetAxis (nothing is pressed unless a test presses it).
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Xml.Linq;
+using UnityEngine;
 
 namespace Rewired
 {
@@ -89,34 +92,35 @@ namespace Rewired
 
         public sealed class MappingHelper
         {
-            private static readonly string[] ButtonNames =
-            {
-                "MoveForwards", "MoveBackwards", "StrafeLeft", "StrafeRight", "Jump", "Crouch", "Sprint",
-                "PrimaryFire", "SecondaryFire", "Use", "Reload", "DropItem", "PickupAll", "Chat", "TextChat",
-                "ChangePerspective", "Hotbar1", "Hotbar2", "Hotbar3", "Hotbar4", "Hotbar5", "Hotbar6", "Hotbar7",
-                "Hotbar8", "EmoteMenu", "ConstructionMenu", "NextCategory", "NextSubcategory", "NextSize"
-            };
-
-            private static readonly string[] MoreButtonNames =
-            {
-                "Debug", "NextMaterial", "Salute", "Bird", "HandsUp", "Facepalm", "Surrender", "Airhump", "Point"
-            };
-
             private readonly List<InputAction> _actions = new List<InputAction>();
             private readonly InputBehavior _behavior = new InputBehavior();
+            internal readonly List<string[]> DefaultBindings = new List<string[]>();
 
+            // The input manager's data, the game's own: Data/settings/InputActions.txt, a line an action
+            // (id, name, type, then its default controller and element, and "fixed" when not user assignable).
             public MappingHelper()
             {
-                foreach (var name in ButtonNames)
+                string file = Path.Combine(Application.dataPath, "settings", "InputActions.txt");
+                foreach (string line in File.Exists(file) ? File.ReadAllLines(file) : new string[0])
                 {
-                    Add(name, InputActionType.Button);
-                }
-                Add("LookX", InputActionType.Axis);
-                Add("LookY", InputActionType.Axis);
-                Add("Scroll", InputActionType.Axis);
-                foreach (var name in MoreButtonNames)
-                {
-                    Add(name, InputActionType.Button);
+                    string[] f = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    if (f.Length < 3 || f[0].StartsWith("#"))
+                    {
+                        continue;
+                    }
+                    var action = new InputAction
+                    {
+                        id = int.Parse(f[0]),
+                        name = f[1],
+                        descriptiveName = f[1],
+                        type = Enum.Parse<InputActionType>(f[2]),
+                        userAssignable = Array.IndexOf(f, "fixed") < 0
+                    };
+                    _actions.Add(action);
+                    if (f.Length >= 5)
+                    {
+                        DefaultBindings.Add(f);
+                    }
                 }
             }
 
@@ -138,18 +142,6 @@ namespace Rewired
             public InputBehavior GetInputBehavior(int playerId, int behaviorId)
             {
                 return _behavior;
-            }
-
-            private void Add(string name, InputActionType type)
-            {
-                _actions.Add(new InputAction
-                {
-                    id = _actions.Count,
-                    name = name,
-                    descriptiveName = name,
-                    type = type,
-                    userAssignable = name != "Debug"
-                });
             }
         }
 

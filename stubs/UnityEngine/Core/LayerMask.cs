@@ -1,15 +1,12 @@
-// Stand-in for UnityEngine.LayerMask (Unity engine, absent here): a bit mask of layers with a fixed table of layer names.
+// Stand-in for UnityEngine.LayerMask (Unity engine, absent here): a bit mask of layers; the layer names are read from the game's data.
+using System.IO;
+
 namespace UnityEngine
 {
     public struct LayerMask
     {
-        private static readonly string[] s_Names =
-        {
-            "Default", "TransparentFX", "Ignore Raycast", "Water Volume", "Water", "UI", "", "",
-            "Players", "LocalPlayer", "Ragdolls", "Items", "Creatures", "Interactable", "Ghost", "Trees",
-            "Rocks", "Resources", "Weather", "Foliage", "VehicleWheels", "Terrain", "Constructions", "Hitboxes",
-            "Vehicles", "Triggers", "Explosions", "", "NoCollision", "Machines", "Projectiles", "Effects"
-        };
+        // The project's layer table, the game's own: Data/settings/Layers.txt, a line a named layer (number, name).
+        private static readonly string[] s_Names = ReadNames(Path.Combine(Application.dataPath, "settings", "Layers.txt"));
 
         private int m_Mask;
 
@@ -58,6 +55,24 @@ namespace UnityEngine
                 }
             }
             return mask;
+        }
+
+        private static string[] ReadNames(string file)
+        {
+            var names = new string[32];
+            for (int i = 0; i < names.Length; i++)
+            {
+                names[i] = "";
+            }
+            foreach (string line in File.Exists(file) ? File.ReadAllLines(file) : new string[0])
+            {
+                int space = line.IndexOf(' ');
+                if (space > 0 && int.TryParse(line.Substring(0, space), out int layer))
+                {
+                    names[layer] = line.Substring(space + 1).Trim();
+                }
+            }
+            return names;
         }
     }
 }
