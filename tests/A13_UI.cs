@@ -221,6 +221,81 @@ public class A13_UI : IDisposable
         Assert.Equal(KeyCode.T, GameManager.Instance.CurrentPlayerInput.controllers.maps.GetFirstElementMapWithAction("Reload", true).keyCode);
     }
 
+    // J320: the Inventory key opens the character window with the inventory, on its slots page: the player's equipment
+    // slots (8 to 15) over its storage; the key again closes both.
+    [Fact]
+    public void InventoryKeyOpensCharacterWindowOnItsSlotsPage()
+    {
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
+        {
+            Press("Inventory");
+            Assert.True(InventoryWindow.Instance.IsOpen && CharacterWindow.Instance.IsOpen);
+            Assert.True(CharacterSlotsWindow.Instance.gameObject.activeInHierarchy);
+            Assert.False(CharacterStatsWindow.Instance.gameObject.activeSelf);
+            PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
+            Assert.All(CharacterSlotsWindow.Instance.Slots, s => Assert.Same(inventory, s.Storage));
+            Assert.Equal(new[] { 8, 9, 10, 11, 12, 13, 14, 15 }, Array.ConvertAll(CharacterSlotsWindow.Instance.Slots, s => s.GetSlotNumber()));
+            Press("Inventory");
+            Assert.False(InventoryWindow.Instance.IsOpen || CharacterWindow.Instance.IsOpen);
+            Assert.False(CharacterSlotsWindow.Instance.gameObject.activeInHierarchy);
+        }
+    }
+
+    // J320: the character window's stats page lists the player's stats shown in the character window, each with its value.
+    [Fact]
+    public void CharacterStatsPageListsThePlayersStatsWithValues()
+    {
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
+        {
+            Press("Inventory");
+            CharacterWindow.Instance.OpenCharacterStats();
+            Game.Step();
+            Assert.False(CharacterSlotsWindow.Instance.gameObject.activeSelf);
+            CharacterStatReadout[] readouts = CharacterStatsWindow.Instance.GetComponentsInChildren<CharacterStatReadout>();
+            Assert.Equal(new[] { "Pace", "Heat Protection", "Cold Protection", "Creature Armor" }, Array.ConvertAll(readouts, r => r.TitleText.text));
+            EntityStats stats = game.FocusedPlayer.GetComponent<EntityStats>();
+            Assert.Equal(stats.GetFluidEffect(EEntityFluidEffectType.Pace).GetValue().ToString("F"), readouts[0].ValueText.text);
+            Assert.All(readouts, r => float.Parse(r.ValueText.text));
+        }
+    }
+
+    // J320: the character window's options page: Unclaim with no claim shows the "No Current Claims" alert; with a Roach
+    // claimed from its window, Unclaim drops the claim on the server, and the Roach's window shows it unclaimed.
+    [Fact]
+    public void CharacterOptionsPageUnclaimsTheClaimedRoach()
+    {
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
+        {
+            Press("Inventory");
+            CharacterWindow.Instance.OpenCharacterOptions();
+            Assert.True(Game.StepUntil(() => CharacterOptionsWindow.Instance.VehicleUnclaimText.text == "No Current Claims", 10));
+            CharacterOptionsWindow.Instance.UnclaimVehicle();
+            Assert.True(Game.StepUntil(() => Alert("Alerts/No Current Claims") is GenericAlertPanel, 10));
+            Press("Inventory");
+
+            Game.Run("spawn Roach");
+            VehicleClientSimple roach = null;
+            Assert.True(Game.StepUntil(() => (roach = UnityEngine.Object.FindObjectOfType<VehicleClientSimple>()) != null, 20));
+            A8_Vehicles.OpenWindow(roach);
+            RoachWindow.Instance.ToggleClaim();
+            Assert.True(Game.StepUntil(() => roach.ClientClaimed, 10));
+            RoachWindow.Instance.Close();
+
+            Press("Inventory");
+            CharacterWindow.Instance.OpenCharacterOptions();
+            Text unclaim = CharacterOptionsWindow.Instance.VehicleUnclaimText;
+            Assert.True(Game.StepUntil(() => VehicleOwnershipManagerClient.Instance.HasClaim() && unclaim.text == "Unclaim", 10));
+            CharacterOptionsWindow.Instance.UnclaimVehicle();
+            Assert.True(Game.StepUntil(() => !VehicleOwnershipManagerClient.Instance.HasClaim() && unclaim.text == "No Current Claims", 10));
+            Press("Inventory");
+            Assert.True(A9_Devices.Press("Use", () => RoachWindow.Instance.IsOpen));
+            Assert.True(Game.StepUntil(() => !roach.ClientClaimed, 10));
+        }
+    }
+
     private static void Press(string action)
     {
         Rewired.ReInput.SetButton(action, true);

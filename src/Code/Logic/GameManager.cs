@@ -178,6 +178,13 @@ public class GameManager : Singleton<GameManager>
             effects.MaterialImpacts = effects.MaterialImpactsLarge = Instantiate(Resources.Load<GameObject>("MaterialImpacts")).GetComponents<OneShotParticleEffect>();
             gameObject.AddComponent<PlayerSpawnManagerClient>();
             gameObject.AddComponent<VehicleOwnershipManagerClient>();
+            CharacterWindow character = Create<CharacterWindow>();
+            character.CharacterSlots = Create<CharacterSlotsWindow>();
+            character.CharacterStats = Create<CharacterStatsWindow>();
+            character.CharacterOptions = Create<CharacterOptionsWindow>();
+            character.CharacterSlots.transform.SetParent(character.transform);
+            character.CharacterStats.transform.SetParent(character.transform);
+            character.CharacterOptions.transform.SetParent(character.transform);
             Create<ChatWindow>();
             Create<Emotes.EmoteBrowserWindow>();
             Create<Crosshair>();

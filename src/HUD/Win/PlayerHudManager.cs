@@ -26,7 +26,16 @@ public class PlayerHudManager : MonoBehaviour
     {
         if (AcceptInput && Singleton<GameManager>.Instance.CurrentPlayerInput.GetButtonDown("Inventory"))
         {
-            if (Singleton<InventoryWindow>.Instance.IsOpen) Singleton<InventoryWindow>.Instance.Close(); else Singleton<InventoryWindow>.Instance.Open();
+            if (Singleton<InventoryWindow>.Instance.IsOpen)
+            {
+                Singleton<InventoryWindow>.Instance.Close();
+                Singleton<CharacterWindow>.Instance.Close();
+            }
+            else
+            {
+                Singleton<InventoryWindow>.Instance.Open();
+                Singleton<CharacterWindow>.Instance.Open();
+            }
         }
         if (AcceptInput && !Singleton<UIFocusManager>.Instance.InputLocked && Singleton<GameManager>.Instance.CurrentPlayerInput.GetButtonDown("Chat"))
         {
