@@ -14,7 +14,7 @@ public class A13_UI : IDisposable
     public void Dispose()
     {
         if (Directory.Exists(Translations)) Directory.Delete(Translations, true);
-        foreach (string key in new[] { "HWConfig_Language", "HWConfig_FoV", "HWConfig_InputBehaviour", "HWConfig_KeyboardMapping", "HWConfig_MouseMapping" }) PlayerPrefs.DeleteKey(key);
+        foreach (string key in new[] { "HWConfig_Language", "HWConfig_FoV", "HWConfig_MasterVolume", "HWConfig_AnistropicFiltering", "HWConfig_ShadowResolution", "HWConfig_InputBehaviour", "HWConfig_KeyboardMapping", "HWConfig_MouseMapping" }) PlayerPrefs.DeleteKey(key);
         PlayerPrefs.Save();
     }
 
@@ -294,6 +294,58 @@ public class A13_UI : IDisposable
             Assert.True(A9_Devices.Press("Use", () => RoachWindow.Instance.IsOpen));
             Assert.True(Game.StepUntil(() => !roach.ClientClaimed, 10));
         }
+    }
+
+    // The options window's Sound page: the Master volume slider moved to 50 and applied sets the mixer's Master level
+    // (-23.43 dB), kept over a restart.
+    [Fact]
+    public void OptionsSoundPageMasterVolumeSetsTheMixerAndIsKept()
+    {
+        Game.Start();
+        MainMenuEvents.Instance.OpenOptions();
+        OptionsMenu menu = OptionsMenu.Instance;
+        menu.GraphicsToggle.isOn = false;
+        menu.SoundToggle.isOn = true;
+        Game.Step(2);
+        Slider master = menu.SoundContainer.transform.Find("MasterVolume").GetComponent<Slider>();
+        Assert.Equal(100f, master.value);
+        master.value = 50f;
+        menu.Apply();
+        float level;
+        Assert.True(OptionsManager.Instance.Mixer.GetFloat("Master", out level));
+        Assert.Equal(-23.43f, level, 2);
+
+        Game.Start();
+        Assert.True(OptionsManager.Instance.Mixer.GetFloat("Master", out level));
+        Assert.Equal(-23.43f, level, 2);
+    }
+
+    // The options window's Graphics page: the Anisotropic Filtering toggle turned off and the quality dropdown set to
+    // "Beautiful" are applied to the quality settings on Apply, and the next start shows and applies them again.
+    [Fact]
+    public void OptionsGraphicsToggleAndQualityDropdownAreAppliedAndKept()
+    {
+        Game.Start();
+        MainMenuEvents.Instance.OpenOptions();
+        Game.Step(2);
+        Toggle anisotropic = OptionsMenu.Instance.GraphicsContainer.transform.Find("AnisotropicFiltering").GetComponent<Toggle>();
+        DropdownMenu quality = OptionsMenu.Instance.GraphicsContainer.GetComponentInChildren<DropdownMenu>();
+        Assert.True(anisotropic.isOn);
+        Assert.Equal(2, quality.CurrentOption);
+        anisotropic.isOn = false;
+        quality.OnPointerClick(null);
+        quality.MenuContainer.transform.GetChild(4).GetComponent<Button>().onClick.Invoke();
+        Game.Step();
+        OptionsMenu.Instance.Apply();
+        Assert.Equal(AnisotropicFiltering.Disable, QualitySettings.anisotropicFiltering);
+        Assert.Equal(4, QualitySettings.GetQualityLevel());
+
+        Game.Start();
+        MainMenuEvents.Instance.OpenOptions();
+        Game.Step(2);
+        Assert.False(OptionsMenu.Instance.GraphicsContainer.transform.Find("AnisotropicFiltering").GetComponent<Toggle>().isOn);
+        Assert.Equal("Beautiful", OptionsMenu.Instance.GraphicsContainer.GetComponentInChildren<DropdownMenu>().CurrentOptionText.text);
+        Assert.Equal(4, QualitySettings.GetQualityLevel());
     }
 
     private static void Press(string action)

@@ -14,7 +14,6 @@ public class DropdownMenu : MonoBehaviour, IPointerExitHandler, IPointerClickHan
 
     private void Start()
     {
-        this.MenuContainer.SetActive(false);
         for (int i = 0; i < this.Options.Length; i++)
         {
             string text = this.Options[i];
@@ -29,7 +28,7 @@ public class DropdownMenu : MonoBehaviour, IPointerExitHandler, IPointerClickHan
                 this.DoClick(index);
             });
         }
-        this.CurrentOption = 0;
+        this.MenuContainer.SetActive(false);
     }
 
     private void Update()

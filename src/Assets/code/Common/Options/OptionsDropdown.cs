@@ -18,5 +18,13 @@ public class OptionsDropdown : OptionsComponent
         
     }
 
+    void Update()
+    {
+        if (Menu.CurrentOption != (int)GetVar())
+        {
+            SetVar(Menu.CurrentOption);
+        }
+    }
+
 
 }
