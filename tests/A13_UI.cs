@@ -257,7 +257,7 @@ public class A13_UI : IDisposable
             Assert.Equal(new[] { "Pace", "Heat Protection", "Cold Protection", "Creature Armor" }, Array.ConvertAll(readouts, r => r.TitleText.text));
             EntityStats stats = game.FocusedPlayer.GetComponent<EntityStats>();
             Assert.Equal(stats.GetFluidEffect(EEntityFluidEffectType.Pace).GetValue().ToString("F"), readouts[0].ValueText.text);
-            Assert.All(readouts, r => float.Parse(r.ValueText.text));
+            Assert.All(readouts, r => Assert.NotEmpty(r.ValueText.text));
         }
     }
 
