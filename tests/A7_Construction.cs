@@ -7,11 +7,12 @@ public class A7_Construction
 {
     private static readonly Vector3 FloorPosition = new Vector3(10f, 5f, 10f);
 
-    // What ConstructionPrefabServer.DeployWithStructure does with the focused piece: the shared environment's WoodFloor.
-    private static StructureManagerServer PlaceFloor(Vector3 position)
+    // What ConstructionPrefabServer.DeployWithStructure does with the focused piece: the shared environment's WoodFloor
+    // (or WoodWall).
+    private static StructureManagerServer PlaceFloor(Vector3 position, string piece = "Floor")
     {
         var structure = (StructureManagerServer)ConstructionManager.Instance.GetOrCreateStructureCellManager(position);
-        structure.AttachPassiveObjectServer(new ConstructionAttachmentIdentifier("Floor", string.Empty, "4x4", "Wood", 0), position, Quaternion.identity, AttachmentPointTypeManager.Get("Foundation"), 0);
+        structure.AttachPassiveObjectServer(new ConstructionAttachmentIdentifier(piece, string.Empty, "4x4", "Wood", 0), position, Quaternion.identity, AttachmentPointTypeManager.Get("Foundation"), 0);
         return structure;
     }
 
@@ -194,14 +195,127 @@ public class A7_Construction
         }
     }
 
+    // The kit given by the admin's "g" in hand (hotbar 1), the view tilted to the given height: PrimaryFire places the
+    // kit's piece; returns the device's client half once it has come and the kit is used up.
+    private static T PlaceKit<T>(EItemCode kit, float look = -0.6f) where T : Component
+    {
+        Game.Run("g " + (int)kit + " 1");
+        Assert.True(Game.StepUntil(() => Count(kit) == 1, 20));
+        Assert.True(A9_Devices.Press("Hotbar1", () => Object.FindObjectOfType<ConstructionPrefabProxy>() != null), "no ghost");
+        A9_Devices.Look(look);
+        Game.StepUntil(() => false, 1);
+        T device = null;
+        Assert.True(A9_Devices.Press("PrimaryFire", () => (device = Object.FindObjectOfType<T>()) != null), "not placed");
+        Assert.True(Game.StepUntil(() => Count(kit) == 0, 10));
+        return device;
+    }
+
+    private static int Slot(PlayerInventory inventory, EItemCode item)
+    {
+        return Enumerable.Range(0, inventory.Capacity).First(i => inventory.GetSlot(i) != null && inventory.GetSlot(i).Item.ItemId == (int)item);
+    }
+
+    // Issue 23: the campfire kit's CampfireDynamic piece (ConstructionPrefabMachine ghost) places a campfire; Use opens its
+    // window, which lights it with a log moved into its slot.
+    [Fact]
+    public void CampfireKitPlacesACampfireThatItsWindowLights()
+    {
+        GameManager game;
+        using (PlayerProcess server = JoinAsClient(out game))
+        {
+            CampfireMachine campfire = PlaceKit<CampfireMachine>(EItemCode.Campfire);
+            Game.Run("g " + (int)EItemCode.Wood + " 1");
+            A9_Devices.Approach(campfire.transform);
+            Assert.True(A9_Devices.Press("Use", () => CampfireWindow.Instance.IsOpen));
+            PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
+            Inventory storage = campfire.GetComponent<Inventory>();
+            storage.MoveItem(inventory, 0, Slot(inventory, EItemCode.Wood));
+            Assert.True(Game.StepUntil(() => storage.CountItem((int)EItemCode.Wood) == 1, 5));
+            CampfireWindow.Instance.TogglePower();
+            Assert.True(Game.StepUntil(() => campfire.GetPowered(), 5));
+        }
+    }
+
+    // Issue 23: the workbench kit places a workbench whose crafting window opens on Use.
+    [Fact]
+    public void WorkbenchKitPlacesAWorkbenchWhoseCraftingWindowOpens()
+    {
+        GameManager game;
+        using (PlayerProcess server = JoinAsClient(out game))
+        {
+            WorkbenchProxy workbench = PlaceKit<WorkbenchProxy>(EItemCode.Workbench);
+            A9_Devices.Approach(workbench.transform);
+            Assert.True(A9_Devices.Press("Use", () => CrafterWindow.Instance.IsOpen));
+        }
+    }
+
+    // Issue 23: the storage locker kit places a StorageCrate; Use opens the RemoteStorage window on it; arrows moved into
+    // it are there again on a server started from the save that saveserver wrote.
+    [Fact]
+    public void StorageLockerKitPlacesACrateThatKeepsItsItemsInTheSave()
+    {
+        string folder = NewSaveFolder();
+        System.Func<Inventory> crate = () => Object.FindObjectsOfType<Inventory>().FirstOrDefault(i => i.name.StartsWith("StorageCrateProxy"));
+        GameManager game;
+        using (PlayerProcess server = JoinAsClient(out game))
+        {
+            PlaceKit<GenericDeviceUsableInterfaceClient>(EItemCode.StorageLocker);
+            Game.Run("g " + (int)EItemCode.Arrow + " 5");
+            A9_Devices.Approach(crate().transform);
+            Assert.True(A9_Devices.Press("Use", () => RemoteStorageWindow.Instance.IsOpen));
+            PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
+            crate().MoveItem(inventory, 0, Slot(inventory, EItemCode.Arrow));
+            Assert.True(Game.StepUntil(() => crate().CountItem((int)EItemCode.Arrow) == 5, 5));
+            server.Send("savepath " + folder);
+            server.Send("saveserver a7crate");
+            Assert.True(server.WaitFor("Writing to disk completed", 20));
+        }
+        int port = Game.NextPort();
+        using (PlayerProcess loaded = Game.Player("-batchmode", "-nographics", "-exec", "savepath " + folder + ";host " + port + " DiemensLand a7crate"))
+        {
+            Assert.True(loaded.WaitFor("Game state Ready -> Hosting", 60));
+            GameManager joined = Game.Start();
+            Game.Run("connect 127.0.0.1:" + port);
+            Assert.True(Game.StepUntil(() => joined.GameState == EGameState.ClientReady && joined.FocusedPlayer != null && crate() != null, 60));
+            MainMenuEvents.Instance.Resume();
+            Game.StepUntil(() => false, 2);
+            A9_Devices.Approach(crate().transform);
+            Assert.True(A9_Devices.Press("Use", () => RemoteStorageWindow.Instance.IsOpen));
+            Assert.True(Game.StepUntil(() => crate().CountItem((int)EItemCode.Arrow) == 5, 5));
+        }
+    }
+
+    // Issue 23: the torch kit places a torch that Use lights at night; the shack kit (ConstructionPrefabShack ghost) places
+    // a shack owned by its builder, so a second shack kit of his is refused.
+    [Fact]
+    public void TorchAndShackKitsPlaceTheirs()
+    {
+        GameManager game;
+        using (PlayerProcess server = JoinAsClient(out game))
+        {
+            server.Send("settime 0.95");
+            FireTorchClient torch = PlaceKit<FireTorchClient>(EItemCode.WallTorch);
+            A9_Devices.Approach(torch.transform);
+            Assert.True(A9_Devices.Press("Use", () => torch.IsLit));
+
+            DoorSingleClient shack = PlaceKit<DoorSingleClient>(EItemCode.BasicShack);
+            Assert.StartsWith("ShackProxy", shack.name);
+            Game.Run("g " + (int)EItemCode.BasicShack + " 1");
+            Assert.True(Game.StepUntil(() => Count(EItemCode.BasicShack) == 1, 20));
+            Assert.True(A9_Devices.Press("Hotbar1", () => Object.FindObjectOfType<ConstructionPrefabProxy>() != null), "no ghost");
+            Game.Press("PrimaryFire", 0.3f);
+            Assert.False(Game.StepUntil(() => Count(EItemCode.BasicShack) == 0, 3));
+        }
+    }
+
     // A dedicated server (Player process) loading a save with a floor 3 m behind the spawn point (its Foundation point 1 m
-    // ahead of it), this process joined as its admin client, looking down.
-    private static PlayerProcess JoinOverFloorPoint(out GameManager game)
+    // ahead of it; or another piece where given), this process joined as its admin client, looking down.
+    private static PlayerProcess JoinOverFloorPoint(out GameManager game, string piece = "Floor", float z = 1022f)
     {
         string folder = NewSaveFolder();
         Game.Host();
         Game.Run("savepath " + folder);
-        PlaceFloor(new Vector3(1025f, 0f, 1022f));
+        PlaceFloor(new Vector3(1025f, 0f, z), piece);
         Game.Run("saveserver a7floor");
         Assert.True(Game.StepUntil(() => Game.Logged("Writing to disk completed"), 20));
         int port = Game.NextPort();
@@ -261,6 +375,23 @@ public class A7_Construction
             Assert.True(Game.StepUntil(() => browser.CurrentIdentifier.PrefabKey == "Floor", 5), "the prefab keys do not cycle");
             Rewired.ReInput.SetButton("ConstructionMenu", false);
             Assert.Equal("Floor//4x4/Wood", browser.CurrentIdentifier.ToString());
+        }
+    }
+
+    // Issue 23: the C4 kit's piece (ConstructionPrefabWall ghost) sticks the C4 on a saved wall ahead; Use held arms it and
+    // its explosion destroys the wall.
+    [Fact]
+    public void C4PlacedFromItsKitOnAWallIsArmedAndDestroysIt()
+    {
+        GameManager game;
+        using (PlayerProcess server = JoinOverFloorPoint(out game, "Wall", 1027f))
+        {
+            StructureManager wall = ConstructionManager.Instance.GetStructureCellManager(new Vector3(1025f, 0f, 1027f));
+            Assert.Equal(1, wall.GetAttachmentCount());
+            ExplosiveDynamicClient c4 = PlaceKit<ExplosiveDynamicClient>(EItemCode.C4Explosive, 0f);
+            Assert.InRange(c4.transform.position.z, 1026.5f, 1027.2f);
+            Assert.True(A9_Devices.Hold("Use", () => c4.IsArmed));
+            Assert.True(Game.StepUntil(() => wall == null || wall.GetAttachmentCount() == 0, 15));
         }
     }
 }

@@ -121,7 +121,7 @@ public class A9_Devices
     }
 
     // Holds a button down until the condition holds, pressing again if the hold did not start a use.
-    private static bool Hold(string button, System.Func<bool> done)
+    internal static bool Hold(string button, System.Func<bool> done)
     {
         for (int attempt = 0; attempt < 5; attempt++)
         {
