@@ -100,12 +100,14 @@ public class A11_Character
 
             float ground = player.transform.position.y;
             AudioSource footsteps = player.GetComponent<PlayerAudioManager>().FootstepSource;
+            IEntityFluidEffect health = player.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.Health);
             Assert.False(footsteps.isPlaying);
             Rewired.ReInput.SetButton("Jump", true);
             Assert.True(Game.StepUntil(() => player.transform.position.y > ground + 0.3f, 3));
             Rewired.ReInput.SetButton("Jump", false);
-            Assert.True(Game.StepUntil(() => player.transform.position.y < ground + 0.05f, 5));
+            Assert.True(Game.StepUntil(() => Mathf.Abs(player.transform.position.y - ground) < 0.05f, 5));
             Assert.True(Game.StepUntil(() => footsteps.isPlaying, 3));
+            Assert.False(Game.StepUntil(() => health.GetValue() < 100f, 2));
 
             Game.Press("ChangePerspective");
             Assert.True(Game.StepUntil(() => motor.State.Perspective == EPerspective.ThirdPerson, 3));
@@ -117,6 +119,49 @@ public class A11_Character
             Assert.True(Game.StepUntil(() => motor.State.Perspective == EPerspective.FirstPerson, 3));
             Assert.True(Game.StepUntil(() => camera.position == first.position, 3));
             Assert.True(animator.gameObject.activeSelf);
+        }
+    }
+
+    // The save of a dedicated server holds a wood floor behind the spawn point (its top 12 cm above the ground) and ahead a stair of
+    // eight floors, each 0.4 m above the last (within the controller's StepHeight) and 1 m further on. Past its spawn protection
+    // the admin's client walks back onto the floor and forwards off it unharmed, then up the stair and off its top: the 3.2 m fall
+    // takes its health.
+    [Fact]
+    public void WalkingOffAFloorDoesNoHarmButFallingOffAStairTopDoes()
+    {
+        string folder = A7_Construction.NewSaveFolder();
+        Game.Host();
+        Game.Run("savepath " + folder);
+        A7_Construction.PlaceFloor(new Vector3(1025f, 0f, 1022f));
+        for (int step = 1; step <= 8; step++)
+        {
+            A7_Construction.PlaceFloor(new Vector3(1025f, 0.4f * step - 0.125f, 1027f + step));
+        }
+        Game.Run("saveserver a11stair");
+        Assert.True(Game.StepUntil(() => Game.Logged("Writing to disk completed"), 20));
+        int port = Game.NextPort();
+        using (PlayerProcess server = Game.Player("-batchmode", "-nographics", "-exec", "savepath " + folder + ";host " + port + " DiemensLand a11stair"))
+        {
+            Assert.True(server.WaitFor("Game state Ready -> Hosting", 60));
+            GameManager game = Game.Start();
+            Game.Run("connect 127.0.0.1:" + port);
+            Assert.True(Game.StepUntil(() => game.GameState == EGameState.ClientReady && game.FocusedPlayer != null, 60));
+            MainMenuEvents.Instance.Resume();
+            StepRealTime(3);
+            Transform player = game.FocusedPlayer.transform;
+            IEntityFluidEffect health = player.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.Health);
+
+            Rewired.ReInput.SetButton("MoveBackwards", true);
+            Assert.True(Game.StepUntil(() => player.position.z < 1022f, 5));
+            Rewired.ReInput.SetButton("MoveBackwards", false);
+            Assert.InRange(player.position.y, 0.1f, 0.15f);
+            Rewired.ReInput.SetButton("MoveForwards", true);
+            Assert.True(Game.StepUntil(() => player.position.z > 1025.2f, 5));
+            Assert.Equal(0f, player.position.y);
+            Assert.True(Game.StepUntil(() => player.position.y > 3f, 10));
+            Assert.Equal(100f, health.GetValue());
+            Assert.True(Game.StepUntil(() => health.GetValue() < 100f, 10));
+            Rewired.ReInput.SetButton("MoveForwards", false);
         }
     }
 

@@ -204,10 +204,10 @@ public class A4_Stats
         }
     }
 
-    // J66 + J67 + J74: players beside a campfire the admin's client lights catch fire. The server syncs the other
-    // player's Burning to his proxy here (RPCSyncProxyBinaryEffects through PlayerProxyRPCRouter), whose fire visual
-    // lights, and the admin's own to his EffectManagerPlayerOwner through the owner stream; put out, the effector zone
-    // removes the heat and both lose the effect.
+    // J66 + J67 + J74: players in a campfire the admin's client lights (he stands in it and teleports the other player to
+    // him) catch fire. The server syncs the other player's Burning to his proxy here (RPCSyncProxyBinaryEffects through
+    // PlayerProxyRPCRouter), whose fire visual lights, and the admin's own to his EffectManagerPlayerOwner through the
+    // owner stream; put out, the effector zone removes the heat and both lose the effect.
     [Fact]
     public void BinaryEffectsReachTheOwnerAndOtherPlayersProxies()
     {
@@ -233,7 +233,7 @@ public class A4_Stats
                 CampfireMachine campfire = null;
                 Assert.True(Game.StepUntil(() => (campfire = Object.FindObjectOfType<CampfireMachine>()) != null && inventory.CountItem((int)EItemCode.Wood) == 1, 20));
                 MainMenuEvents.Instance.Resume();
-                A9_Devices.Approach(campfire.transform);
+                A9_Devices.Approach(campfire.transform, 0.3f);
                 for (int i = 0; i < 4 && !CampfireWindow.Instance.IsOpen; i++)
                 {
                     Rewired.ReInput.SetButton("Use", true);
@@ -246,6 +246,7 @@ public class A4_Stats
                 Assert.True(Game.StepUntil(() => storage.CountItem((int)EItemCode.Wood) == 1, 5));
                 int logged = Game.Log.Count;
                 CampfireWindow.Instance.TogglePower();
+                Game.Run("teleport 76561197960265732 " + Steamworks.SteamUser.GetSteamID().m_SteamID);
                 Assert.True(Game.StepUntil(() => proxy.GetCurrentBinaryEffects().Contains(EEntityBinaryEffectType.Burning), 10));
                 Assert.True(Game.StepUntil(() => owner.GetCurrentBinaryEffects().Contains(EEntityBinaryEffectType.Burning), 10));
                 // J67: the proxy's BinaryEffectProxyParticleSystem takes a pooled fire and emits from it

@@ -8,7 +8,7 @@ public class A7_Construction
     private static readonly Vector3 FloorPosition = new Vector3(10f, 5f, 10f);
 
     // What ConstructionPrefabServer.DeployWithStructure does with the focused piece: the shared environment's WoodFloor.
-    private static StructureManagerServer PlaceFloor(Vector3 position)
+    internal static StructureManagerServer PlaceFloor(Vector3 position)
     {
         var structure = (StructureManagerServer)ConstructionManager.Instance.GetOrCreateStructureCellManager(position);
         structure.AttachPassiveObjectServer(new ConstructionAttachmentIdentifier("Floor", string.Empty, "4x4", "Wood", 0), position, Quaternion.identity, AttachmentPointTypeManager.Get("Foundation"), 0);
@@ -25,7 +25,7 @@ public class A7_Construction
         ConstructionManager.StructureCostLimits[EStructureCostType.Machine] = 200u;
     }
 
-    private static string NewSaveFolder()
+    internal static string NewSaveFolder()
     {
         string folder = Path.Combine(Path.GetTempPath(), "a7-" + System.Guid.NewGuid().ToString("N")) + "/";
         Directory.CreateDirectory(folder);

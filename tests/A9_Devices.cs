@@ -134,13 +134,13 @@ public class A9_Devices
         return false;
     }
 
-    // Walks the client's player up to a device the admin's "spawn" placed ahead, then looks down at its centre from
+    // Walks the client's player up to a device the admin's "spawn" placed ahead (or nearer), then looks down at its centre from
     // the eyes (the client touches usables within 3 m of the eyes).
-    internal static void Approach(Transform device)
+    internal static void Approach(Transform device, float near = 2.5f)
     {
         Transform player = GameManager.Instance.FocusedPlayer.transform;
         Rewired.ReInput.SetButton("MoveForwards", true);
-        Game.StepUntil(() => Vector2.Distance(new Vector2(player.position.x, player.position.z), new Vector2(device.position.x, device.position.z)) < 2.5f, 10);
+        Game.StepUntil(() => Vector2.Distance(new Vector2(player.position.x, player.position.z), new Vector2(device.position.x, device.position.z)) < near, 10);
         Rewired.ReInput.SetButton("MoveForwards", false);
         Game.Step(10);
         Look((device.position - player.GetComponentInChildren<Assets.Scripts.Core.CamPivot>().transform.position).normalized.y);
@@ -198,6 +198,46 @@ public class A9_Devices
 
             CampfireWindow.Instance.TogglePower();
             Assert.True(Game.StepUntil(() => !campfire.GetPowered(), 5));
+        }
+    }
+
+    // The lit campfire's heat falls off over its 6 m range: backed away to 5 m from it the player is warmed but unharmed (the wood's
+    // 250 degrees only burn from 160 up); walked into the fire he burns.
+    [Fact]
+    public void ALitCampfireWarmsFromAFewMetresAwayAndBurnsThoseInIt()
+    {
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
+        {
+            Game.Run("g " + (int)EItemCode.Wood + " 1");
+            Game.Run("spawn Campfire");
+            CampfireMachine campfire = null;
+            Assert.True(Game.StepUntil(() => (campfire = Object.FindObjectOfType<CampfireMachine>()) != null, 20));
+            MainMenuEvents.Instance.Resume();
+            Approach(campfire.transform);
+            Assert.True(Press("Use", () => CampfireWindow.Instance.IsOpen));
+            PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
+            Inventory storage = campfire.GetComponent<Inventory>();
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Wood) == 1, 10));
+            storage.MoveItem(inventory, 0, 0);
+            Assert.True(Game.StepUntil(() => storage.CountItem((int)EItemCode.Wood) == 1, 5));
+            var heat = inventory.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.ExternalTemperature);
+            var health = inventory.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.Health);
+            float cold = heat.GetValue();
+            CampfireWindow.Instance.TogglePower();
+            Assert.True(Game.StepUntil(() => campfire.GetPowered(), 5));
+            CampfireWindow.Instance.Close();
+
+            Transform player = game.FocusedPlayer.transform;
+            Rewired.ReInput.SetButton("MoveBackwards", true);
+            Game.StepUntil(() => Vector3.Distance(player.position, campfire.transform.position) > 4.9f, 10);
+            Rewired.ReInput.SetButton("MoveBackwards", false);
+            Assert.True(Game.StepUntil(() => heat.GetValue() < 40f, 10));
+            Assert.True(heat.GetValue() > cold + 5f);
+            Assert.False(Game.StepUntil(() => health.GetValue() < 100f, 6));
+
+            Approach(campfire.transform, 0.3f);
+            Assert.True(Game.StepUntil(() => health.GetValue() < 100f, 10));
         }
     }
 

@@ -12,6 +12,16 @@ namespace UnityEngine
         public Vector3 p0;
         public Vector3 p1;
         public float radius;
+        public PhysicsShape[] parts; // a shape of separate pieces (a mesh's): the union of these
+
+        public static PhysicsShape Union(PhysicsShape[] parts)
+        {
+            if (parts.Length == 1) return parts[0];
+            PhysicsShape s = new PhysicsShape();
+            s.parts = parts;
+            s.rotation = Quaternion.identity;
+            return s;
+        }
 
         public static PhysicsShape Box(Vector3 center, Quaternion rotation, Vector3 half)
         {
@@ -37,6 +47,12 @@ namespace UnityEngine
         {
             get
             {
+                if (parts != null)
+                {
+                    Bounds all = parts[0].bounds;
+                    foreach (PhysicsShape part in parts) all.Encapsulate(part.bounds);
+                    return all;
+                }
                 if (isBox)
                 {
                     Vector3 ax = rotation * new Vector3(half.x, 0f, 0f);
@@ -57,6 +73,16 @@ namespace UnityEngine
 
         public Vector3 ClosestPoint(Vector3 p)
         {
+            if (parts != null)
+            {
+                Vector3 best = parts[0].ClosestPoint(p);
+                foreach (PhysicsShape part in parts)
+                {
+                    Vector3 near = part.ClosestPoint(p);
+                    if ((near - p).sqrMagnitude < (best - p).sqrMagnitude) best = near;
+                }
+                return best;
+            }
             if (isBox)
             {
                 Quaternion inv = Quaternion.Inverse(rotation);
@@ -78,6 +104,12 @@ namespace UnityEngine
 
         public float DistanceToSegment(Vector3 a, Vector3 b)
         {
+            if (parts != null)
+            {
+                float least = float.PositiveInfinity;
+                foreach (PhysicsShape part in parts) least = Math.Min(least, part.DistanceToSegment(a, b));
+                return least;
+            }
             if ((b - a).sqrMagnitude < 1e-12f) return Distance(a);
             float lo = 0f;
             float hi = 1f;
@@ -103,6 +135,7 @@ namespace UnityEngine
 
         public bool OverlapsBox(PhysicsShape box)
         {
+            if (parts != null) return Array.Exists(parts, part => part.OverlapsBox(box));
             if (!isBox) return box.DistanceToSegment(p0, p1) <= radius;
             Vector3[] a = { rotation * Vector3.right, rotation * Vector3.up, rotation * Vector3.forward };
             Vector3[] b = { box.rotation * Vector3.right, box.rotation * Vector3.up, box.rotation * Vector3.forward };
@@ -138,6 +171,24 @@ namespace UnityEngine
             point = Vector3.zero;
             normal = Vector3.zero;
             if (Distance(origin) <= r) return false;
+            if (parts != null)
+            {
+                bool found = false;
+                foreach (PhysicsShape part in parts)
+                {
+                    float d;
+                    Vector3 pt;
+                    Vector3 nm;
+                    if (part.Cast(origin, dir, maxDistance, r, out d, out pt, out nm) && (!found || d < distance))
+                    {
+                        distance = d;
+                        point = pt;
+                        normal = nm;
+                        found = true;
+                    }
+                }
+                return found;
+            }
             float best = float.PositiveInfinity;
             if (isBox)
             {

@@ -60,6 +60,7 @@ namespace UnityEngine
 
         private static bool Overlaps(PhysicsShape a, PhysicsShape b)
         {
+            if (b.parts != null) return System.Array.Exists(b.parts, part => Overlaps(a, part));
             return b.isBox ? a.OverlapsBox(b) : a.OverlapsCapsule(b.p0, b.p1, b.radius);
         }
 
