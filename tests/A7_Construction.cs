@@ -9,7 +9,7 @@ public class A7_Construction
 
     // What ConstructionPrefabServer.DeployWithStructure does with the focused piece: the shared environment's WoodFloor
     // (or WoodWall).
-    private static StructureManagerServer PlaceFloor(Vector3 position, string piece = "Floor")
+    internal static StructureManagerServer PlaceFloor(Vector3 position, string piece = "Floor")
     {
         var structure = (StructureManagerServer)ConstructionManager.Instance.GetOrCreateStructureCellManager(position);
         structure.AttachPassiveObjectServer(new ConstructionAttachmentIdentifier(piece, string.Empty, "4x4", "Wood", 0), position, Quaternion.identity, AttachmentPointTypeManager.Get("Foundation"), 0);
@@ -26,7 +26,7 @@ public class A7_Construction
         ConstructionManager.StructureCostLimits[EStructureCostType.Machine] = 200u;
     }
 
-    private static string NewSaveFolder()
+    internal static string NewSaveFolder()
     {
         string folder = Path.Combine(Path.GetTempPath(), "a7-" + System.Guid.NewGuid().ToString("N")) + "/";
         Directory.CreateDirectory(folder);
