@@ -4,20 +4,41 @@ using Xunit;
 
 public class A9_Devices
 {
+    // Issue 22: a stone pickaxe in hand (hotbar 1) before a rock the admin spawned ahead: held PrimaryFire swings it, the
+    // server's swing mines the rock, and its loot (stone or iron ore) rolls into the holder's inventory before it breaks.
     [Fact]
-    public void MinedRockDropsLootAndDiesWhenBroken()
+    public void StonePickaxeHitsOnARockPutItsLootIntoTheInventory()
     {
-        Game.Host();
-        GameObject rock = HNetworkManager.Instance.NetInstantiate("StoneNode", Vector3.zero, Quaternion.identity, GameManager.GetSceneTime());
-        Assert.NotNull(rock);
-        Game.Step(3);
-        var stats = rock.GetComponent<EntityStats>();
-        int before = Object.FindObjectsOfType<WorldItemUsableServer>().Length;
-        stats.GetFluidEffect(EEntityFluidEffectType.MineHealth).AddValue(-150f, new EntityEffectSourceData { Location = Vector3.up, Normal = Vector3.up, Value = -150f }, false, false);
-        Assert.True(Object.FindObjectsOfType<WorldItemUsableServer>().Length > before);
+        Gather(EItemCode.StonePickaxe, "StoneNode", EItemCode.Stone, EItemCode.IronOre);
+    }
 
-        stats.GetFluidEffect(EEntityFluidEffectType.Damage).AddValue(-100000f, new EntityEffectSourceData(), false, false);
-        Assert.True(Game.StepUntil(() => rock == null || !rock.activeInHierarchy, 10));
+    // Issue 22: a flint hatchet on a tree (the Shrubs spawner's Tree) chops wood into the holder's inventory.
+    [Fact]
+    public void HatchetHitsOnATreeGiveWood()
+    {
+        Gather(EItemCode.StoneHatchet, "Tree", EItemCode.Wood, EItemCode.Wood);
+    }
+
+    private static void Gather(EItemCode tool, string prefab, EItemCode loot, EItemCode otherLoot)
+    {
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
+        {
+            PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
+            Game.Run("g " + (int)tool + " 1");
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)tool) == 1, 20));
+            Game.Run("spawn " + prefab);
+            ResourceNode node = null;
+            Assert.True(Game.StepUntil(() => (node = Object.FindObjectsOfType<ResourceNode>().FirstOrDefault(n => Vector3.Distance(n.transform.position, inventory.transform.position) < 6f)) != null, 20));
+            MainMenuEvents.Instance.Resume();
+            Approach(node.transform);
+            EquippedHandlerOwner hand = game.FocusedPlayer.GetComponent<EquippedHandlerOwner>();
+            Assert.True(Press("Hotbar1", () => hand.GetEquippedItem() != null && hand.GetEquippedItem().Item.ItemId == (int)tool));
+            Rewired.ReInput.SetButton("PrimaryFire", true);
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)loot) + inventory.CountItem((int)otherLoot) > 0, 40));
+            Rewired.ReInput.SetButton("PrimaryFire", false);
+            Assert.True(node != null && node.gameObject.activeInHierarchy);
+        }
     }
 
     [Fact]
@@ -269,7 +290,7 @@ public class A9_Devices
     }
 
     // J210: the level's wild spawners on a listening server: the MultiSpawner waits out its InitialWaitTime, then puts stone
-    // nodes on its GroundMarker ground, up to its limit; the ResourceSpawner spawns plain local shrubs there; the
+    // nodes on its GroundMarker ground, up to its limit; the ResourceSpawner spawns its trees there; the
     // SpawnerGroup spawns through its child once its wait and interval have passed, up to its limit of one.
     [Fact]
     public void WildSpawnersFillTheirMarkedGroundAfterTheirInitialWait()
@@ -282,7 +303,7 @@ public class A9_Devices
         Assert.True(Game.StepUntil(() => nodes() == rocks.SpawnedLimit, 30));
         Assert.False(Game.StepUntil(() => nodes() > rocks.SpawnedLimit, 3));
         Assert.All(rocks.GetComponentsInChildren<ResourceNode>(), n => Assert.InRange(Vector3.Distance(n.transform.position, rocks.Spawns[0].Position), 0f, 40f));
-        Assert.Equal(4, shrubs.GetComponentsInChildren<Transform>().Count(t => t.name == "Shrub(Clone)"));
+        Assert.True(Game.StepUntil(() => shrubs.GetComponentsInChildren<ResourceNode>().Length == 4, 5));
         SpawnerGroup group = Object.FindObjectOfType<SpawnerGroup>();
         Assert.True(Game.StepUntil(() => group.GetComponentsInChildren<ResourceNode>().Length == 1, 10));
         Assert.False(Game.StepUntil(() => group.GetComponentsInChildren<ResourceNode>().Length > 1, 6));
