@@ -222,15 +222,21 @@ public class A9_Devices
         }
     }
 
-    // J193: a fridge ahead of the admin's client opens the GenericFuelMachineWindow (its coolant slot and two bars);
-    // switched on with coolant moved into slot 0 it burns the coolant and chills the player; switched off again.
+    // J193 + issue 24: a fridge ahead of the admin's client opens the GenericFuelMachineWindow (its coolant slot and two
+    // bars); switched on with 2 coolant in slot 0 and a raw steak in slot 1 it burns one coolant (the next only after
+    // 1/speed = 555 s), chills the player, brings its inside down to its RefrigerationTemperature (-20) and freezes the
+    // steak after its 120 s (seen when the fridge is opened again, the player having stepped out of its chill meanwhile);
+    // switched off it warms again. The admin's server console clears the creatures meanwhile.
     [Fact]
-    public void FridgeSwitchedOnFromItsWindowBurnsCoolantAndChillsThePlayer()
+    public void FridgeSwitchedOnFromItsWindowBurnsCoolantAndFreezesASteak()
     {
         GameManager game;
         using (PlayerProcess server = Game.JoinAsAdminClient(out game))
         {
-            Game.Run("g " + (int)EItemCode.CrudeCoolant + " 1");
+            PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
+            Game.Run("g " + (int)EItemCode.CrudeCoolant + " 2");
+            Game.Run("g " + (int)EItemCode.RawSteak + " 1");
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.CrudeCoolant) == 2 && inventory.CountItem((int)EItemCode.RawSteak) == 1, 10));
             Game.Run("spawn Fridge");
             FridgeMachine fridge = null;
             Assert.True(Game.StepUntil(() => (fridge = Object.FindObjectOfType<FridgeMachine>()) != null, 20));
@@ -238,20 +244,40 @@ public class A9_Devices
             Approach(fridge.transform);
             GenericFuelMachineWindow window = GenericFuelMachineWindow.Instance;
             Assert.True(Press("Use", () => window.IsOpen));
-            Assert.Equal(2, Object.FindObjectsOfType<MachineDisplayBar>().Length);
+            MachineDisplayBar[] bars = window.BarContainer.GetComponentsInChildren<MachineDisplayBar>();
+            Assert.Equal(2, bars.Length);
 
-            PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
             Inventory storage = fridge.GetComponent<Inventory>();
-            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.CrudeCoolant) == 1, 10));
-            storage.MoveItem(inventory, 0, 0);
-            Assert.True(Game.StepUntil(() => storage.CountItem((int)EItemCode.CrudeCoolant) == 1, 5));
+            System.Func<EItemCode, int> slotOf = code => Enumerable.Range(0, inventory.Capacity).First(i => inventory.GetSlot(i) != null && inventory.GetSlot(i).Item.ItemId == (int)code);
+            storage.MoveItem(inventory, 0, slotOf(EItemCode.CrudeCoolant));
+            storage.MoveItem(inventory, 1, slotOf(EItemCode.RawSteak));
+            Assert.True(Game.StepUntil(() => storage.CountItem((int)EItemCode.CrudeCoolant) == 2 && storage.CountItem((int)EItemCode.RawSteak) == 1, 5));
             var heat = inventory.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.ExternalTemperature);
             float warm = heat.GetValue();
             window.TogglePower();
-            Assert.True(Game.StepUntil(() => fridge.GetPowered() && storage.CountItem((int)EItemCode.CrudeCoolant) == 0, 5));
+            Assert.True(Game.StepUntil(() => fridge.GetPowered() && storage.CountItem((int)EItemCode.CrudeCoolant) == 1, 5));
             Assert.True(Game.StepUntil(() => heat.GetValue() < warm - 20, 10));
+            System.Func<System.Func<bool>, int, bool> wait = (done, seconds) => Enumerable.Range(0, seconds / 5).Any(_ =>
+            {
+                foreach (string creature in new[] { "AIB", "AIR", "AIS", "AIT" }) server.Send("destroyall " + creature);
+                return Game.StepUntil(done, 5);
+            });
+            Assert.True(wait(() => bars[0].Slider.value < -19f, 60));
+
+            // Out of the coolant's chill (6 m) while the steak freezes, then back to open the fridge again.
+            Transform player = inventory.transform;
+            Rewired.ReInput.SetButton("MoveBackwards", true);
+            Game.StepUntil(() => Vector3.Distance(player.position, fridge.transform.position) > 8f, 10);
+            Rewired.ReInput.SetButton("MoveBackwards", false);
+            wait(() => false, 125);
+            Approach(fridge.transform);
+            Assert.True(Press("Use", () => window.IsOpen));
+            Assert.True(Game.StepUntil(() => storage.CountItem((int)EItemCode.FrozenRawSteak) == 1 && storage.CountItem((int)EItemCode.RawSteak) == 0, 10));
+            Assert.Equal(1, storage.CountItem((int)EItemCode.CrudeCoolant));
+            bars = window.BarContainer.GetComponentsInChildren<MachineDisplayBar>();
             window.TogglePower();
             Assert.True(Game.StepUntil(() => !fridge.GetPowered(), 5));
+            Assert.True(Game.StepUntil(() => bars[0].Slider.value > -10f, 20));
         }
     }
 

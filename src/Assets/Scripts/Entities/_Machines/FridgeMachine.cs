@@ -164,7 +164,7 @@ public class FridgeMachine : BaseMachine<FridgeMachine>, IEffectZoneBuilder, IFu
         }
         else
         {
-            _powered = false;
+            SetPoweredServer(false);
         }
         InvalidateServer();
 
