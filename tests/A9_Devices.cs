@@ -4,20 +4,41 @@ using Xunit;
 
 public class A9_Devices
 {
+    // Issue 22: a stone pickaxe in hand (hotbar 1) before a rock the admin spawned ahead: held PrimaryFire swings it, the
+    // server's swing mines the rock, and its loot (stone or iron ore) rolls into the holder's inventory before it breaks.
     [Fact]
-    public void MinedRockDropsLootAndDiesWhenBroken()
+    public void StonePickaxeHitsOnARockPutItsLootIntoTheInventory()
     {
-        Game.Host();
-        GameObject rock = HNetworkManager.Instance.NetInstantiate("StoneNode", Vector3.zero, Quaternion.identity, GameManager.GetSceneTime());
-        Assert.NotNull(rock);
-        Game.Step(3);
-        var stats = rock.GetComponent<EntityStats>();
-        int before = Object.FindObjectsOfType<WorldItemUsableServer>().Length;
-        stats.GetFluidEffect(EEntityFluidEffectType.MineHealth).AddValue(-150f, new EntityEffectSourceData { Location = Vector3.up, Normal = Vector3.up, Value = -150f }, false, false);
-        Assert.True(Object.FindObjectsOfType<WorldItemUsableServer>().Length > before);
+        Gather(EItemCode.StonePickaxe, "StoneNode", EItemCode.Stone, EItemCode.IronOre);
+    }
 
-        stats.GetFluidEffect(EEntityFluidEffectType.Damage).AddValue(-100000f, new EntityEffectSourceData(), false, false);
-        Assert.True(Game.StepUntil(() => rock == null || !rock.activeInHierarchy, 10));
+    // Issue 22: a flint hatchet on a tree (the Shrubs spawner's Tree) chops wood into the holder's inventory.
+    [Fact]
+    public void HatchetHitsOnATreeGiveWood()
+    {
+        Gather(EItemCode.StoneHatchet, "Tree", EItemCode.Wood, EItemCode.Wood);
+    }
+
+    private static void Gather(EItemCode tool, string prefab, EItemCode loot, EItemCode otherLoot)
+    {
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
+        {
+            PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
+            Game.Run("g " + (int)tool + " 1");
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)tool) == 1, 20));
+            Game.Run("spawn " + prefab);
+            ResourceNode node = null;
+            Assert.True(Game.StepUntil(() => (node = Object.FindObjectsOfType<ResourceNode>().FirstOrDefault(n => Vector3.Distance(n.transform.position, inventory.transform.position) < 6f)) != null, 20));
+            MainMenuEvents.Instance.Resume();
+            Approach(node.transform);
+            EquippedHandlerOwner hand = game.FocusedPlayer.GetComponent<EquippedHandlerOwner>();
+            Assert.True(Press("Hotbar1", () => hand.GetEquippedItem() != null && hand.GetEquippedItem().Item.ItemId == (int)tool));
+            Rewired.ReInput.SetButton("PrimaryFire", true);
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)loot) + inventory.CountItem((int)otherLoot) > 0, 40));
+            Rewired.ReInput.SetButton("PrimaryFire", false);
+            Assert.True(node != null && node.gameObject.activeInHierarchy);
+        }
     }
 
     [Fact]
@@ -241,15 +262,21 @@ public class A9_Devices
         }
     }
 
-    // J193: a fridge ahead of the admin's client opens the GenericFuelMachineWindow (its coolant slot and two bars);
-    // switched on with coolant moved into slot 0 it burns the coolant and chills the player; switched off again.
+    // J193 + issue 24: a fridge ahead of the admin's client opens the GenericFuelMachineWindow (its coolant slot and two
+    // bars); switched on with 2 coolant in slot 0 and a raw steak in slot 1 it burns one coolant (the next only after
+    // 1/speed = 555 s), chills the player, brings its inside down to its RefrigerationTemperature (-20) and freezes the
+    // steak after its 120 s (seen when the fridge is opened again, the player having stepped out of its chill meanwhile);
+    // switched off it warms again. The admin's server console clears the creatures meanwhile.
     [Fact]
-    public void FridgeSwitchedOnFromItsWindowBurnsCoolantAndChillsThePlayer()
+    public void FridgeSwitchedOnFromItsWindowBurnsCoolantAndFreezesASteak()
     {
         GameManager game;
         using (PlayerProcess server = Game.JoinAsAdminClient(out game))
         {
-            Game.Run("g " + (int)EItemCode.CrudeCoolant + " 1");
+            PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
+            Game.Run("g " + (int)EItemCode.CrudeCoolant + " 2");
+            Game.Run("g " + (int)EItemCode.RawSteak + " 1");
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.CrudeCoolant) == 2 && inventory.CountItem((int)EItemCode.RawSteak) == 1, 10));
             Game.Run("spawn Fridge");
             FridgeMachine fridge = null;
             Assert.True(Game.StepUntil(() => (fridge = Object.FindObjectOfType<FridgeMachine>()) != null, 20));
@@ -257,20 +284,40 @@ public class A9_Devices
             Approach(fridge.transform);
             GenericFuelMachineWindow window = GenericFuelMachineWindow.Instance;
             Assert.True(Press("Use", () => window.IsOpen));
-            Assert.Equal(2, Object.FindObjectsOfType<MachineDisplayBar>().Length);
+            MachineDisplayBar[] bars = window.BarContainer.GetComponentsInChildren<MachineDisplayBar>();
+            Assert.Equal(2, bars.Length);
 
-            PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
             Inventory storage = fridge.GetComponent<Inventory>();
-            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.CrudeCoolant) == 1, 10));
-            storage.MoveItem(inventory, 0, 0);
-            Assert.True(Game.StepUntil(() => storage.CountItem((int)EItemCode.CrudeCoolant) == 1, 5));
+            System.Func<EItemCode, int> slotOf = code => Enumerable.Range(0, inventory.Capacity).First(i => inventory.GetSlot(i) != null && inventory.GetSlot(i).Item.ItemId == (int)code);
+            storage.MoveItem(inventory, 0, slotOf(EItemCode.CrudeCoolant));
+            storage.MoveItem(inventory, 1, slotOf(EItemCode.RawSteak));
+            Assert.True(Game.StepUntil(() => storage.CountItem((int)EItemCode.CrudeCoolant) == 2 && storage.CountItem((int)EItemCode.RawSteak) == 1, 5));
             var heat = inventory.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.ExternalTemperature);
             float warm = heat.GetValue();
             window.TogglePower();
-            Assert.True(Game.StepUntil(() => fridge.GetPowered() && storage.CountItem((int)EItemCode.CrudeCoolant) == 0, 5));
+            Assert.True(Game.StepUntil(() => fridge.GetPowered() && storage.CountItem((int)EItemCode.CrudeCoolant) == 1, 5));
             Assert.True(Game.StepUntil(() => heat.GetValue() < warm - 20, 10));
+            System.Func<System.Func<bool>, int, bool> wait = (done, seconds) => Enumerable.Range(0, seconds / 5).Any(_ =>
+            {
+                foreach (string creature in new[] { "AIB", "AIR", "AIS", "AIT" }) server.Send("destroyall " + creature);
+                return Game.StepUntil(done, 5);
+            });
+            Assert.True(wait(() => bars[0].Slider.value < -19f, 60));
+
+            // Out of the coolant's chill (6 m) while the steak freezes, then back to open the fridge again.
+            Transform player = inventory.transform;
+            Rewired.ReInput.SetButton("MoveBackwards", true);
+            Game.StepUntil(() => Vector3.Distance(player.position, fridge.transform.position) > 8f, 10);
+            Rewired.ReInput.SetButton("MoveBackwards", false);
+            wait(() => false, 125);
+            Approach(fridge.transform);
+            Assert.True(Press("Use", () => window.IsOpen));
+            Assert.True(Game.StepUntil(() => storage.CountItem((int)EItemCode.FrozenRawSteak) == 1 && storage.CountItem((int)EItemCode.RawSteak) == 0, 10));
+            Assert.Equal(1, storage.CountItem((int)EItemCode.CrudeCoolant));
+            bars = window.BarContainer.GetComponentsInChildren<MachineDisplayBar>();
             window.TogglePower();
             Assert.True(Game.StepUntil(() => !fridge.GetPowered(), 5));
+            Assert.True(Game.StepUntil(() => bars[0].Slider.value > -10f, 20));
         }
     }
 
@@ -309,7 +356,7 @@ public class A9_Devices
     }
 
     // J210: the level's wild spawners on a listening server: the MultiSpawner waits out its InitialWaitTime, then puts stone
-    // nodes on its GroundMarker ground, up to its limit; the ResourceSpawner spawns plain local shrubs there; the
+    // nodes on its GroundMarker ground, up to its limit; the ResourceSpawner spawns its trees there; the
     // SpawnerGroup spawns through its child once its wait and interval have passed, up to its limit of one.
     [Fact]
     public void WildSpawnersFillTheirMarkedGroundAfterTheirInitialWait()
@@ -322,7 +369,7 @@ public class A9_Devices
         Assert.True(Game.StepUntil(() => nodes() == rocks.SpawnedLimit, 30));
         Assert.False(Game.StepUntil(() => nodes() > rocks.SpawnedLimit, 3));
         Assert.All(rocks.GetComponentsInChildren<ResourceNode>(), n => Assert.InRange(Vector3.Distance(n.transform.position, rocks.Spawns[0].Position), 0f, 40f));
-        Assert.Equal(4, shrubs.GetComponentsInChildren<Transform>().Count(t => t.name == "Shrub(Clone)"));
+        Assert.True(Game.StepUntil(() => shrubs.GetComponentsInChildren<ResourceNode>().Length == 4, 5));
         SpawnerGroup group = Object.FindObjectOfType<SpawnerGroup>();
         Assert.True(Game.StepUntil(() => group.GetComponentsInChildren<ResourceNode>().Length == 1, 10));
         Assert.False(Game.StepUntil(() => group.GetComponentsInChildren<ResourceNode>().Length > 1, 6));
