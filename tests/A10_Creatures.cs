@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -40,6 +41,8 @@ public class A10_Creatures
             Assert.True(Game.StepFor(() => shigi.State == EGroundMovementState.Fleeing, 180, 0.1f));
             Assert.True(Game.StepFor(() => bor.State == EGroundMovementState.AttackChase || Health(player) < health, 180, 0.1f));
             Assert.True(bor.GetComponent<NetworkEntityManagerPlayerServerAI>().EntityTime > 0);
+            // the client saw them all the while (their proxies' sounds, animation inputs and attacks) without fault
+            lock (client.Output) Assert.DoesNotContain(client.Output, l => l.Contains("Exception"));
         }
     }
 
@@ -59,8 +62,23 @@ public class A10_Creatures
             Assert.True(Game.StepFor(() => rafaga.AimTarget.y > 0.3f, 30, 0.1f));
             Assert.True(Game.StepFor(() => rafaga.CurrentAltitude > 1f, 30, 0.1f));
 
-            bool spear = false;
-            Assert.True(Game.StepFor(() => (spear |= Creature<NetworkEntityManagerProjectileServer>("SpearProjectile") != null) && Game.Logged("Fire pos:"), 500, 0.2f), "spear " + spear);
+            // the projectiles in flight name the creature that launched them; the hostile's own projectile lands (or its time runs out) without fault
+            FieldInfo owner = typeof(NetworkEntityManagerProjectileServer).GetField("_sourceEntity", BindingFlags.NonPublic | BindingFlags.Instance);
+            bool fromTokar = false;
+            NetworkEntityManagerProjectileServer fromHostile = null;
+            Assert.True(Game.StepFor(() =>
+            {
+                foreach (NetworkEntityManagerProjectileServer projectile in UnityEngine.Object.FindObjectsOfType<NetworkEntityManagerProjectileServer>())
+                {
+                    GameObject source = owner.GetValue(projectile) as GameObject;
+                    fromTokar |= source != null && source.name.StartsWith("AITokar");
+                    if (source != null && source.name.StartsWith("AIRangedHostile")) fromHostile = projectile;
+                }
+                return fromTokar && (object)fromHostile != null;
+            }, 500, 0.2f), "tokar " + fromTokar + " hostile " + ((object)fromHostile != null));
+            Assert.StartsWith("RangedHostileProjectile", fromHostile.name);
+            Game.StepFor(() => false, 12, 0.1f);
+            lock (Game.Log) Assert.DoesNotContain(Game.Log, l => l.Contains("Exception"));
         }
     }
 

@@ -175,6 +175,32 @@ public class A4_Stats
         Assert.True(Game.StepUntil(() => bor == null || !bor.activeInHierarchy, 10));
     }
 
+    // J78 (client): an admin client throws dynamite at a Bor it spawned ahead; the explosion kills it on the server, and its proxy
+    // here goes ragdoll (RagdollManager: a pooled BorRagdoll where it stood, its model moved away) before the corpse goes.
+    [Fact]
+    public void AKilledBorsProxyGoesRagdoll()
+    {
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
+        {
+            MainMenuEvents.Instance.Resume();
+            Game.Run("g 155 1");
+            EquippedHandlerOwner equip = game.FocusedPlayer.GetComponent<EquippedHandlerOwner>();
+            Rewired.ReInput.SetButton("Hotbar1", true);
+            Assert.True(Game.StepUntil(() => equip.GetEquippedItem() != null, 20));
+            Rewired.ReInput.SetButton("Hotbar1", false);
+            Game.Run("spawn AIBor");
+            Vector3 ahead = game.FocusedPlayer.transform.position;
+            RagdollManager bor = null;
+            Assert.True(Game.StepUntil(() => (bor = Object.FindObjectsOfType<RagdollManager>().FirstOrDefault(r => r.name.StartsWith("AIBorProxy") && Vector3.Distance(r.transform.position, ahead) < 6f)) != null, 20));
+            Game.Press("SecondaryFire", 0.5f);
+            Assert.True(Game.StepUntil(() => bor.TargetRoot.localPosition.y == -1000f, 20), "bor at " + bor.transform.position + " me " + game.FocusedPlayer.transform.position + " dynamite " + game.FocusedPlayer.GetComponent<PlayerInventory>().CountItem(155) + string.Join("\n", server.Output.Skip(server.Output.Count - 30)));
+            Assert.Contains(Object.FindObjectsOfType<RagdollSanityChecker>(), r => r.name.StartsWith("BorRagdoll") && Vector3.Distance(r.transform.position, bor.transform.position) < 1f);
+            lock (Game.Log) Assert.DoesNotContain(Game.Log, l => l.Contains("Exception"));
+            lock (server.Output) Assert.DoesNotContain(server.Output, l => l.Contains("Exception"));
+        }
+    }
+
     // J79 + J71: a storage machine (StatsBuilderMachine + StatsBuilderDissasembleable assets) destroyed drops its
     // contents; disassembled to the end by a player it refunds its kit to him.
     [Fact]
@@ -259,6 +285,30 @@ public class A4_Stats
                 // the owner has no receiver for the proxies' sync
                 lock (Game.Log) Assert.DoesNotContain(Game.Log.Skip(logged), l => l.Contains("uLink:"));
             }
+        }
+    }
+
+    // J77 + J51 (owner): a client's own `kill` lays its body down as a pooled PlayerRagdoll with the camera on it; at the respawn
+    // the body is back (GoNormal) and the camera on the player.
+    [Fact]
+    public void AKilledClientSeesItsRagdollUntilItRespawns()
+    {
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
+        {
+            Transform body = game.FocusedPlayer.GetComponent<RagdollManager>().TargetRoot;
+            Transform camera = CameraManager.Instance.transform;
+            Game.Run("kill");
+            Assert.True(Game.StepUntil(() => body.localPosition.y == -1000f, 20));
+            CharacterMeshManager ragdoll = Object.FindObjectsOfType<CharacterMeshManager>().Single(m => m.name.StartsWith("PlayerRagdoll"));
+            Transform focus = ragdoll.GetComponentInChildren<Assets.Scripts.Core.CamPosition>().transform;
+            Assert.True(Game.StepUntil(() => Vector3.Angle(camera.forward, focus.position - camera.position) < 1f, 5), "camera looks " + camera.forward);
+
+            // RespawnTime starts at 10 s
+            Assert.True(Game.StepUntil(() => body.localPosition == Vector3.zero, 30));
+            Assert.True(Game.StepUntil(() => Vector3.Distance(camera.position, game.FocusedPlayer.transform.position) < 3f, 5));
+            lock (Game.Log) Assert.DoesNotContain(Game.Log, l => l.Contains("Exception"));
+            lock (server.Output) Assert.DoesNotContain(server.Output, l => l.Contains("Exception"));
         }
     }
 }

@@ -328,6 +328,11 @@ public class A6_Weapons
                 Assert.True(Game.StepUntil(() => { marked |= marker.AlphaValue > 0; return target.transform.position.y < -1000f; }, 20), "target at " + target.transform.position);
                 Rewired.ReInput.SetButton("PrimaryFire", false);
                 Assert.True(since.Elapsed.TotalSeconds < 9.5, "died " + since.Elapsed.TotalSeconds + " s after being brought");
+                // J77 + J51 (proxy): here the dead player's proxy went ragdoll (a pooled PlayerRagdoll, its body moved away) and is back at its respawn
+                Transform body = target.transform.Find("Offset/Model/HighLod");
+                Assert.Equal(-1000f, body.localPosition.y);
+                Assert.Contains(Object.FindObjectsOfType<CharacterMeshManager>(), m => m.name.StartsWith("PlayerRagdoll"));
+                Assert.True(Game.StepUntil(() => body.localPosition == Vector3.zero, 30));
                 // the owner's own effects (fire, material sound and puff on impact) ran without fault
                 lock (Game.Log) Assert.DoesNotContain(Game.Log, l => l.Contains("Exception"));
                 return marked;

@@ -81,17 +81,27 @@ public class A9_Devices
     }
 
     // J204: a living player who disconnects leaves a sleeper holding their items; killing it drops them and
-    // clears the sleeper from the identity.
+    // clears the sleeper from the identity. J131: a client joined meanwhile is sent its naked ragdoll (NakedRagdoll, the pooled PlayerRagdoll).
     [Fact]
     public void DisconnectLeavesASleeperThatDropsTheItemsWhenKilled()
     {
         PlayerIdentity identity;
         SleeperCrate sleeper = DisconnectWithArrows("playerlootmode 3", out identity);
         Assert.Equal(5, sleeper.GetComponent<Inventory>().CountItem((int)EItemCode.Arrow));
+        System.Environment.SetEnvironmentVariable("STEAM_ID", "76561197960265731");
+        PlayerProcess other = Game.Player("-batchmode", "-exec", "connect 127.0.0.1:" + GameManager.Instance.ServerConfig.Port);
+        System.Environment.SetEnvironmentVariable("STEAM_ID", null);
+        using (other)
+        {
+            Assert.True(Game.StepUntil(() => Object.FindObjectOfType<PlayerStatManager>() != null, 60));
+            Game.StepUntil(() => false, 2);
 
-        sleeper.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.Health).AddValue(-100000f, new EntityEffectSourceData(), false, false);
-        Assert.True(Game.StepUntil(() => identity.Sleeper == null && (sleeper == null || !sleeper.gameObject.activeInHierarchy), 10));
-        Assert.Contains(Object.FindObjectsOfType<Inventory>(), i => i.CountItem((int)EItemCode.Arrow) == 5);
+            sleeper.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.Health).AddValue(-100000f, new EntityEffectSourceData(), false, false);
+            Assert.True(Game.StepUntil(() => identity.Sleeper == null && (sleeper == null || !sleeper.gameObject.activeInHierarchy), 10));
+            Assert.Contains(Object.FindObjectsOfType<Inventory>(), i => i.CountItem((int)EItemCode.Arrow) == 5);
+            Game.StepUntil(() => false, 2);
+            lock (other.Output) Assert.DoesNotContain(other.Output, l => l.Contains("Exception"));
+        }
     }
 
     // J204: with sleepersenabled 0 a disconnecting player leaves a DisabledSleeper: it holds their items for their return
