@@ -79,6 +79,7 @@ public class A10_Creatures
             Assert.StartsWith("RangedHostileProjectile", fromHostile.name);
             Game.StepFor(() => false, 12, 0.1f);
             lock (Game.Log) Assert.DoesNotContain(Game.Log, l => l.Contains("Exception"));
+            lock (client.Output) Assert.DoesNotContain(client.Output, l => l.Contains("Exception"));
         }
     }
 

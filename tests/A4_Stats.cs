@@ -175,7 +175,7 @@ public class A4_Stats
         Assert.True(Game.StepUntil(() => bor == null || !bor.activeInHierarchy, 10));
     }
 
-    // J78 (client): an admin client throws dynamite at a Bor it spawned ahead; the explosion kills it on the server, and its proxy
+    // J78 (client): an admin client throws dynamite and, as its fuse runs out, spawns a Bor ahead; the explosion kills it on the server, and its proxy
     // here goes ragdoll (RagdollManager: a pooled BorRagdoll where it stood, its model moved away) before the corpse goes.
     [Fact]
     public void AKilledBorsProxyGoesRagdoll()
@@ -189,12 +189,17 @@ public class A4_Stats
             Rewired.ReInput.SetButton("Hotbar1", true);
             Assert.True(Game.StepUntil(() => equip.GetEquippedItem() != null, 20));
             Rewired.ReInput.SetButton("Hotbar1", false);
+            Game.StepUntil(() => false, 1);
+            Game.Press("SecondaryFire", 0.5f);
+            ExplosiveDynamicClient dynamite = null;
+            Assert.True(Game.StepUntil(() => (dynamite = Object.FindObjectOfType<ExplosiveDynamicClient>()) != null, 5));
+            // a Bor beside it as the fuse (3 s) runs out
+            Game.StepUntil(() => false, 2);
             Game.Run("spawn AIBor");
             Vector3 ahead = game.FocusedPlayer.transform.position;
             RagdollManager bor = null;
-            Assert.True(Game.StepUntil(() => (bor = Object.FindObjectsOfType<RagdollManager>().FirstOrDefault(r => r.name.StartsWith("AIBorProxy") && Vector3.Distance(r.transform.position, ahead) < 6f)) != null, 20));
-            Game.Press("SecondaryFire", 0.5f);
-            Assert.True(Game.StepUntil(() => bor.TargetRoot.localPosition.y == -1000f, 20), "bor at " + bor.transform.position + " me " + game.FocusedPlayer.transform.position + " dynamite " + game.FocusedPlayer.GetComponent<PlayerInventory>().CountItem(155) + string.Join("\n", server.Output.Skip(server.Output.Count - 30)));
+            Assert.True(Game.StepUntil(() => (bor = Object.FindObjectsOfType<RagdollManager>().FirstOrDefault(r => r.name.StartsWith("AIBorProxy") && Vector3.Distance(r.transform.position, ahead) < 6f)) != null, 5));
+            Assert.True(Game.StepUntil(() => bor.TargetRoot.localPosition.y == -1000f, 10), "bor at " + bor.transform.position + " dynamite at " + dynamite.transform.position + " me at " + ahead);
             Assert.Contains(Object.FindObjectsOfType<RagdollSanityChecker>(), r => r.name.StartsWith("BorRagdoll") && Vector3.Distance(r.transform.position, bor.transform.position) < 1f);
             lock (Game.Log) Assert.DoesNotContain(Game.Log, l => l.Contains("Exception"));
             lock (server.Output) Assert.DoesNotContain(server.Output, l => l.Contains("Exception"));
