@@ -304,6 +304,34 @@ public class A13_UIChangelog : IClassFixture<MasterServerProcess>
         Assert.False(MenuTooltipManager.Instance.Container.gameObject.activeSelf);
     }
 
+    // J289: a hosted server advertises itself through its Steam listing (name, map, players as the server sets them): a
+    // fresh client's browser lists it, and a click on its entry's button (the prefab's onClick, ServerListEntry.Connect) joins it.
+    [Fact]
+    public void ServerBrowserListsAHostedServerWhoseEntryJoinsIt()
+    {
+        int port = Game.NextPort();
+        using (PlayerProcess server = Game.Player("-batchmode", "-nographics", "-exec", "host " + port + ";servername A13 Listed;maxplayers 10"))
+        {
+            Assert.True(server.WaitFor("Game state Ready -> Hosting", 60));
+            Environment.SetEnvironmentVariable("STEAM_ID", "76561197960265731");
+            PlayerProcess other = Game.Player("-batchmode", "-exec", "connect 127.0.0.1:" + port);
+            Environment.SetEnvironmentVariable("STEAM_ID", null);
+            using (other)
+            {
+                Assert.True(server.WaitFor("Spawned", 60));
+                GameManager game = Game.Start();
+                MainMenuEvents.Instance.OpenServerBrowser();
+                ServerListEntry entry = null;
+                Assert.True(Game.StepUntil(() => (entry = Array.Find(ServerBrowserWindow.Instance.EntryContainer.GetComponentsInChildren<ServerListEntry>(), e => e.ServerName.text == "A13 Listed")) != null, 20));
+                Assert.Equal("1/10", entry.Players.text);
+                Assert.Equal("DiemensLand", entry.Map.text);
+                entry.GetComponent<Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left });
+                Assert.True(Game.StepUntil(() => game.GameState == EGameState.ClientReady, 60));
+                lock (server.Output) Assert.Equal(2, server.Output.FindAll(l => l.Contains("Spawned")).Count);
+            }
+        }
+    }
+
     private static string[] ServerNames(ServerBrowserWindow window)
     {
         return Array.ConvertAll(window.EntryContainer.GetComponentsInChildren<ServerListEntry>(), e => e.ServerName.text);

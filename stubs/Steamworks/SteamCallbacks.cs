@@ -59,14 +59,6 @@ namespace Steamworks
         }
     }
 
-    public static class GameServer
-    {
-        public static void RunCallbacks()
-        {
-            SteamAPI.RunCallbacks();
-        }
-    }
-
     public sealed class SteamCallbackPump : MonoBehaviour
     {
         private void Update()

@@ -1,5 +1,9 @@
-// Stand-in for Steamworks.NET server browser (SteamMatchmakingServers and its response objects; Steam SDK wrapper, absent here): the internet list is always empty and no server answers rule queries.
+// Stand-in for Steamworks.NET server browser (SteamMatchmakingServers and its response objects; Steam SDK wrapper, absent here): the internet list is the game servers that SteamGameServer advertises on this machine (its registry, while their port listens); no server answers rule queries.
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.NetworkInformation;
 
 namespace Steamworks
 {
@@ -149,24 +153,85 @@ namespace Steamworks
     {
         private static int _nextHandle = 1;
 
+        private static readonly Dictionary<HServerListRequest, List<gameserveritem_t>> Lists = new Dictionary<HServerListRequest, List<gameserveritem_t>>();
+
         public static HServerListRequest RequestInternetServerList(AppId_t iApp, MatchMakingKeyValuePair_t[] ppchFilters, uint nFilters, ISteamMatchmakingServerListResponse pRequestServersResponse)
         {
             var request = new HServerListRequest(new IntPtr(_nextHandle++));
-            SteamAPI.Post(() => pRequestServersResponse.OnRefreshComplete(request, EMatchMakingServerResponse.eNoServersListedOnMasterServer));
+            List<gameserveritem_t> servers = ReadRegistry();
+            Lists[request] = servers;
+            SteamAPI.Post(() =>
+            {
+                for (int i = 0; i < servers.Count && Lists.ContainsKey(request); i++)
+                {
+                    pRequestServersResponse.OnServerResponded(request, i);
+                }
+                if (Lists.ContainsKey(request))
+                {
+                    pRequestServersResponse.OnRefreshComplete(request, servers.Count > 0 ? EMatchMakingServerResponse.eServerResponded : EMatchMakingServerResponse.eNoServersListedOnMasterServer);
+                }
+            });
             return request;
         }
 
         public static gameserveritem_t GetServerDetails(HServerListRequest hRequest, int iServer)
         {
-            return null;
+            List<gameserveritem_t> servers;
+            return Lists.TryGetValue(hRequest, out servers) && iServer < servers.Count ? servers[iServer] : null;
+        }
+
+        // The registry's servers whose game port is listening on this machine, at 127.0.0.1.
+        private static List<gameserveritem_t> ReadRegistry()
+        {
+            var servers = new List<gameserveritem_t>();
+            if (!Directory.Exists(SteamGameServer.Registry))
+            {
+                return servers;
+            }
+            var listening = new HashSet<int>(IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners().Select(e => e.Port));
+            foreach (string file in Directory.GetFiles(SteamGameServer.Registry, "*.txt"))
+            {
+                var values = new Dictionary<string, string>();
+                try
+                {
+                    foreach (string line in File.ReadAllLines(file))
+                    {
+                        int space = line.IndexOf(' ');
+                        values[space < 0 ? line : line.Substring(0, space)] = space < 0 ? string.Empty : line.Substring(space + 1);
+                    }
+                }
+                catch (IOException)
+                {
+                    continue;
+                }
+                ushort port = ushort.Parse(values["port"]);
+                if (!listening.Contains(port))
+                {
+                    continue;
+                }
+                var server = new gameserveritem_t
+                {
+                    m_bHadSuccessfulResponse = true,
+                    m_nPlayers = int.Parse(values["players"]),
+                    m_nMaxPlayers = int.Parse(values["maxplayers"]),
+                    m_steamID = new CSteamID(port)
+                };
+                server.m_NetAdr.Init(0x7F000001, ushort.Parse(values["queryport"]), port);
+                server.SetServerName(values["name"]);
+                server.SetMap(values["map"]);
+                servers.Add(server);
+            }
+            return servers;
         }
 
         public static void ReleaseRequest(HServerListRequest hServerListRequest)
         {
+            Lists.Remove(hServerListRequest);
         }
 
         public static void CancelQuery(HServerListRequest hRequest)
         {
+            Lists.Remove(hRequest);
         }
 
         public static HServerQuery ServerRules(uint unIP, ushort usPort, ISteamMatchmakingRulesResponse pRequestServersResponse)

@@ -982,6 +982,7 @@ public class ConsoleManager : Singleton<ConsoleManager>, IEventSystemHandler
                 }
 
                 GameManager.Instance.ServerConfig.MaxPlayers = Math.Min(60, newMax);
+                GameManager.Instance.InvalidateServerConfig();
             }
             catch (Exception)
             {

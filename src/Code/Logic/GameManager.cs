@@ -353,6 +353,7 @@ public class GameManager : Singleton<GameManager>
         }
         Debug.Log(string.Format("Server started on port {0}, map {1}", ServerConfig.Port, ServerConfig.Map));
         _currentServer = "127.0.0.1:" + ServerConfig.Port;
+        GameServer.Init(0, (ushort)ServerConfig.Port, (ushort)ServerConfig.MasterServerPort, EServerMode.eServerModeAuthenticationAndSecure, Version.ToString());
         InvalidateServerConfig();
         foreach (NetworkView view in _sceneViews)
         {
@@ -364,6 +365,7 @@ public class GameManager : Singleton<GameManager>
         Singleton<ConstructionAttachmentManager>.Instance.Initialize();
         yield return StartCoroutine(LoadLevel(ModUtilities.GetMapPath(ServerConfig.Map), ServerConfig.Map));
         SetState(EGameState.Hosting);
+        SteamGameServer.SetAdvertiseServerActive(true);
         StartCoroutine(RegisterWithMasterServer());
         if (!string.IsNullOrEmpty(loadGame))
         {
@@ -540,6 +542,7 @@ public class GameManager : Singleton<GameManager>
         Singleton<LoadBalancer>.Instance.Clear();
         Singleton<LoadBalancerGuaranteed>.Instance.Clear();
         StartCoroutine(CloseMasterGame());
+        GameServer.Shutdown();
         UnloadLevel();
         foreach (PlayerIdentity identity in _identities.Values)
         {
@@ -721,6 +724,7 @@ public class GameManager : Singleton<GameManager>
         };
         identity.ConnectedSession = session;
         _sessions[player] = session;
+        SteamGameServer.BUpdateUserData(id, playerName, 0);
         Debug.Log(string.Format("Player {0} ({1}) connected from {2}", playerName, steamId, player.externalIP));
 
         RPC("ClientLoadLevel", player, ServerConfig.Map);
@@ -838,6 +842,7 @@ public class GameManager : Singleton<GameManager>
         Singleton<HNetworkManager>.Instance.BeginDestroyPlayerObjects(player);
         Singleton<HNetworkManager>.Instance.FinalDestroyPlayerObjects(player);
         _sessions.Remove(player);
+        SteamGameServer.SendUserDisconnect(session.SteamId);
         identity.ConnectedSession = null;
         session.WorldPlayerEntity = null;
         if (session.IsLoaded)
@@ -935,6 +940,9 @@ public class GameManager : Singleton<GameManager>
         {
             Application.targetFrameRate = ServerConfig.TargetFPS;
         }
+        SteamGameServer.SetServerName(ServerConfig.GameName);
+        SteamGameServer.SetMapName(ServerConfig.Map);
+        SteamGameServer.SetMaxPlayerCount(ServerConfig.MaxPlayers);
         if (_masterGameId != null)
         {
             StartCoroutine(UpdateMasterServer());
