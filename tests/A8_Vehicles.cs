@@ -280,4 +280,66 @@ public class A8_Vehicles
             Assert.True(Game.StepUntil(() => lods.Count(l => l.HighLOD[0].activeSelf) == 4 && lods.Count(l => l.LowLOD[0].activeSelf) == 1, 10));
         }
     }
+
+    // J2 + J5 + J171: the Roach is sent by cell. The admin's client parks one Roach at the spawn and drives another 300 m
+    // away, seated the whole way (its cell subscriptions follow the Roach it sits in, whose proxy stays with it): the
+    // parked Roach's proxy is gone from the driver once it is out of the driver's cells, and back when the driver returns.
+    [Fact]
+    public void DrivenRoachLeavesTheRoachParkedAtTheSpawnAndReturns()
+    {
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
+        {
+            Game.Run("spawn Roach");
+            VehicleClientSimple parked = null;
+            Assert.True(Game.StepUntil(() => (parked = Object.FindObjectOfType<VehicleClientSimple>()) != null, 20));
+            MainMenuEvents.Instance.Resume();
+            Game.Press("StrafeLeft", 3f);
+            Game.Run("spawn Roach");
+            Game.Run("g " + (int)EItemCode.Gasoline + " 5");
+            VehicleClientSimple roach = null;
+            Assert.True(Game.StepUntil(() => (roach = Object.FindObjectsOfType<VehicleClientSimple>().FirstOrDefault(r => r != parked)) != null, 20));
+            server.Send("stockvehicles");
+            var inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Gasoline) == 5, 10));
+            A9_Devices.Approach(roach.transform.Find("RearBay"));
+            Assert.True(A9_Devices.Press("Use", () => RoachWindow.Instance.IsOpen));
+            int slot = System.Array.FindIndex(inventory.Items, i => i != null && i.Item.ItemId == (int)EItemCode.Gasoline);
+            roach.GetComponent<Inventory>().MoveItem(inventory, 3, slot);
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Gasoline) == 0, 10));
+            RoachWindow.Instance.Close();
+            A9_Devices.Approach(roach.transform.Find("Door"));
+            var motor = game.FocusedPlayer.GetComponent<CharacterMotorSimple>();
+            Assert.True(Game.Press("Use", () => motor.InsideVehicle == roach.DriverSeat));
+            Assert.True(Game.StepUntil(() => roach.Powered, 5));
+
+            Vector3 start = roach.transform.position;
+            Rewired.ReInput.SetButton("MoveForwards", true);
+            bool away = Game.StepUntil(() => roach == null || motor.InsideVehicle != roach.DriverSeat || Vector3.Distance(roach.transform.position, start) > 300f, 30);
+            Rewired.ReInput.SetButton("MoveForwards", false);
+            Assert.True(away && roach != null && motor.InsideVehicle == roach.DriverSeat);
+            Assert.True(parked == null);
+
+            // Back: off the spawn's bearing it brakes, then turns at a crawl (the throttle only while slow); on it, full throttle.
+            Vector3 last = roach.transform.position;
+            float speed = 100f;
+            bool back = Game.StepUntil(() =>
+            {
+                if (roach == null || motor.InsideVehicle != roach.DriverSeat) return true;
+                speed = Mathf.Lerp(speed, (roach.transform.position - last).magnitude / Mathf.Max(Time.deltaTime, 0.001f), 0.2f);
+                last = roach.transform.position;
+                Vector3 to = start - roach.transform.position;
+                float angle = Vector3.SignedAngle(roach.transform.forward, new Vector3(to.x, 0, to.z), Vector3.up);
+                bool off = Mathf.Abs(angle) > 12f, crawling = speed < 4f;
+                Rewired.ReInput.SetButton("MoveBackwards", off && !crawling);
+                Rewired.ReInput.SetButton("StrafeRight", off && crawling && angle > 0);
+                Rewired.ReInput.SetButton("StrafeLeft", off && crawling && angle < 0);
+                Rewired.ReInput.SetButton("MoveForwards", !off || crawling);
+                return to.magnitude < 100f;
+            }, 90);
+            foreach (string button in new[] { "MoveBackwards", "StrafeRight", "StrafeLeft", "MoveForwards" }) Rewired.ReInput.SetButton(button, false);
+            Assert.True(back && roach != null && motor.InsideVehicle == roach.DriverSeat);
+            Assert.True(Game.StepUntil(() => Object.FindObjectsOfType<VehicleClientSimple>().Length == 2, 10));
+        }
+    }
 }

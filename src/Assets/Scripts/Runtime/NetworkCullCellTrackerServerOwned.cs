@@ -1,5 +1,18 @@
 using UnityEngine;
 
-public class NetworkCullCellTrackerServerOwned : MonoBehaviour
+public class NetworkCullCellTrackerServerOwned : uLink.MonoBehaviour
 {
+    // Server: as the object moves into another cell, its view moves to that cell's group.
+    private void Update()
+    {
+        if (!uLink.Network.isServer)
+        {
+            return;
+        }
+        int cell = Singleton<NetworkCullManager>.Instance.GetGroupByPosition(transform.position);
+        if (cell != Singleton<HNetworkManager>.Instance.GetObjectGroup(networkView))
+        {
+            Singleton<HNetworkManager>.Instance.SetObjectGroup(networkView, cell);
+        }
+    }
 }

@@ -6,8 +6,6 @@ public class NetworkCullManager : Singleton<NetworkCullManager>
     public GridManager16 Grid;
     public const int RESERVED_GROUP_MAX = 10;
 
-    private readonly Dictionary<PlayerSession, int> _playerCells = new Dictionary<PlayerSession, int>();
-
 	public NetworkCullManager() : base()
     {
 		Grid = new GridManager16(80, 11);
@@ -23,45 +21,8 @@ public class NetworkCullManager : Singleton<NetworkCullManager>
 		return Grid.GetCell(position);
     }
 
-	// Server: subscribes each spawned player to the cells around it (3 x 3), leaving the ones it moved away from.
-	private void Update()
-	{
-		if (!uLink.Network.isServer)
-		{
-			return;
-		}
-		foreach (PlayerSession session in GameManager.Instance.GetSessions().Values)
-		{
-			if (session.WorldPlayerEntity == null)
-			{
-				continue;
-			}
-			int cell = GetGroupByPosition(session.WorldPlayerEntity.transform.position);
-			int oldCell;
-			bool had = _playerCells.TryGetValue(session, out oldCell);
-			if (had && oldCell == cell)
-			{
-				continue;
-			}
-			_playerCells[session] = cell;
-			if (had)
-			{
-				foreach (int group in GetNeighbourhood(oldCell))
-				{
-					if (!GetNeighbourhood(cell).Contains(group))
-					{
-						Singleton<HNetworkManager>.Instance.RemovePlayerFromGroup(session.Player, group);
-					}
-				}
-			}
-			foreach (int group in GetNeighbourhood(cell))
-			{
-				Singleton<HNetworkManager>.Instance.AddPlayerToGroup(session.Player, group);
-			}
-		}
-	}
-
-	private List<int> GetNeighbourhood(int cell)
+	// The cell and the cells around it (3 x 3): a player's subscriptions.
+	public List<int> GetNeighbourhood(int cell)
 	{
 		List<int> cells = new List<int>();
 		Vector3 centre = Grid.GetCellCentre(cell);
