@@ -81,8 +81,9 @@ public class A12_World
         {
             Assert.True(Game.StepUntil(() => Object.FindObjectOfType<PlayerStatManager>() != null, 90), string.Join("\n", client.Output));
             float spawned = Time.time;
-            Assert.True(Game.StepFor(() => Game.Logged("): AFK"), 60));
+            Assert.True(Game.StepFor(() => game.GetSessions().Count == 0, 60));
             Assert.InRange(Time.time - spawned, 10f, 40f);
+            Assert.True(client.WaitFor("Disconnected: AFK", 10));
         }
     }
 

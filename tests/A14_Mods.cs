@@ -53,8 +53,11 @@ public class A14_Mods : IDisposable
         register.FreezeTime = true;
         register.TimeOfDay = 0.5f;
         frozen.SetActive(true);
-        Assert.Equal(43200f, Singleton<TimeManager>.Instance.InitialTimeOffset);
-        Assert.Equal(9.999999E+06f, Singleton<TimeManager>.Instance.DayLength);
+        Game.StepUntil(() => false, 1);
+        float at = Singleton<TimeManager>.Instance.GetCurrentGameTime().DayPercentage;
+        Assert.Equal(0.5f, at, 2);
+        Game.StepFor(() => false, 600f, 5f);
+        Assert.Equal(at, Singleton<TimeManager>.Instance.GetCurrentGameTime().DayPercentage, 4);
     }
 
     [Fact]

@@ -4,26 +4,18 @@ using Xunit;
 
 public class A2_Networking
 {
-    [Pool(2)]
-    public class PooledToken
-    {
-    }
-
     // J6: the class-instance pool hands back a released instance before it grows, then doubles; `dumpleaks` reports it.
     [Fact]
     public void ClassInstancePoolReusesReleasedThenGrows()
     {
         Game.Start();
         ClassInstancePool pool = ClassInstancePool.Instance;
-        PooledToken first = pool.GetNewInstance<PooledToken>();
-        PooledToken second = pool.GetNewInstance<PooledToken>();
-        pool.ReleaseInstance(first);
-        Assert.Same(first, pool.GetNewInstance<PooledToken>());
-        PooledToken third = pool.GetNewInstance<PooledToken>();
-        Assert.NotSame(first, third);
-        Assert.NotSame(second, third);
+        var taken = Enumerable.Range(0, 100).Select(i => pool.GetNewInstance<Pathfinding.PooledUshortArray>()).ToList();
+        pool.ReleaseInstance(taken[0]);
+        Assert.Same(taken[0], pool.GetNewInstance<Pathfinding.PooledUshortArray>());
+        Assert.DoesNotContain(pool.GetNewInstance<Pathfinding.PooledUshortArray>(), taken);
         Game.Run("dumpleaks");
-        Assert.True(Game.Logged("PooledToken : 4"));
+        Assert.True(Game.Logged("Pathfinding.PooledUshortArray : 200"));
     }
 
     // J7: frame leases are handed out afresh within a frame and reused after HNetworkManager ends the frame;
@@ -48,28 +40,26 @@ public class A2_Networking
         Assert.Equal(0, stream.Stream._data.Length);
     }
 
-    // J19 + J20: a saved object's pose, prefab name and inventory (ItemSerializer over a uLink BitStream) load into a fresh copy.
+    // J19 + J20: a storage crate saved by "saveserver" (its pose, prefab name and inventory through ItemSerializer over a uLink
+    // BitStream) is back with its items after "loadserver" on a fresh server.
     [Fact]
     public void SavedObjectLoadsPoseAndItems()
     {
-        Game.Start();
-        GameObject source = new GameObject("Crate(Clone)");
-        Inventory inventory = source.AddComponent<Inventory>();
-        GameObjectSerializer serializer = source.AddComponent<GameObjectSerializer>();
-        source.transform.position = new Vector3(1f, 2f, 3f);
-        inventory.Items[3] = new ItemInstance(GlobalItemManager.Instance.GetItem((int)EItemCode.Arrow), 12) { AuxData = 5 };
+        string saves = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "a2-saves-" + System.Environment.ProcessId) + "/";
+        System.IO.Directory.CreateDirectory(saves);
+        Game.Host();
+        Game.Run("savepath " + saves);
+        GameObject crate = HNetworkManager.Instance.NetInstantiate("StorageCrate", new Vector3(1030f, 0f, 1031f), Quaternion.identity, 0);
+        GlobalItemManager.Instance.GiveItem(EItemCode.Arrow, 12, crate.GetComponent<Inventory>());
+        Game.Run("saveserver A2Crate");
+        Assert.True(Game.StepUntil(() => Game.Logged("Writing to disk completed"), 30));
 
-        HurtworldSerialization.GameObjectSerializationContainer container = serializer.GetContainer();
-        GameObject copy = new GameObject("Crate");
-        Inventory loaded = copy.AddComponent<Inventory>();
-        copy.AddComponent<GameObjectSerializer>().LoadFromContainer(container);
-
-        Assert.Equal("Crate", container.PrefabName);
-        Assert.Equal(new Vector3(1f, 2f, 3f), copy.transform.position);
-        Assert.Equal((int)EItemCode.Arrow, loaded.Items[3].Item.ItemId);
-        Assert.Equal(12, loaded.Items[3].StackSize);
-        Assert.Equal(5, loaded.Items[3].AuxData);
-        Assert.Equal(1, loaded.Items.Count(i => i != null));
+        Game.Host();
+        Game.Run("savepath " + saves);
+        Game.Run("loadserver A2Crate");
+        Inventory loaded = Object.FindObjectsOfType<Inventory>().Single(i => i.name.StartsWith("StorageCrate"));
+        Assert.Equal(new Vector3(1030f, 0f, 1031f), loaded.transform.position);
+        Assert.Equal(12, loaded.CountItem((int)EItemCode.Arrow));
     }
 
     // J2 + J1 + J14: a player who joins later gets the first player's proxy (NetInstantiate to the default group) and

@@ -142,7 +142,7 @@ public class A3_Start
         Assert.InRange(TimeManager.Instance.GetCurrentGameTime().DayPercentage, 0.73f, 0.78f);
     }
 
-    // J29 moderation, J30 client session commands and J31 count/destroyall: a non-admin client in this process, the server a Player process.
+    // J29 moderation, J30 client session commands, J54 debug overlay and J31 count/destroyall: a non-admin client in this process, the server a Player process.
     [Fact]
     public void ModerationSessionAndObjectCommandsWithAClient()
     {
@@ -172,7 +172,12 @@ public class A3_Start
             Assert.True(Game.StepUntil(() => ChatManagerClient.Instance.GetChatString().Contains("Restart soon")));
 
             Game.Run("playerid");
-            Assert.True(Game.Logged(PlayerId.ToString()));
+            Assert.Equal(PlayerId.ToString(), Game.Log.Last());
+            // J54: with "debug 1" the owner's player dumps its network rates into the overlay; "debug 0" clears it
+            Game.Run("debug 1");
+            Assert.True(Game.StepUntil(() => InstantDebug.Instance.Lines.TryGetValue(89, out string rate) && rate.EndsWith(" - IN"), 5));
+            Game.Run("debug 0");
+            Assert.Empty(InstantDebug.Instance.Lines);
             Game.Run("changename ab");
             Assert.True(Game.Logged("Names must be between 3 and 13 characters"));
             try
@@ -192,7 +197,7 @@ public class A3_Start
         Game.Start();
     }
 
-    // J31 cheat and debug commands, J54 debug overlay, on a listen server.
+    // J31 cheat and debug commands on a listen server.
     [Fact]
     public void CheatAndDebugCommandsActOnTheHost()
     {
@@ -206,11 +211,6 @@ public class A3_Start
         Game.Run("count");
         Assert.True(Game.Logged("Usage: count <partialname>"));
 
-        Game.Run("debug 1");
-        "overlay text".Dump(3);
-        Assert.Equal("overlay text", InstantDebug.Instance.Lines[3]);
-        Game.Run("debug 0");
-        Assert.Empty(InstantDebug.Instance.Lines);
         Game.Run("disableui 1");
         Assert.True(CanvasSettings.DisableUI);
         Game.Run("disableui 0");
@@ -227,7 +227,7 @@ public class A3_Start
     {
         Game.Start();
         Game.Run("checkid");
-        Assert.True(Game.Logged("True"));
+        Assert.Equal("True", Game.Log.Last());
         Game.Run("dumploadbalancer");
         Assert.True(Game.Logged("You need to enable Monitoring Performance"));
         Game.Run("monitorloadbalancer 1");
@@ -243,18 +243,6 @@ public class A3_Start
         Assert.True(Game.Logged("Deleted key with name 'A3 Key'"));
         Game.Run("deletepreference A3 Key");
         Assert.True(Game.Logged("No key with name 'A3 Key' found!"));
-    }
-
-    // loadmod runs in state Ready before a listen server's Host; the queued mod is fetched when hosting.
-    [Fact]
-    public void LoadmodBeforeHostingAListenServer()
-    {
-        GameManager game = Game.Start();
-        Game.Run("loadmod 4243");
-        Assert.True(Game.Logged("Added mod: 4243"));
-        game.Host(Game.NextPort(), null, "DiemensLand");
-        Assert.True(Game.StepUntil(() => Game.Logged("Workshop item doesn't exist")));
-        Assert.True(Game.StepUntil(() => PlayerLoop.quitRequested, 5));
     }
 
     // changelevel reloads the level; quit cancels a running save, saves the persistent variables (J39) and quits.

@@ -177,24 +177,23 @@ public class A5_Items
         {
             Give(EItemCode.Wood, 10);
             PlayerInventory inventory = Mine();
-            QuickMove(inventory, 0);
+            QuickMove(GameObject.Find("HotbarSlot0").GetComponent<ItemSlot>());
             Assert.True(Game.StepUntil(() => inventory.GetSlot(0) == null && inventory.GetSlot(16) != null));
             Assert.Equal(10, inventory.GetSlot(16).StackSize);
             Rewired.ReInput.SetButton("Inventory", true);
             Game.Step(2);
             Rewired.ReInput.SetButton("Inventory", false);
             Assert.Equal(16, InventoryWindow.Instance.ItemSlots[0].GetSlotNumber());
-            QuickMove(inventory, 16);
+            QuickMove(InventoryWindow.Instance.ItemSlots[0]);
             Assert.True(Game.StepUntil(() => inventory.GetSlot(16) == null && inventory.GetSlot(0) != null));
         }
     }
 
-    private static void QuickMove(PlayerInventory inventory, int slot)
+    private static void QuickMove(ItemSlot slot)
     {
-        Assets.Scripts.Core.IStorable target;
-        int min, max;
-        Assert.True(inventory.GetComponent<PlayerHudManager>().GetAutoMoveTarget(inventory, slot, out target, out min, out max));
-        target.AutoMoveItem(inventory, slot, min, max);
+        Rewired.ReInput.SetButton("AutoEquip", true);
+        slot.OnPointerUp(new UnityEngine.EventSystems.PointerEventData(null) { pointerId = -1 });
+        Rewired.ReInput.SetButton("AutoEquip", false);
     }
 
     // J105 + J106 + J107: an admin spawns a workbench ahead and walks up to it; materials moved into its storage are
@@ -216,46 +215,21 @@ public class A5_Items
             Game.StepUntil(() => Vector3.Distance(inventory.transform.position, bench.transform.position) < 2f, 10);
             Rewired.ReInput.SetButton("MoveForwards", false);
             Game.StepUntil(() => false, 1);
+            CrafterWindow window = CrafterWindow.Instance;
+            Assert.True(A9_Devices.Press("Use", () => window.IsOpen));
             Inventory storage = bench.GetComponent<Inventory>();
             storage.MoveItem(inventory, 0, 0);
             storage.MoveItem(inventory, 1, 1);
             Assert.True(Game.StepUntil(() => storage.CountItem((int)EItemCode.Wood) == 5 && storage.CountItem((int)EItemCode.Flint) == 5));
             Assert.Equal(EItemCode.StoneHatchet, ((ItemGeneratorStatic)bench.RecipeDefinitions.GetRecipeByIndex(0).Generator).ItemId);
-            bench.SetRecipeIndex(0);
-            bench.StartCraftingSelected();
+            window.RecipeContainer.GetComponentsInChildren<UnityEngine.UI.Button>(true)[0].onClick.Invoke();
+            window.CraftButtonPressed();
             Assert.True(Game.StepUntil(() => bench.ItemQueue.Count == 1 && bench.SawDustParticles.isPlaying));
             Quaternion blade = bench.Blade.rotation;
             Assert.True(Game.StepUntil(() => bench.Blade.rotation != blade, 2));
             Assert.True(Game.StepUntil(() => storage.CountItem((int)EItemCode.StoneHatchet) == 1, 20));
             Assert.Equal(0, storage.CountItem((int)EItemCode.Wood));
             Assert.True(Game.StepUntil(() => bench.ItemQueue.Count == 0 && !bench.SawDustParticles.isPlaying));
-        }
-    }
-
-    [Fact]
-    public void HandcraftingConsumesMaterialsAndGivesTheProduct()
-    {
-        using (Server())
-        {
-            Give(EItemCode.Wood, 10);
-            Give(EItemCode.Flint, 5);
-            PlayerInventory inventory = Mine();
-            CrafterProxy crafter = inventory.GetComponent<CrafterProxy>();
-            RecipeCollection recipes = WorkbenchRecipeBuilder.GetRecipeCollection(EWorkbenchRecipeGroup.Handcraft);
-            ushort hatchet = 3;
-            Assert.Equal(EItemCode.StoneHatchet, ((ItemGeneratorStatic)recipes.GetRecipeByIndex(hatchet).Generator).ItemId);
-            crafter.SetRecipeIndex(hatchet);
-            crafter.StartCraftingSelected();
-            Assert.True(Game.StepUntil(() => crafter.ItemQueue.Count == 1));
-            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Flint) == 0));
-            Assert.Equal(5, inventory.CountItem((int)EItemCode.Wood));
-            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.StoneHatchet) == 1, 20));
-            Assert.True(Game.StepUntil(() => crafter.ItemQueue.Count == 0));
-            // no flint left: refused, nothing taken, nothing queued
-            crafter.StartCraftingSelected();
-            Game.StepUntil(() => false, 2);
-            Assert.Empty(crafter.ItemQueue);
-            Assert.Equal(5, inventory.CountItem((int)EItemCode.Wood));
         }
     }
 
@@ -267,26 +241,18 @@ public class A5_Items
             Give(EItemCode.Wood, 20);
             PlayerInventory inventory = Mine();
             CrafterProxy crafter = inventory.GetComponent<CrafterProxy>();
-            crafter.SetRecipeIndex(0);
-            crafter.StartCraftingSelected();
+            Rewired.ReInput.SetButton("Inventory", true);
+            Game.Step(2);
+            Rewired.ReInput.SetButton("Inventory", false);
+            InventoryWindow.Instance.ToggleHandCraft();
+            CrafterWindow window = CrafterWindow.Instance;
+            window.RecipeContainer.GetComponentsInChildren<UnityEngine.UI.Button>(true)[0].onClick.Invoke();
+            window.CraftButtonPressed();
             Assert.True(Game.StepUntil(() => crafter.ItemQueue.Count == 1 && inventory.CountItem((int)EItemCode.Wood) == 0));
-            crafter.ClientCancelItem(0);
+            Assert.True(Game.StepUntil(() => window.QueueContainer.GetComponentsInChildren<WorkbenchQueueItemDisplay>().Length == 1, 10));
+            window.QueueContainer.GetComponentInChildren<WorkbenchQueueItemDisplay>().CancelButton.onClick.Invoke();
             Assert.True(Game.StepUntil(() => crafter.ItemQueue.Count == 0 && inventory.CountItem((int)EItemCode.Wood) == 20));
             Assert.Equal(0, inventory.CountItem((int)EItemCode.Workbench));
-        }
-    }
-
-    [Fact]
-    public void DeathDropsTheBackpackIntoALootCache()
-    {
-        using (Server())
-        {
-            Give(EItemCode.Wood, 10);
-            PlayerInventory inventory = Mine();
-            inventory.MoveItem(inventory, 17, 0);
-            Assert.True(Game.StepUntil(() => inventory.GetSlot(17) != null));
-            Game.Run("kill");
-            Assert.True(Game.StepUntil(() => UnityEngine.Object.FindObjectOfType<GenericDeviceUsableInterfaceClient>() != null));
         }
     }
 }

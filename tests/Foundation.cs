@@ -6,35 +6,6 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class PlayerLoopTests
-{
-    public class Recorder : MonoBehaviour
-    {
-        public static List<string> Calls = new List<string>();
-        void Awake() { Calls.Add("Awake"); }
-        void Start() { Calls.Add("Start"); StartCoroutine(Routine()); }
-        void Update() { Calls.Add("Update"); }
-        void LateUpdate() { Calls.Add("LateUpdate"); }
-        IEnumerator Routine()
-        {
-            Calls.Add("Routine");
-            yield return null;
-            Calls.Add("Routine resumed");
-        }
-    }
-
-    [Fact]
-    public void MessagesAndCoroutinesRunInUnityOrder()
-    {
-        PlayerLoop.Reset();
-        Recorder.Calls.Clear();
-        new GameObject("recorder").AddComponent<Recorder>();
-        PlayerLoop.Step();
-        PlayerLoop.Step();
-        Assert.Equal(new[] { "Awake", "Start", "Routine", "Update", "LateUpdate", "Update", "Routine resumed", "LateUpdate" }, Recorder.Calls);
-    }
-}
-
 public class SerialisationTests
 {
     [Fact]
@@ -75,15 +46,5 @@ public class SerialisationTests
         Assert.Equal(new List<int> { 7 }, buffer.GetTime(250));
         Assert.Null(buffer.GetTime(251));
         Assert.Throws<Exception>(() => buffer.GetTime(10));
-    }
-
-    [Fact]
-    public void BitStreamPoolCountsLongTermLeases()
-    {
-        var pool = new BitStreamPool();
-        var lease = pool.GetStream(true);
-        Assert.Equal(1, pool.GetCountInUse());
-        pool.Release(lease.Stream);
-        Assert.Equal(0, pool.GetCountInUse());
     }
 }

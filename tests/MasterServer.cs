@@ -69,9 +69,13 @@ public class MasterServerTests : IClassFixture<MasterServerProcess>
     [Fact]
     public void BannedWordsFromTheMasterServerAreCensoredInChat()
     {
-        Game.Host();
-        Assert.True(Game.StepUntil(() => ChatManagerServer.CleanupGeneral("a BadWord here") != "a BadWord here"));
-        Assert.Equal("a ♥♥♥♥♥♥♥ here", ChatManagerServer.CleanupGeneral("a BadWord here"));
+        GameManager game;
+        using (Game.JoinAsAdminClient(out game))
+        {
+            ChatManagerClient.Instance.SendChatClient("a BadWord here");
+            Assert.True(Game.StepUntil(() => ChatManagerClient.Instance.GetChatString().Contains("a ♥♥♥♥♥♥♥ here")));
+        }
+        Game.Start();
     }
 
     // J45: hosting registers the game (CreateGame + UpdateGame), servername updates it, a joining player is accepted
@@ -87,7 +91,7 @@ public class MasterServerTests : IClassFixture<MasterServerProcess>
         using (Game.Player("-batchmode", "-exec", "connect 127.0.0.1:" + port))
         {
             Assert.True(Game.StepUntil(() => game.GetSessions().Values.Any(s => s.WorldPlayerEntity != null), 60));
-            Game.StepUntil(() => false, 2);
+            Assert.True(Game.StepUntil(() => Listed(port)?.GetProperty("Players").GetArrayLength() == 1));
             Assert.Contains(game.GetSessions().Values, s => s.WorldPlayerEntity != null);
         }
         Game.Run("quit");
@@ -98,12 +102,17 @@ public class MasterServerTests : IClassFixture<MasterServerProcess>
 
     private static string ListedName(int port)
     {
+        return Listed(port)?.GetProperty("GameName").GetString();
+    }
+
+    private static System.Text.Json.JsonElement? Listed(int port)
+    {
         string list = new UnityEngine.WWW("http://master.game.example/api/Client/ListGames?secondsSinceUpdate=600").text;
         foreach (System.Text.Json.JsonElement listed in System.Text.Json.JsonDocument.Parse(list).RootElement.GetProperty("Games").EnumerateArray())
         {
             if (listed.GetProperty("Port").GetInt32() == port)
             {
-                return listed.GetProperty("GameName").GetString();
+                return listed;
             }
         }
         return null;

@@ -154,7 +154,6 @@ namespace MasterServer
         public bool HasPassword { get; set; }
         public int Version { get; set; }
         public DateTime Updated { get; set; }
-        [System.Text.Json.Serialization.JsonIgnore]
         public HashSet<Guid> Players { get; } = new HashSet<Guid>();
     }
 }
