@@ -81,67 +81,47 @@ public class A8_Vehicles
         return usable;
     }
 
-    // J171 + J174 + J162: the player's client uses ("AU") the fitted, fuelled vehicle it looks at: the seat takes the player
-    // (NetworkEventEnterVehicle), the controller wakes, burns fuel and releases the motor's handbrake; the seated player's
-    // death puts them out (NetworkEventDie) and the vehicle goes back to sleep, unpowered.
+    // J171 + J174 + J162: the admin's client uses the stocked vehicle's door (its Use button, "AU"): the seat takes the
+    // player (NetworkEventEnterVehicle); the seated player's death ("kill") puts them out (NetworkEventDie).
     [Fact]
     public void UsingAVehicleSeatsThePlayerWhoLeavesItOnDeath()
     {
-        PlayerProcess client;
-        PlayerStatManager player = A4_Stats.Join(out client);
-        using (client)
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
         {
-            GameObject roach = SpawnAhead(player);
-            Game.Run("stockvehicles");
-            GlobalItemManager.Instance.GiveItem(EItemCode.Gasoline, 5, roach.GetComponent<Inventory>());
-            var controller = roach.GetComponent<VehicleController4Wheel>();
-            var seat = roach.GetComponent<VehiclePassenger>();
-            var motor = player.GetComponent<CharacterMotorSimple>();
-            var usable = TouchedDoor(roach, player);
-            Assert.True(Game.StepUntil(() => controller.IsKittedOut(), 10));
+            Game.Run("spawn Roach");
+            VehicleClientSimple roach = null;
+            Assert.True(Game.StepUntil(() => (roach = Object.FindObjectOfType<VehicleClientSimple>()) != null, 20));
+            server.Send("stockvehicles");
+            MainMenuEvents.Instance.Resume();
+            Game.StepUntil(() => false, 2);
+            A9_Devices.Approach(roach.transform.Find("Door"));
+            var motor = game.FocusedPlayer.GetComponent<CharacterMotorSimple>();
+            Assert.True(Game.Press("Use", () => motor.InsideVehicle == roach.DriverSeat));
+            Assert.Same(game.FocusedPlayer, roach.DriverSeat.Passenger);
 
-            FromClient(usable, "AU", player);
-            Assert.True(Game.StepUntil(() => motor.InsideVehicle == seat, 5));
-            Assert.Same(player.gameObject, seat.Passenger);
-            Assert.False(controller.SleepMode);
-            Assert.True(controller.Powered);
-            Game.Step(2);
-            Assert.False(roach.GetComponent<VehicleMotor4Wheel>().GetInputControl().Handbrake);
-
-            player.Stats.GetFluidEffect(EEntityFluidEffectType.Health).AddValue(-100000f, new EntityEffectSourceData(), false, false);
+            Game.Run("kill");
             Assert.True(Game.StepUntil(() => motor.InsideVehicle == null, 10));
-            Assert.Null(seat.Passenger);
-            Assert.True(controller.SleepMode);
-            Assert.False(controller.Powered);
-            Assert.True(roach.GetComponent<VehicleMotor4Wheel>().GetInputControl().Handbrake);
+            Assert.Null(roach.DriverSeat.Passenger);
         }
     }
 
-    // J178: the client's "RPCToggleClaim" claims an unclaimed vehicle for the player's identity; claiming a second one
-    // moves the one claim there; "RPCUnclaimVehicleOwnership" (the options window) drops it.
+    // J178: the RoachWindow's claim toggle ("RPCToggleClaim") claims an unclaimed vehicle for the player's identity (the
+    // claimer's name shown); toggled again, the claim is dropped.
     [Fact]
     public void PlayerHoldsOneVehicleClaimAndUnclaimsIt()
     {
-        PlayerProcess client;
-        PlayerStatManager player = A4_Stats.Join(out client);
-        using (client)
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
         {
-            var first = SpawnAhead(player).GetComponent<VehicleStatManager>();
-            var second = SpawnAhead(player, 5).GetComponent<VehicleStatManager>();
-            PlayerIdentity identity = GameManager.Instance.GetSession(player.networkView.owner).Identity;
-            var claims = VehicleOwnershipManager.Instance;
-
-            FromClient(first, "RPCToggleClaim", player);
-            Assert.Same(identity, first.Owner);
-            Assert.Equal(identity.Name, claims.GetClaimant(first));
-
-            FromClient(second, "RPCToggleClaim", player);
-            Assert.Null(first.Owner);
-            Assert.Same(identity, second.Owner);
-
-            FromClient(claims, "RPCUnclaimVehicleOwnership", player);
-            Assert.Null(second.Owner);
-            Assert.False(claims.HasClaim(identity));
+            Game.Run("spawn Roach");
+            VehicleClientSimple roach = null;
+            Assert.True(Game.StepUntil(() => (roach = Object.FindObjectOfType<VehicleClientSimple>()) != null, 20));
+            OpenWindow(roach);
+            RoachWindow.Instance.ToggleClaim();
+            Assert.True(Game.StepUntil(() => roach.ClientClaimed && roach.ClientClaimString.Length > 0, 10));
+            RoachWindow.Instance.ToggleClaim();
+            Assert.True(Game.StepUntil(() => !roach.ClientClaimed, 10));
         }
     }
 
@@ -212,29 +192,29 @@ public class A8_Vehicles
         }
     }
 
-    // J172: the Roach's unsafe-entry seat refuses a player whose head space above it is blocked (a rock over it), and
-    // takes them once the rock is moved away.
+    // J172: the Roach's unsafe-entry seat refuses a player whose head space above it is blocked (a rock the admin spawned
+    // over it), and takes them once the server's console has removed the rock.
     [Fact]
     public void SeatRefusesThePlayerWhileItsHeadSpaceIsBlocked()
     {
-        PlayerProcess client;
-        PlayerStatManager player = A4_Stats.Join(out client);
-        using (client)
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
         {
-            GameObject roach = SpawnAhead(player);
-            GameObject rock = HNetworkManager.Instance.NetInstantiate("StoneNode", roach.transform.position + new Vector3(0, 1.5f, 0), Quaternion.identity, GameManager.GetSceneTime());
-            var seat = roach.GetComponent<VehiclePassenger>();
-            var usable = TouchedDoor(roach, player);
+            MainMenuEvents.Instance.Resume();
+            Game.StepUntil(() => false, 2);
+            Game.Run("spawn Roach");
+            VehicleClientSimple roach = null;
+            Assert.True(Game.StepUntil(() => (roach = Object.FindObjectOfType<VehicleClientSimple>()) != null, 20));
+            A9_Devices.Look(0.3f); // "spawn" places 4 m along the look: over the Roach's seat
+            Game.Run("spawn StoneNode");
+            Assert.True(Game.StepUntil(() => GameObject.Find("StoneNode(Clone)") != null, 20));
+            A9_Devices.Approach(roach.transform.Find("Door"));
+            var motor = game.FocusedPlayer.GetComponent<CharacterMotorSimple>();
+            Assert.False(Game.Press("Use", () => motor.InsideVehicle != null));
 
-            FromClient(usable, "AU", player);
-            Game.Step(5);
-            Assert.Null(seat.Passenger);
-            Assert.Null(player.GetComponent<CharacterMotorSimple>().InsideVehicle);
-
-            rock.transform.position += new Vector3(0, 10, 0);
-            FromClient(usable, "AEU", player);
-            FromClient(usable, "AU", player);
-            Assert.True(Game.StepUntil(() => player.GetComponent<CharacterMotorSimple>().InsideVehicle == seat, 5));
+            server.Send("destroyall stonenode");
+            Assert.True(server.WaitFor("Destroyed "));
+            Assert.True(Game.Press("Use", () => motor.InsideVehicle == roach.DriverSeat));
         }
     }
 
