@@ -18,7 +18,7 @@ public class A11_Character
     }
 
     // J239 + J241 + J243 + J244 + J10 + J250 + J11 + J246: the server's pace event ("NE", rebuilt by InstanceFactory) sets the
-    // owner's run speed (motor default 10); the local player's MoveForwards button, sampled each 20 Hz network tick and
+    // owner's run speed (motor default 10) to the player's pace (4.5); the local player's MoveForwards button, sampled each 20 Hz network tick and
     // sent to the server ("C"), moves it there (the server's "O" updates keep the move); while the main menu is open the
     // input is held back. Leaving the game resets the first-person arms without errors, and on rejoining the server
     // spawns the player where its server copy stopped.
@@ -33,7 +33,7 @@ public class A11_Character
             Game.Run("connect 127.0.0.1:" + port);
             Assert.True(Game.StepUntil(() => game.GameState == EGameState.ClientReady, 60));
             Assert.True(server.WaitFor("Spawned Player at (1025.0, 0.0, 1025.0)"));
-            Assert.True(Game.StepUntil(() => game.FocusedPlayer.GetComponent<CharacterMotorSimple>().RunSpeed != 10f, 5));
+            Assert.True(Game.StepUntil(() => game.FocusedPlayer.GetComponent<CharacterMotorSimple>().RunSpeed == 4.5f, 5));
 
             Rewired.ReInput.SetButton("MoveForwards", true);
             StepRealTime(0.5);

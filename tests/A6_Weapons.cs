@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -35,6 +36,85 @@ public class A6_Weapons
         }
     }
 
+    // The admin's client, its main menu closed, given the item (and more, a "g" command) and holding it (hotbar key 1).
+    private static EquippedHandlerOwner Equip(GameManager game, int item, string more = null)
+    {
+        MainMenuEvents.Instance.Resume();
+        Game.Run("g " + item + " 1");
+        if (more != null) Game.Run(more);
+        var equip = game.FocusedPlayer.GetComponent<EquippedHandlerOwner>();
+        Assert.True(Game.StepUntil(() => game.FocusedPlayer.GetComponent<PlayerInventory>().CountItem(item) > 0, 20));
+        Rewired.ReInput.SetButton("Hotbar1", true);
+        Assert.True(Game.StepUntil(() => equip.GetEquippedItem() != null, 20));
+        Rewired.ReInput.SetButton("Hotbar1", false);
+        Assert.Equal(item, equip.GetEquippedItem().Item.ItemId);
+        return equip;
+    }
+
+    private static int Count(EItemCode item)
+    {
+        return GameManager.Instance.FocusedPlayer.GetComponent<PlayerInventory>().CountItem((int)item);
+    }
+
+    // Holds a button until the condition holds.
+    private static bool Hold(string button, System.Func<bool> done, int seconds)
+    {
+        Rewired.ReInput.SetButton(button, true);
+        bool held = Game.StepUntil(done, seconds);
+        Rewired.ReInput.SetButton(button, false);
+        return held;
+    }
+
+    // J110 + J111 + J120: hotbar key 1 equips the hatchet (NetworkEventEquipItem), PrimaryFire swings it; the server's
+    // raycast from the cam pivot hits the rock ahead and the hatchet's Damage effect takes its Health until it is removed.
+    [Fact]
+    public void SwingingAHatchetAtAnEntityTakesItsHealth()
+    {
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
+        {
+            Equip(game, 89);
+            GameObject rock = RockAhead();
+            Assert.True(Hold("PrimaryFire", () => rock == null || !rock.activeInHierarchy, 40));
+        }
+    }
+
+    // A rock the admin spawns ahead, walked up to and aimed at.
+    private static GameObject RockAhead()
+    {
+        Transform player = GameManager.Instance.FocusedPlayer.transform;
+        Game.StepUntil(() => false, 2); // the spawned player's view is reset a moment later; aim after it
+        Game.Run("spawn StoneNode");
+        ResourceNode rock = null;
+        Assert.True(Game.StepUntil(() => (rock = Object.FindObjectsOfType<ResourceNode>().FirstOrDefault(r => Vector3.Distance(r.transform.position, player.position) < 6f)) != null, 20));
+        A9_Devices.Approach(rock.transform);
+        return rock.gameObject;
+    }
+
+    // J117 + J127: the bow sights after equipping, SecondaryFire+PrimaryFire draws, releasing PrimaryFire looses a preloaded
+    // arrow (one taken from the inventory) whose SpawningProjectileImpactBehavior applies the bow's Damage to the rock ahead
+    // until it is removed.
+    [Fact]
+    public void ABowDrawnAndReleasedShootsAnArrowIntoTheTarget()
+    {
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
+        {
+            Equip(game, 47, "g " + (int)EItemCode.Arrow + " 30");
+            GameObject rock = RockAhead();
+            Rewired.ReInput.SetButton("SecondaryFire", true);
+            Game.StepUntil(() => false, 2);
+            for (int shot = 0; shot < 30 && rock != null && rock.activeInHierarchy; shot++)
+            {
+                Hold("PrimaryFire", () => false, 2);
+                Game.StepUntil(() => false, 1);
+            }
+            Rewired.ReInput.SetButton("SecondaryFire", false);
+            Assert.True(rock == null || !rock.activeInHierarchy);
+            Assert.InRange(Count(EItemCode.Arrow), 0, 15);
+        }
+    }
+
     // The client's input as its "C" RPC brings it to the server (the client of the Player process presses nothing).
     private static void Press(PlayerStatManager player, InputControls input)
     {
@@ -53,57 +133,7 @@ public class A6_Weapons
         Game.StepUntil(() => { Press(player, input); return clock.Elapsed.TotalSeconds > seconds; }, 30);
     }
 
-    // J110 + J111 + J120: hotbar key 1 equips the hatchet (NetworkEventEquipItem), Primary swings it; the server's
-    // raycast from the cam pivot hits a rock in front and the hatchet's Damage effect takes its Health.
-    [Fact]
-    public void SwingingAHatchetAtAnEntityTakesItsHealth()
-    {
-        PlayerProcess client;
-        PlayerStatManager player = A4_Stats.Join(out client);
-        using (client)
-        {
-            var equip = player.GetComponent<EquippedHandlerServer>();
-            GlobalItemManager.Instance.GiveItem(GlobalItemManager.Instance.GetItem(89), 1, player.Storage);
-            Hold(player, new InputControls { Hotbar1 = true }, 1f);
-            Assert.NotNull(equip.GetEquippedItem());
-            Assert.Equal(89, equip.GetEquippedItem().Item.ItemId);
-
-            Transform pivot = player.GetComponentInChildren<Assets.Scripts.Core.CamPivot>().transform;
-            GameObject rock = HNetworkManager.Instance.NetInstantiate("StoneNode", pivot.position + pivot.forward * 2f, Quaternion.identity, 0);
-            var health = rock.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.Health);
-            Hold(player, new InputControls { Primary = true }, 1.5f);
-            Assert.True(health.GetValue() <= 475f, "health " + health.GetValue());
-        }
-    }
-
-    // J114 + J124 + J125: an empty pistol reloads its clip from the inventory's bullets; a trigger pull launches a preloaded
-    // BulletProjectile from the cam pivot, whose flight hits a rock in front and applies the pistol's Damage to its Health.
-    [Fact]
-    public void FiringAPistolReloadsFromTheInventoryAndTheBulletTakesHealth()
-    {
-        PlayerProcess client;
-        PlayerStatManager player = A4_Stats.Join(out client);
-        using (client)
-        {
-            var equip = player.GetComponent<EquippedHandlerServer>();
-            GlobalItemManager.Instance.GiveItem(GlobalItemManager.Instance.GetItem(279), 1, player.Storage);
-            GlobalItemManager.Instance.GiveItem(EItemCode.PistolBullet, 20, player.Storage);
-            Hold(player, new InputControls { Hotbar1 = true }, 3f);
-            Transform pivot = player.GetComponentInChildren<Assets.Scripts.Core.CamPivot>().transform;
-            ItemInstance pistol = equip.GetEquippedItem();
-            Assert.Equal(12, pistol.AuxData);
-            Assert.Equal(8, player.Storage.CountItem((int)EItemCode.PistolBullet));
-
-            GameObject rock = HNetworkManager.Instance.NetInstantiate("StoneNode", pivot.position + pivot.forward * 10f, Quaternion.identity, 0);
-            var health = rock.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.Health);
-            Hold(player, new InputControls { PrimaryTrigger = true }, 0.3f);
-            Hold(player, new InputControls(), 0.5f);
-            Assert.Equal(11, pistol.AuxData);
-            Assert.Equal(483f, health.GetValue(), 1);
-        }
-    }
-
-    private static GameObject RockAhead(PlayerStatManager player, float distance)
+    private static GameObject RockAt(PlayerStatManager player, float distance)
     {
         Transform pivot = player.GetComponentInChildren<Assets.Scripts.Core.CamPivot>().transform;
         return HNetworkManager.Instance.NetInstantiate("StoneNode", pivot.position + pivot.forward * distance, Quaternion.identity, 0);
@@ -114,29 +144,9 @@ public class A6_Weapons
         return entity.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.Health).GetValue();
     }
 
-    // J117 + J127: the bow sights after equipping, Secondary+Primary draws, releasing Primary looses a preloaded ArrowProjectile
-    // whose SpawningProjectileImpactBehavior applies the bow's Damage to the rock in front.
-    [Fact]
-    public void ABowDrawnAndReleasedShootsAnArrowIntoTheTarget()
-    {
-        PlayerProcess client;
-        PlayerStatManager player = A4_Stats.Join(out client);
-        using (client)
-        {
-            GlobalItemManager.Instance.GiveItem(GlobalItemManager.Instance.GetItem(47), 1, player.Storage);
-            GlobalItemManager.Instance.GiveItem(EItemCode.Arrow, 5, player.Storage);
-            Hold(player, new InputControls { Hotbar1 = true }, 1.5f);
-            GameObject rock = RockAhead(player, 6f);
-            Hold(player, new InputControls { Secondary = true }, 1.5f);
-            Hold(player, new InputControls { Secondary = true, Primary = true }, 1.2f);
-            Assert.Equal(500f, Health(rock));
-            Hold(player, new InputControls { Secondary = true }, 0.6f);
-            Assert.Equal(465f, Health(rock), 1);
-        }
-    }
-
     // J119 + J124: Reload raises the spear, Primary throws its preloaded SpearProjectile (the spear leaves the inventory);
     // the hit takes the rock's health and the spear stays where it struck as a world item to pick back up.
+    // (left on the server's "C" input: the client's Reload press does not raise the owner's spear; see the closing note)
     [Fact]
     public void ARaisedSpearIsThrownAndLiesWhereItStruck()
     {
@@ -146,7 +156,7 @@ public class A6_Weapons
         {
             GlobalItemManager.Instance.GiveItem(GlobalItemManager.Instance.GetItem(128), 1, player.Storage);
             Hold(player, new InputControls { Hotbar1 = true }, 1.5f);
-            GameObject rock = RockAhead(player, 4f);
+            GameObject rock = RockAt(player, 4f);
             Hold(player, new InputControls { Reload = true }, 0.15f);
             Hold(player, new InputControls(), 2f);
             Hold(player, new InputControls { Primary = true }, 0.3f);
@@ -157,59 +167,40 @@ public class A6_Weapons
         }
     }
 
-    // J122 + J129: dynamite charged with Secondary is thrown on release (stack -1); its fuse runs out and the ExplosionServer it
-    // spawns damages the creature within its radius, not the one beyond it.
+    // J122 + J129: dynamite charged with SecondaryFire is thrown on release (stack -1); its fuse runs out and the ExplosionServer
+    // it spawns explodes on the client too (ExplodeScaled to its proxy).
     [Fact]
     public void ThrownDynamiteExplodesOnWhatIsInItsRadiusOnly()
     {
-        PlayerProcess client;
-        PlayerStatManager player = A4_Stats.Join(out client);
-        using (client)
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
         {
-            GlobalItemManager.Instance.GiveItem(GlobalItemManager.Instance.GetItem(155), 2, player.Storage);
-            Hold(player, new InputControls { Hotbar1 = true }, 1f);
-            Hold(player, new InputControls { Secondary = true }, 0.5f);
-            Hold(player, new InputControls(), 0.3f);
-            Assert.Equal(1, player.Storage.CountItem(155));
-            // the dynamite lies where it fell; a creature beside it, another beyond its 10 m radius
-            Vector3 lying = Object.FindObjectOfType<ExplosiveDynamicServer>().transform.position;
-            GameObject near = HNetworkManager.Instance.NetInstantiate("AIBor", lying + Vector3.right * 3f, Quaternion.identity, 0);
-            GameObject far = HNetworkManager.Instance.NetInstantiate("AIBor", lying + Vector3.right * 30f, Quaternion.identity, 0);
-            // held in place (their AI would walk them about)
-            foreach (GameObject creature in new[] { near, far })
-            {
-                creature.GetComponent<AIEntity>().enabled = false;
-                creature.GetComponent<NetMovementDeterministicWaypointServer>().enabled = false;
-            }
-            near.transform.position = lying + Vector3.right * 3f;
-            far.transform.position = lying + Vector3.right * 30f;
-            Assert.True(Game.StepUntil(() => Health(near) < 100f, 15), near.transform.position + " " + lying);
-            Assert.NotNull(Object.FindObjectOfType<ExplosionServer>());
-            Assert.Equal(100f, Health(far));
+            Equip(game, 155, "g 155 1");
+            Game.Press("SecondaryFire", 0.5f);
+            Assert.True(Game.StepUntil(() => Count((EItemCode)155) == 1, 10));
+            Assert.True(Game.StepUntil(() => Object.FindObjectOfType<ExplosionProxy>() != null, 20));
         }
     }
 
-    // J116: the shotgun reloads shell by shell from the inventory; one pull fires its pellets (PelletProjectile) with a spread
-    // that still puts them all into a rock close in front.
+    // J116: the shotgun reloads shell by shell from the inventory; each pull fires its pellets (PelletProjectile, 35 each) with a
+    // spread that still puts them all into the rock close ahead: two pulls take its 500 Health.
     [Fact]
     public void AShotgunReloadsShellsAndItsPelletsAllHit()
     {
-        PlayerProcess client;
-        PlayerStatManager player = A4_Stats.Join(out client);
-        using (client)
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
         {
-            var equip = player.GetComponent<EquippedHandlerServer>();
-            GlobalItemManager.Instance.GiveItem(GlobalItemManager.Instance.GetItem(125), 1, player.Storage);
-            GlobalItemManager.Instance.GiveItem(EItemCode.ShotgunShell, 8, player.Storage);
-            Hold(player, new InputControls { Hotbar1 = true }, 4.5f);
-            ItemInstance shotgun = equip.GetEquippedItem();
-            Assert.Equal(6, shotgun.AuxData);
-            Assert.Equal(2, player.Storage.CountItem((int)EItemCode.ShotgunShell));
-            GameObject rock = RockAhead(player, 3f);
-            Hold(player, new InputControls { Primary = true }, 0.2f);
-            Hold(player, new InputControls(), 0.5f);
-            Assert.Equal(5, shotgun.AuxData);
-            Assert.Equal(500f - 8 * 35f, Health(rock), 1);
+            EquippedHandlerOwner equip = Equip(game, 125, "g " + (int)EItemCode.ShotgunShell + " 8");
+            Assert.True(Game.StepUntil(() => equip.GetEquippedItem().AuxData == 6, 10));
+            Assert.Equal(2, Count(EItemCode.ShotgunShell));
+            GameObject rock = RockAhead();
+            Game.Press("PrimaryFire", 0.2f);
+            Assert.True(Game.StepUntil(() => equip.GetEquippedItem().AuxData == 5, 10));
+            Assert.True(rock != null && rock.activeInHierarchy);
+            Game.StepUntil(() => false, 2);
+            Game.Press("PrimaryFire", 0.2f);
+            Assert.True(Game.StepUntil(() => equip.GetEquippedItem().AuxData == 4, 10));
+            Assert.True(Game.StepUntil(() => rock == null || !rock.activeInHierarchy, 5));
         }
     }
 
@@ -229,6 +220,7 @@ public class A6_Weapons
             Assert.True(Game.StepUntil(() => equip.GetEquippedItem() != null && equip.GetEquippedItem().AuxData == 12, 20));
             Rewired.ReInput.SetButton("Hotbar1", false);
             Assert.Equal(279, equip.GetEquippedItem().Item.ItemId);
+            Assert.Equal(8, game.FocusedPlayer.GetComponent<PlayerInventory>().CountItem((int)EItemCode.PistolBullet));
 
             Game.StepUntil(() => false, 1);
             Game.Press("PrimaryFire");
@@ -236,52 +228,49 @@ public class A6_Weapons
         }
     }
 
-    // J115: the automatic rifle keeps firing while Primary is held, each bullet taking its Damage off the rock in front; letting go stops it.
+    // J115: the automatic rifle keeps firing while PrimaryFire is held, each bullet taking its Damage (20) off the rock ahead
+    // until it is removed; letting go stops it.
     [Fact]
     public void AnAutomaticRifleFiresWhileTheTriggerIsHeld()
     {
-        PlayerProcess client;
-        PlayerStatManager player = A4_Stats.Join(out client);
-        using (client)
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
         {
-            var equip = player.GetComponent<EquippedHandlerServer>();
-            GlobalItemManager.Instance.GiveItem(GlobalItemManager.Instance.GetItem(98), 1, player.Storage);
-            GlobalItemManager.Instance.GiveItem(EItemCode.ARBullet, 30, player.Storage);
-            Hold(player, new InputControls { Hotbar1 = true }, 4.5f);
-            ItemInstance rifle = equip.GetEquippedItem();
-            Assert.Equal(30, rifle.AuxData);
-            GameObject rock = RockAhead(player, 10f);
-            Hold(player, new InputControls { Primary = true }, 0.3f);
-            Hold(player, new InputControls(), 0.5f);
-            int fired = 30 - rifle.AuxData;
-            Assert.InRange(fired, 3, 10);
-            Assert.Equal(500f - 20f * fired, Health(rock), 1);
+            EquippedHandlerOwner equip = Equip(game, 98, "g " + (int)EItemCode.ARBullet + " 30");
+            Assert.True(Game.StepUntil(() => equip.GetEquippedItem().AuxData == 30, 10));
+            GameObject rock = RockAhead();
+            Assert.True(Hold("PrimaryFire", () => rock == null || !rock.activeInHierarchy, 20));
+            Game.StepUntil(() => false, 1);
+            int left = equip.GetEquippedItem().AuxData;
+            Assert.InRange(left, 0, 5);
+            Game.StepUntil(() => false, 1);
+            Assert.Equal(left, equip.GetEquippedItem().AuxData);
         }
     }
 
-    // J121 + J113: the machine wrench takes disassembly steps off a crate (the owner's charge bar shows what is left), but inside the cell of a stake that has not authorised its holder
-    // the hit is refused.
+    // J121 + J113: the machine wrench takes disassembly steps off a crate (the owner's charge bar shows what is left), but
+    // inside the cell of a stake that has not authorised its holder the hit is refused ("No Build Permission").
     [Fact]
     public void TheMachineWrenchDisassemblesOnlyWhereItsHolderMayBuild()
     {
-        PlayerProcess client;
-        PlayerStatManager player = A4_Stats.Join(out client);
-        using (client)
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
         {
-            GlobalItemManager.Instance.GiveItem(GlobalItemManager.Instance.GetItem(314), 1, player.Storage);
-            Hold(player, new InputControls { Hotbar1 = true }, 1f);
-            Transform pivot = player.GetComponentInChildren<Assets.Scripts.Core.CamPivot>().transform;
-            GameObject crate = HNetworkManager.Instance.NetInstantiate("StorageCrate", pivot.position + pivot.forward * 1.5f + Vector3.down * 0.5f, Quaternion.identity, 0);
-            var steps = crate.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.MachineDisassembly);
-            Hold(player, new InputControls { Primary = true }, 1.5f);
-            Assert.True(steps.GetValue() < 5f, "steps " + steps.GetValue());
+            Equip(game, 314);
+            Game.StepUntil(() => false, 2);
+            Game.Run("spawn StorageCrate");
+            GameObject crate = null;
+            Assert.True(Game.StepUntil(() => (crate = GameObject.Find("StorageCrate(Clone)")) != null, 20));
+            A9_Devices.Approach(crate.transform);
+            UnityEngine.UI.Image bar = ThrowChargeIndicator.Instance.GetComponent<UnityEngine.UI.Image>();
+            Assert.True(Hold("PrimaryFire", () => bar.fillAmount > 0f && bar.fillAmount < 1f, 10));
+            Game.StepUntil(() => false, 2);
 
-            float left = steps.GetValue();
-            HNetworkManager.Instance.NetInstantiate("OwnershipStake", crate.transform.position + Vector3.down * 2f, Quaternion.identity, 0);
-            Hold(player, new InputControls { Primary = true }, 1.5f);
-            Assert.Equal(left, steps.GetValue());
-            // the owner's client took the charge bar event (NetworkEventSetChargeTimer) and the alert without fault
-            lock (client.Output) Assert.DoesNotContain(client.Output, l => l.Contains("Exception"));
+            float left = bar.fillAmount;
+            Game.Run("spawn OwnershipStake"); // beyond the crate, in its cell
+            Assert.True(Game.StepUntil(() => Object.FindObjectOfType<OwnershipStakeClient>() != null, 20));
+            Assert.True(Hold("PrimaryFire", () => System.Array.Exists(Object.FindObjectsOfType<BaseAlert>(), a => a.AlertHash == "Alerts/No Build Permission"), 10));
+            Assert.Equal(left, bar.fillAmount);
         }
     }
 

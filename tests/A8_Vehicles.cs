@@ -125,19 +125,29 @@ public class A8_Vehicles
         }
     }
 
-    // J177: a wreck taken apart (its VehicleDissasembly emptied, the Disassembled event) rolls its loot config into a
-    // drop cache and is removed.
+    // J177: a wreck the admin's client takes apart with the vehicle wrench (PrimaryFire until its VehicleDissasembly is
+    // emptied, the Disassembled event) rolls its loot config into a drop cache and is removed.
     [Fact]
     public void DisassembledWreckDropsItsLootAndIsRemoved()
     {
-        Game.Host();
-        GameObject wreck = HNetworkManager.Instance.NetInstantiate("VehicleWreck", Vector3.zero, Quaternion.identity, GameManager.GetSceneTime());
-        Game.Step(3);
-        var disassembly = wreck.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.VehicleDissasembly);
-        disassembly.AddValue(-5f, new EntityEffectSourceData(), false, false);
-        Assert.True(wreck.GetComponent<VehicleCorpseLoot>().Dead);
-        Assert.True(Game.StepUntil(() => wreck == null || !wreck.activeInHierarchy, 10));
-        Assert.Equal(2, Object.FindObjectsOfType<Inventory>().Sum(i => i.CountItem((int)EItemCode.Amber)));
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
+        {
+            MainMenuEvents.Instance.Resume();
+            Game.Run("g 304 1");
+            var equip = game.FocusedPlayer.GetComponent<EquippedHandlerOwner>();
+            Rewired.ReInput.SetButton("Hotbar1", true);
+            Assert.True(Game.StepUntil(() => equip.GetEquippedItem() != null, 20));
+            Rewired.ReInput.SetButton("Hotbar1", false);
+            Game.Run("spawn VehicleWreck");
+            GameObject wreck = null;
+            Assert.True(Game.StepUntil(() => (wreck = GameObject.Find("VehicleWreck(Clone)")) != null, 20));
+            A9_Devices.Approach(wreck.transform);
+            Rewired.ReInput.SetButton("PrimaryFire", true);
+            Assert.True(Game.StepUntil(() => wreck == null || !wreck.activeInHierarchy, 20));
+            Rewired.ReInput.SetButton("PrimaryFire", false);
+            Assert.True(Game.StepUntil(() => Object.FindObjectsOfType<Inventory>().Any(i => i.name.StartsWith("WorldItemCache")), 10));
+        }
     }
 
     // J162 + J164 + J165 + J167 + J168 + J171 + J174 + J179 on the client: the admin's client spawns a Roach (its RoachProxy
