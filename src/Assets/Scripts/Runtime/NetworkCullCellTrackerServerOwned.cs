@@ -2,7 +2,8 @@ using UnityEngine;
 
 public class NetworkCullCellTrackerServerOwned : uLink.MonoBehaviour
 {
-    // Server: as the object moves into another cell, its view moves to that cell's group.
+    // Server: as the object moves into another cell, its view moves to that cell's group, and its nested views (a vehicle's
+    // door) with it.
     private void Update()
     {
         if (!uLink.Network.isServer)
@@ -13,6 +14,14 @@ public class NetworkCullCellTrackerServerOwned : uLink.MonoBehaviour
         if (cell != Singleton<HNetworkManager>.Instance.GetObjectGroup(networkView))
         {
             Singleton<HNetworkManager>.Instance.SetObjectGroup(networkView, cell);
+            NestedNetworkViews nested = GetComponent<NestedNetworkViews>();
+            if (nested != null)
+            {
+                foreach (uLink.NetworkView view in nested.Views)
+                {
+                    Singleton<HNetworkManager>.Instance.SetObjectGroup(view, cell);
+                }
+            }
         }
     }
 }
