@@ -19,6 +19,7 @@ public class A10_Creatures
 
     // A player joins; creatures spawn only in the active cells around it, wander, perceive it, and the
     // carnivore attacks it while the herbivore flees; the AI entity managers are ticked by the network tick.
+    // The player leaves: the creatures hunt no one, also those spawned after it left.
     [Fact]
     public void CreaturesSpawnNearPlayersThenAttackOrFlee()
     {
@@ -44,6 +45,16 @@ public class A10_Creatures
             // the client saw them all the while (their proxies' sounds, animation inputs and attacks) without fault
             lock (client.Output) Assert.DoesNotContain(client.Output, l => l.Contains("Exception"));
         }
+        // the player has left: the creatures that hunted it see no enemy, also once new creatures spawn
+        Assert.True(Game.StepUntil(() => UnityEngine.Object.FindObjectOfType<PlayerStatManager>() == null, 30));
+        int creatures = UnityEngine.Object.FindObjectsOfType<AIEntity>().Length;
+        Assert.True(Game.StepFor(() => UnityEngine.Object.FindObjectsOfType<AIEntity>().Length > creatures, 120));
+        Game.StepFor(() => false, 10);
+        foreach (AIPerception perception in UnityEngine.Object.FindObjectsOfType<AIPerception>())
+        {
+            Assert.DoesNotContain(perception.GetNearestRelationships(ERelationshipTag.Enemy, 40f).Values, r => r.Source != null);
+        }
+        lock (Game.Log) Assert.DoesNotContain(Game.Log, l => l.Contains("Exception"));
     }
 
     // A pack hunter (Tokar), a flyer (Rafaga) and a ranged hostile spawn by the director near a player: the Rafaga's aerial

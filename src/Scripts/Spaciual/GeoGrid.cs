@@ -101,7 +101,6 @@ public class GeoGrid
             return;
         }
 
-        _disposedUIDs.Enqueue(trackingObject.GetUID());
         trackingObject.ResetUID();
 
         PooledIntList list = _trackedObjects[gridPos];
