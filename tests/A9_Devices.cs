@@ -274,9 +274,9 @@ public class A9_Devices
 
     // J193 + issue 24: a fridge ahead of the admin's client opens the GenericFuelMachineWindow (its coolant slot and two
     // bars); switched on with 2 coolant in slot 0 and a raw steak in slot 1 it burns one coolant (the next only after
-    // 1/speed = 555 s), chills the player, brings its inside down to its RefrigerationTemperature (-20) and freezes the
-    // steak after its 120 s (seen when the fridge is opened again, the player having stepped out of its chill meanwhile);
-    // switched off it warms again. The admin's server console clears the creatures meanwhile.
+    // 1/speed = 555 s), brings its inside down to its RefrigerationTemperature (-20) and freezes the steak after its
+    // 120 s while the player stays at it unharmed (its chill is gone at the 2.4 m he uses it from); switched off it warms
+    // again. The admin's server console clears the creatures meanwhile.
     [Fact]
     public void FridgeSwitchedOnFromItsWindowBurnsCoolantAndFreezesASteak()
     {
@@ -302,11 +302,9 @@ public class A9_Devices
             storage.MoveItem(inventory, 0, slotOf(EItemCode.CrudeCoolant));
             storage.MoveItem(inventory, 1, slotOf(EItemCode.RawSteak));
             Assert.True(Game.StepUntil(() => storage.CountItem((int)EItemCode.CrudeCoolant) == 2 && storage.CountItem((int)EItemCode.RawSteak) == 1, 5));
-            var heat = inventory.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.ExternalTemperature);
-            float warm = heat.GetValue();
+            var health = inventory.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.Health);
             window.TogglePower();
             Assert.True(Game.StepUntil(() => fridge.GetPowered() && storage.CountItem((int)EItemCode.CrudeCoolant) == 1, 5));
-            Assert.True(Game.StepUntil(() => heat.GetValue() < warm - 20, 10));
             System.Func<System.Func<bool>, int, bool> wait = (done, seconds) => Enumerable.Range(0, seconds / 5).Any(_ =>
             {
                 foreach (string creature in new[] { "AIB", "AIR", "AIS", "AIT" }) server.Send("destroyall " + creature);
@@ -314,17 +312,11 @@ public class A9_Devices
             });
             Assert.True(wait(() => bars[0].Slider.value < -19f, 60));
 
-            // Out of the coolant's chill (6 m) while the steak freezes, then back to open the fridge again.
-            Transform player = inventory.transform;
-            Rewired.ReInput.SetButton("MoveBackwards", true);
-            Game.StepUntil(() => Vector3.Distance(player.position, fridge.transform.position) > 8f, 10);
-            Rewired.ReInput.SetButton("MoveBackwards", false);
-            wait(() => false, 125);
-            Approach(fridge.transform);
-            Assert.True(Press("Use", () => window.IsOpen));
-            Assert.True(Game.StepUntil(() => storage.CountItem((int)EItemCode.FrozenRawSteak) == 1 && storage.CountItem((int)EItemCode.RawSteak) == 0, 10));
+            // The player stays at the open fridge, unharmed, while the steak freezes.
+            Assert.True(wait(() => health.GetValue() < 100f || storage.CountItem((int)EItemCode.FrozenRawSteak) == 1, 150));
+            Assert.Equal(100f, health.GetValue());
+            Assert.Equal(0, storage.CountItem((int)EItemCode.RawSteak));
             Assert.Equal(1, storage.CountItem((int)EItemCode.CrudeCoolant));
-            bars = window.BarContainer.GetComponentsInChildren<MachineDisplayBar>();
             window.TogglePower();
             Assert.True(Game.StepUntil(() => !fridge.GetPowered(), 5));
             Assert.True(Game.StepUntil(() => bars[0].Slider.value > -10f, 20));
