@@ -276,7 +276,7 @@ public class A9_Devices
     // bars); switched on with 2 coolant in slot 0 and a raw steak in slot 1 it burns one coolant (the next only after
     // 1/speed = 555 s), brings its inside down to its RefrigerationTemperature (-20) and freezes the steak after its
     // 120 s while the player stays at it unharmed (its chill is gone at the 2.4 m he uses it from); switched off it warms
-    // again. The admin's server console clears the creatures meanwhile.
+    // again. The admin's server console clears the creatures every second meanwhile (a spawned one once bit him).
     [Fact]
     public void FridgeSwitchedOnFromItsWindowBurnsCoolantAndFreezesASteak()
     {
@@ -305,10 +305,10 @@ public class A9_Devices
             var health = inventory.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.Health);
             window.TogglePower();
             Assert.True(Game.StepUntil(() => fridge.GetPowered() && storage.CountItem((int)EItemCode.CrudeCoolant) == 1, 5));
-            System.Func<System.Func<bool>, int, bool> wait = (done, seconds) => Enumerable.Range(0, seconds / 5).Any(_ =>
+            System.Func<System.Func<bool>, int, bool> wait = (done, seconds) => Enumerable.Range(0, seconds).Any(_ =>
             {
                 foreach (string creature in new[] { "AIB", "AIR", "AIS", "AIT" }) server.Send("destroyall " + creature);
-                return Game.StepUntil(done, 5);
+                return Game.StepUntil(done, 1);
             });
             Assert.True(wait(() => bars[0].Slider.value < -19f, 60));
 
