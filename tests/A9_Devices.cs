@@ -276,7 +276,7 @@ public class A9_Devices
     // bars); switched on with 2 coolant in slot 0 and a raw steak in slot 1 it burns one coolant (the next only after
     // 1/speed = 555 s), brings its inside down to its RefrigerationTemperature (-20) and freezes the steak after its
     // 120 s while the player stays at it unharmed (its chill is gone at the 2.4 m he uses it from); switched off it warms
-    // again. The admin's server console clears the creatures every second meanwhile (a spawned one once bit him).
+    // again. The admin's server console clears the creatures every second meanwhile.
     [Fact]
     public void FridgeSwitchedOnFromItsWindowBurnsCoolantAndFreezesASteak()
     {
