@@ -324,6 +324,8 @@ public class A6_Weapons
                 Assert.True(Game.StepUntil(() => body.localPosition == Vector3.zero, 30));
                 // the owner's own effects (fire, material sound and puff on impact) ran without fault
                 lock (Game.Log) Assert.DoesNotContain(Game.Log, l => l.Contains("Exception"));
+                // and the other client's proxy of this player equipped the weapon (its proxy's CamPivot) without fault
+                lock (other.Output) Assert.DoesNotContain(other.Output, l => l.Contains("Exception"));
                 return marked;
             }
         }

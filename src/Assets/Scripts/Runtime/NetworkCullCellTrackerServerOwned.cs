@@ -2,10 +2,11 @@ using UnityEngine;
 
 public class NetworkCullCellTrackerServerOwned : uLink.MonoBehaviour
 {
-    // Server: as the object moves into another cell, its view moves to that cell's group.
+    // Server: as the object moves into another cell, its view moves to that cell's group (not once NetDestroy has
+    // released its view, in the frame before its GameObject goes).
     private void Update()
     {
-        if (!uLink.Network.isServer)
+        if (!uLink.Network.isServer || networkView.viewID == uLink.NetworkViewID.unassigned)
         {
             return;
         }
