@@ -260,7 +260,7 @@ public class A6_Weapons
             Game.StepUntil(() => false, 2);
             Game.Run("spawn StorageCrate");
             GameObject crate = null;
-            Assert.True(Game.StepUntil(() => (crate = GameObject.Find("StorageCrate(Clone)")) != null, 20));
+            Assert.True(Game.StepUntil(() => (crate = GameObject.Find("StorageCrateProxy(Clone)")) != null, 20));
             A9_Devices.Approach(crate.transform);
             UnityEngine.UI.Image bar = ThrowChargeIndicator.Instance.GetComponent<UnityEngine.UI.Image>();
             Assert.True(Hold("PrimaryFire", () => bar.fillAmount > 0f && bar.fillAmount < 1f, 10));
