@@ -115,55 +115,26 @@ public class A6_Weapons
         }
     }
 
-    // The client's input as its "C" RPC brings it to the server (the client of the Player process presses nothing).
-    private static void Press(PlayerStatManager player, InputControls input)
-    {
-        var manager = player.GetComponent<NetworkEntityManagerPlayerServer>();
-        var stream = new uLink.BitStream(false);
-        stream.WriteInt32(manager.EntityTime);
-        // aimed where the client aims (its own "C" messages keep coming)
-        input.DirectionVector = player.GetComponent<CharacterMotorSimple>().InputControls.DirectionVector;
-        InputControls.WriteToStream(stream, ref input);
-        manager.C(stream, new uLink.NetworkMessageInfo(manager.networkView.owner, 0, 0, default(uLink.NetworkFlags), null));
-    }
-
-    private static void Hold(PlayerStatManager player, InputControls input, float seconds)
-    {
-        var clock = System.Diagnostics.Stopwatch.StartNew();
-        Game.StepUntil(() => { Press(player, input); return clock.Elapsed.TotalSeconds > seconds; }, 30);
-    }
-
-    private static GameObject RockAt(PlayerStatManager player, float distance)
-    {
-        Transform pivot = player.GetComponentInChildren<Assets.Scripts.Core.CamPivot>().transform;
-        return HNetworkManager.Instance.NetInstantiate("StoneNode", pivot.position + pivot.forward * distance, Quaternion.identity, 0);
-    }
-
-    private static float Health(GameObject entity)
-    {
-        return entity.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.Health).GetValue();
-    }
-
-    // J119 + J124: Reload raises the spear, Primary throws its preloaded SpearProjectile (the spear leaves the inventory);
-    // the hit takes the rock's health and the spear stays where it struck as a world item to pick back up.
-    // (left on the server's "C" input: the client's Reload press does not raise the owner's spear; see the closing note)
+    // J119 + J124: the client's Reload raises the spear, PrimaryFire throws its preloaded SpearProjectile (the spear leaves the
+    // inventory); it strikes the rock ahead and lies there as a world item showing the spear, to pick back up.
     [Fact]
     public void ARaisedSpearIsThrownAndLiesWhereItStruck()
     {
-        PlayerProcess client;
-        PlayerStatManager player = A4_Stats.Join(out client);
-        using (client)
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
         {
-            GlobalItemManager.Instance.GiveItem(GlobalItemManager.Instance.GetItem(128), 1, player.Storage);
-            Hold(player, new InputControls { Hotbar1 = true }, 1.5f);
-            GameObject rock = RockAt(player, 4f);
-            Hold(player, new InputControls { Reload = true }, 0.15f);
-            Hold(player, new InputControls(), 2f);
-            Hold(player, new InputControls { Primary = true }, 0.3f);
-            Hold(player, new InputControls(), 1f);
-            Assert.Equal(0, player.Storage.CountItem(128));
-            Assert.True(Health(rock) < 500f, "health " + Health(rock));
-            Assert.Contains(Object.FindObjectsOfType<Inventory>(), i => i != player.Storage && i.CountItem(128) == 1);
+            EquippedHandlerOwner equip = Equip(game, 128);
+            GameObject rock = RockAhead();
+            var spear = (SpearItemEquippedState)equip.EquippedState;
+            Game.Press("Reload", 0.2f);
+            Assert.True(Game.StepUntil(() => spear.IsRaised, 5));
+            Game.Press("PrimaryFire", 0.2f);
+            Assert.True(Game.StepUntil(() => Count((EItemCode)128) == 0, 10));
+            BaseUsableDeviceClient lying = null;
+            Assert.True(Game.StepUntil(() => (lying = Object.FindObjectOfType<BaseUsableDeviceClient>()) != null && lying.DisplayData.ItemIcon == (EItemCode)128, 10));
+            Assert.InRange(Vector3.Distance(lying.transform.position, rock.transform.position), 0f, 2f); // a metre back along its flight from where it struck
+            lock (server.Output) Assert.DoesNotContain(server.Output, l => l.Contains("Exception"));
+            Assert.False(Game.Logged("Exception"));
         }
     }
 

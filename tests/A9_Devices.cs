@@ -173,12 +173,13 @@ public class A9_Devices
         Rewired.ReInput.SetButton("MoveForwards", true);
         Game.StepUntil(() => Vector2.Distance(new Vector2(player.position.x, player.position.z), new Vector2(device.position.x, device.position.z)) < near, 10);
         Rewired.ReInput.SetButton("MoveForwards", false);
-        Game.Step(10);
+        Game.StepUntil(() => false, 0.2);
         Look((device.position - player.GetComponentInChildren<Assets.Scripts.Core.CamPivot>().transform.position).normalized.y);
     }
 
     // Tilts the client's view to the given height of its look direction (0 looks ahead, where the admin's "spawn" places
-    // things).
+    // things). Frames at real time: a burst of fixed frames runs the client's clock ahead of the server's, whose ResetClock then
+    // holds the client's ticks (and the input they sample) back for as long.
     internal static void Look(float y)
     {
         WorldItemInteractClient view = GameManager.Instance.FocusedPlayer.GetComponent<WorldItemInteractClient>();
@@ -188,9 +189,10 @@ public class A9_Devices
             float before = view.LookDirection.y;
             float want = before < y ? 1f : -1f;
             Rewired.ReInput.SetAxis("LookY", want * sign * 0.5f);
-            Game.Step(1);
+            int frame = Time.frameCount;
+            Game.StepUntil(() => Time.frameCount > frame, 1);
             Rewired.ReInput.SetAxis("LookY", 0f);
-            Game.Step(3);
+            Game.StepUntil(() => false, 0.06);
             if ((view.LookDirection.y - before) * want < 0) sign = -sign;
         }
     }

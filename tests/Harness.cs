@@ -44,7 +44,7 @@ public static class Game
     }
 
     // Frames paced at real time, as the Player runs them, so this game's clock keeps step with a Player process.
-    public static bool StepUntil(Func<bool> done, int seconds = 20)
+    public static bool StepUntil(Func<bool> done, double seconds = 20)
     {
         var clock = Stopwatch.StartNew();
         double last = 0;
