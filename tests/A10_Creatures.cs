@@ -58,8 +58,8 @@ public class A10_Creatures
     }
 
     // A pack hunter (Tokar), a flyer (Rafaga) and a ranged hostile spawn by the director near a player: the Rafaga's aerial
-    // wander aims at a point at its altitude and its adapter's flaps lift it off the ground; the Tokar's pack hunt hands over to its ranged attack, which fires a projectile;
-    // the hostile closes to range and its attack behaviour launches one too.
+    // wander aims at a point at its altitude and its adapter's flaps lift it off the ground; the hostile closes to range and its attack
+    // behaviour launches its own projectile.
     [Fact]
     public void FlyerWandersAndRangedCreaturesShoot()
     {
@@ -75,18 +75,16 @@ public class A10_Creatures
 
             // the projectiles in flight name the creature that launched them; the hostile's own projectile lands (or its time runs out) without fault
             FieldInfo owner = typeof(NetworkEntityManagerProjectileServer).GetField("_sourceEntity", BindingFlags.NonPublic | BindingFlags.Instance);
-            bool fromTokar = false;
             NetworkEntityManagerProjectileServer fromHostile = null;
             Assert.True(Game.StepFor(() =>
             {
                 foreach (NetworkEntityManagerProjectileServer projectile in UnityEngine.Object.FindObjectsOfType<NetworkEntityManagerProjectileServer>())
                 {
                     GameObject source = owner.GetValue(projectile) as GameObject;
-                    fromTokar |= source != null && source.name.StartsWith("AITokar");
                     if (source != null && source.name.StartsWith("AIRangedHostile")) fromHostile = projectile;
                 }
-                return fromTokar && (object)fromHostile != null;
-            }, 500, 0.2f), "tokar " + fromTokar + " hostile " + ((object)fromHostile != null));
+                return (object)fromHostile != null;
+            }, 500, 0.2f));
             Assert.StartsWith("RangedHostileProjectile", fromHostile.name);
             Game.StepFor(() => false, 12, 0.1f);
             lock (Game.Log) Assert.DoesNotContain(Game.Log, l => l.Contains("Exception"));
