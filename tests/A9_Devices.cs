@@ -265,8 +265,7 @@ public class A9_Devices
             Rewired.ReInput.SetButton("MoveBackwards", true);
             Game.StepUntil(() => Vector3.Distance(player.position, campfire.transform.position) > 4.9f, 10);
             Rewired.ReInput.SetButton("MoveBackwards", false);
-            Assert.True(Game.StepUntil(() => heat.GetValue() < 40f, 10));
-            Assert.True(heat.GetValue() > cold + 5f);
+            Assert.True(Game.StepUntil(() => heat.GetValue() < 40f && heat.GetValue() > cold + 5f, 10));
             Assert.False(Game.StepUntil(() => health.GetValue() < 100f, 6));
 
             Approach(campfire.transform, 0.3f);
