@@ -166,8 +166,10 @@ public class A11_Character
     }
 
     // J256: holding EmoteMenu opens the emote browser, releasing closes it; the Salute hotkey sends RPCStartEmote, the server starts the
-    // emote and sends it back to the owner (forced third person, perspective locked) and to the proxy on another client;
-    // the Salute hotkey ends it and the owner's perspective comes back. An emote button clicked in the open browser starts that emote.
+    // emote and sends it back to the owner (forced third person, perspective locked); the Salute hotkey ends it and the owner's
+    // perspective comes back. An emote button clicked in the open browser starts that emote. The server's start and end also go to
+    // the proxy on another client, whose state no command prints there; its exit reads what its start set, so a start that never
+    // reached the proxy throws in that client's log (EmoteManagers.cs ExitEmote), which must stay free of exceptions, as the server's.
     [Fact]
     public void EmoteHotkeyStartsAndEndsTheEmote()
     {
@@ -200,10 +202,6 @@ public class A11_Character
                 Assert.True(Game.StepUntil(() => !emotes.CurrentlyEmoting && !emotes.CurrentlyExiting, 5));
                 Assert.True(Game.StepUntil(() => motor.State.Perspective == EPerspective.FirstPerson, 3));
                 StepRealTime(1);
-                lock (other.Output)
-                {
-                    Assert.DoesNotContain(other.Output, l => l.Contains("Emote") || l.Contains("Exception"));
-                }
 
                 Rewired.ReInput.SetButton("EmoteMenu", true);
                 Assert.True(Game.StepUntil(() => browser.IsOpen, 3));
@@ -211,6 +209,9 @@ public class A11_Character
                 Assert.False(browser.IsOpen);
                 Rewired.ReInput.SetButton("EmoteMenu", false);
                 Assert.True(Game.StepUntil(() => emotes.CurrentlyEmoting, 5));
+                StepRealTime(1);
+                lock (other.Output) Assert.DoesNotContain(other.Output, l => l.Contains("Exception"));
+                lock (server.Output) Assert.DoesNotContain(server.Output, l => l.Contains("Exception"));
             }
         }
     }
