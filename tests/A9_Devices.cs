@@ -561,21 +561,32 @@ public class A9_Devices
         }
     }
 
-    // J189: a poison trap killed by a player beside it poisons that player and removes itself.
+    // J189: a poison trap ahead of the admin's client, hit with a flint hatchet (hotbar 1, held PrimaryFire) until it dies:
+    // its death poisons the player who killed it beside it (the client's own Toxin rises) and the trap goes.
     [Fact]
     public void PoisonTrapPoisonsThePlayerWhoSetsItOffAndGoes()
     {
-        PlayerProcess client;
-        PlayerStatManager player = A4_Stats.Join(out client);
-        using (client)
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
         {
-            GameObject trap = HNetworkManager.Instance.NetInstantiate("PoisonTrap", player.transform.position + new Vector3(0, 0, 2), Quaternion.identity, GameManager.GetSceneTime());
-            Game.Step(3);
-            IEntityFluidEffect toxin = player.Stats.GetFluidEffect(EEntityFluidEffectType.Toxin);
-            float before = toxin.GetValue();
-            trap.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.Health).AddValue(-1000f, new EntityEffectSourceData { EntitySource = player.gameObject }, false, false);
-            Assert.True(toxin.GetValue() > before);
-            Assert.True(Game.StepUntil(() => trap == null || !trap.activeInHierarchy, 5));
+            PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
+            Game.Run("g " + (int)EItemCode.StoneHatchet + " 1");
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.StoneHatchet) == 1, 20));
+            Game.Run("spawn PoisonTrap");
+            GameObject trap = null;
+            Assert.True(Game.StepUntil(() => (trap = GameObject.Find("PoisonTrapProxy(Clone)")) != null, 20));
+            MainMenuEvents.Instance.Resume();
+            Approach(trap.transform, 1.8f);
+            EquippedHandlerOwner hand = game.FocusedPlayer.GetComponent<EquippedHandlerOwner>();
+            Assert.True(Press("Hotbar1", () => hand.GetEquippedItem() != null));
+            IEntityFluidEffect toxin = game.FocusedPlayer.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.Toxin);
+            Assert.Equal(0f, toxin.GetValue());
+            Rewired.ReInput.SetButton("PrimaryFire", true);
+            Assert.True(Game.StepUntil(() => trap == null || !trap.activeInHierarchy, 20));
+            Rewired.ReInput.SetButton("PrimaryFire", false);
+            Assert.True(Game.StepUntil(() => toxin.GetValue() > 0f, 5));
+            Assert.False(Game.Logged("Exception"));
+            lock (server.Output) Assert.DoesNotContain(server.Output, l => l.Contains("Exception"));
         }
     }
 
@@ -614,34 +625,56 @@ public class A9_Devices
         }
     }
 
-    // J206: a Medusa vine at the player's feet on a listening server (no creatures about, as its growth is stepped fast):
-    // a player who hits it is hit back at once; its trigger and poison zone stay off until it is ripe (MaxGrowthTime,
-    // game time), then the player inside is hit and poisoned.
+    // J206: a Medusa vine ahead of the admin's client, hit with a stone pickaxe (hotbar 1, held PrimaryFire): the vine hits
+    // the player back at once (the client's own health falls).
     [Fact]
-    public void MedusaVineHitsBackAndOnceRipeHitsAndPoisonsThePlayerTouchingIt()
+    public void MedusaVineHitsBackThePlayerWhoHitsIt()
+    {
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
+        {
+            PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
+            Game.Run("g " + (int)EItemCode.StonePickaxe + " 1");
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.StonePickaxe) == 1, 20));
+            Game.Run("spawn MedusaVine");
+            GameObject vine = null;
+            Assert.True(Game.StepUntil(() => (vine = GameObject.Find("MedusaVineProxy(Clone)")) != null, 20));
+            MainMenuEvents.Instance.Resume();
+            Approach(vine.transform, 2f);
+            EquippedHandlerOwner hand = game.FocusedPlayer.GetComponent<EquippedHandlerOwner>();
+            Assert.True(Press("Hotbar1", () => hand.GetEquippedItem() != null));
+            IEntityFluidEffect health = game.FocusedPlayer.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.Health);
+            float before = health.GetValue();
+            Rewired.ReInput.SetButton("PrimaryFire", true);
+            Assert.True(Game.StepUntil(() => health.GetValue() < before - 5f, 10));
+            Rewired.ReInput.SetButton("PrimaryFire", false);
+            Assert.False(Game.Logged("Exception"));
+            lock (server.Output) Assert.DoesNotContain(server.Output, l => l.Contains("Exception"));
+        }
+    }
+
+    // J206: a Medusa vine at the player's feet on a listening server (no creatures about, as its growth is stepped fast):
+    // its trigger and poison zone stay off until it is ripe (MaxGrowthTime, game time), then the player inside is hit and poisoned.
+    [Fact]
+    public void MedusaVineOnceRipeHitsAndPoisonsThePlayerTouchingIt()
     {
         PlayerProcess client;
         PlayerStatManager player = A4_Stats.Join(out client);
         using (client)
         {
             Object.Destroy(Object.FindObjectOfType<CreatureSpawnDirector>().gameObject);
-            GameObject vine = HNetworkManager.Instance.NetInstantiate("MedusaVine", player.transform.position, Quaternion.identity, GameManager.GetSceneTime());
+            HNetworkManager.Instance.NetInstantiate("MedusaVine", player.transform.position, Quaternion.identity, GameManager.GetSceneTime());
             float planted = Time.time;
-            Assert.True(Game.StepUntil(() => player.Stats.GetFluidEffect(EEntityFluidEffectType.TimeAlive).GetValue() > 4f, 10));
-            IEntityFluidEffect health = player.Stats.GetFluidEffect(EEntityFluidEffectType.Health);
             IEntityFluidEffect toxin = player.Stats.GetFluidEffect(EEntityFluidEffectType.Toxin);
-            float before = health.GetValue();
-            vine.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.Health).AddValue(-10f, new EntityEffectSourceData { EntitySource = player.gameObject }, false, false);
-            Assert.True(health.GetValue() < before);
             System.Func<int> hits = () => { lock (Game.Log) return Game.Log.Count(l => l == "Applying hitback"); };
-            Assert.Equal(1, hits());
-
             while (Time.time < planted + 590f) { PlayerLoop.Step(0.5f); System.Threading.Thread.Sleep(1); }
             Game.StepUntil(() => false, 2);
-            Assert.Equal(1, hits());
+            Assert.Equal(0, hits());
             Assert.Equal(0f, toxin.GetValue());
             while (Time.time < planted + 610f) { PlayerLoop.Step(0.5f); System.Threading.Thread.Sleep(1); }
-            Assert.True(Game.StepUntil(() => hits() == 2 && toxin.GetValue() > 0f, 5));
+            Assert.True(Game.StepUntil(() => hits() == 1 && toxin.GetValue() > 0f, 5));
+            Assert.False(Game.Logged("Exception"));
+            lock (client.Output) Assert.DoesNotContain(client.Output, l => l.Contains("Exception"));
         }
     }
 
