@@ -328,7 +328,7 @@ public class A8_Vehicles
                 return to.magnitude < 100f;
             }, 90);
             foreach (string button in new[] { "MoveBackwards", "StrafeRight", "StrafeLeft", "MoveForwards" }) Rewired.ReInput.SetButton(button, false);
-            Assert.True(back && roach != null && motor.InsideVehicle == roach.DriverSeat);
+            Assert.True(back && roach != null && motor.InsideVehicle == roach.DriverSeat, "back " + back + ", in " + motor.InsideVehicle);
             Assert.True(Game.StepUntil(() => Object.FindObjectsOfType<VehicleClientSimple>().Length == 2, 10));
         }
     }

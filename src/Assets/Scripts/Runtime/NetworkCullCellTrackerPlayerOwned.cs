@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 public class NetworkCullCellTrackerPlayerOwned : uLink.MonoBehaviour
@@ -25,18 +26,19 @@ public class NetworkCullCellTrackerPlayerOwned : uLink.MonoBehaviour
         {
             return;
         }
+        List<int> neighbourhood = cull.GetNeighbourhood(cell);
         if (_cell != -1)
         {
             foreach (int group in cull.GetNeighbourhood(_cell))
             {
-                if (!cull.GetNeighbourhood(cell).Contains(group))
+                if (!neighbourhood.Contains(group))
                 {
                     Singleton<HNetworkManager>.Instance.RemovePlayerFromGroup(networkView.owner, group);
                 }
             }
         }
         _cell = cell;
-        foreach (int group in cull.GetNeighbourhood(cell))
+        foreach (int group in neighbourhood)
         {
             Singleton<HNetworkManager>.Instance.AddPlayerToGroup(networkView.owner, group);
         }
