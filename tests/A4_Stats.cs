@@ -184,7 +184,7 @@ public class A4_Stats
         using (PlayerProcess server = Game.JoinAsAdminClient(out game))
         {
             MainMenuEvents.Instance.Resume();
-            Game.Run("g 155 1");
+            Game.Run("g 155 5");
             EquippedHandlerOwner equip = game.FocusedPlayer.GetComponent<EquippedHandlerOwner>();
             Rewired.ReInput.SetButton("Hotbar1", true);
             Assert.True(Game.StepUntil(() => equip.GetEquippedItem() != null, 20));
@@ -206,33 +206,73 @@ public class A4_Stats
         }
     }
 
-    // J79 + J71: a storage machine (StatsBuilderMachine + StatsBuilderDissasembleable assets) destroyed drops its
-    // contents; disassembled to the end by a player it refunds its kit to him.
+    // J79 + J71: storage lockers (StatsBuilderMachine + StatsBuilderDissasembleable assets) the admin's client spawns: one
+    // hit with the machine wrench until its disassembly is used up is removed and refunds its kit to him; one filled with
+    // arrows through its window dies to the dynamite he throws at it (the explosion's rays take its 3000 health) and drops
+    // the arrows in a cache.
     [Fact]
     public void MachineDiesDroppingItsContentsOrIsDisassembledForARefund()
     {
-        PlayerProcess client;
-        PlayerStatManager player = Join(out client);
-        using (client)
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
         {
-            Vector3 at = player.transform.position + new Vector3(0f, 0f, 10f);
-            GameObject crate = HNetworkManager.Instance.NetInstantiate("StorageCrate", at, Quaternion.identity, GameManager.GetSceneTime());
-            GlobalItemManager.Instance.GiveItem(EItemCode.Arrow, 7, crate.GetComponent<Inventory>());
-            EntityStats stats = crate.GetComponent<EntityStats>();
-            stats.GetFluidEffect(EEntityFluidEffectType.Health).AddValue(-3000f, new EntityEffectSourceData(), false, false);
-            Assert.True(Game.StepUntil(() => crate == null || !crate.activeInHierarchy, 10));
-            Assert.Contains(Object.FindObjectsOfType<Inventory>(), i => i.name.StartsWith("WorldItemCache") && i.CountItem((int)EItemCode.Arrow) == 7);
+            MainMenuEvents.Instance.Resume();
+            PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
+            Game.Run("g 314 1");
+            Game.Run("g 155 5");
+            Game.Run("g " + (int)EItemCode.Arrow + " 7");
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Arrow) == 7 && inventory.CountItem(155) == 5 && inventory.CountItem(314) == 1, 20));
+            Inventory locker = Spawn("StorageCrate");
+            A9_Devices.Approach(locker.transform);
+            Equip(inventory, 314);
+            Rewired.ReInput.SetButton("PrimaryFire", true);
+            Assert.True(Game.StepUntil(() => locker == null || !locker.gameObject.activeInHierarchy, 20), "not disassembled");
+            Rewired.ReInput.SetButton("PrimaryFire", false);
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.StorageLocker) == 1, 10), "no kit");
 
-            GameObject locker = HNetworkManager.Instance.NetInstantiate("StorageCrate", at, Quaternion.identity, GameManager.GetSceneTime());
-            IEntityFluidEffect disassembly = locker.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.MachineDisassembly);
-            for (int i = 0; i < 5; i++)
+            Inventory crate = Spawn("StorageCrate");
+            A9_Devices.Approach(crate.transform);
+            Assert.True(A9_Devices.Press("Use", () => RemoteStorageWindow.Instance.IsOpen));
+            crate.MoveItem(inventory, 0, Slot(inventory, (int)EItemCode.Arrow));
+            Assert.True(Game.StepUntil(() => crate.CountItem((int)EItemCode.Arrow) == 7, 5));
+            RemoteStorageWindow.Instance.Close();
+            A9_Devices.Approach(crate.transform, 1f);
+            Equip(inventory, 155);
+            for (int i = 0; i < 5 && crate != null && crate.gameObject.activeInHierarchy; i++)
             {
-                disassembly.AddValue(-1f, new EntityEffectSourceData { EntitySource = player.gameObject }, false, false);
-                Game.Step(2);
+                Game.Press("SecondaryFire", 0.5f);
+                Game.StepUntil(() => crate == null || !crate.gameObject.activeInHierarchy, 5);
             }
-            Assert.True(Game.StepUntil(() => locker == null || !locker.activeInHierarchy, 10));
-            Assert.Equal(1, player.Storage.CountItem((int)EItemCode.StorageLocker));
+            Inventory cache = null;
+            Assert.True(Game.StepUntil(() => (cache = Object.FindObjectsOfType<Inventory>().FirstOrDefault(i => i.name.StartsWith("WorldItemCache"))) != null, 10), "no cache");
+            A9_Devices.Approach(cache.transform);
+            Assert.True(A9_Devices.Press("Use", () => RemoteStorageWindow.Instance.IsOpen));
+            Assert.True(Game.StepUntil(() => cache.CountItem((int)EItemCode.Arrow) == 7, 5));
+            lock (server.Output) Assert.DoesNotContain(server.Output, l => l.Contains("Exception"));
+            Assert.False(Game.Logged("Exception"));
         }
+    }
+
+    // The device the admin's client spawns level ahead (console "spawn"), its storage as this client holds it.
+    private static Inventory Spawn(string prefab)
+    {
+        A9_Devices.Look(0f);
+        Game.Run("spawn " + prefab);
+        Inventory device = null;
+        Assert.True(Game.StepUntil(() => (device = Object.FindObjectsOfType<Inventory>().FirstOrDefault(i => i.name.StartsWith(prefab + "Proxy"))) != null, 20));
+        return device;
+    }
+
+    private static int Slot(PlayerInventory inventory, int item)
+    {
+        return System.Array.FindIndex(inventory.Items, i => i != null && i.Item.ItemId == item);
+    }
+
+    // The hotbar key of the item's slot, pressed until the client holds the item.
+    private static void Equip(PlayerInventory inventory, int item)
+    {
+        EquippedHandlerOwner equip = inventory.GetComponent<EquippedHandlerOwner>();
+        Assert.True(A9_Devices.Press("Hotbar" + (Slot(inventory, item) + 1), () => equip.GetEquippedItem() != null && equip.GetEquippedItem().Item.ItemId == item));
     }
 
     // J66 + J67 + J74: players in a campfire the admin's client lights (he stands in it and teleports the other player to
