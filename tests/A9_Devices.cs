@@ -568,16 +568,7 @@ public class A9_Devices
         GameManager game;
         using (PlayerProcess server = Game.JoinAsAdminClient(out game))
         {
-            PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
-            Game.Run("g " + (int)EItemCode.StoneHatchet + " 1");
-            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.StoneHatchet) == 1, 20));
-            Game.Run("spawn PoisonTrap");
-            GameObject trap = null;
-            Assert.True(Game.StepUntil(() => (trap = GameObject.Find("PoisonTrapProxy(Clone)")) != null, 20));
-            MainMenuEvents.Instance.Resume();
-            Approach(trap.transform, 1.8f);
-            EquippedHandlerOwner hand = game.FocusedPlayer.GetComponent<EquippedHandlerOwner>();
-            Assert.True(Press("Hotbar1", () => hand.GetEquippedItem() != null));
+            GameObject trap = ApproachWith(game, EItemCode.StoneHatchet, "PoisonTrap", 1.8f);
             IEntityFluidEffect toxin = game.FocusedPlayer.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.Toxin);
             Assert.Equal(0f, toxin.GetValue());
             Rewired.ReInput.SetButton("PrimaryFire", true);
@@ -587,6 +578,22 @@ public class A9_Devices
             Assert.False(Game.Logged("Exception"));
             lock (server.Output) Assert.DoesNotContain(server.Output, l => l.Contains("Exception"));
         }
+    }
+
+    // The admin's client is given a tool, walks up to the prefab it spawns ahead and takes the tool in hand (hotbar 1).
+    private static GameObject ApproachWith(GameManager game, EItemCode tool, string prefab, float near)
+    {
+        PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
+        Game.Run("g " + (int)tool + " 1");
+        Assert.True(Game.StepUntil(() => inventory.CountItem((int)tool) == 1, 20));
+        Game.Run("spawn " + prefab);
+        GameObject target = null;
+        Assert.True(Game.StepUntil(() => (target = GameObject.Find(prefab + "Proxy(Clone)")) != null, 20));
+        MainMenuEvents.Instance.Resume();
+        Approach(target.transform, near);
+        EquippedHandlerOwner hand = game.FocusedPlayer.GetComponent<EquippedHandlerOwner>();
+        Assert.True(Press("Hotbar1", () => hand.GetEquippedItem() != null));
+        return target;
     }
 
     // J188 + J190: a spawner trap ahead of the client's player, who walks into it once its InitialWaitTime has passed:
@@ -632,16 +639,7 @@ public class A9_Devices
         GameManager game;
         using (PlayerProcess server = Game.JoinAsAdminClient(out game))
         {
-            PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
-            Game.Run("g " + (int)EItemCode.StonePickaxe + " 1");
-            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.StonePickaxe) == 1, 20));
-            Game.Run("spawn MedusaVine");
-            GameObject vine = null;
-            Assert.True(Game.StepUntil(() => (vine = GameObject.Find("MedusaVineProxy(Clone)")) != null, 20));
-            MainMenuEvents.Instance.Resume();
-            Approach(vine.transform, 2f);
-            EquippedHandlerOwner hand = game.FocusedPlayer.GetComponent<EquippedHandlerOwner>();
-            Assert.True(Press("Hotbar1", () => hand.GetEquippedItem() != null));
+            GameObject vine = ApproachWith(game, EItemCode.StonePickaxe, "MedusaVine", 2f);
             IEntityFluidEffect health = game.FocusedPlayer.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.Health);
             float before = health.GetValue();
             Rewired.ReInput.SetButton("PrimaryFire", true);
