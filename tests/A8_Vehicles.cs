@@ -51,19 +51,6 @@ public class A8_Vehicles
         Assert.Contains(Object.FindObjectsOfType<Inventory>(), i => i.GetComponent<VehicleControllerBase>() == null && i.Items.Any(x => x != null && x.Item.IsSlotType(Assets.Scripts.Core.ESlotType.RoachEngine)));
     }
 
-    // An [RPC] of a component as it arrives on the server from the player's client.
-    private static void FromClient(Component target, string rpc, PlayerStatManager player, params object[] args)
-    {
-        var method = target.GetType().GetMethod(rpc, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-        var info = new uLink.NetworkMessageInfo(player.networkView.owner, 0, 0, default(uLink.NetworkFlags), target.GetComponent<uLink.NetworkView>());
-        method.Invoke(target, args.Concat(new object[] { info }).ToArray());
-    }
-
-    private static GameObject SpawnAhead(PlayerStatManager player, float x = 0)
-    {
-        return HNetworkManager.Instance.NetInstantiate("Roach", player.transform.position + new Vector3(x, 0.5f, 3), Quaternion.identity, GameManager.GetSceneTime());
-    }
-
     // The admin's client resumes, walks up to its Roach's rear bay and uses it until the server keeps the RoachWindow open.
     internal static void OpenWindow(VehicleClientSimple roach)
     {
@@ -73,12 +60,23 @@ public class A8_Vehicles
         Assert.True(A9_Devices.Press("Use", () => RoachWindow.Instance.IsOpen));
     }
 
-    // The Roach's door usable, once the server sees the player's look touching it.
-    private static BaseUsableDevice TouchedDoor(GameObject roach, PlayerStatManager player)
+    // The admin's client fuels its stocked Roach through the RoachWindow and uses its door until it sits powered at the wheel.
+    private static CharacterMotorSimple FuelAndSit(GameManager game, VehicleClientSimple roach)
     {
-        var usable = roach.transform.Find("Door").GetComponent<BaseUsableDevice>();
-        Assert.True(Game.StepUntil(() => usable.IsAllowed(player.InteractServer), 10));
-        return usable;
+        Game.Run("g " + (int)EItemCode.Gasoline + " 5");
+        var inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
+        Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Gasoline) == 5, 10));
+        A9_Devices.Approach(roach.transform.Find("RearBay"));
+        Assert.True(A9_Devices.Press("Use", () => RoachWindow.Instance.IsOpen));
+        int slot = System.Array.FindIndex(inventory.Items, i => i != null && i.Item.ItemId == (int)EItemCode.Gasoline);
+        roach.GetComponent<Inventory>().MoveItem(inventory, 3, slot);
+        Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Gasoline) == 0, 10));
+        RoachWindow.Instance.Close();
+        A9_Devices.Approach(roach.transform.Find("Door"));
+        var motor = game.FocusedPlayer.GetComponent<CharacterMotorSimple>();
+        Assert.True(Game.Press("Use", () => motor.InsideVehicle == roach.DriverSeat));
+        Assert.True(Game.StepUntil(() => roach.Powered, 5));
+        return motor;
     }
 
     // J171 + J174 + J162: the admin's client uses the stocked vehicle's door (its Use button, "AU"): the seat takes the
@@ -228,29 +226,37 @@ public class A8_Vehicles
         }
     }
 
-    // J175 + J176: once the seated driver's Roach rolls past 80 degrees, its AttachedBodyCrash has the crash manager throw
-    // the driver into a crash body ("CrashVehicle", a seat that can't be left); lying still on open ground, the body gets
-    // them up, puts them out and removes itself.
+    // J175 + J176: the admin's client drives its fuelled Roach (held MoveForwards, then StrafeRight) until the hard turn
+    // rolls it past 80 degrees: its AttachedBodyCrash has the crash manager throw the driver into a crash body
+    // ("CrashVehicle", a seat that can't be left, its proxy seating the client); once it lies still on open ground the body
+    // gets them up, puts them out and removes itself.
     [Fact]
     public void RolledVehicleThrowsItsDriverIntoACrashBodyThatGetsThemUp()
     {
-        PlayerProcess client;
-        PlayerStatManager player = A4_Stats.Join(out client);
-        using (client)
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
         {
-            GameObject roach = SpawnAhead(player);
-            var motor = player.GetComponent<CharacterMotorSimple>();
-            FromClient(TouchedDoor(roach, player), "AU", player);
-            Assert.True(Game.StepUntil(() => motor.InsideVehicle != null, 5));
-            Game.StepFor(() => false, 2f);
-            Assert.Same(roach.GetComponent<VehiclePassenger>(), motor.InsideVehicle);
-
-            roach.transform.rotation = Quaternion.Euler(0, 0, 100);
-            VehiclePassengerCrash crash = null;
-            Assert.True(Game.StepUntil(() => (crash = motor.InsideVehicle as VehiclePassengerCrash) != null, 5));
+            Game.Run("spawn Roach");
+            VehicleClientSimple roach = null;
+            Assert.True(Game.StepUntil(() => (roach = Object.FindObjectOfType<VehicleClientSimple>()) != null, 20));
+            server.Send("stockvehicles");
+            MainMenuEvents.Instance.Resume();
+            Game.StepUntil(() => false, 2);
+            CharacterMotorSimple motor = FuelAndSit(game, roach);
+            Game.StepUntil(() => false, 2); // the crash manager's immunity after sitting down
+            Rewired.ReInput.SetButton("MoveForwards", true);
+            Game.StepUntil(() => false, 1.5);
+            Rewired.ReInput.SetButton("StrafeRight", true);
+            VehiclePassenger crash = null;
+            bool thrown = Game.StepUntil(() => (crash = motor.InsideVehicle) != null && crash.name == "CrashVehicleProxy(Clone)", 15);
+            Rewired.ReInput.SetButton("StrafeRight", false);
+            Rewired.ReInput.SetButton("MoveForwards", false);
+            Assert.True(thrown);
+            Assert.Same(crash, crash.GetComponent<VehicleClientSimple>().DriverSeat);
             GameObject body = crash.gameObject;
-            Assert.Null(roach.GetComponent<VehiclePassenger>().Passenger);
-            Assert.True(Game.StepUntil(() => motor.InsideVehicle == null && body == null, 15));
+            Assert.True(Game.StepUntil(() => motor.InsideVehicle == null && body == null, 20));
+            lock (Game.Log) Assert.DoesNotContain(Game.Log, l => l.Contains("Exception"));
+            lock (server.Output) Assert.DoesNotContain(server.Output, l => l.Contains("Exception"));
         }
     }
 
@@ -286,22 +292,10 @@ public class A8_Vehicles
             MainMenuEvents.Instance.Resume();
             Game.Press("StrafeLeft", 3f);
             Game.Run("spawn Roach");
-            Game.Run("g " + (int)EItemCode.Gasoline + " 5");
             VehicleClientSimple roach = null;
             Assert.True(Game.StepUntil(() => (roach = Object.FindObjectsOfType<VehicleClientSimple>().FirstOrDefault(r => r != parked)) != null, 20));
             server.Send("stockvehicles");
-            var inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
-            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Gasoline) == 5, 10));
-            A9_Devices.Approach(roach.transform.Find("RearBay"));
-            Assert.True(A9_Devices.Press("Use", () => RoachWindow.Instance.IsOpen));
-            int slot = System.Array.FindIndex(inventory.Items, i => i != null && i.Item.ItemId == (int)EItemCode.Gasoline);
-            roach.GetComponent<Inventory>().MoveItem(inventory, 3, slot);
-            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Gasoline) == 0, 10));
-            RoachWindow.Instance.Close();
-            A9_Devices.Approach(roach.transform.Find("Door"));
-            var motor = game.FocusedPlayer.GetComponent<CharacterMotorSimple>();
-            Assert.True(Game.Press("Use", () => motor.InsideVehicle == roach.DriverSeat));
-            Assert.True(Game.StepUntil(() => roach.Powered, 5));
+            CharacterMotorSimple motor = FuelAndSit(game, roach);
 
             Vector3 start = roach.transform.position;
             Rewired.ReInput.SetButton("MoveForwards", true);

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Rigidbody (Unity engine, absent here): body state and forces changing velocity; a body rests until
-// a force sets it moving, then each fixed step gravity, drag and its velocity move it, stopped by what it runs into, and its
-// angular velocity turns it about its centre of mass.
+// a force or a non-zero velocity set on it sets it moving, then each fixed step gravity, drag and its velocity move it,
+// stopped by what it runs into, and its angular velocity turns it about its centre of mass.
 using System;
 using System.Collections.Generic;
 
@@ -12,7 +12,14 @@ namespace UnityEngine
         private static readonly HashSet<Rigidbody> s_Moving = new HashSet<Rigidbody>();
         private bool m_Sleeping;
 
-        public Vector3 velocity { get; set; }
+        private Vector3 m_Velocity;
+
+        public Vector3 velocity
+        {
+            get { return m_Velocity; }
+            set { m_Velocity = value; if (!isKinematic && value != Vector3.zero) { m_Sleeping = false; s_Moving.Add(this); } }
+        }
+
         public Vector3 angularVelocity { get; set; }
         public float mass { get; set; } = 1f;
         public float drag { get; set; }
