@@ -208,7 +208,7 @@ public class A4_Stats
 
     // J79 + J71: storage lockers (StatsBuilderMachine + StatsBuilderDissasembleable assets) the admin's client spawns: one
     // hit with the machine wrench until its disassembly is used up is removed and refunds its kit to him; one filled with
-    // arrows through its window dies to the dynamite he throws at it (the explosion's rays take its 3000 health) and drops
+    // arrows through its window dies to the dynamite he throws down at its foot (the explosion's rays take its 3000 health) and drops
     // the arrows in a cache.
     [Fact]
     public void MachineDiesDroppingItsContentsOrIsDisassembledForARefund()
@@ -236,8 +236,9 @@ public class A4_Stats
             crate.MoveItem(inventory, 0, Slot(inventory, (int)EItemCode.Arrow));
             Assert.True(Game.StepUntil(() => crate.CountItem((int)EItemCode.Arrow) == 7, 5));
             RemoteStorageWindow.Instance.Close();
-            A9_Devices.Approach(crate.transform, 1f);
+            A9_Devices.Approach(crate.transform);
             Equip(inventory, 155);
+            A9_Devices.Look(-0.7f);
             for (int i = 0; i < 5 && crate != null && crate.gameObject.activeInHierarchy; i++)
             {
                 Game.Press("SecondaryFire", 0.5f);
