@@ -197,41 +197,69 @@ public class A9_Devices
         }
     }
 
-    // J191 + J192: the admin's client spawns a campfire ahead and uses it: the CampfireWindow opens; lighting it with no
-    // fuel is refused ("Insufficient Fuel"); with a log moved into its slot it lights, burns the log and warms the
-    // player; the button puts it out again.
+    // J191 + J192 + issue 36: the admin's client spawns a campfire ahead and uses it: the CampfireWindow opens; lighting it
+    // with no fuel is refused ("Insufficient Fuel"); a raw steak and iron ore dropped on its cooking slots stay as they are
+    // while it is unlit; with a log dropped on its fuel slot it lights, burns the log and warms the player, and its own heat
+    // (wood, 250) cooks the steak but leaves the ore; coal dropped on the fuel slot burns next (510) and smelts the ore into
+    // shaped iron; the button puts it out again.
     [Fact]
-    public void CampfireLitFromItsWindowBurnsItsFuelAndWarmsThePlayer()
+    public void CampfireLitFromItsWindowCooksAndSmeltsAndWarmsThePlayer()
     {
         GameManager game;
         using (PlayerProcess server = Game.JoinAsAdminClient(out game))
         {
-            Game.Run("g " + (int)EItemCode.Wood + " 1");
+            PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
+            foreach (EItemCode item in new[] { EItemCode.Wood, EItemCode.Coal, EItemCode.RawSteak, EItemCode.IronOre })
+                Game.Run("g " + (int)item + " 1");
             Game.Run("spawn Campfire");
             CampfireMachine campfire = null;
             Assert.True(Game.StepUntil(() => (campfire = Object.FindObjectOfType<CampfireMachine>()) != null, 20));
             MainMenuEvents.Instance.Resume();
             Approach(campfire.transform);
             Assert.True(Press("Use", () => CampfireWindow.Instance.IsOpen));
-            CampfireWindow.Instance.TogglePower();
+            CampfireWindow window = CampfireWindow.Instance;
+            window.TogglePower();
             Assert.True(Game.StepUntil(() => System.Array.Exists(Object.FindObjectsOfType<BaseAlert>(), a => a.AlertHash == "Alerts/Insufficient Fuel"), 5));
             Assert.False(campfire.GetPowered());
 
-            PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
             Inventory storage = campfire.GetComponent<Inventory>();
-            Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Wood) == 1, 10));
-            storage.MoveItem(inventory, 0, 0);
-            Assert.True(Game.StepUntil(() => storage.CountItem((int)EItemCode.Wood) == 1, 5));
+            System.Action<ItemSlot, EItemCode> drop = (slot, item) =>
+            {
+                Assert.True(Game.StepUntil(() => inventory.CountItem((int)item) == 1, 10));
+                int from = Enumerable.Range(0, inventory.Capacity).First(i => inventory.GetSlot(i) != null && inventory.GetSlot(i).Item.ItemId == (int)item);
+                slot.Storage.MoveItem(inventory, slot.SlotNumber, from);
+                Assert.True(Game.StepUntil(() => storage.CountItem((int)item) == 1, 5));
+            };
+            drop(window.StorageSlots[0], EItemCode.RawSteak);
+            drop(window.StorageSlots[1], EItemCode.IronOre);
+            Assert.False(Game.StepUntil(() => storage.CountItem((int)EItemCode.RawSteak) == 0, 10));
+            drop(window.FuelSlot, EItemCode.Wood);
             var heat = inventory.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.ExternalTemperature);
             float cold = heat.GetValue();
-            CampfireWindow.Instance.TogglePower();
+            window.TogglePower();
             Assert.True(Game.StepUntil(() => campfire.GetPowered() && campfire.SmokeParticleSystem.isPlaying, 5));
             Assert.True(Game.StepUntil(() => storage.CountItem((int)EItemCode.Wood) == 0, 5));
             Assert.True(Game.StepUntil(() => heat.GetValue() > cold + 50, 10));
+            drop(window.FuelSlot, EItemCode.Coal);
 
-            CampfireWindow.Instance.TogglePower();
+            Assert.True(WithoutCreatures(server, () => storage.CountItem(5) == 1, 60), "steak not cooked at " + campfire.Temperature);
+            Assert.Equal(1, storage.CountItem((int)EItemCode.IronOre));
+            Assert.True(WithoutCreatures(server, () => storage.CountItem((int)EItemCode.ShapedIron) == 1, 90), "ore not smelted at " + campfire.Temperature + ", health " + inventory.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.Health).GetValue());
+            Assert.Equal(0, storage.CountItem((int)EItemCode.IronOre));
+
+            window.TogglePower();
             Assert.True(Game.StepUntil(() => !campfire.GetPowered(), 5));
         }
+    }
+
+    // Steps until the condition holds, the admin's server console clearing the creatures every second meanwhile.
+    private static bool WithoutCreatures(PlayerProcess server, System.Func<bool> done, int seconds)
+    {
+        return Enumerable.Range(0, seconds).Any(_ =>
+        {
+            foreach (string creature in new[] { "AIB", "AIR", "AIS", "AIT" }) server.Send("destroyall " + creature);
+            return Game.StepUntil(done, 1);
+        });
     }
 
     // The lit campfire's heat falls off over its 6 m range: backed away to 5 m from it the player is warmed but unharmed (the wood's
@@ -306,15 +334,10 @@ public class A9_Devices
             var health = inventory.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.Health);
             window.TogglePower();
             Assert.True(Game.StepUntil(() => fridge.GetPowered() && storage.CountItem((int)EItemCode.CrudeCoolant) == 1, 5));
-            System.Func<System.Func<bool>, int, bool> wait = (done, seconds) => Enumerable.Range(0, seconds).Any(_ =>
-            {
-                foreach (string creature in new[] { "AIB", "AIR", "AIS", "AIT" }) server.Send("destroyall " + creature);
-                return Game.StepUntil(done, 1);
-            });
-            Assert.True(wait(() => bars[0].Slider.value < -19f, 60));
+            Assert.True(WithoutCreatures(server, () => bars[0].Slider.value < -19f, 60));
 
             // The player stays at the open fridge, unharmed, while the steak freezes.
-            Assert.True(wait(() => health.GetValue() < 100f || storage.CountItem((int)EItemCode.FrozenRawSteak) == 1, 150));
+            Assert.True(WithoutCreatures(server, () => health.GetValue() < 100f || storage.CountItem((int)EItemCode.FrozenRawSteak) == 1, 150));
             Assert.Equal(100f, health.GetValue());
             Assert.Equal(0, storage.CountItem((int)EItemCode.RawSteak));
             Assert.Equal(1, storage.CountItem((int)EItemCode.CrudeCoolant));
