@@ -118,4 +118,20 @@ public class A12_World
             Assert.False(Game.Logged("Exception"), string.Join("\n", Game.Log.Where(l => l.Contains("Exception"))));
         }
     }
+
+    // The level carries its biome cells: the joined client at the spawn stands in StartingCoast (his dumpbiome), and at midday
+    // ("settime 0.5" on the server) the server gives him StartingCoast's external temperature (25), not the Arctic default's 0.
+    [Fact]
+    public void SpawnLiesInTheStartingCoast()
+    {
+        GameManager client;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out client))
+        {
+            Game.Run("dumpbiome");
+            Assert.True(Game.Logged("Biome: StartingCoast\tWeight: 255"));
+            IEntityFluidEffect temperature = client.FocusedPlayer.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.ExternalTemperature);
+            server.Send("settime 0.5");
+            Assert.True(Game.StepUntil(() => temperature.GetVelocity() > 20f, 20), "velocity " + temperature.GetVelocity() + " value " + temperature.GetValue());
+        }
+    }
 }

@@ -127,7 +127,6 @@ public class GameManager : Singleton<GameManager>
         });
         Create<RuntimeAssetManager>();
         Create<NavmeshManager>();
-        Create<BiomeManager>();
         gameObject.AddComponent<ModManagerServer>();
 
         if (HeadlessBuild)
