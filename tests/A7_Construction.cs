@@ -197,7 +197,7 @@ public class A7_Construction
 
     // The kit given by the admin's "g" in hand (hotbar 1), the view tilted to the given height: PrimaryFire places the
     // kit's piece; returns the device's client half once it has come and the kit is used up.
-    private static T PlaceKit<T>(EItemCode kit, float look = -0.6f) where T : Component
+    internal static T PlaceKit<T>(EItemCode kit, float look = -0.6f) where T : Component
     {
         Game.Run("g " + (int)kit + " 1");
         Assert.True(Game.StepUntil(() => Count(kit) == 1, 20));

@@ -197,7 +197,7 @@ public class A9_Devices
         }
     }
 
-    // J191 + J192 + issue 36: the admin's client spawns a campfire ahead and uses it: the CampfireWindow opens; lighting it
+    // J191 + J192 + issue 36: the admin's client places a campfire from its kit and uses it: the CampfireWindow opens; lighting it
     // with no fuel is refused ("Insufficient Fuel"); a raw steak and iron ore dropped on its cooking slots stay as they are
     // while it is unlit; with a log dropped on its fuel slot it lights, burns the log and warms the player, and its own heat
     // (wood, 250) cooks the steak but leaves the ore; coal dropped on the fuel slot burns next (510) and smelts the ore into
@@ -209,12 +209,10 @@ public class A9_Devices
         using (PlayerProcess server = Game.JoinAsAdminClient(out game))
         {
             PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
+            MainMenuEvents.Instance.Resume();
+            CampfireMachine campfire = A7_Construction.PlaceKit<CampfireMachine>(EItemCode.Campfire);
             foreach (EItemCode item in new[] { EItemCode.Wood, EItemCode.Coal, EItemCode.RawSteak, EItemCode.IronOre })
                 Game.Run("g " + (int)item + " 1");
-            Game.Run("spawn Campfire");
-            CampfireMachine campfire = null;
-            Assert.True(Game.StepUntil(() => (campfire = Object.FindObjectOfType<CampfireMachine>()) != null, 20));
-            MainMenuEvents.Instance.Resume();
             Approach(campfire.transform);
             Assert.True(Press("Use", () => CampfireWindow.Instance.IsOpen));
             CampfireWindow window = CampfireWindow.Instance;
