@@ -236,6 +236,65 @@ public class A7_Construction
         }
     }
 
+    // Issue 37: the blast furnace kit's BlastFurnaceDynamic piece places a fire whose window, titled BLAST FURNACE, lights it
+    // with coal on its fuel slot, burnt at three times its 510 degrees: titranium ore on its first cooking slot smelts (1200) into
+    // shaped titranium, while the player using it, out of its 2 m of heat, is unharmed. Creatures are cleared meanwhile.
+    [Fact]
+    public void BlastFurnaceKitPlacesAFurnaceWhoseCoalSmeltsTitraniumOre()
+    {
+        GameManager game;
+        using (PlayerProcess server = JoinAsClient(out game))
+        {
+            CampfireMachine furnace = PlaceKit<CampfireMachine>(EItemCode.Blastfurnace);
+            Inventory storage = LightFire(furnace, "BLAST FURNACE", EItemCode.Coal, EItemCode.Metal2Ore);
+            System.Func<bool> smelted = () => storage.CountItem((int)EItemCode.ShapedMetal2) == 1;
+            Assert.True(Enumerable.Range(0, 60).Any(_ =>
+            {
+                foreach (string creature in new[] { "AIB", "AIR", "AIS", "AIT" }) server.Send("destroyall " + creature);
+                return Game.StepUntil(smelted, 1);
+            }), "not smelted at " + furnace.Temperature);
+            Assert.Equal(0, storage.CountItem((int)EItemCode.Metal2Ore));
+            Assert.Equal(100f, game.FocusedPlayer.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.Health).GetValue());
+        }
+    }
+
+    // Issue 37: the fireplace kit's Fireplace///Stone piece places a fire whose window, titled FIREPLACE, lights it with a log;
+    // lit, it warms the player beside it.
+    [Fact]
+    public void FireplaceKitPlacesAFireplaceThatWarmsThePlayerBesideIt()
+    {
+        GameManager game;
+        using (PlayerProcess server = JoinAsClient(out game))
+        {
+            CampfireMachine fireplace = PlaceKit<CampfireMachine>(EItemCode.Fireplace);
+            var heat = game.FocusedPlayer.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.ExternalTemperature);
+            float cold = heat.GetValue();
+            LightFire(fireplace, "FIREPLACE", EItemCode.Wood);
+            Assert.True(Game.StepUntil(() => heat.GetValue() > cold + 50, 10));
+        }
+    }
+
+    // The admin's "g" gives one of each item; the player uses the placed fire (its window opens with the title), moves the
+    // items onto its slots from the fuel slot on and lights it; returns its storage.
+    private static Inventory LightFire(CampfireMachine fire, string title, params EItemCode[] items)
+    {
+        PlayerInventory inventory = GameManager.Instance.FocusedPlayer.GetComponent<PlayerInventory>();
+        foreach (EItemCode item in items) Game.Run("g " + (int)item + " 1");
+        A9_Devices.Approach(fire.transform);
+        Assert.True(A9_Devices.Press("Use", () => CampfireWindow.Instance.IsOpen));
+        Assert.Equal(title, CampfireWindow.Instance.TitleText.text);
+        Inventory storage = fire.GetComponent<Inventory>();
+        for (int i = 0; i < items.Length; i++)
+        {
+            Assert.True(Game.StepUntil(() => inventory.CountItem((int)items[i]) == 1, 10));
+            storage.MoveItem(inventory, i, Slot(inventory, items[i]));
+            Assert.True(Game.StepUntil(() => storage.CountItem((int)items[i]) == 1, 5));
+        }
+        CampfireWindow.Instance.TogglePower();
+        Assert.True(Game.StepUntil(() => fire.GetPowered(), 5));
+        return storage;
+    }
+
     // Issue 23: the workbench kit places a workbench whose crafting window opens on Use.
     [Fact]
     public void WorkbenchKitPlacesAWorkbenchWhoseCraftingWindowOpens()
