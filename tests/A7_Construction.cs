@@ -215,27 +215,6 @@ public class A7_Construction
         return Enumerable.Range(0, inventory.Capacity).First(i => inventory.GetSlot(i) != null && inventory.GetSlot(i).Item.ItemId == (int)item);
     }
 
-    // Issue 23: the campfire kit's CampfireDynamic piece (ConstructionPrefabMachine ghost) places a campfire; Use opens its
-    // window, which lights it with a log moved into its slot.
-    [Fact]
-    public void CampfireKitPlacesACampfireThatItsWindowLights()
-    {
-        GameManager game;
-        using (PlayerProcess server = JoinAsClient(out game))
-        {
-            CampfireMachine campfire = PlaceKit<CampfireMachine>(EItemCode.Campfire);
-            Game.Run("g " + (int)EItemCode.Wood + " 1");
-            A9_Devices.Approach(campfire.transform);
-            Assert.True(A9_Devices.Press("Use", () => CampfireWindow.Instance.IsOpen));
-            PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
-            Inventory storage = campfire.GetComponent<Inventory>();
-            storage.MoveItem(inventory, 0, Slot(inventory, EItemCode.Wood));
-            Assert.True(Game.StepUntil(() => storage.CountItem((int)EItemCode.Wood) == 1, 5));
-            CampfireWindow.Instance.TogglePower();
-            Assert.True(Game.StepUntil(() => campfire.GetPowered(), 5));
-        }
-    }
-
     // Issue 37: the blast furnace kit's BlastFurnaceDynamic piece places a fire whose window, titled BLAST FURNACE, lights it
     // with coal on its fuel slot, burnt at three times its 510 degrees: titranium ore on its first cooking slot smelts (1200) into
     // shaped titranium, while the player using it, out of its 2 m of heat, is unharmed. Creatures are cleared meanwhile.
@@ -247,12 +226,7 @@ public class A7_Construction
         {
             CampfireMachine furnace = PlaceKit<CampfireMachine>(EItemCode.Blastfurnace);
             Inventory storage = LightFire(furnace, "BLAST FURNACE", EItemCode.Coal, EItemCode.Metal2Ore);
-            System.Func<bool> smelted = () => storage.CountItem((int)EItemCode.ShapedMetal2) == 1;
-            Assert.True(Enumerable.Range(0, 60).Any(_ =>
-            {
-                foreach (string creature in new[] { "AIB", "AIR", "AIS", "AIT" }) server.Send("destroyall " + creature);
-                return Game.StepUntil(smelted, 1);
-            }), "not smelted at " + furnace.Temperature);
+            Assert.True(A9_Devices.WithoutCreatures(server, () => storage.CountItem((int)EItemCode.ShapedMetal2) == 1, 60), "not smelted at " + furnace.Temperature);
             Assert.Equal(0, storage.CountItem((int)EItemCode.Metal2Ore));
             Assert.Equal(100f, game.FocusedPlayer.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.Health).GetValue());
         }

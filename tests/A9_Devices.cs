@@ -251,7 +251,7 @@ public class A9_Devices
     }
 
     // Steps until the condition holds, the admin's server console clearing the creatures every second meanwhile.
-    private static bool WithoutCreatures(PlayerProcess server, System.Func<bool> done, int seconds)
+    internal static bool WithoutCreatures(PlayerProcess server, System.Func<bool> done, int seconds)
     {
         return Enumerable.Range(0, seconds).Any(_ =>
         {
