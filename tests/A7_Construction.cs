@@ -210,7 +210,7 @@ public class A7_Construction
         return device;
     }
 
-    private static int Slot(PlayerInventory inventory, EItemCode item)
+    internal static int Slot(PlayerInventory inventory, EItemCode item)
     {
         return Enumerable.Range(0, inventory.Capacity).First(i => inventory.GetSlot(i) != null && inventory.GetSlot(i).Item.ItemId == (int)item);
     }

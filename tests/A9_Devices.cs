@@ -224,8 +224,7 @@ public class A9_Devices
             System.Action<ItemSlot, EItemCode> drop = (slot, item) =>
             {
                 Assert.True(Game.StepUntil(() => inventory.CountItem((int)item) == 1, 10));
-                int from = Enumerable.Range(0, inventory.Capacity).First(i => inventory.GetSlot(i) != null && inventory.GetSlot(i).Item.ItemId == (int)item);
-                slot.Storage.MoveItem(inventory, slot.SlotNumber, from);
+                slot.Storage.MoveItem(inventory, slot.SlotNumber, A7_Construction.Slot(inventory, item));
                 Assert.True(Game.StepUntil(() => storage.CountItem((int)item) == 1, 5));
             };
             drop(window.StorageSlots[0], EItemCode.RawSteak);
