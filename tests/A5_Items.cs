@@ -139,31 +139,29 @@ public class A5_Items
     }
 
     // J88 + J101: the client drops slot 0 as ItemSlot's drag-out does (a step ahead); the world item reaches the client
-    // with its icon and stack (WorldItemUsableServer's full display data). Stepping back and looking down at it, the
-    // server's look ray touches it, and pressing Use gives the stack back and removes the item from the world.
+    // with its icon and stack (WorldItemUsableServer's full display data), and the server ages the raw steak in it without
+    // fault. Walking up to it and looking at it, the server's look ray touches it, and pressing Use gives the stack back
+    // and removes the item from the world.
     [Fact]
     public void DroppedSlotIsPickedBackUpWithUse()
     {
-        using (Server())
+        using (PlayerProcess server = Server())
         {
-            Give(EItemCode.Wood, 10);
+            Give(EItemCode.RawSteak, 1);
             PlayerInventory inventory = Mine();
             MainMenuEvents.Instance.Resume();
             WorldItemInteractClient look = inventory.GetComponent<WorldItemInteractClient>();
             inventory.DropSlot(0, look.transform.position, look.LookDirection);
             BaseUsableDeviceClient dropped = null;
-            Assert.True(Game.StepUntil(() => (dropped = UnityEngine.Object.FindObjectOfType<BaseUsableDeviceClient>()) != null && dropped.DisplayData.ItemStackSize == 10));
-            Assert.Equal(EItemCode.Wood, dropped.DisplayData.ItemIcon);
+            Assert.True(Game.StepUntil(() => (dropped = UnityEngine.Object.FindObjectOfType<BaseUsableDeviceClient>()) != null && dropped.DisplayData.ItemStackSize == 1));
+            Assert.Equal(EItemCode.RawSteak, dropped.DisplayData.ItemIcon);
             Assert.Equal(EInteractionVerb.ItemIconDefer, dropped.DisplayData.InteractionVerb);
             Assert.Null(inventory.GetSlot(0));
-            Rewired.ReInput.SetButton("MoveBackwards", true);
-            Game.StepUntil(() => Vector3.Distance(look.transform.position, dropped.transform.position) > 1.7f, 10);
-            Rewired.ReInput.SetButton("MoveBackwards", false);
-            Rewired.ReInput.SetAxis("LookY", -4f);
-            Game.Step();
-            Rewired.ReInput.SetAxis("LookY", 0f);
-            Assert.True(Game.Press("Use", () => inventory.CountItem((int)EItemCode.Wood) == 10));
+            Game.StepUntil(() => false, 2); // the server's slow updates of the world item, come to rest
+            A9_Devices.Approach(dropped.transform);
+            Assert.True(Game.Press("Use", () => inventory.CountItem((int)EItemCode.RawSteak) == 1));
             Assert.True(Game.StepUntil(() => dropped == null || !dropped.gameObject.activeInHierarchy));
+            lock (server.Output) Assert.DoesNotContain(server.Output, l => l.Contains("Exception"));
         }
     }
 

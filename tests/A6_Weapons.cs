@@ -139,7 +139,7 @@ public class A6_Weapons
     }
 
     // J122 + J129: dynamite charged with SecondaryFire is thrown on release (stack -1); its fuse runs out and the ExplosionServer
-    // it spawns explodes on the client too (ExplodeScaled to its proxy).
+    // it spawns explodes on the client too (ExplodeScaled to its proxy), where the proxy, moved with the server's body, has come to lie.
     [Fact]
     public void ThrownDynamiteExplodesOnWhatIsInItsRadiusOnly()
     {
@@ -147,9 +147,21 @@ public class A6_Weapons
         using (PlayerProcess server = Game.JoinAsAdminClient(out game))
         {
             Equip(game, 155, "g 155 1");
+            A9_Devices.Look(0.3f);
             Game.Press("SecondaryFire", 0.5f);
             Assert.True(Game.StepUntil(() => Count((EItemCode)155) == 1, 10));
-            Assert.True(Game.StepUntil(() => Object.FindObjectOfType<ExplosionProxy>() != null, 20));
+            ExplosiveDynamicClient dynamite = null;
+            Assert.True(Game.StepUntil(() => (dynamite = Object.FindObjectOfType<ExplosiveDynamicClient>()) != null, 5));
+            Vector3 hand = dynamite.transform.position, last = hand;
+            ExplosionProxy explosion = null;
+            Assert.True(Game.StepUntil(() =>
+            {
+                if (dynamite != null && dynamite.gameObject.activeInHierarchy) last = dynamite.transform.position;
+                return (explosion = Object.FindObjectOfType<ExplosionProxy>()) != null;
+            }, 20));
+            Assert.True(Vector3.Distance(last, explosion.transform.position) < 2f && Vector3.Distance(hand, last) > 5f, "thrown from " + hand + ", last seen at " + last + ", exploded at " + explosion.transform.position);
+            lock (server.Output) Assert.DoesNotContain(server.Output, l => l.Contains("Exception"));
+            Assert.False(Game.Logged("Exception"));
         }
     }
 
