@@ -107,7 +107,7 @@ public class A6_Weapons
             for (int shot = 0; shot < 30 && rock != null && rock.activeInHierarchy; shot++)
             {
                 Hold("PrimaryFire", () => false, 2);
-                Game.StepUntil(() => false, 1);
+                A9_Devices.WithoutCreatures(server, () => false, 1);
             }
             Rewired.ReInput.SetButton("SecondaryFire", false);
             Assert.True(rock == null || !rock.activeInHierarchy);
