@@ -31,6 +31,10 @@ public class TestCapsuleCast : MonoBehaviour
 
 	private void OnDrawGizmos()
 	{
+		if (this._transform == null)
+		{
+			this._transform = base.transform;
+		}
 		this.CalculateCapsulePoints();
 		Gizmos.color = Color.yellow;
 		Gizmos.DrawSphere(this._transform.position + this._point1, this.Radius);
