@@ -163,7 +163,17 @@ public class StructureManagerCollider
             foreach (KeyValuePair<GridPos3, List<OriginalColliderChunk>> keyValuePair in dictionary)
             {
                 List<OriginalColliderChunk> list = keyValuePair.Value;
-                list.Remove(colliderChunk);
+                if (list.Remove(colliderChunk))
+                {
+                    for (int i = 0; i < list.Count; i++)
+                    {
+                        list[i].ChunkIndex = i;
+                        for (int j = 0; j < list[i].ColliderData.Count; j++)
+                        {
+                            list[i].ColliderData[j].ChunkIndex = i;
+                        }
+                    }
+                }
             }
         }
         _dirtyColliderChunks.Remove(colliderChunk);
