@@ -98,7 +98,8 @@ public class AIActionAttackCharacterPack : AIBaseAction, IAIIntention, IIntentio
                 // If we can't, then abort; can't do anything
                 if (_childAction == null)
                 {
-                    GiveUp();
+                    if (_status != EAIActionStatus.Completed)
+                        GiveUp();
                     return EThinkSpeed.Frame;
                 }
             }
