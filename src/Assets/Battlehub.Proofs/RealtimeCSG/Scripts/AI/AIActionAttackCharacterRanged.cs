@@ -34,8 +34,10 @@ class AIActionAttackCharacterRanged : AIBaseAction, IAIIntention, IIntentionAtta
 
     public override EThinkSpeed Think(float deltaTime)
     {
-        if (_target != null && !_target.Equals(null))
+        if (_target == null || _target.Equals(null))
         {
+            _status = EAIActionStatus.Impossible;
+            return EThinkSpeed.Frame;
         }
         // Figure out if the entity is facing the target
         var targetPos = _target.GetCachedPosition();
