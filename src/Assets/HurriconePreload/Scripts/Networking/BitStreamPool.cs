@@ -104,7 +104,8 @@ public class BitStreamPool {
             return;
         }
 
-		var pooled = _streamMapping[stream];
+		BitStreamPooled pooled;
+		if (!_streamMapping.TryGetValue(stream, out pooled) || pooled.FrameLease) return;
 
         _currentlyInUse--;
 
