@@ -39,6 +39,7 @@ public class VehicleMotor2Wheel : VehicleMotorBase
 
     #region getup variables
     private bool _gettingUp;
+    private Coroutine _balanceRoutine;
     private PDController _getUpController;
     private PDController _balanceController;
     public float BalanceStrength = 200f;
@@ -104,7 +105,12 @@ public class VehicleMotor2Wheel : VehicleMotorBase
 
     public void OnEnter()
     {
-        StopCoroutine("BalanceRoutine");
+        if (_balanceRoutine != null)
+        {
+            StopCoroutine(_balanceRoutine);
+            _balanceRoutine = null;
+        }
+        _gettingUp = false;
         _rigidbody.drag = _dragCache;
     }
 
@@ -193,7 +199,6 @@ public class VehicleMotor2Wheel : VehicleMotorBase
             _rigidbody.angularVelocity = Vector3.zero;
             _rigidbody.drag = _dragCache;
             Park();
-            StopCoroutine("BalanceRoutine");
             _gettingUp = false;
             return;
         }
@@ -205,7 +210,7 @@ public class VehicleMotor2Wheel : VehicleMotorBase
     {
         if (!_gettingUp)
         {
-            StartCoroutine(BalanceRoutine(timer));
+            _balanceRoutine = StartCoroutine(BalanceRoutine(timer));
         }
     }
 
@@ -224,6 +229,11 @@ public class VehicleMotor2Wheel : VehicleMotorBase
         while (Time.time - entryTime < timer)
         {
             BalanceRealign();
+            if (!_gettingUp)
+            {
+                _balanceRoutine = null;
+                yield break;
+            }
 
             yield return null;
         }
