@@ -96,7 +96,7 @@ public class BaseUsableDevice : RefTrackedBehavior<BaseUsableDevice>, IUsable  {
 		if (IsAllowed(user) && !isInUse) {
 			_currentlyUsing.Add(user);
 			OnBeginUse(user);
-		} else if(MinDistanceDontDeny > 0 && Vector3.SqrMagnitude(user.transform.position - this.transform.position) < MinDistanceDontDeny * MinDistanceDontDeny) {
+		} else if(!isInUse && MinDistanceDontDeny > 0 && Vector3.SqrMagnitude(user.transform.position - this.transform.position) < MinDistanceDontDeny * MinDistanceDontDeny) {
 			_currentlyUsing.Add(user);
 			OnBeginUse(user);
 		} else {
