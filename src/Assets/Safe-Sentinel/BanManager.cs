@@ -19,7 +19,8 @@ public class BanManager : Singleton<BanManager> {
             yield return StartCoroutine(MasterServerInterface.GetGlobalBanlist(req));
             if (!req.Success) {
                 UnityEngine.Debug.LogError("Failed to fetch global ban list!");
-                yield break;
+                yield return new UnityEngine.WaitForSeconds(120f);
+                continue;
             }
             
             _globalBans.Clear();
