@@ -123,7 +123,7 @@ public class EntityEffectFluid : IEntityEffect
 	public void Remove(EntityStats target, EntityEffectSourceData sourceData, EHitboxItem hitbox = EHitboxItem.None)
 	{
 		IEntityFluidEffect entityFluidEffect;
-		if (hitbox == EHitboxItem.None)
+		if (hitbox == EHitboxItem.None || (_modifierType != EEntityEffectFluidModifierType.AddValuePure && _modifierType != EEntityEffectFluidModifierType.AddValueWithMods))
 		{
 			IEntityFluidEffect fluidEffectForHitbox = target.GetFluidEffect(_effectType);
 			entityFluidEffect = fluidEffectForHitbox;
