@@ -342,7 +342,12 @@ public class GameSerializer : Singleton<GameSerializer> {
 		}
 		else {
 			Debug.Log ("Finished writing containers for save, starting writing to disk");
-			SaveFromPending();
+			try {
+				SaveFromPending();
+			}
+			finally {
+				_isSaving = false;
+			}
 
 			Debug.Log ("Writing to disk completed from main thread");
 		}
