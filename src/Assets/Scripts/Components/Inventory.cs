@@ -873,6 +873,11 @@ public class Inventory : SlowUpdater, IComponentSerializable, IStorable
                 }
                 else
                 {
+                    if (targetItem != null)
+                    {
+                        return;
+                    }
+
                     // Split targetItem. This will accumulate the new items
                     targetItem = Singleton<GlobalItemManager>.Instance.ConstructItem((EItemCode)sourceItem.Item.ItemId, 0);
                     // If we didn't create the item, log an error but continue as if nothing happened.    
@@ -1128,7 +1133,7 @@ public class Inventory : SlowUpdater, IComponentSerializable, IStorable
                 continue;
             }
 
-            if(item.Item.WillDropOnDeath || i >= startSlot)
+            if(item.Item.WillDropOnDeath || i >= startSlot || Singleton<GameManager>.Instance.ServerConfig.PlayerLootMode == EServerPlayerLootMode.Everything)
             {
                 items.GiveItemServer(Items[i]);
                 Items[i] = null;
