@@ -13,7 +13,7 @@ public static class ConsoleUtilities
 		{
 			List<string> toRet = new List<string>();
 			bool inQuote = false;
-			toRet.Add(command.Substring(0, initialQuote).Trim());
+			toRet.AddRange(command.Substring(0, initialQuote).Split(new[]{' '}, StringSplitOptions.RemoveEmptyEntries));
 			StringBuilder sb = new StringBuilder();
 			for(int i = initialQuote; i < command.Length; i++)
 			{
