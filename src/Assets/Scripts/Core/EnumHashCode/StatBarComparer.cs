@@ -19,6 +19,10 @@ public class StatBarComparer : IComparer<StatBar>
 		{
 			return 1;
 		}
-		return -1;
+		if (x.Type < y.Type)
+		{
+			return -1;
+		}
+		return 0;
 	}
 }
