@@ -260,8 +260,8 @@ public class ShotgunItem : GunItem
     {
       var projectile = state.PreloadedProjectile.Dequeue();
 
-      var spread = Quaternion.Euler(0, UnityEngine.Random.Range(-_spreadAmount, _spreadAmount),
-                  UnityEngine.Random.Range(-_spreadAmount, _spreadAmount)) * originRot;
+      var spread = Quaternion.Euler(UnityEngine.Random.Range(-_spreadAmount, _spreadAmount),
+                  UnityEngine.Random.Range(-_spreadAmount, _spreadAmount), UnityEngine.Random.Range(-_spreadAmount, _spreadAmount)) * originRot;
       projectile.GetImpactBehavior().EntityEffects = _entityEffects;
 
       projectile.Launch(firePos, Quaternion.identity, spread * _shotPower, handler.gameObject, false, 0);
