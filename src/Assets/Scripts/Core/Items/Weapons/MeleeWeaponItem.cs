@@ -176,6 +176,12 @@ public class MeleeWeaponItem : WeaponBaseItem<MeleeWeaponItem, MeleeWeaponEquipp
                         if (config.MinableEffect == PrimaryEffectType)
                             isGood = true;
                     }
+                    var bin = StructureManager.GetAttachment(new HitInfo(ray));
+                    if (bin != null)
+                    {
+                        material = bin.Prefab.GetMaterialType();
+                        isGood = bin.Prefab.MinableEffect == PrimaryEffectType;
+                    }
                     handler.AddEquipNetworkEvent(new NetworkEventMaterialHit()
                     {
                         Material = material,
