@@ -165,6 +165,7 @@ public class NetMovementDeterministicWaypointCommon : NetworkEntityComponentBase
         if (DirectionLock != null)
         {
             _pathState.Rotation = DirectionLock.Value;
+            return;
         }
 
 		if (_pathState.CurrentPathNode >= SmoothPath.Count - 1 || _pathState.CurrentPathNode < 0)
