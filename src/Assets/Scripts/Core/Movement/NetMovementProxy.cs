@@ -205,7 +205,7 @@ public class NetMovementProxy : NetworkEntityComponentBase
 
 		Quaternion oldRot = Quaternion.LookRotation (direction);
 
-        if (_character.InsideVehicle != null && _character.InsideVehicle.LocksRotation())
+        if (_character != null && _character.InsideVehicle != null && _character.InsideVehicle.LocksRotation())
         {
             _transform.localRotation = Quaternion.identity;
         }
