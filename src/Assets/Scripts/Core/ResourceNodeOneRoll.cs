@@ -35,7 +35,7 @@ public class ResourceNodeOneRoll : HurtMonoBehavior
 
                 if (storable != null)
                 {
-                    autostore = Vector3.Distance(storable.GetGameObject().transform.position, sourceData.EntitySource.transform.position) < MaxAutocollectDistance;
+                    autostore = Vector3.Distance(storable.GetGameObject().transform.position, transform.position) < MaxAutocollectDistance;
                 }
             }
 
