@@ -89,7 +89,7 @@ public class ResourceSpawner : HurtMonoBehavior
 
             if (!UseRange)
             {
-                vector = SpawnBounds.center + new Vector3(UnityEngine.Random.Range(-SpawnBounds.extents.x,  SpawnBounds.extents.x), UnityEngine.Random.Range(-SpawnBounds.extents.z, SpawnBounds.extents.z));
+                vector = new Vector2(SpawnBounds.center.x + UnityEngine.Random.Range(-SpawnBounds.extents.x,  SpawnBounds.extents.x), SpawnBounds.center.z + UnityEngine.Random.Range(-SpawnBounds.extents.z, SpawnBounds.extents.z));
             }
 
 
