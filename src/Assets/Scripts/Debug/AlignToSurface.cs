@@ -14,7 +14,7 @@ public class AlignToSurface : MonoBehaviour
         
         RaycastHit hit;
         if (Physics.Raycast(new Ray(transform.position, Direction), out hit, 10.0f, Mask.value))
-            transform.LookAt(hit.normal);
+            transform.LookAt(transform.position + hit.normal);
         
         Destroy(this);
     }
