@@ -284,7 +284,7 @@ public class VehicleControllerCrash : VehicleControllerBase {
             DamagePassenger(amount);
         }
 
-        if (deltaVelSqrMag > MinLegBreakImpulse) {
+        if (deltaVelSqrMag > MinLegBreakImpulse && _passengerStats != null) {
             var legBreakPercent = Mathf.InverseLerp(MinLegBreakImpulse, MaxLegBreakImpulse, deltaVelSqrMag);
             var timeBroken = Mathf.Lerp(MinLegBreakTime, MaxLegBreakTime, legBreakPercent);
             BreakLeg(timeBroken);
