@@ -166,7 +166,7 @@ public class ExplosionServer : HurtMonoBehavior, IExplosion
 			{
 				if(tags.Contains(ETrackedObject.Creature) || tags.Contains(ETrackedObject.Trap))
 				{
-					var damageAmount = GetNormalizedDamageAmount(0, 0);
+					var damageAmount = GetNormalizedDamageAmount(0, Mathf.Clamp01(Vector3.Distance(stats.transform.position, transform.position) / _configuration.ExplosionRadius));
 					if (damageAmount < MinimumDamageAmount)
 					{
 						continue;
