@@ -315,7 +315,7 @@ public class CharacterMotorSimple : NetworkEntityComponentBase, IVelocityProvide
       _movingVector = (xRotationToLook * _movingVector.normalized);
     }
 
-    float accel = _state.IsGrounded ? (Ladder != null ? LadderAccel : GroundAccel) : AirAccel;
+    float accel = Ladder != null ? LadderAccel : (_state.IsGrounded ? GroundAccel : AirAccel);
     _currentVelocity = Accelerate(_movingVector, RunSpeed * speedOffset, _currentVelocity, accel, time);
     
     if (Ladder != null && _state.TicksSinceJump > 2) {
@@ -463,7 +463,7 @@ public class CharacterMotorSimple : NetworkEntityComponentBase, IVelocityProvide
     if (clippedCrouchVelocity < -FallDamageMinClip && uLink.Network.isServer) {
       IEntityFluidEffect falldamageProxyEffect = _stats.GetFluidEffect(EEntityFluidEffectType.FallDamageProxy);
       if (falldamageProxyEffect != null) {
-        float dmg = clippedCrouchVelocity - FallDamageReduction;
+        float dmg = clippedCrouchVelocity + FallDamageReduction;
         dmg *= FallDamageMultiplier;
         float appliedDamage = falldamageProxyEffect.AddValue(dmg, EntityEffectSourceData.FallDamage);
         if (appliedDamage < -50) {
