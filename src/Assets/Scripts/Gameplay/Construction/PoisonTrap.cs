@@ -39,8 +39,7 @@ public class PoisonTrapServer : HurtMonoBehavior, ITrap
         if (other != null)
         {
             EntityStats otherStats = other.transform.GetComponentInAncestors<EntityStats>();
-            float distance = Vector3.Distance(otherStats.transform.position, transform.position);
-            if (distance < EffectDistance)
+            if (otherStats != null && Vector3.Distance(otherStats.transform.position, transform.position) < EffectDistance)
             {
                 EntityEffectSourceData source = new EntityEffectSourceData
                 {
