@@ -39,9 +39,13 @@ namespace Modding
                 {
                     _onLoad(AssetBundle);
                 }
-                catch (System.Exception)
+                catch (System.Exception e)
                 {
-                    throw;
+                    Debug.LogException(e);
+                    IsLoading = false;
+                    state.Error = true;
+                    state.ErrorText = "Failed to load mod @ " + Path;
+                    return;
                 }
             }
 
