@@ -105,6 +105,9 @@ namespace Modding
                 {
                     Singleton<GameManager>.Instance.CancelConnect();
                     Singleton<PromptPanel>.Instance.ModsFailed();
+                    state.Success = false;
+                    state.ErrorText = "Download timed out";
+                    yield break;
                 }
             }
 
