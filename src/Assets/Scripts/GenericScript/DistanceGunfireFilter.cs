@@ -43,7 +43,7 @@ public class DistanceGunfireFilter : SlowUpdater
         var distance = Vector3.Distance(localPlayer.transform.position, _transform.position);
 
         _lowpassFilter.cutoffFrequency = (int) Mathf.Lerp(LowpassMin, LowpassMax, LowpassCurve.Evaluate(distance));
-        _highpassFilter.cutoffFrequency = Mathf.Lerp(HighpassMin, HighpassMax, LowpassCurve.Evaluate(distance));
+        _highpassFilter.cutoffFrequency = Mathf.Lerp(HighpassMin, HighpassMax, HighpassCurve.Evaluate(distance));
 
         return 3;
     }
