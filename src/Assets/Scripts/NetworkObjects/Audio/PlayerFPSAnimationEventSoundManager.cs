@@ -23,7 +23,7 @@ public class PlayerFPSAnimationEventSoundManager : UnityEngine.MonoBehaviour
 
     public void setFocusedPlayer()
     {
-        if (Singleton<GameManager>.Instance.FocusedPlayer != null && FocusedPlayer == null)
+        if (Singleton<GameManager>.Instance.FocusedPlayer != null && FocusedPlayer != Singleton<GameManager>.Instance.FocusedPlayer)
         {
             FocusedPlayer = Singleton<GameManager>.Instance.FocusedPlayer;
             AudioManager = FocusedPlayer.GetComponent<PlayerAudioManager>();
