@@ -445,6 +445,7 @@ public class EntityStats : RefTrackedBehavior<EntityStats>, ISlowUpdatable
 				float expireTime = stream.ReadSingle();
 				inst = new BinaryEffectInstance(eid, this, effect);
 				inst.ExpireTime = expireTime;
+				_binaryEffects[eid] = inst;
 			}
 		}
 
