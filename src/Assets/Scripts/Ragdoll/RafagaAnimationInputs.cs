@@ -80,6 +80,7 @@ public class RafagaAnimationInputs : HurtMonoBehavior, IMovementResultHandler
         {
             Animator.SetBool("Grounded", true);
             Animator.SetBool("RandomLook", true);
+            Animator.SetBool("Flap", false);
             return;
         }
 
@@ -91,6 +92,10 @@ public class RafagaAnimationInputs : HurtMonoBehavior, IMovementResultHandler
         if (deltaYVelocity > 0.1f || currentVelocity < 3*3)
         {
             Animator.SetBool("Flap", true);
+        }
+        else
+        {
+            Animator.SetBool("Flap", false);
         }
     }
 }
