@@ -416,7 +416,7 @@ public class VehiclePassenger : HurtMonoBehavior
         {
             // Force the player out
             Vector3 exitPosition;
-            bool foundExit = CanExit(out exitPosition, true);
+            bool foundExit = GetExitPosition(out exitPosition);
             if (foundExit)
             {
                 Passenger.GetComponent<EquippedHandlerBase>().SetEquipOverride(false, true);
