@@ -111,7 +111,7 @@ public class VehicleCrashManager : HurtMonoBehavior
             }
         }
 
-        if (!successfulCrash)
+        if (successfulCrash)
         {
             FinalizeFullCrash();
         }
