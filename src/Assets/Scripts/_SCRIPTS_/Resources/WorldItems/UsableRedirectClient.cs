@@ -19,15 +19,19 @@ public class UsableRedirectClient : UnityEngine.MonoBehaviour, IUsableClient {
 	}
 
 	public InteractionDisplayData GetDisplayData() {
-		return _usableTarget.GetDisplayData();
+		return _usableTarget != null ? _usableTarget.GetDisplayData() : new InteractionDisplayData();
 	}
 
 	public void StartTouchClient() {
-		_usableTarget.StartTouchClient();
+		if (_usableTarget != null) {
+			_usableTarget.StartTouchClient();
+		}
 	}
 
 	public void EndTouchClient() {
-		_usableTarget.EndTouchClient();
+		if (_usableTarget != null) {
+			_usableTarget.EndTouchClient();
+		}
 	}
 
 	public void StartUse(WorldItemInteractClient usedBy) {
@@ -51,6 +55,6 @@ public class UsableRedirectClient : UnityEngine.MonoBehaviour, IUsableClient {
 	}
 
 	public bool IsActive() {
-		return _usableTarget.IsActive();
+		return _usableTarget != null && _usableTarget.IsActive();
 	}
 }
