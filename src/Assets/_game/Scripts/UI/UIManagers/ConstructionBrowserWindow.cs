@@ -142,6 +142,7 @@ public class ConstructionBrowserWindow : SimpleWindow<ConstructionBrowserWindow>
         }
 
         CurrentIdentifier = identifier;
+        if (equippedState == null) return;
         equippedState.CurrentAttachmentIdentifier = identifier;
         string prefabName = Singleton<ConstructionAttachmentManager>.Instance.GetAttachmentPrefabName(identifier);
 
