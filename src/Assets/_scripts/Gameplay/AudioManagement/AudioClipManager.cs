@@ -118,6 +118,11 @@ public class AudioClipManager : Singleton<AudioClipManager>
             audioClips = _materialSoundConfig[(int) type];
         }
 
+        if (audioClips == null || audioClips.Length == 0)
+        {
+            return null;
+        }
+
         return audioClips[UnityEngine.Random.Range(0, audioClips.Length)];
     }
 
@@ -129,6 +134,11 @@ public class AudioClipManager : Singleton<AudioClipManager>
         if (audioClips.Length == 0)
         {
             audioClips = _materialSoundConfig[(int) type];
+        }
+
+        if (audioClips == null || audioClips.Length == 0)
+        {
+            return null;
         }
 
         return audioClips[UnityEngine.Random.Range(0, audioClips.Length)];
