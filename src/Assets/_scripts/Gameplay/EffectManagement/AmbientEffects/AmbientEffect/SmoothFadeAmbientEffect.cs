@@ -46,7 +46,7 @@ public class SmoothFadeAmbientEffect<T> : Singleton<T>, IAmbientEffect where T :
         {
             _level = Mathf.Lerp(_level, _targetLevel, FadeSpeed * Time.deltaTime);
             // damn floating point errors
-            if (_level <= 0.001f)
+            if (_level <= 0.001f && _targetLevel <= 0)
             {
                 Enabled = false;
                 OnLevelDisable();
