@@ -358,7 +358,7 @@ public class StandardEntityFluidEffect : IEventPublisher, IFluidEffectStatBar, I
 
             ? float.MaxValue
 
-            : !Mathf.Approximately(Mathf.Sign(_rollingVelocityAverage), Mathf.Sign(numerator))
+            : numerator != 0 && !Mathf.Approximately(Mathf.Sign(_rollingVelocityAverage), Mathf.Sign(numerator))
 
                 ? float.MaxValue
 
