@@ -49,5 +49,7 @@ public class DropdownMenu : MonoBehaviour, IPointerExitHandler, IPointerClickHan
     public void DoClick(int option)
     {
         this.CurrentOption = option;
+        this.MenuContainer.SetActive(false);
+        this.ClosedButton.SetActive(true);
     }
 }
