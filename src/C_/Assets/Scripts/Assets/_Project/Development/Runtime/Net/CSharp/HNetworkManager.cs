@@ -76,6 +76,12 @@ using Object = UnityEngine.Object;
         }
         
         _playerGroupSubscriptions.Clear();
+        foreach (KeyValuePair<NetworkPlayer, HashSet<NetworkViewData>> deferred in _playerDeferredSpawns)
+        {
+            deferred.Value.Clear();
+            Singleton<ClassInstancePool>.Instance.ReleaseInstance(deferred.Value);
+        }
+        _playerDeferredSpawns.Clear();
         _deferredDestroyBuffer.Clear();
         _partialSubscriptions.Clear();
 
@@ -1068,6 +1074,8 @@ using Object = UnityEngine.Object;
                        if (toSpawn != null)
                        {
                            SpawnOnClient(toSpawn, player);
+                           if (!_playerDeferredSpawns.ContainsKey(player))
+                               break; // Player data was cleaned up during the spawn attempt
                            
                            spawnCount++;
                            list.Remove(toSpawn);
