@@ -147,7 +147,7 @@ public class SpawningProjectileImpactBehavior : NetworkEntityComponentBase, IPro
         if (SpawnOnClient)
         {
             GameObject spawnedObject = (GameObject)Resources.Load(SpawnedObject);
-            Instantiate(spawnedObject, transform.position, Quaternion.Euler(hit.Normal));
+            Instantiate(spawnedObject, transform.position, Quaternion.LookRotation(AlignToHit ? hit.Normal : Vector3.up, AlignmentUpVector));
         }
 
         if (ImpactParticleSystem != null)
