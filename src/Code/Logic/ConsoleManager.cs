@@ -469,7 +469,7 @@ public class ConsoleManager : Singleton<ConsoleManager>, IEventSystemHandler
         {
             try
             {
-                Singleton<GameManager>.Instance.ServerConfig.ServerAccountToken = splitList[1];
+                Singleton<GameManager>.Instance.ServerConfig.ServerAccountToken = splitListCase[1];
                 Debug.Log("Set serveraccounttoken");
             }
             catch (Exception)
