@@ -127,7 +127,7 @@ public class ConstructionManager : Singleton<ConstructionManager>
 		}
 
 		rotationKeyAttachmentMapping[rotationkey].Count -= weight;
-		if (rotationKeyAttachmentMapping[rotationkey].Count <= StructureAttachmentPoint.Threshold)
+		if (rotationKeyAttachmentMapping[rotationkey].Count < StructureAttachmentPoint.Threshold)
 		{
 			Singleton<AttachmentProximityManager>.Instance.UnRegisterAttachmentPoint(cell, type);
 		}
@@ -198,23 +198,18 @@ public class ConstructionManager : Singleton<ConstructionManager>
 
 	public IEnumerator InitClientStructures(PlayerSession session)
 	{
-		if (_structureManagerCache == null)
-		{
-			_structureManagerCache = new List<StructureManager>();
-		}
-
-		_structureManagerCache.Clear();
+		List<StructureManager> structureManagers = new List<StructureManager>();
 
 		Dictionary<Transform, StructureManager>.Enumerator structureEnumator = RefTrackedBehavior<StructureManager>.GetEnumerator();
 
 		while (structureEnumator.MoveNext())
 		{
-			_structureManagerCache.Add(structureEnumator.Current.Value);
+			structureManagers.Add(structureEnumator.Current.Value);
 		}
 
-		for (int i = 0; i < _structureManagerCache.Count; i++)
+		for (int i = 0; i < structureManagers.Count; i++)
 		{
-			StructureManagerServer structureManager = _structureManagerCache[i] as StructureManagerServer;
+			StructureManagerServer structureManager = structureManagers[i] as StructureManagerServer;
 
 			if (!session.Player.isConnected)
 			{
