@@ -25,6 +25,8 @@ public class PlayerOwnerLODManager : MonoBehaviour
 	
 	private UnityEngine.Object _readLock = new UnityEngine.Object();
 
+	private volatile bool _running = true;
+
 	void Awake()
 	{
 		Budget = Singleton<OptionsManager>.Instance.CurrentOptions.Graphics.DynamicLODBudget;
@@ -38,7 +40,7 @@ public class PlayerOwnerLODManager : MonoBehaviour
 	
 	private void BuildLODListThreaded()
 	{
-	 	while (true)
+	 	while (_running)
 		{
 		var en = RefTrackedBehavior<SimpleVehicleLOD>.GetEnumerator();
 		_LODables.Clear();
@@ -63,7 +65,7 @@ public class PlayerOwnerLODManager : MonoBehaviour
 		PriorityComparer p = new PriorityComparer();
 		
 		Thread.Sleep(100);
-		while(true)
+		while(_running)
 		{
 			p.RelativePosition = _lastPos;
 			lock (_sortLock)
@@ -84,6 +86,11 @@ public class PlayerOwnerLODManager : MonoBehaviour
 	void Update()
 	{
 		_lastPos = transform.position;
+	}
+
+	void OnDestroy()
+	{
+		_running = false;
 	}
 	
 	void BetterThread()
