@@ -245,7 +245,7 @@ public class VehicleMotorEdy : VehiclePassenger
                 motorInput[1] = 0;
             }
 
-            motorInput[1] = (CurrentInput.Forward || CurrentInput.Backward) ? 10000 : 0;
+            motorInput[1] = (motorInput[2] == 0 && (CurrentInput.Forward || CurrentInput.Backward)) ? 10000 : 0;
             motorInput[6] = CurrentInput.Backward ? 2 : (CurrentInput.Forward ? 4 : motorInput[6]);
             motorInput[8] = CurrentInput.Reload ? 1 : (Passenger != null && Powered ? 0 : -1);
             if (CurrentInput.Reload && !_lastReloadInput)
