@@ -53,10 +53,11 @@ public class SpringDouble
         num += num2 / 6.0 * (num3 + num5 * 2.0 + num7 * 2.0 + num9);
         velocity += num2 / 6.0 * (num4 + num6 * 2.0 + num8 * 2.0 + num10);
         num += target;
-        if (!Mathfx.Approx(num, current, 0.0001))
+        if (Mathfx.Approx(num, current, 0.0001))
         {
             velocity = 0.0;
         }
+        current = num;
     }
 
     private double dv(double t, double x, double v)
@@ -264,7 +265,7 @@ public class MeteorController : MonoBehaviour
         if (Network.isServer)
         {
             this._projectileBehaviour = base.gameObject.GetComponentByInterface<IProjectile>();
-            this._finalPosition = ServerDirector.PlayableBounds.center - ServerDirector.PlayableBounds.extents + Random.value * ServerDirector.PlayableBounds.size;
+            this._finalPosition = ServerDirector.PlayableBounds.center - ServerDirector.PlayableBounds.extents + Vector3.Scale(new Vector3(Random.value, Random.value, Random.value), ServerDirector.PlayableBounds.size);
             this._direction = (this._finalPosition - base.transform.position).normalized;
             this._projectileBehaviour.Launch(base.transform.position, Quaternion.identity, this._direction * this.InitialSpeed, base.gameObject, false, 0f);
             return;
@@ -484,6 +485,8 @@ public class AFKManager : Singleton<AFKManager>
         }
         if (session.WorldPlayerEntity == null)
         {
+            this._trackedSessions.Remove(session);
+            this._playerMemoryObjects.Remove(session);
             return;
         }
         MemoryObjectPlayer component = session.WorldPlayerEntity.GetComponent<MemoryObjectPlayer>();
