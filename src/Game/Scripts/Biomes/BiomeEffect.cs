@@ -159,6 +159,9 @@ public class EntityEffectsWeightedContainer
         double lowerTime = 0;
         double upperTime = 1;
 
+        container.First = null;
+        container.Second = null;
+
         if (lower != null)
         {
             container.First = lower.Data;
