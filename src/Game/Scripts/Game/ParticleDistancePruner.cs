@@ -31,13 +31,16 @@ public class ParticleDistancePruner : MonoBehaviour
         {
             _particleList = new List<ParticleSystem.Particle>();
         }
-        _particleSystem.GetParticles(_particleBuffer);
+        int count = _particleSystem.GetParticles(_particleBuffer);
         if (_particleBuffer == null)
         {
             return;
         }
         _particleList.Clear();
-        _particleList.AddRange(_particleBuffer);
+        for (int i = 0; i < count; i++)
+        {
+            _particleList.Add(_particleBuffer[i]);
+        }
         for (int i = _particleList.Count - 1; i >= 0; i--)
         {
             if (_particleSystem.simulationSpace == ParticleSystemSimulationSpace.Local)
