@@ -74,7 +74,7 @@ public class ItemSlot : BaseSlot, IDragHandler, IDropHandler, IEndDragHandler, I
                 showDelay = 0.25f;
             }
         }
-        else if (data.pointerId == 1)
+        else if (data.pointerId == -2)
         {
             Storage.SplitSlot(GetSlotNumber());
         }
