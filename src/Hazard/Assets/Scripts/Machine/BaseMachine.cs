@@ -64,7 +64,7 @@ public abstract class BaseMachine<T> : SlowUpdaterRefTracked<T>, IResourcePortEn
         {
             float amount = effect.GetMaxValue() - effect.GetValue();
             effect.AddValue(amount);
-            return (packet.Amount - amount);
+            return amount;
         }
 
         effect.AddValue(packet.Amount);
