@@ -94,7 +94,7 @@ public class SleeperCrate : HurtMonoBehavior, IComponentSerializable
 		bitStream1.WriteBoolean(true);
 		bitStream1.WriteQuaternion(Quaternion.identity);
 		inventory.WriteItemsToStream(bitStream1);
-		bitStream1.WriteInt32(bitStream.ReadInt32());
+		bitStream1.WriteInt32(this._equippedSlot);
 		this._offlinePlayerStats.WriteOwnerUpdate(bitStream1, true);
 		this._linkedPlayer.PlayerStateByes = bitStream1._data;
 		this._linkedPlayer.Sleeper = null;
