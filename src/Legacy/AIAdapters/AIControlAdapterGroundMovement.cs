@@ -279,6 +279,8 @@ public class AIControlAdapterGroundMovement : HurtMonoBehavior, IAIControlAdapte
 
     private void OnRangeFoundPath(Path path)
     {
+        _waitingForNewPath = false;
+
         if (_focusedObject == null)
         {
             //Focus lost?
