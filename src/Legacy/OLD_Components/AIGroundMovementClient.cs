@@ -71,7 +71,7 @@ public class AIGroundMovementClient : NetworkEntityComponentBase
                 }
                 else
                 {
-                    _attackBehavior.AttackClient(position + Vector3.forward * 2 + Vector3.up, Vector3.zero, true);
+                    _attackBehavior.AttackClient(position + _transform.forward * 2 + Vector3.up, Vector3.zero, true);
                 }
                 _timeTillReady = 1.0f;
                 _pathMovement.TargetLock = null;
