@@ -137,7 +137,8 @@ public class CrafterWindow : InteractionWindowBase<CrafterWindow>
             nextRecipeButton.onClick.RemoveAllListeners();
             ushort closureIndex = i;
             nextRecipeButton.onClick.AddListener(() => { SelectRecipe(closureIndex); });
-            _categoryButtonMap[recipeDefinitions.GetRecipeByIndex(i).Category].Value.Add(nextRecipeButton);
+            string recipeCategory = recipeDefinitions.GetRecipeByIndex(i).Category;
+            _categoryButtonMap[string.IsNullOrEmpty(recipeCategory) ? "Uncategorised" : recipeCategory].Value.Add(nextRecipeButton);
             _recipeButtonMap[i] = nextRecipeButton;
             nextRecipeButton.gameObject.SetActive(false);
             ChangeButtonSelected(nextRecipeButton, false);
@@ -229,7 +230,7 @@ public class CrafterWindow : InteractionWindowBase<CrafterWindow>
         {
             if (_selectedRecipe != null)
             {
-                KeyValuePair<Button, List<Button>> keyValuePair = _categoryButtonMap[_selectedRecipe.Category];
+                KeyValuePair<Button, List<Button>> keyValuePair = _categoryButtonMap[string.IsNullOrEmpty(_selectedRecipe.Category) ? "Uncategorised" : _selectedRecipe.Category];
                 ChangeButtonSelected(keyValuePair.Key, false);
                 foreach (Button button in keyValuePair.Value)
                 {
@@ -239,7 +240,7 @@ public class CrafterWindow : InteractionWindowBase<CrafterWindow>
             _selectedRecipe = recipeByIndex;
             if (_selectedRecipe != null)
             {
-                KeyValuePair<Button, List<Button>> keyValuePair2 = _categoryButtonMap[_selectedRecipe.Category];
+                KeyValuePair<Button, List<Button>> keyValuePair2 = _categoryButtonMap[string.IsNullOrEmpty(_selectedRecipe.Category) ? "Uncategorised" : _selectedRecipe.Category];
                 ChangeButtonSelected(keyValuePair2.Key, true);
                 foreach (Button button2 in keyValuePair2.Value)
                 {
