@@ -240,7 +240,7 @@ public class WeatherEffectorServer : WeatherEffector
     private void AddEntity(IBiomeAffectedObject biomeObject, Collider other)
     {
         //add a new entity to mappings for updating
-        if(_affectedObjects.Contains(biomeObject))
+        if(_affectedObjects.Contains(biomeObject) || _players.Contains(biomeObject))
             return;
 
         biomeObject.OnEntityDie.AddListener(OnEntityDie);
