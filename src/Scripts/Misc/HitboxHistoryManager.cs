@@ -74,9 +74,9 @@ public class HitboxHistoryManager : NetworkEntityComponentBase
         for (int i = 0; i < _hitBoxes.Count; i++)
         {
             HitboxHistoryContainer hitboxHistoryContainer = _hitBoxes[i];
-            HistoryBufferTimeContainerSeq<HitboxHistoryRow> forSave = hitboxHistoryContainer.History.GetForSave(_writeTime);
+            HistoryBufferTimeContainerSeq<HitboxHistoryRow> forSave = hitboxHistoryContainer.History.GetForSave(entityTime);
 			forSave.Data.Position = hitboxHistoryContainer.Transform.position;
-			forSave.Data.Rotation = Quaternion.identity;
+			forSave.Data.Rotation = hitboxHistoryContainer.Transform.rotation;
         }
         _waitingForWrite = true;
         _writeTime = entityTime;
