@@ -96,7 +96,7 @@ public class NetMovementDeterministicWaypointClient : NetMovementDeterministicWa
             if (!flag && _animInputs != null)
             {
                 float num = (360f + q.eulerAngles.y) % 360f;
-                _animInputs.SetLean((num - _lastYRot) / Time.deltaTime);
+                _animInputs.SetLean(Mathf.DeltaAngle(_lastYRot, num) / Time.deltaTime);
                 _animInputs.SetVelocity(_velocity);
                 _lastYRot = num;
             }
