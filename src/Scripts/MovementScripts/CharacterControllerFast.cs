@@ -207,7 +207,7 @@ public class CharacterControllerFast : NetworkEntityComponentBase
                 if (Physics.SphereCast(p2 - direction*0.2f, Radius, direction, out hit, 0.2f, LayerMask))
                 {
                  
-                    currentPosition = hit.point + (currentPosition - hit.point).normalized*Radius - _point2;
+                    currentPosition = hit.point + (p2 - hit.point).normalized*Radius - _point2;
                     Debug.Log("correcting " + hit.distance);
                     break;
                 }
