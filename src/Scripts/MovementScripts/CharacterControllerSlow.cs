@@ -118,7 +118,7 @@ public class CharacterControllerSlow : NetworkEntityComponentBase, ICharacterCon
         // server sanitizing 
         var newPosition = _transform.position;
         var delta = (newPosition - currentPosition);
-        var changeYouShouldMake = delta/deltaTime;
+        var changeYouShouldMake = (delta - Vector3.up*Mathf.Max(0, stepCheckOffset.y))/deltaTime;
 
         float margin = CorrectionMarginOfError;
         var couldBeCheater = false;
