@@ -225,7 +225,7 @@ public class CharacterMotorAerialSimple : NetworkEntityComponentBase, IVelocityP
                 if (CurrentAltitude < 5.0f)
                 {
      
-                    _targetRotation *= Quaternion.Euler(hit.normal);
+                    _targetRotation = Quaternion.FromToRotation(_targetRotation * Vector3.up, hit.normal) * _targetRotation;
                 }
             }
             else
@@ -258,7 +258,7 @@ public class CharacterMotorAerialSimple : NetworkEntityComponentBase, IVelocityP
 
     private void ApplyFriction()
     {
-        CurrentFriction = 1 - (Mathf.Pow(CurrentVelocity.magnitude/MaxAirSpeed, 2));
+        CurrentFriction = Mathf.Clamp01(1 - (Mathf.Pow(CurrentVelocity.magnitude/MaxAirSpeed, 2)));
         CurrentVelocity *= CurrentFriction*(1 - CurrentBrakingPower);
 
         var velocity = Mathfx.QuakeClip(CurrentVelocity, base.transform.right, 1);
