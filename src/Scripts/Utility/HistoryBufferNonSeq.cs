@@ -49,7 +49,7 @@ public class HistoryBufferNonSeq<T> where T : IResetable, new()
         for (int i = 0; i < Data.Length; i++)
         {
             HistoryBufferTimeContainerNonSeq<T> entry = Data[i];
-            entry.Time = 0;
+            entry.Time = -1;
             entry.Data.Reset();
         }
 
