@@ -50,7 +50,7 @@ public class SkinnedMeshCombiner : Singleton<SkinnedMeshCombiner>
             smr.sharedMesh.boneWeights = boneWeights;
 
 
-            CombineInstance combine = new CombineInstance { mesh = smr.sharedMesh, transform = smr.transform.localToWorldMatrix };
+            CombineInstance combine = new CombineInstance { mesh = smr.sharedMesh, transform = targetObject.transform.worldToLocalMatrix * smr.transform.localToWorldMatrix };
 
             group.PreMergedMesh.Add(combine);
 
@@ -61,7 +61,7 @@ public class SkinnedMeshCombiner : Singleton<SkinnedMeshCombiner>
         for (int i = 0; i < _bones.Count; i++)
         {
            
-            _bindposes.Add(_bones[i].worldToLocalMatrix * targetObject.transform.worldToLocalMatrix);
+            _bindposes.Add(_bones[i].worldToLocalMatrix * targetObject.transform.localToWorldMatrix);
         }
 
         Transform[] transforms = _bones.ToArray();
@@ -73,6 +73,7 @@ public class SkinnedMeshCombiner : Singleton<SkinnedMeshCombiner>
             Debug.Log("Merging " + pair.Value.PreMergedMesh.Count + " skinned meshes with material " + pair.Value.Material.name);
             skinnedMesh.CombineMeshes(pair.Value.PreMergedMesh.ToArray(), true, true);
             skinnedMesh.bindposes = bindposes;
+            skinnedMesh.boneWeights = pair.Value.BoneWeights.ToArray();
 
             var combined = new GameObject("Skinned_" + pair.Value.Material.name);
             combined.transform.SetParent(targetObject.transform, false);
@@ -160,7 +161,7 @@ public class SkinnedMeshCombiner : Singleton<SkinnedMeshCombiner>
             CombineInstance ci = new CombineInstance();
             ci.mesh = smr.sharedMesh;
             meshIndexArr[i] = ci.mesh.vertexCount;
-            ci.transform = smr.transform.localToWorldMatrix;
+            ci.transform = combined.transform.worldToLocalMatrix * smr.transform.localToWorldMatrix;
             cInstances.Add(ci);
 
             smr.gameObject.SetActive(false);
@@ -171,7 +172,7 @@ public class SkinnedMeshCombiner : Singleton<SkinnedMeshCombiner>
         {
             // The bind pose is bone's inverse transformation matrix
             // In this case we revert the world matrix transformation to get all bones to the root position
-            bindposes.Add(bones[i].worldToLocalMatrix * transform.worldToLocalMatrix);
+            bindposes.Add(bones[i].worldToLocalMatrix * combined.transform.localToWorldMatrix);
         }
 
         //Assign the array to sharedMesh.bindposes
