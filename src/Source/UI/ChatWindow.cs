@@ -126,6 +126,8 @@ public class ChatWindow : SimpleWindow<ChatWindow>, IEventSystemHandler
     public override void OnDestroy()
     {
         base.OnDestroy();
+        if (Singleton<ChatManagerClient>.HasInstance())
+            Singleton<ChatManagerClient>.Instance.OnChange.RemoveListener(TextChanged);
         if (!Singleton<GameManager>.HasInstance()) //Component destroyed before new instance was created
             return;
 
