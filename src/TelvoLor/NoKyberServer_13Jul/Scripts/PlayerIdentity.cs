@@ -33,6 +33,7 @@ public class PlayerIdentity
         set
         {
             _steamId = value;
+            _steamId64 = value.m_SteamID;
         }
     }
 
