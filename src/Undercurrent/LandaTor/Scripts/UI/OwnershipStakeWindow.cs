@@ -204,6 +204,8 @@ public class OwnershipStakeWindow : InteractionWindowBase<OwnershipStakeWindow>
 		var text = TerritoryNameEdit.text;
 		if (string.IsNullOrEmpty(text))
 		{
+			_territoryNameEditCanvasGroup.alpha = 0;
+			UIFocusManager.Instance.LockInput(false);
 			return;
 		}
 
