@@ -389,7 +389,7 @@ namespace Emotes
                 StopCoroutine(CurrentEmoteCoroutine);
             }
 
-            StartCoroutine(BeginEmote(type));
+            CurrentEmoteCoroutine = StartCoroutine(BeginEmote(type));
 
         }
 
