@@ -51,7 +51,7 @@ public class LevelRootRegister : MonoBehaviour
 
 	private void OnDestroy()
 	{
-		if (Singleton<RuntimeAssetManager>.HasInstance())
+		if (Singleton<RuntimeAssetManager>.HasInstance() && Singleton<RuntimeAssetManager>.Instance.LevelRoot == this)
 		{
 			Singleton<RuntimeAssetManager>.Instance.LevelRoot = null;
 		}
