@@ -220,6 +220,7 @@ public abstract class VehicleMotorBase : MonoBehaviour, IVehicleMotor
         // PREP
         Vector3 total = Vector3.zero;
         int grounded = 0;
+        int normalCount = 0;
         Output.LocalSpeed = _transform.InverseTransformDirection(_rigidbody.velocity);
         Output.Speed = Mathf.Sqrt(Output.SqrSpeed);
         
@@ -300,6 +301,7 @@ public abstract class VehicleMotorBase : MonoBehaviour, IVehicleMotor
             if (wheel.Output.IsGrounded)
             {
                 _averageNormal += wheel.Output.GroundNormal;
+                normalCount++;
             }
             else
             {
@@ -341,14 +343,14 @@ public abstract class VehicleMotorBase : MonoBehaviour, IVehicleMotor
         
         if (_grounded)
         {
-            if (_chassisGrounded && !_wheelsGrounded)
+            if (_chassisGrounded && normalCount == 0)
             {
                 _averageNormal += _chassisNormal;
-                _averageNormal = _averageNormal / (grounded + 1);
+                _averageNormal = _averageNormal / (normalCount + 1);
             }
             else
             {
-                _averageNormal = _averageNormal / grounded;
+                _averageNormal = normalCount > 0 ? _averageNormal / normalCount : Vector3.up;
             }
         }
         
@@ -467,7 +469,7 @@ public abstract class VehicleMotorBase : MonoBehaviour, IVehicleMotor
             return;
         }
 
-        var speedGearInt = Mathf.FloorToInt(_speedPercent * GearCount);
+        var speedGearInt = Mathf.Min(Mathf.FloorToInt(_speedPercent * GearCount), GearCount - 1);
 
 		_nextGearChangeTimeout -= Time.deltaTime;
 		
