@@ -99,7 +99,8 @@ public class Ripple : MonoBehaviour
             {
                 float dist = Vector3.SqrMagnitude(this._transform.position - new Vector3(this.Origin.x, base.transform.position.y, this.Origin.z));
                 float t = dist / (this.DistanceToTravel * this.DistanceToTravel);
-                this._transform.position += Time.deltaTime * this.Speed * this.Direction + new Vector3(0f, this.SizeCurve.Evaluate(t), 0f);
+                Vector3 newPos = this._transform.position + Time.deltaTime * this.Speed * this.Direction;
+                this._transform.position = new Vector3(newPos.x, this.Origin.y + this.SizeCurve.Evaluate(t), newPos.z);
                 if (dist > this.DistanceToTravel * this.DistanceToTravel)
                 {
                     this._transform.position = this.Origin;
