@@ -423,6 +423,12 @@ public class SpearItem : WeaponBaseItem<SpearItem, SpearItemEquippedState>, INet
 				isGood = true;
 			}
 		}
+		AttachmentData attachment = StructureManager.GetAttachment(new HitInfo(value));
+		if (attachment != null)
+		{
+			type = attachment.Prefab.GetMaterialType();
+			isGood = attachment.Prefab.MinableEffect == EEntityFluidEffectType.Damage;
+		}
 		handler.AddEquipNetworkEvent(new NetworkEventMaterialHit
 		{
 			Material = type,
