@@ -258,7 +258,8 @@ public class ServerManager : Singleton<ServerManager>
             if (!req.Success)
             {
                 Debug.LogError("Failed to fetch server blacklist!");
-                yield break;
+                yield return waiter;
+                continue;
             }
 
             _serverBlacklist.Clear();
