@@ -87,13 +87,18 @@ public class A3_Start
     {
         string saves = Path.Combine(Path.GetTempPath(), "a3-saves-" + Environment.ProcessId) + "/";
         Directory.CreateDirectory(saves);
-        GameManager game = Game.Host();
-        Game.Run("savepath " + saves);
-        using (Game.Player("-batchmode", "-exec", "connect 127.0.0.1:" + game.ServerConfig.Port))
+        GameManager game;
+        using (PlayerProcess server = Game.JoinAsAdminClient(out game))
         {
-            Assert.True(Game.StepUntil(() => game.GetSessions().Values.Any(s => s.WorldPlayerEntity != null), 60));
-            Game.Run("saveserver A3Save");
-            Assert.True(Game.StepUntil(() => Game.Logged("Writing to disk completed"), 30));
+            server.Send("savepath " + saves);
+            MainMenuEvents.Instance.Resume();
+            Game.Run("g " + (int)EItemCode.Sunscreen + " 1");
+            EntityStats stats = game.FocusedPlayer.GetComponent<EntityStats>();
+            Assert.True(Game.StepUntil(() => game.FocusedPlayer.GetComponent<PlayerInventory>().CountItem((int)EItemCode.Sunscreen) == 1, 20));
+            Assert.True(Game.Press("Hotbar1", () => game.FocusedPlayer.GetComponent<EquippedHandlerOwner>().GetEquippedItem() != null));
+            Assert.True(Game.Press("PrimaryFire", () => stats.HasBinaryEffect(EEntityBinaryEffectType.Sunscreen)));
+            server.Send("saveserver A3Save");
+            Assert.True(server.WaitFor("Writing to disk completed"));
         }
         Assert.True(File.Exists(saves + "A3Save.hwb"));
 
@@ -104,6 +109,12 @@ public class A3_Start
         PlayerIdentity identity = game.GetIdentity(PlayerId);
         Assert.NotNull(identity);
         Assert.NotNull(identity.PlayerStateByes);
+        using (Game.Player("-batchmode", "-exec", "connect 127.0.0.1:" + game.ServerConfig.Port))
+        {
+            PlayerStatManager player = null;
+            Assert.True(Game.StepUntil(() => (player = UnityEngine.Object.FindObjectOfType<PlayerStatManager>()) != null, 60));
+            Assert.True(player.Stats.HasBinaryEffect(EEntityBinaryEffectType.Sunscreen));
+        }
     }
 
     [Fact]
