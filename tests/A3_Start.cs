@@ -44,6 +44,8 @@ public class A3_Start
         Assert.Equal(60, game.ServerConfig.MaxPlayers);
         Game.Run("servername My Server");
         Assert.Equal("My Server", game.ServerConfig.GameName);
+        Game.Run("serveraccounttoken AbC123");
+        Assert.Equal("AbC123", game.ServerConfig.ServerAccountToken);
 
         game.Host(Game.NextPort(), null, "DiemensLand");
         Assert.True(Game.StepUntil(() => game.GameState == EGameState.Hosting));
