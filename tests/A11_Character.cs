@@ -125,7 +125,7 @@ public class A11_Character
     // The save of a dedicated server holds a wood floor behind the spawn point (its top 12 cm above the ground) and ahead a stair of
     // eight floors, each 0.4 m above the last (within the controller's StepHeight) and 1 m further on. Past its spawn protection
     // the admin's client walks back onto the floor and forwards off it unharmed, then up the stair and off its top: the 3.2 m fall
-    // takes its health.
+    // takes some 40 of its health and leaves it alive.
     [Fact]
     public void WalkingOffAFloorDoesNoHarmButFallingOffAStairTopDoes()
     {
@@ -162,6 +162,8 @@ public class A11_Character
             Assert.Equal(100f, health.GetValue());
             Assert.True(Game.StepUntil(() => health.GetValue() < 100f, 10));
             Rewired.ReInput.SetButton("MoveForwards", false);
+            StepRealTime(1);
+            Assert.InRange(health.GetValue(), 40f, 80f);
         }
     }
 
