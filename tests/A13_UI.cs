@@ -321,7 +321,7 @@ public class A13_UI : IDisposable
     }
 
     // The options window's Graphics page: the Anisotropic Filtering toggle turned off and the quality dropdown set to
-    // "Beautiful" are applied to the quality settings on Apply, and the next start shows and applies them again.
+    // "Beautiful" (the open dropdown closes on the option's click) are applied to the quality settings on Apply, and the next start shows and applies them again.
     [Fact]
     public void OptionsGraphicsToggleAndQualityDropdownAreAppliedAndKept()
     {
@@ -334,7 +334,11 @@ public class A13_UI : IDisposable
         Assert.Equal(2, quality.CurrentOption);
         anisotropic.isOn = false;
         quality.OnPointerClick(null);
+        Assert.True(quality.MenuContainer.activeSelf);
+        Assert.False(quality.ClosedButton.activeSelf);
         quality.MenuContainer.transform.GetChild(4).GetComponent<Button>().onClick.Invoke();
+        Assert.False(quality.MenuContainer.activeSelf);
+        Assert.True(quality.ClosedButton.activeSelf);
         Game.Step();
         OptionsMenu.Instance.Apply();
         Assert.Equal(AnisotropicFiltering.Disable, QualitySettings.anisotropicFiltering);
