@@ -36,6 +36,7 @@ public class SerialisationTests
     {
         Assert.Equal(new[] { "kick", "7656", "bad" }, ConsoleUtilities.SplitArgs("kick  7656 bad"));
         Assert.Equal(new[] { "servername", "My Server", "x" }, ConsoleUtilities.SplitArgs("servername \"My Server\" x"));
+        Assert.Equal(new[] { "kick", "7656", "bad guy" }, ConsoleUtilities.SplitArgs("kick 7656 \"bad guy\""));
     }
 
     [Fact]
