@@ -103,6 +103,7 @@ public class A9_Devices
 
     // J204: a living player who disconnects leaves a sleeper holding their items; killing it drops them and
     // clears the sleeper from the identity. J131: a client joined meanwhile is sent its naked ragdoll (NakedRagdoll, the pooled PlayerRagdoll).
+    // Back, the player has his selected hotbar slot again: an item given to him lands in his hand.
     [Fact]
     public void DisconnectLeavesASleeperThatDropsTheItemsWhenKilled()
     {
@@ -122,6 +123,14 @@ public class A9_Devices
             Assert.Contains(Object.FindObjectsOfType<Inventory>(), i => i.CountItem((int)EItemCode.Arrow) == 5);
             Game.StepUntil(() => false, 2);
             lock (other.Output) Assert.DoesNotContain(other.Output, l => l.Contains("Exception"));
+        }
+        using (Game.Player("-batchmode", "-exec", "connect 127.0.0.1:" + GameManager.Instance.ServerConfig.Port))
+        {
+            PlayerStatManager player = null;
+            Assert.True(Game.StepUntil(() => (player = Object.FindObjectsOfType<PlayerStatManager>().FirstOrDefault(p => p.AttachedIdentity == identity)) != null, 60));
+            GlobalItemManager.Instance.GiveItem(EItemCode.StonePickaxe, 1, player.Storage);
+            EquippedHandlerServer hand = player.GetComponent<EquippedHandlerServer>();
+            Assert.True(Game.StepUntil(() => hand.GetEquippedItem() != null && hand.GetEquippedItem().Item.ItemId == (int)EItemCode.StonePickaxe, 10), "the pickaxe is not in the restored hotbar slot");
         }
     }
 
