@@ -167,7 +167,7 @@ public class A5_Items
 
     // J88: a quick-move (ItemSlot's click with AutoEquip held: PlayerHudManager picks the target range, the storage
     // sends RPCAutoMoveItem) sends a hotbar stack into the main inventory, whose first slot is 16 (past the gear
-    // slots and the inventory window's first slot), and from there back onto the hotbar.
+    // slots and the inventory window's first slot), and from there back onto the hotbar. A right-click splits it in two.
     [Fact]
     public void QuickMoveSendsAStackBetweenHotbarAndMainInventory()
     {
@@ -184,6 +184,11 @@ public class A5_Items
             Assert.Equal(16, InventoryWindow.Instance.ItemSlots[0].GetSlotNumber());
             QuickMove(InventoryWindow.Instance.ItemSlots[0]);
             Assert.True(Game.StepUntil(() => inventory.GetSlot(16) == null && inventory.GetSlot(0) != null));
+            GameObject.Find("HotbarSlot0").GetComponent<ItemSlot>().OnPointerUp(new UnityEngine.EventSystems.PointerEventData(null) { pointerId = -2 });
+            Assert.True(Game.StepUntil(() => inventory.GetSlot(1) != null && inventory.GetSlot(1).StackSize == 5), "a right-click did not split the stack");
+            Game.StepUntil(() => false, 1);
+            Assert.Equal(5, inventory.GetSlot(0).StackSize);
+            Assert.Equal(5, inventory.GetSlot(1).StackSize);
         }
     }
 
