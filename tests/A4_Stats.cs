@@ -175,7 +175,7 @@ public class A4_Stats
         Assert.True(Game.StepUntil(() => bor == null || !bor.activeInHierarchy, 10));
     }
 
-    // J78 (client): an admin client throws dynamite and, as its fuse runs out, spawns a Bor ahead; the explosion kills it on the server, and its proxy
+    // J78 (client): an admin client throws dynamite a few metres ahead and, as its fuse runs out, spawns a Bor beside it; the explosion kills it on the server, and its proxy
     // here goes ragdoll (RagdollManager: a pooled BorRagdoll where it stood, its model moved away) before the corpse goes.
     [Fact]
     public void AKilledBorsProxyGoesRagdoll()
@@ -190,11 +190,13 @@ public class A4_Stats
             Assert.True(Game.StepUntil(() => equip.GetEquippedItem() != null, 20));
             Rewired.ReInput.SetButton("Hotbar1", false);
             Game.StepUntil(() => false, 1);
+            A9_Devices.Look(-0.4f);
             Game.Press("SecondaryFire", 0.5f);
             ExplosiveDynamicClient dynamite = null;
             Assert.True(Game.StepUntil(() => (dynamite = Object.FindObjectOfType<ExplosiveDynamicClient>()) != null, 5));
             // a Bor beside it as the fuse (3 s) runs out
-            Game.StepUntil(() => false, 2);
+            A9_Devices.Look(0f);
+            Game.StepUntil(() => false, 1);
             Game.Run("spawn AIBor");
             Vector3 ahead = game.FocusedPlayer.transform.position;
             RagdollManager bor = null;
