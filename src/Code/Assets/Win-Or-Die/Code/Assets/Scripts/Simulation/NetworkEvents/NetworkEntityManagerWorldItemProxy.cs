@@ -131,7 +131,7 @@ public class NetworkEntityManagerWorldItemProxy : NetworkEntityManagerBase
     private void RecalculateTargetTime (int time, NetworkMessageInfo info)
 	{
 		// note: it is actuall 4 ticks. Since we don't know there really is no way to tell, as the server
-		// would need to send the latency measurement with the tick update, which is pointless (github#26)
+		// would need to send the latency measurement with the tick update, which is pointless
 		_desiredTick = time - TickOffset - 1;
     }
 
