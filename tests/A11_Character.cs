@@ -17,7 +17,7 @@ public class A11_Character
         }
     }
 
-    // J239 + J241 + J243 + J244 + J10 + J250 + J11 + J246: the server's pace event ("NE", rebuilt by InstanceFactory) sets the
+    // The server's pace event ("NE", rebuilt by InstanceFactory) sets the
     // owner's run speed (motor default 10) to the player's pace (4.5); the local player's MoveForwards button, sampled each 20 Hz network tick and
     // sent to the server ("C"), moves it there (the server's "O" updates keep the move); while the main menu is open the
     // input is held back. Leaving the game resets the first-person arms without errors, and on rejoining the server
@@ -70,7 +70,7 @@ public class A11_Character
         return server;
     }
 
-    // J239 + J241 + J248 + J251 + J257: held Crouch and Sprint reach the motor's state through the sampled input, Jump lifts the
+    // Held Crouch and Sprint reach the motor's state through the sampled input, Jump lifts the
     // player and its landing plays the SoftFall sound on the player's footstep source, and ChangePerspective turns the motor and
     // the camera to third person behind the player (the first-person arms hidden) and back.
     [Fact]
@@ -167,7 +167,7 @@ public class A11_Character
         }
     }
 
-    // J256: holding EmoteMenu opens the emote browser, releasing closes it; the Salute hotkey sends RPCStartEmote, the server starts the
+    // Holding EmoteMenu opens the emote browser, releasing closes it; the Salute hotkey sends RPCStartEmote, the server starts the
     // emote and sends it back to the owner (forced third person, perspective locked); the Salute hotkey ends it and the owner's
     // perspective comes back. An emote button clicked in the open browser starts that emote. The server's start and end also go to
     // the proxy on another client, whose state no command prints there; its exit reads what its start set, so a start that never
@@ -218,7 +218,7 @@ public class A11_Character
         }
     }
 
-    // J245 + J251: on this client, the proxy of another player that the admin's "teleport" moves sets its animator's Speed from
+    // On this client, the proxy of another player that the admin's "teleport" moves sets its animator's Speed from
     // the interpolated movement; "lowlod 1" swaps the proxy to its low-detail model (the high one parked).
     [Fact]
     public void AProxysAnimatorFollowsItsMovementAndLowLod()

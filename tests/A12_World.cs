@@ -45,7 +45,7 @@ public class A12_World
         Assert.True(flat.Contains(meteor.transform.position));
     }
 
-    // J261 + J260 + J265: an admin types "spawn WeatherSandstorm"; the server's effector takes the player in through its
+    // An admin types "spawn WeatherSandstorm"; the server's effector takes the player in through its
     // trigger and blows wind on him (the Wind stat reaches his client), the client's effector syncs and feeds the sky;
     // the client's dumpbiome lists the biome forced at his position.
     [Fact]
@@ -87,7 +87,7 @@ public class A12_World
         }
     }
 
-    // J272 + J273 + J265 + J277 + J275 + J276: on a client of a dedicated server the music fades in at ClientReady and the biome
+    // On a client of a dedicated server the music fades in at ClientReady and the biome
     // ambience follows the biome at the player ("setbiome arctic" on the client: snow loops); "setbiome desert" typed on the server
     // warms its players (the ExternalTemperature rate reaches the owner; typed on a client it forces only that client's own biome
     // map). Walking into a spawned poison trap poisons the player: each poison damage shows the damage overlay (TakeDamage RPC),

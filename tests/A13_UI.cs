@@ -62,7 +62,7 @@ public class A13_UI : IDisposable
         Assert.Contains("> maxplayers 7", ConsoleUIManager.Instance.TextOutput.text);
     }
 
-    // J297 + J303 + J305 + J306 + J308 + J309 + J310: a client joined to a Player server: the stat bars show the player's full
+    // A client joined to a Player server: the stat bars show the player's full
     // health, a given item lands in hotbar slot 0 (hovered: its tooltip panels after the delay) with an "item received" toast, the server's spawn-protection
     // notice reaches the text alert panel, and the Inventory key opens the window over the slots past the hotbar.
     [Fact]
@@ -99,8 +99,8 @@ public class A13_UI : IDisposable
         }
     }
 
-    // J44: the Chat key opens typing (input locked), TextChat sends the typed line, the server relays it into the chat panel.
-    // J75 (client) + J299 + J300: `kill` shows the respawn countdown, the health ring empties; the crosshair is found by name.
+    // The Chat key opens typing (input locked), TextChat sends the typed line, the server relays it into the chat panel.
+    // `kill` shows the respawn countdown, the health ring empties; the crosshair is found by name.
     [Fact]
     public void JoinedClientChatsThenDiesAndSeesRespawnTimer()
     {
@@ -131,7 +131,7 @@ public class A13_UI : IDisposable
         }
     }
 
-    // J314: the inventory window's hand-craft button opens the crafting window over the player's recipes; the hatchet's
+    // The inventory window's hand-craft button opens the crafting window over the player's recipes; the hatchet's
     // recipe button selects it (product shown), Craft queues it (a queue row), the materials go and the hatchet comes.
     [Fact]
     public void InventoryOpensHandCraftingWindowThatCraftsTheSelectedRecipe()
@@ -159,7 +159,7 @@ public class A13_UI : IDisposable
         }
     }
 
-    // J311 + J319: an ownership stake ahead of the admin's client: using it opens the OwnershipStakeWindow, its amber slot
+    // An ownership stake ahead of the admin's client: using it opens the OwnershipStakeWindow, its amber slot
     // over the stake's storage; Authorize sends the player's claim and the server's authorised list comes back.
     [Fact]
     public void OwnershipStakeWindowAuthorizesThePlayer()
@@ -188,7 +188,7 @@ public class A13_UI : IDisposable
         }
     }
 
-    // J294 + J295: the main menu's options window: the FoV slider moved, and Reload rebound (a left click on its button
+    // The main menu's options window: the FoV slider moved, and Reload rebound (a left click on its button
     // listens for the next key: T); Apply saves both (HWConfig_*) and the next start loads them.
     [Fact]
     public void OptionsWindowAppliesFieldOfViewAndReboundKeyKeptOverRestart()
@@ -221,7 +221,7 @@ public class A13_UI : IDisposable
         Assert.Equal(KeyCode.T, GameManager.Instance.CurrentPlayerInput.controllers.maps.GetFirstElementMapWithAction("Reload", true).keyCode);
     }
 
-    // J320: the Inventory key opens the character window with the inventory, on its slots page: the player's equipment
+    // The Inventory key opens the character window with the inventory, on its slots page: the player's equipment
     // slots (8 to 15) over its storage; the key again closes both.
     [Fact]
     public void InventoryKeyOpensCharacterWindowOnItsSlotsPage()
@@ -242,7 +242,7 @@ public class A13_UI : IDisposable
         }
     }
 
-    // J320: the character window's stats page lists the player's stats shown in the character window, each with its value.
+    // The character window's stats page lists the player's stats shown in the character window, each with its value.
     [Fact]
     public void CharacterStatsPageListsThePlayersStatsWithValues()
     {
@@ -261,7 +261,7 @@ public class A13_UI : IDisposable
         }
     }
 
-    // J320: the character window's options page: Unclaim with no claim shows the "No Current Claims" alert; with a Roach
+    // The character window's options page: Unclaim with no claim shows the "No Current Claims" alert; with a Roach
     // claimed from its window, Unclaim drops the claim on the server, and the Roach's window shows it unclaimed.
     [Fact]
     public void CharacterOptionsPageUnclaimsTheClaimedRoach()
@@ -371,7 +371,7 @@ public class A13_UI : IDisposable
     }
 }
 
-// The main menu's parts fed by the master server stand-in. J288: the changelog: every version block shown (the last too),
+// The main menu's parts fed by the master server stand-in. The changelog: every version block shown (the last too),
 // the menu badge until the window is opened, and an empty changelog shows nothing without failing.
 public class A13_UIChangelog : IClassFixture<MasterServerProcess>
 {
@@ -405,7 +405,7 @@ public class A13_UIChangelog : IClassFixture<MasterServerProcess>
         PlayerPrefs.DeleteKey("hw_changelogLastChecked");
     }
 
-    // J289 + J290: the menu's server browser: the refresh (the Steam list is empty here) completes and the servers the master
+    // The menu's server browser: the refresh (the Steam list is empty here) completes and the servers the master
     // server lists with weights are shown, official ones first; the Name header sorts them ascending, then descending;
     // an entry's tooltip shows its wipe times (none known: "-") and address.
     [Fact]
@@ -435,7 +435,7 @@ public class A13_UIChangelog : IClassFixture<MasterServerProcess>
         Assert.False(MenuTooltipManager.Instance.Container.gameObject.activeSelf);
     }
 
-    // J289: a hosted server advertises itself through its Steam listing (name, map, players as the server sets them): a
+    // A hosted server advertises itself through its Steam listing (name, map, players as the server sets them): a
     // fresh client's browser lists it, and a click on its entry's button (the prefab's onClick, ServerListEntry.Connect) joins it.
     [Fact]
     public void ServerBrowserListsAHostedServerWhoseEntryJoinsIt()

@@ -40,7 +40,7 @@ public class A14_Mods : IDisposable
         ModManagerServer.IgnoreSharedEnvironment = false;
     }
 
-    // J335: the level's root registers as the level root; a root that freezes time stops the clock at its time of day.
+    // The level's root registers as the level root; a root that freezes time stops the clock at its time of day.
     [Fact]
     public void LevelRootRegistersAndFreezesTime()
     {

@@ -4,7 +4,7 @@ using Xunit;
 
 public class A2_Networking
 {
-    // J6: the class-instance pool hands back a released instance before it grows, then doubles; `dumpleaks` reports it.
+    // The class-instance pool hands back a released instance before it grows, then doubles; `dumpleaks` reports it.
     [Fact]
     public void ClassInstancePoolReusesReleasedThenGrows()
     {
@@ -18,7 +18,7 @@ public class A2_Networking
         Assert.True(Game.Logged("Pathfinding.PooledUshortArray : 200"));
     }
 
-    // J7: frame leases are handed out afresh within a frame and reused after HNetworkManager ends the frame;
+    // Frame leases are handed out afresh within a frame and reused after HNetworkManager ends the frame;
     // a released long-term stream goes back cleared.
     [Fact]
     public void BitStreamPoolReusesLeasesEachFrame()
@@ -40,7 +40,7 @@ public class A2_Networking
         Assert.Equal(0, stream.Stream._data.Length);
     }
 
-    // J19 + J20: a storage crate saved by "saveserver" (its pose, prefab name and inventory through ItemSerializer over a uLink
+    // A storage crate saved by "saveserver" (its pose, prefab name and inventory through ItemSerializer over a uLink
     // BitStream) is back with its items after "loadserver" on a fresh server.
     [Fact]
     public void SavedObjectLoadsPoseAndItems()
@@ -62,7 +62,7 @@ public class A2_Networking
         Assert.Equal(12, loaded.CountItem((int)EItemCode.Arrow));
     }
 
-    // J2 + J1 + J14: a player who joins later gets the first player's proxy (NetInstantiate to the default group) and
+    // A player who joins later gets the first player's proxy (NetInstantiate to the default group) and
     // the server's buffered "CUR" RPC with its argument (3 ticks a proxy update; the proxy starts at 1).
     [Fact]
     public void LaterClientGetsTheFirstPlayersProxyAndBufferedRpc()
@@ -89,7 +89,7 @@ public class A2_Networking
         }
     }
 
-    // J12 + J13 + J16 + J245: an item the client drops is ticked by the server's world-item manager: its buffered CUR and
+    // An item the client drops is ticked by the server's world-item manager: its buffered CUR and
     // its rest update R reach the proxy through WorldItemRPCRouter; the proxy shows its renderers only once a state came.
     [Fact]
     public void DroppedItemsProxyReceivesItsTickUpdates()

@@ -155,7 +155,7 @@ public class A3_Start
         Assert.InRange(TimeManager.Instance.GetCurrentGameTime().DayPercentage, 0.73f, 0.78f);
     }
 
-    // J29 moderation, J30 client session commands, J54 debug overlay and J31 count/destroyall: a non-admin client in this process, the server a Player process.
+    // Moderation, client session commands, debug overlay and count/destroyall: a non-admin client in this process, the server a Player process.
     [Fact]
     public void ModerationSessionAndObjectCommandsWithAClient()
     {
@@ -186,7 +186,7 @@ public class A3_Start
 
             Game.Run("playerid");
             Assert.Equal(PlayerId.ToString(), Game.Log.Last());
-            // J54: with "debug 1" the owner's player dumps its network rates into the overlay; "debug 0" clears it
+            // With "debug 1" the owner's player dumps its network rates into the overlay; "debug 0" clears it
             Game.Run("debug 1");
             Assert.True(Game.StepUntil(() => InstantDebug.Instance.Lines.TryGetValue(89, out string rate) && rate.EndsWith(" - IN"), 5));
             Game.Run("debug 0");
@@ -210,7 +210,7 @@ public class A3_Start
         Game.Start();
     }
 
-    // J31 cheat and debug commands on a listen server.
+    // Cheat and debug commands on a listen server.
     [Fact]
     public void CheatAndDebugCommandsActOnTheHost()
     {
@@ -234,7 +234,7 @@ public class A3_Start
         Assert.True(Game.Logged("Couldn't set LOD budget"));
     }
 
-    // J32 diagnostic commands.
+    // Diagnostic commands.
     [Fact]
     public void DiagnosticCommandsReport()
     {
@@ -258,7 +258,7 @@ public class A3_Start
         Assert.True(Game.Logged("No key with name 'A3 Key' found!"));
     }
 
-    // changelevel reloads the level; quit cancels a running save, saves the persistent variables (J39) and quits.
+    // changelevel reloads the level; quit cancels a running save, saves the persistent variables and quits.
     [Fact]
     public void ChangeLevelAndShutdownOfAServer()
     {

@@ -116,7 +116,7 @@ public class A4_Stats
         player.transform.position = position;
     }
 
-    // J72: the level's Ocean (EffectZone with the ocean builders) wets and slows the player inside its trigger;
+    // The level's Ocean (EffectZone with the ocean builders) wets and slows the player inside its trigger;
     // leaving it removes the effects again.
     [Fact]
     public void OceanZoneAppliesItsEffectsInsideAndRemovesThemOnLeaving()
@@ -138,7 +138,7 @@ public class A4_Stats
         }
     }
 
-    // J73: the level's RadiationHazardZone (TimedEffectZone) adds 10 radiation each second the player stays inside,
+    // The level's RadiationHazardZone (TimedEffectZone) adds 10 radiation each second the player stays inside,
     // and no more once he has left.
     [Fact]
     public void TimedZoneReappliesWhileInsideOnly()
@@ -158,7 +158,7 @@ public class A4_Stats
         }
     }
 
-    // J78 + J70: a Bor (animal-node stats) killed on the server drops its loot (RollConfig) and its corpse goes
+    // A Bor (animal-node stats) killed on the server drops its loot (RollConfig) and its corpse goes
     // 1 s after NetworkEventDie has sent OnDead.
     [Fact]
     public void AnimalDeathDropsLootAndRemovesTheCorpse()
@@ -175,7 +175,7 @@ public class A4_Stats
         Assert.True(Game.StepUntil(() => bor == null || !bor.activeInHierarchy, 10));
     }
 
-    // J78 (client): an admin client throws dynamite a few metres ahead and, as its fuse runs out, spawns a Bor beside it; the explosion kills it on the server, and its proxy
+    // An admin client throws dynamite a few metres ahead and, as its fuse runs out, spawns a Bor beside it; the explosion kills it on the server, and its proxy
     // here goes ragdoll (RagdollManager: a pooled BorRagdoll where it stood, its model moved away) before the corpse goes.
     [Fact]
     public void AKilledBorsProxyGoesRagdoll()
@@ -208,7 +208,7 @@ public class A4_Stats
         }
     }
 
-    // J79 + J71: storage lockers (StatsBuilderMachine + StatsBuilderDissasembleable assets) the admin's client spawns: one
+    // Storage lockers (StatsBuilderMachine + StatsBuilderDissasembleable assets) the admin's client spawns: one
     // hit with the machine wrench until its disassembly is used up is removed and refunds its kit to him; one filled with
     // arrows through its window dies to the dynamite he throws down at its foot (the explosion's rays take its 3000 health) and drops
     // the arrows in a cache.
@@ -278,7 +278,7 @@ public class A4_Stats
         Assert.True(A9_Devices.Press("Hotbar" + (Slot(inventory, item) + 1), () => equip.GetEquippedItem() != null && equip.GetEquippedItem().Item.ItemId == item));
     }
 
-    // J66 + J67 + J74: players in a campfire the admin's client lights (he stands in it and teleports the other player to
+    // Players in a campfire the admin's client lights (he stands in it and teleports the other player to
     // him) catch fire. The server syncs the other player's Burning to his proxy here (RPCSyncProxyBinaryEffects through
     // PlayerProxyRPCRouter), whose fire visual lights, and the admin's own to his EffectManagerPlayerOwner through the
     // owner stream; put out, the effector zone removes the heat and both lose the effect.
@@ -323,7 +323,7 @@ public class A4_Stats
                 Game.Run("teleport 76561197960265732 " + Steamworks.SteamUser.GetSteamID().m_SteamID);
                 Assert.True(Game.StepUntil(() => proxy.GetCurrentBinaryEffects().Contains(EEntityBinaryEffectType.Burning), 10));
                 Assert.True(Game.StepUntil(() => owner.GetCurrentBinaryEffects().Contains(EEntityBinaryEffectType.Burning), 10));
-                // J67: the proxy's BinaryEffectProxyParticleSystem takes a pooled fire and emits from it
+                // The proxy's BinaryEffectProxyParticleSystem takes a pooled fire and emits from it
                 ParticlePooledEffect fire = Object.FindObjectOfType<ParticlePooledEffect>();
                 Assert.True(fire != null && fire.GetParticleSystem().emission.enabled);
 
@@ -337,7 +337,7 @@ public class A4_Stats
         }
     }
 
-    // J77 + J51 (owner): a client's own `kill` lays its body down as a pooled PlayerRagdoll with the camera on it; at the respawn
+    // A client's own `kill` lays its body down as a pooled PlayerRagdoll with the camera on it; at the respawn
     // the body is back (GoNormal) and the camera on the player.
     [Fact]
     public void AKilledClientSeesItsRagdollUntilItRespawns()

@@ -138,7 +138,7 @@ public class A5_Items
         }
     }
 
-    // J88 + J101: the client drops slot 0 as ItemSlot's drag-out does (a step ahead); the world item reaches the client
+    // The client drops slot 0 as ItemSlot's drag-out does (a step ahead); the world item reaches the client
     // with its icon and stack (WorldItemUsableServer's full display data), and the server ages the raw steak in it without
     // fault. Walking up to it and looking at it, the server's look ray touches it, and pressing Use gives the stack back
     // and removes the item from the world.
@@ -165,7 +165,7 @@ public class A5_Items
         }
     }
 
-    // J88: a quick-move (ItemSlot's click with AutoEquip held: PlayerHudManager picks the target range, the storage
+    // A quick-move (ItemSlot's click with AutoEquip held: PlayerHudManager picks the target range, the storage
     // sends RPCAutoMoveItem) sends a hotbar stack into the main inventory, whose first slot is 16 (past the gear
     // slots and the inventory window's first slot), and from there back onto the hotbar. A right-click splits it in two.
     [Fact]
@@ -199,7 +199,7 @@ public class A5_Items
         Rewired.ReInput.SetButton("AutoEquip", false);
     }
 
-    // J105 + J106 + J107: an admin spawns a workbench ahead and walks up to it; materials moved into its storage are
+    // An admin spawns a workbench ahead and walks up to it; materials moved into its storage are
     // crafted there by a Workbench recipe: the blade spins and sawdust flies while crafting, and the product lands in
     // the bench's storage.
     [Fact]

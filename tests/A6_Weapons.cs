@@ -65,7 +65,7 @@ public class A6_Weapons
         return held;
     }
 
-    // J110 + J111 + J120: hotbar key 1 equips the hatchet (NetworkEventEquipItem), PrimaryFire swings it; the server's
+    // Hotbar key 1 equips the hatchet (NetworkEventEquipItem), PrimaryFire swings it; the server's
     // raycast from the cam pivot hits the rock ahead and the hatchet's Damage effect takes its Health until it is removed.
     [Fact]
     public void SwingingAHatchetAtAnEntityTakesItsHealth()
@@ -91,7 +91,7 @@ public class A6_Weapons
         return rock.gameObject;
     }
 
-    // J117 + J127: the bow sights after equipping, SecondaryFire+PrimaryFire draws, releasing PrimaryFire looses a preloaded
+    // The bow sights after equipping, SecondaryFire+PrimaryFire draws, releasing PrimaryFire looses a preloaded
     // arrow (one taken from the inventory) whose SpawningProjectileImpactBehavior applies the bow's Damage to the rock ahead
     // until it is removed.
     [Fact]
@@ -115,7 +115,7 @@ public class A6_Weapons
         }
     }
 
-    // J119 + J124: the client's Reload raises the spear, PrimaryFire throws its preloaded SpearProjectile (the spear leaves the
+    // The client's Reload raises the spear, PrimaryFire throws its preloaded SpearProjectile (the spear leaves the
     // inventory); it strikes the rock ahead and lies there as a world item showing the spear, to pick back up.
     [Fact]
     public void ARaisedSpearIsThrownAndLiesWhereItStruck()
@@ -138,7 +138,7 @@ public class A6_Weapons
         }
     }
 
-    // J122 + J129: dynamite charged with SecondaryFire is thrown on release (stack -1); its fuse runs out and the ExplosionServer
+    // Dynamite charged with SecondaryFire is thrown on release (stack -1); its fuse runs out and the ExplosionServer
     // it spawns explodes on the client too (ExplodeScaled to its proxy), where the proxy, moved with the server's body, has come to lie.
     [Fact]
     public void ThrownDynamiteExplodesOnWhatIsInItsRadiusOnly()
@@ -165,7 +165,7 @@ public class A6_Weapons
         }
     }
 
-    // J116: the shotgun reloads shell by shell from the inventory; each pull fires its pellets (PelletProjectile, 35 each) with a
+    // The shotgun reloads shell by shell from the inventory; each pull fires its pellets (PelletProjectile, 35 each) with a
     // spread that still puts them all into the rock close ahead: two pulls take its 500 Health.
     [Fact]
     public void AShotgunReloadsShellsAndItsPelletsAllHit()
@@ -187,7 +187,7 @@ public class A6_Weapons
         }
     }
 
-    // J109 + J110 + J111 + J114: on a client of a dedicated server, hotbar key 1 equips the pistol on its own EquippedHandlerOwner
+    // On a client of a dedicated server, hotbar key 1 equips the pistol on its own EquippedHandlerOwner
     // too; its PrimaryFire press fires on the server, whose clip count (AuxUpdateClient) comes back to the owner's pistol.
     [Fact]
     public void AClientsOwnPrimaryFireFiresItsEquippedPistol()
@@ -211,7 +211,7 @@ public class A6_Weapons
         }
     }
 
-    // J115: the automatic rifle keeps firing while PrimaryFire is held, each bullet taking its Damage (20) off the rock ahead
+    // The automatic rifle keeps firing while PrimaryFire is held, each bullet taking its Damage (20) off the rock ahead
     // until it is removed; letting go stops it.
     [Fact]
     public void AnAutomaticRifleFiresWhileTheTriggerIsHeld()
@@ -231,7 +231,7 @@ public class A6_Weapons
         }
     }
 
-    // J121 + J113: the machine wrench takes disassembly steps off a crate (the owner's charge bar shows what is left), but
+    // The machine wrench takes disassembly steps off a crate (the owner's charge bar shows what is left), but
     // inside the cell of a stake that has not authorised its holder the hit is refused ("No Build Permission").
     [Fact]
     public void TheMachineWrenchDisassemblesOnlyWhereItsHolderMayBuild()
@@ -300,7 +300,7 @@ public class A6_Weapons
                 Assert.True(Game.StepUntil(() => { marked |= marker.AlphaValue > 0; return target.transform.position.y < -1000f; }, 20), "target at " + target.transform.position);
                 Rewired.ReInput.SetButton("PrimaryFire", false);
                 Assert.True(since.Elapsed.TotalSeconds < 9.5, "died " + since.Elapsed.TotalSeconds + " s after being brought");
-                // J77 + J51 (proxy): here the dead player's proxy went ragdoll (a pooled PlayerRagdoll, its body moved away) and is back at its respawn
+                // Here the dead player's proxy went ragdoll (a pooled PlayerRagdoll, its body moved away) and is back at its respawn
                 Transform body = target.transform.Find("Offset/Model/HighLod");
                 Assert.Equal(-1000f, body.localPosition.y);
                 Assert.Contains(Object.FindObjectsOfType<CharacterMeshManager>(), m => m.name.StartsWith("PlayerRagdoll"));
@@ -314,7 +314,7 @@ public class A6_Weapons
         }
     }
 
-    // J112 + J119 + J128: the owner's spear thrust at another player's proxy claims the hit (NetworkEventClaimAntilagHit, at the tick the
+    // The owner's spear thrust at another player's proxy claims the hit (NetworkEventClaimAntilagHit, at the tick the
     // proxy showed); the server verifies it against that player's hitbox history and the thrust kills it.
     [Fact]
     public void AClientsMeleeHitClaimOnAnotherPlayerIsVerified()
@@ -322,8 +322,8 @@ public class A6_Weapons
         AttackAnotherPlayer(226, "g " + (int)EItemCode.Stone + " 1");
     }
 
-    // J114 + J124 + J128: the owner's own rifle bullets hit another player's proxy and claim the hits ("ClaimHit" RPC, at the tick the
-    // proxy showed); the server verifies them against that player's hitbox history and the bullets kill it. J257: aimed at the
+    // The owner's own rifle bullets hit another player's proxy and claim the hits ("ClaimHit" RPC, at the tick the
+    // proxy showed); the server verifies them against that player's hitbox history and the bullets kill it. Aimed at the
     // head, a head hit sends the shooter "PS" (ArrowHit), which flashes its hit marker.
     [Fact]
     public void AClientsBulletHitClaimOnAnotherPlayerIsVerified()
@@ -331,7 +331,7 @@ public class A6_Weapons
         Assert.True(AttackAnotherPlayer(98, "g " + (int)EItemCode.ARBullet + " 30", true), "no hit marker");
     }
 
-    // J99: the admin's client opens its Roach's window, moves a paint can into the paint slot and applies it ("ApplyPaint"); the
+    // The admin's client opens its Roach's window, moves a paint can into the paint slot and applies it ("ApplyPaint"); the
     // server moves it to the painted gear slot, whose gear event equips it on the client's RoachProxy with its paintable mesh manager.
     [Fact]
     public void AClientPaintsItsVehicle()

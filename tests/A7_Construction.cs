@@ -151,7 +151,7 @@ public class A7_Construction
         return GameManager.Instance.FocusedPlayer.GetComponent<PlayerInventory>().CountItem((int)item);
     }
 
-    // J139 + J144 + J145 + J147 + J149 + J160: the stake kit in hand (hotbar key 1: NetworkEventEquipItem runs EquipItem on
+    // The stake kit in hand (hotbar key 1: NetworkEventEquipItem runs EquipItem on
     // the client's EquippedHandlerOwner), the owner's ghost follows the look ray onto the ground; PrimaryFire deploys it on
     // the server, which validates it on the terrain, authorises the owner and takes the kit. A second stake in the cell the
     // first one claims is refused while the first still holds Amber; once its upkeep has eaten the Amber (stakedeauthtime 5:
@@ -215,7 +215,7 @@ public class A7_Construction
         return Enumerable.Range(0, inventory.Capacity).First(i => inventory.GetSlot(i) != null && inventory.GetSlot(i).Item.ItemId == (int)item);
     }
 
-    // Issue 37: the blast furnace kit's BlastFurnaceDynamic piece places a fire whose window, titled BLAST FURNACE, lights it
+    // The blast furnace kit's BlastFurnaceDynamic piece places a fire whose window, titled BLAST FURNACE, lights it
     // with coal on its fuel slot, burnt at three times its 510 degrees: titranium ore on its first cooking slot smelts (1200) into
     // shaped titranium, while the player using it, out of its 2 m of heat, is unharmed. Creatures are cleared meanwhile.
     [Fact]
@@ -232,7 +232,7 @@ public class A7_Construction
         }
     }
 
-    // Issue 37: the fireplace kit's Fireplace///Stone piece places a fire whose window, titled FIREPLACE, lights it with a log;
+    // The fireplace kit's Fireplace///Stone piece places a fire whose window, titled FIREPLACE, lights it with a log;
     // lit, it warms the player beside it.
     [Fact]
     public void FireplaceKitPlacesAFireplaceThatWarmsThePlayerBesideIt()
@@ -269,7 +269,7 @@ public class A7_Construction
         return storage;
     }
 
-    // Issue 23: the workbench kit places a workbench whose crafting window opens on Use.
+    // The workbench kit places a workbench whose crafting window opens on Use.
     [Fact]
     public void WorkbenchKitPlacesAWorkbenchWhoseCraftingWindowOpens()
     {
@@ -282,7 +282,7 @@ public class A7_Construction
         }
     }
 
-    // Issue 23: the storage locker kit places a StorageCrate; Use opens the RemoteStorage window on it; arrows moved into
+    // The storage locker kit places a StorageCrate; Use opens the RemoteStorage window on it; arrows moved into
     // it are there again on a server started from the save that saveserver wrote.
     [Fact]
     public void StorageLockerKitPlacesACrateThatKeepsItsItemsInTheSave()
@@ -318,7 +318,7 @@ public class A7_Construction
         }
     }
 
-    // Issue 23: the torch kit places a torch that Use lights at night; the shack kit (ConstructionPrefabShack ghost) places
+    // The torch kit places a torch that Use lights at night; the shack kit (ConstructionPrefabShack ghost) places
     // a shack owned by its builder, so a second shack kit of his is refused.
     [Fact]
     public void TorchAndShackKitsPlaceTheirs()
@@ -364,7 +364,7 @@ public class A7_Construction
         return server;
     }
 
-    // J140 + J141 + J144 + J145 + J148 + J149 + J150 + J153: the hammer opens the browser on the first entry (a wood floor);
+    // The hammer opens the browser on the first entry (a wood floor);
     // its ghost snaps to the saved floor's Foundation point and PrimaryFire builds a second floor there for 5 planks.
     // NextCategory (with the ConstructionMenu key held) moves the browser to the removal tool, which aims at the new
     // floors' collider on the client (the stand-in's hits carry no triangle, so the chunk's first piece is picked);
@@ -411,7 +411,7 @@ public class A7_Construction
         }
     }
 
-    // Issue 23: the C4 kit's piece (ConstructionPrefabWall ghost) sticks the C4 on a saved wall ahead; Use held arms it and
+    // The C4 kit's piece (ConstructionPrefabWall ghost) sticks the C4 on a saved wall ahead; Use held arms it and
     // its explosion destroys the wall.
     [Fact]
     public void C4PlacedFromItsKitOnAWallIsArmedAndDestroysIt()

@@ -79,7 +79,7 @@ public class A8_Vehicles
         return motor;
     }
 
-    // J171 + J174 + J162: the admin's client uses the stocked vehicle's door (its Use button, "AU"): the seat takes the
+    // The admin's client uses the stocked vehicle's door (its Use button, "AU"): the seat takes the
     // player (NetworkEventEnterVehicle); the seated player's death ("kill") puts them out (NetworkEventDie).
     [Fact]
     public void UsingAVehicleSeatsThePlayerWhoLeavesItOnDeath()
@@ -104,7 +104,7 @@ public class A8_Vehicles
         }
     }
 
-    // J178: the RoachWindow's claim toggle ("RPCToggleClaim") claims an unclaimed vehicle for the player's identity (the
+    // The RoachWindow's claim toggle ("RPCToggleClaim") claims an unclaimed vehicle for the player's identity (the
     // claimer's name shown); toggled again, the claim is dropped.
     [Fact]
     public void PlayerHoldsOneVehicleClaimAndUnclaimsIt()
@@ -123,7 +123,7 @@ public class A8_Vehicles
         }
     }
 
-    // J177: a wreck the admin's client takes apart with the vehicle wrench (PrimaryFire until its VehicleDissasembly is
+    // A wreck the admin's client takes apart with the vehicle wrench (PrimaryFire until its VehicleDissasembly is
     // emptied, the Disassembled event) rolls its loot config into a drop cache and is removed.
     [Fact]
     public void DisassembledWreckDropsItsLootAndIsRemoved()
@@ -148,7 +148,7 @@ public class A8_Vehicles
         }
     }
 
-    // J162 + J164 + J165 + J167 + J168 + J171 + J174 + J179 on the client: the admin's client spawns a Roach (its RoachProxy
+    // On the client: the admin's client spawns a Roach (its RoachProxy
     // here), the server console stocks it; using its rear bay opens the RoachWindow, through which the client moves
     // gasoline into it and claims it (the claimer's name shown); using its door (a nested view set by "IV") seats the
     // client: the enter event seats the client's own
@@ -200,7 +200,7 @@ public class A8_Vehicles
         }
     }
 
-    // J172: the Roach's unsafe-entry seat refuses a player whose head space above it is blocked (a rock the admin spawned
+    // The Roach's unsafe-entry seat refuses a player whose head space above it is blocked (a rock the admin spawned
     // over it), and takes them once the server's console has removed the rock.
     [Fact]
     public void SeatRefusesThePlayerWhileItsHeadSpaceIsBlocked()
@@ -226,7 +226,7 @@ public class A8_Vehicles
         }
     }
 
-    // J175 + J176: the admin's client drives its fuelled Roach (held MoveForwards, then StrafeRight) until the hard turn
+    // The admin's client drives its fuelled Roach (held MoveForwards, then StrafeRight) until the hard turn
     // rolls it past 80 degrees: its AttachedBodyCrash has the crash manager throw the driver into a crash body
     // ("CrashVehicle", a seat that can't be left, its proxy seating the client); once it lies still on open ground the body
     // gets them up, puts them out and removes itself.
@@ -260,7 +260,7 @@ public class A8_Vehicles
         }
     }
 
-    // J180: the admin's client draws its vehicles within its LOD budget (PlayerOwnerLODManager on its own player): five
+    // The admin's client draws its vehicles within its LOD budget (PlayerOwnerLODManager on its own player): five
     // Roaches show their high detail under the options' budget; under `lodbudget 10` the options' bias (0.8) keeps high
     // detail for four of them and the last gets its low detail.
     [Fact]
@@ -277,7 +277,7 @@ public class A8_Vehicles
         }
     }
 
-    // J2 + J5 + J171: the Roach is sent by cell. The admin's client parks one Roach at the spawn and drives another 300 m
+    // The Roach is sent by cell. The admin's client parks one Roach at the spawn and drives another 300 m
     // away, seated the whole way (its cell subscriptions follow the Roach it sits in, whose proxy stays with it): the
     // parked Roach's proxy is gone from the driver once it is out of the driver's cells, and back when the driver returns.
     [Fact]

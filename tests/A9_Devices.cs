@@ -4,7 +4,7 @@ using Xunit;
 
 public class A9_Devices
 {
-    // Issue 22: a stone pickaxe in hand (hotbar 1) before a rock the admin spawned ahead: held PrimaryFire swings it, the
+    // A stone pickaxe in hand (hotbar 1) before a rock the admin spawned ahead: held PrimaryFire swings it, the
     // server's swing mines the rock, and its loot (stone or iron ore) rolls into the holder's inventory before it breaks.
     [Fact]
     public void StonePickaxeHitsOnARockPutItsLootIntoTheInventory()
@@ -12,7 +12,7 @@ public class A9_Devices
         Gather(EItemCode.StonePickaxe, "StoneNode", EItemCode.Stone, EItemCode.IronOre);
     }
 
-    // Issue 22: a flint hatchet on a tree (the Shrubs spawner's Tree) chops wood into the holder's inventory.
+    // A flint hatchet on a tree (the Shrubs spawner's Tree) chops wood into the holder's inventory.
     [Fact]
     public void HatchetHitsOnATreeGiveWood()
     {
@@ -68,7 +68,7 @@ public class A9_Devices
         return false;
     }
 
-    // J181 + J182 + J183 + J185: a door spawned ahead of the player, who resumes from the menu and presses Use: the
+    // A door spawned ahead of the player, who resumes from the menu and presses Use: the
     // client's AU reaches the server's BaseUsableDevice (touched by the server's raycast), DoorSingleServer toggles and
     // "DOP" opens it on the client; using it again closes it.
     [Fact]
@@ -87,7 +87,7 @@ public class A9_Devices
         }
     }
 
-    // J183: the server's 20 Hz player tick raycasts from the player's view; a usable device in reach is touched.
+    // The server's 20 Hz player tick raycasts from the player's view; a usable device in reach is touched.
     [Fact]
     public void ServerTouchesTheUsableThePlayerLooksAt()
     {
@@ -101,8 +101,8 @@ public class A9_Devices
         }
     }
 
-    // J204: a living player who disconnects leaves a sleeper holding their items; killing it drops them and
-    // clears the sleeper from the identity. J131: a client joined meanwhile is sent its naked ragdoll (NakedRagdoll, the pooled PlayerRagdoll).
+    // A living player who disconnects leaves a sleeper holding their items; killing it drops them and
+    // clears the sleeper from the identity. A client joined meanwhile is sent its naked ragdoll (NakedRagdoll, the pooled PlayerRagdoll).
     // Back, the player has his selected hotbar slot again: an item given to him lands in his hand.
     [Fact]
     public void DisconnectLeavesASleeperThatDropsTheItemsWhenKilled()
@@ -134,7 +134,7 @@ public class A9_Devices
         }
     }
 
-    // J204: with sleepersenabled 0 a disconnecting player leaves a DisabledSleeper: it holds their items for their return
+    // With sleepersenabled 0 a disconnecting player leaves a DisabledSleeper: it holds their items for their return
     // but has no stats to be hit.
     [Fact]
     public void WithSleepersDisabledADisconnectLeavesAnUnhittableSleeper()
@@ -206,7 +206,7 @@ public class A9_Devices
         }
     }
 
-    // J191 + J192 + issue 36: the admin's client places a campfire from its kit and uses it: the CampfireWindow opens; lighting it
+    // The admin's client places a campfire from its kit and uses it: the CampfireWindow opens; lighting it
     // with no fuel is refused ("Insufficient Fuel"); a raw steak and iron ore dropped on its cooking slots stay as they are
     // while it is unlit; with a log dropped on its fuel slot it lights, burns the log and warms the player, and its own heat
     // (wood, 250) cooks the steak but leaves the ore; coal dropped on the fuel slot burns next (510) and smelts the ore into
@@ -307,7 +307,7 @@ public class A9_Devices
         }
     }
 
-    // J193 + issue 24: a fridge ahead of the admin's client opens the GenericFuelMachineWindow (its coolant slot and two
+    // A fridge ahead of the admin's client opens the GenericFuelMachineWindow (its coolant slot and two
     // bars); switched on with 2 coolant in slot 0 and a raw steak in slot 1 it burns one coolant (the next only after
     // 1/speed = 555 s), brings its inside down to its RefrigerationTemperature (-20) and freezes the steak after its
     // 120 s while the player stays at it unharmed (its chill is gone at the 2.4 m he uses it from); switched off it warms
@@ -353,7 +353,7 @@ public class A9_Devices
         }
     }
 
-    // J194: the drill kit in hand (hotbar 1) places its ghost on the ground and PrimaryFire deploys a drill; used, it opens
+    // The drill kit in hand (hotbar 1) places its ghost on the ground and PrimaryFire deploys a drill; used, it opens
     // the GenericFuelMachineWindow; switched on with a log in its fuel slot it rolls its loot into its storage every
     // SpawnTime s and stops when the log is burnt.
     [Fact]
@@ -387,7 +387,7 @@ public class A9_Devices
         }
     }
 
-    // J210: the level's wild spawners on a listening server: the MultiSpawner waits out its InitialWaitTime, then puts stone
+    // The level's wild spawners on a listening server: the MultiSpawner waits out its InitialWaitTime, then puts stone
     // nodes on its GroundMarker ground, up to its limit; the ResourceSpawner spawns its trees there; the
     // SpawnerGroup spawns through its child once its wait and interval have passed, up to its limit of one.
     [Fact]
@@ -407,7 +407,7 @@ public class A9_Devices
         Assert.False(Game.StepUntil(() => group.GetComponentsInChildren<ResourceNode>().Length > 1, 6));
     }
 
-    // J205: a planted owrong on a listening server cannot be gathered until its MaxGrowthTime has passed (game time,
+    // A planted owrong on a listening server cannot be gathered until its MaxGrowthTime has passed (game time,
     // checked on its slow update), then offers Gather; killed, it is removed.
     [Fact]
     public void PlantRipensAfterItsGrowthTimeAndIsRemovedWhenKilled()
@@ -427,7 +427,7 @@ public class A9_Devices
         Assert.True(Game.StepUntil(() => plant == null || !plant.activeInHierarchy, 5));
     }
 
-    // J199 + J200: a raid drill ahead of the admin's client: used, it opens the RaidDrillWindow; its power button without
+    // A raid drill ahead of the admin's client: used, it opens the RaidDrillWindow; its power button without
     // fuel is refused; with gasoline in its fuel slot it starts ("RaidDrillTogglePower"), the target RPM slider sets its
     // speed ("SetTargetRPM") and the server's state ("RaidDrillUpdateStateClient") shows it burning fuel, spinning at
     // that RPM and heating up; the button stops it again.
@@ -463,7 +463,7 @@ public class A9_Devices
         }
     }
 
-    // J199: a raid drill destroyed on a listening server falls apart: its bit, motor and base drop beside it, and it goes.
+    // A raid drill destroyed on a listening server falls apart: its bit, motor and base drop beside it, and it goes.
     [Fact]
     public void DestroyedRaidDrillDropsItsPartsAndGoes()
     {
@@ -478,7 +478,7 @@ public class A9_Devices
         Assert.Contains((int)EItemCode.RaidDrillBase, dropped);
     }
 
-    // J211: with a player on, the level's LootSpawner (after its InitialWaitTime) puts a loot cache, filled from its loot
+    // With a player on, the level's LootSpawner (after its InitialWaitTime) puts a loot cache, filled from its loot
     // config, on the ground under each of its LootSpawnPoints, one per point and no more than its limit.
     [Fact]
     public void LootSpawnerPutsFilledCachesAtItsSpawnPointsOncePlayersAreOn()
@@ -500,7 +500,7 @@ public class A9_Devices
         }
     }
 
-    // J205 (client): owrong seeds in hand (hotbar 1) plant an owrong on the ground ahead (PrimaryFire); the client shows
+    // Owrong seeds in hand (hotbar 1) plant an owrong on the ground ahead (PrimaryFire); the client shows
     // its first stage, then each in turn, the last (ripe) once MaxGrowthTime has passed on its clock (stepped fast here).
     [Fact]
     public void SeedsPlantAnOwrongThatShowsItsStagesAsItGrows()
@@ -529,7 +529,7 @@ public class A9_Devices
         }
     }
 
-    // J201 + J202: C4 ahead of the admin's client: holding Use arms it (the client starts beeping and drops the
+    // C4 ahead of the admin's client: holding Use arms it (the client starts beeping and drops the
     // interaction); holding Use again defuses it, which removes it and gives the C4 back. Another one, armed and left,
     // explodes on time (a pooled C4 comes back disarmed).
     [Fact]
@@ -564,7 +564,7 @@ public class A9_Devices
         }
     }
 
-    // J203: a sign ahead of the admin's client: using it opens the SignWindow; the label typed there is sent when the
+    // A sign ahead of the admin's client: using it opens the SignWindow; the label typed there is sent when the
     // window closes and shows on the sign; a label over 100 characters is refused.
     [Fact]
     public void SignWindowSetsTheLabelUpTo100Characters()
@@ -589,7 +589,7 @@ public class A9_Devices
         }
     }
 
-    // J189: a poison trap ahead of the admin's client, hit with a flint hatchet (hotbar 1, held PrimaryFire) until it dies:
+    // A poison trap ahead of the admin's client, hit with a flint hatchet (hotbar 1, held PrimaryFire) until it dies:
     // its death poisons the player who killed it beside it (the client's own Toxin rises) and the trap goes.
     [Fact]
     public void PoisonTrapPoisonsThePlayerWhoSetsItOffAndGoes()
@@ -625,7 +625,7 @@ public class A9_Devices
         return target;
     }
 
-    // J188 + J190: a spawner trap ahead of the client's player, who walks into it once its InitialWaitTime has passed:
+    // A spawner trap ahead of the client's player, who walks into it once its InitialWaitTime has passed:
     // the server's TrapTriggerServer fires SpawnerTrapServer, which spawns its prefab (a rock) and removes the trap.
     [Fact]
     public void WalkingIntoASpawnerTrapSpawnsItsPrefabAndRemovesTheTrap()
@@ -646,7 +646,7 @@ public class A9_Devices
         }
     }
 
-    // J188: a trap whose trigger a player is already inside when it appears ignores that entry (InitialWaitTime).
+    // A trap whose trigger a player is already inside when it appears ignores that entry (InitialWaitTime).
     [Fact]
     public void TrapIgnoresAPlayerAlreadyInsideWhenItAppears()
     {
@@ -660,7 +660,7 @@ public class A9_Devices
         }
     }
 
-    // J206: a Medusa vine ahead of the admin's client, hit with a stone pickaxe (hotbar 1, held PrimaryFire): the vine hits
+    // A Medusa vine ahead of the admin's client, hit with a stone pickaxe (hotbar 1, held PrimaryFire): the vine hits
     // the player back at once (the client's own health falls).
     [Fact]
     public void MedusaVineHitsBackThePlayerWhoHitsIt()
@@ -679,7 +679,7 @@ public class A9_Devices
         }
     }
 
-    // J206: a Medusa vine at the player's feet on a listening server (no creatures about, as its growth is stepped fast):
+    // A Medusa vine at the player's feet on a listening server (no creatures about, as its growth is stepped fast):
     // its trigger and poison zone stay off until it is ripe (MaxGrowthTime, game time), then the player inside is hit and poisoned.
     [Fact]
     public void MedusaVineOnceRipeHitsAndPoisonsThePlayerTouchingIt()
@@ -704,7 +704,7 @@ public class A9_Devices
         }
     }
 
-    // J199: the raid drill kit in hand (hotbar 1) puts its ghost on the wall looked at (a door's leaf ahead) and
+    // The raid drill kit in hand (hotbar 1) puts its ghost on the wall looked at (a door's leaf ahead) and
     // PrimaryFire deploys a raid drill there, facing into the wall; the kit is used up.
     [Fact]
     public void RaidDrillKitPlacesADrillFacingTheWallLookedAt()
@@ -730,7 +730,7 @@ public class A9_Devices
         }
     }
 
-    // J313 + J89: a player killed with playerlootmode 3 leaves a cache of their items; back from the respawn, using it
+    // A player killed with playerlootmode 3 leaves a cache of their items; back from the respawn, using it
     // opens the RemoteStorage window with a slot per cache slot; a quick-move (AutoEquip click) on the arrows' slot
     // takes them back, and the emptied cache goes.
     [Fact]

@@ -78,7 +78,7 @@ public class MasterServerTests : IClassFixture<MasterServerProcess>
         Game.Start();
     }
 
-    // J45: hosting registers the game (CreateGame + UpdateGame), servername updates it, a joining player is accepted
+    // Hosting registers the game (CreateGame + UpdateGame), servername updates it, a joining player is accepted
     // (JoinPlayer with the game's id), quit closes the game (CloseGame).
     [Fact]
     public void HostedGameIsRegisteredUpdatedAndClosedOnTheMasterServer()
