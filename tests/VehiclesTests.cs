@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class A8_Vehicles
+public class VehiclesTests
 {
     private static GameObject SpawnVehicle()
     {
@@ -56,8 +56,8 @@ public class A8_Vehicles
     {
         MainMenuEvents.Instance.Resume();
         Game.StepUntil(() => false, 2); // the spawned player's view is reset a moment later; aim after it
-        A9_Devices.Approach(roach.transform.Find("RearBay"));
-        Assert.True(A9_Devices.Press("Use", () => RoachWindow.Instance.IsOpen));
+        DevicesTests.Approach(roach.transform.Find("RearBay"));
+        Assert.True(DevicesTests.Press("Use", () => RoachWindow.Instance.IsOpen));
     }
 
     // The admin's client fuels its stocked Roach through the RoachWindow and uses its door until it sits powered at the wheel.
@@ -66,13 +66,13 @@ public class A8_Vehicles
         Game.Run("g " + (int)EItemCode.Gasoline + " 5");
         var inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
         Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Gasoline) == 5, 10));
-        A9_Devices.Approach(roach.transform.Find("RearBay"));
-        Assert.True(A9_Devices.Press("Use", () => RoachWindow.Instance.IsOpen));
+        DevicesTests.Approach(roach.transform.Find("RearBay"));
+        Assert.True(DevicesTests.Press("Use", () => RoachWindow.Instance.IsOpen));
         int slot = System.Array.FindIndex(inventory.Items, i => i != null && i.Item.ItemId == (int)EItemCode.Gasoline);
         roach.GetComponent<Inventory>().MoveItem(inventory, 3, slot);
         Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Gasoline) == 0, 10));
         RoachWindow.Instance.Close();
-        A9_Devices.Approach(roach.transform.Find("Door"));
+        DevicesTests.Approach(roach.transform.Find("Door"));
         var motor = game.FocusedPlayer.GetComponent<CharacterMotorSimple>();
         Assert.True(Game.Press("Use", () => motor.InsideVehicle == roach.DriverSeat));
         Assert.True(Game.StepUntil(() => roach.Powered, 5));
@@ -93,7 +93,7 @@ public class A8_Vehicles
             server.Send("stockvehicles");
             MainMenuEvents.Instance.Resume();
             Game.StepUntil(() => false, 2);
-            A9_Devices.Approach(roach.transform.Find("Door"));
+            DevicesTests.Approach(roach.transform.Find("Door"));
             var motor = game.FocusedPlayer.GetComponent<CharacterMotorSimple>();
             Assert.True(Game.Press("Use", () => motor.InsideVehicle == roach.DriverSeat));
             Assert.Same(game.FocusedPlayer, roach.DriverSeat.Passenger);
@@ -140,7 +140,7 @@ public class A8_Vehicles
             Game.Run("spawn VehicleWreck");
             GameObject wreck = null;
             Assert.True(Game.StepUntil(() => (wreck = GameObject.Find("VehicleWreck(Clone)")) != null, 20));
-            A9_Devices.Approach(wreck.transform);
+            DevicesTests.Approach(wreck.transform);
             Rewired.ReInput.SetButton("PrimaryFire", true);
             Assert.True(Game.StepUntil(() => wreck == null || !wreck.activeInHierarchy, 20));
             Rewired.ReInput.SetButton("PrimaryFire", false);
@@ -177,7 +177,7 @@ public class A8_Vehicles
             Assert.True(Game.StepUntil(() => roach.ClientClaimed && claim.text == roach.ClientClaimString && claim.text.Length > 0, 10));
             RoachWindow.Instance.Close();
 
-            A9_Devices.Approach(roach.transform.Find("Door"));
+            DevicesTests.Approach(roach.transform.Find("Door"));
             var motor = game.FocusedPlayer.GetComponent<CharacterMotorSimple>();
             Assert.True(Game.Press("Use", () => motor.InsideVehicle == roach.DriverSeat));
             Assert.Same(roach.transform, motor.transform.parent);
@@ -213,10 +213,10 @@ public class A8_Vehicles
             Game.Run("spawn Roach");
             VehicleClientSimple roach = null;
             Assert.True(Game.StepUntil(() => (roach = Object.FindObjectOfType<VehicleClientSimple>()) != null, 20));
-            A9_Devices.Look(0.3f); // "spawn" places 4 m along the look: over the Roach's seat
+            DevicesTests.Look(0.3f); // "spawn" places 4 m along the look: over the Roach's seat
             Game.Run("spawn StoneNode");
             Assert.True(Game.StepUntil(() => GameObject.Find("StoneNode(Clone)") != null, 20));
-            A9_Devices.Approach(roach.transform.Find("Door"));
+            DevicesTests.Approach(roach.transform.Find("Door"));
             var motor = game.FocusedPlayer.GetComponent<CharacterMotorSimple>();
             Assert.False(Game.Press("Use", () => motor.InsideVehicle != null));
 

@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class A12_World
+public class WorldTests
 {
     private static EBiomePreset BiomeAt(Vector2 position)
     {

@@ -5,7 +5,7 @@ using Assets.Scripts.Core;
 using UnityEngine;
 using Xunit;
 
-public class A5_Items
+public class ItemsTests
 {
     [Fact]
     public void ItemTableIsBuiltAtStart()
@@ -158,7 +158,7 @@ public class A5_Items
             Assert.Equal(EInteractionVerb.ItemIconDefer, dropped.DisplayData.InteractionVerb);
             Assert.Null(inventory.GetSlot(0));
             Game.StepUntil(() => false, 2); // the server's slow updates of the world item, come to rest
-            A9_Devices.Approach(dropped.transform);
+            DevicesTests.Approach(dropped.transform);
             Assert.True(Game.Press("Use", () => inventory.CountItem((int)EItemCode.RawSteak) == 1));
             Assert.True(Game.StepUntil(() => dropped == null || !dropped.gameObject.activeInHierarchy));
             lock (server.Output) Assert.DoesNotContain(server.Output, l => l.Contains("Exception"));
@@ -219,7 +219,7 @@ public class A5_Items
             Rewired.ReInput.SetButton("MoveForwards", false);
             Game.StepUntil(() => false, 1);
             CrafterWindow window = CrafterWindow.Instance;
-            Assert.True(A9_Devices.Press("Use", () => window.IsOpen));
+            Assert.True(DevicesTests.Press("Use", () => window.IsOpen));
             Inventory storage = bench.GetComponent<Inventory>();
             storage.MoveItem(inventory, 0, 0);
             storage.MoveItem(inventory, 1, 1);

@@ -5,7 +5,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-public class A10_Creatures
+public class CreaturesTests
 {
     private static T Creature<T>(string prefab) where T : Component
     {

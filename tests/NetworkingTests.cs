@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class A2_Networking
+public class NetworkingTests
 {
     // The class-instance pool hands back a released instance before it grows, then doubles; `dumpleaks` reports it.
     [Fact]

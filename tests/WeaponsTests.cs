@@ -2,14 +2,14 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// A6: antilag verification of hit claims against the hitbox history the server's player tick writes.
-public class A6_Weapons
+// Antilag verification of hit claims against the hitbox history the server's player tick writes.
+public class WeaponsTests
 {
     [Fact]
     public void HitClaimsAreVerifiedAgainstTheRecordedHitboxHistory()
     {
         PlayerProcess client;
-        PlayerStatManager player = A4_Stats.Join(out client);
+        PlayerStatManager player = StatsTests.Join(out client);
         using (client)
         {
             var history = player.GetComponent<HitboxHistoryManager>();
@@ -87,7 +87,7 @@ public class A6_Weapons
         Game.Run("spawn StoneNode");
         ResourceNode rock = null;
         Assert.True(Game.StepUntil(() => (rock = Object.FindObjectsOfType<ResourceNode>().FirstOrDefault(r => Vector3.Distance(r.transform.position, player.position) < 6f)) != null, 20));
-        A9_Devices.Approach(rock.transform);
+        DevicesTests.Approach(rock.transform);
         return rock.gameObject;
     }
 
@@ -107,7 +107,7 @@ public class A6_Weapons
             for (int shot = 0; shot < 30 && rock != null && rock.activeInHierarchy; shot++)
             {
                 Hold("PrimaryFire", () => false, 2);
-                A9_Devices.WithoutCreatures(server, () => false, 1);
+                DevicesTests.WithoutCreatures(server, () => false, 1);
             }
             Rewired.ReInput.SetButton("SecondaryFire", false);
             Assert.True(rock == null || !rock.activeInHierarchy);
@@ -147,7 +147,7 @@ public class A6_Weapons
         using (PlayerProcess server = Game.JoinAsAdminClient(out game))
         {
             Equip(game, 155, "g 155 1");
-            A9_Devices.Look(0.3f);
+            DevicesTests.Look(0.3f);
             Game.Press("SecondaryFire", 0.5f);
             Assert.True(Game.StepUntil(() => Count((EItemCode)155) == 1, 10));
             ExplosiveDynamicClient dynamite = null;
@@ -193,7 +193,7 @@ public class A6_Weapons
     public void AClientsOwnPrimaryFireFiresItsEquippedPistol()
     {
         GameManager game;
-        using (A7_Construction.JoinAsClient(out game))
+        using (ConstructionTests.JoinAsClient(out game))
         {
             Game.Run("g 279 1");
             Game.Run("g " + (int)EItemCode.PistolBullet + " 20");
@@ -244,7 +244,7 @@ public class A6_Weapons
             Game.Run("spawn StorageCrate");
             GameObject crate = null;
             Assert.True(Game.StepUntil(() => (crate = GameObject.Find("StorageCrateProxy(Clone)")) != null, 20));
-            A9_Devices.Approach(crate.transform);
+            DevicesTests.Approach(crate.transform);
             UnityEngine.UI.Image bar = ThrowChargeIndicator.Instance.GetComponent<UnityEngine.UI.Image>();
             Assert.True(Hold("PrimaryFire", () => bar.fillAmount > 0f && bar.fillAmount < 1f, 10));
             Game.StepUntil(() => false, 2);
@@ -292,7 +292,7 @@ public class A6_Weapons
                 Game.Press("MoveBackwards", 1f);
                 Assert.InRange(Vector3.Distance(target.transform.position, game.FocusedPlayer.transform.position), 0.8f, 2.5f);
                 if (atHead) // high on the head: a hit just above the chest box starts its next cast inside it, a chest claim at (0,0,0)
-                    A9_Devices.Look((target.transform.Find("HitboxHead").position + Vector3.up * 0.2f - game.FocusedPlayer.GetComponentInChildren<Assets.Scripts.Core.CamPivot>().transform.position).normalized.y);
+                    DevicesTests.Look((target.transform.Find("HitboxHead").position + Vector3.up * 0.2f - game.FocusedPlayer.GetComponentInChildren<Assets.Scripts.Core.CamPivot>().transform.position).normalized.y);
 
                 var marker = Object.FindObjectOfType<CrosshairHitIndicator>();
                 bool marked = false;
@@ -346,7 +346,7 @@ public class A6_Weapons
             var inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
             var storage = roach.GetComponent<Inventory>();
             Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Paint001) == 1, 10));
-            A8_Vehicles.OpenWindow(roach);
+            VehiclesTests.OpenWindow(roach);
             storage.MoveItem(inventory, 5, System.Array.FindIndex(inventory.Items, i => i != null && i.Item.ItemId == (int)EItemCode.Paint001));
             Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Paint001) == 0, 10));
             RoachWindow.Instance.ApplyPaint();

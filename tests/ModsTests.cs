@@ -7,7 +7,7 @@ using Xunit;
 
 // Mods: the server's start (shared environment, config/defaultdependencies, mods/), loadmod through the
 // Steam workshop stand-in (a folder beside the executable), a joining client's sync, saves, reset.
-public class A14_Mods : IDisposable
+public class ModsTests : IDisposable
 {
     private static readonly string Data = Application.dataPath;
     private static readonly string Dependencies = Path.Combine(Data, "config", "defaultdependencies");

@@ -2,8 +2,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// A4: the stats of a player that a real client (Player process) spawns on a server hosted here.
-public class A4_Stats
+// The stats of a player that a real client (Player process) spawns on a server hosted here.
+public class StatsTests
 {
     public static PlayerStatManager Join(out PlayerProcess client)
     {
@@ -190,12 +190,12 @@ public class A4_Stats
             Assert.True(Game.StepUntil(() => equip.GetEquippedItem() != null, 20));
             Rewired.ReInput.SetButton("Hotbar1", false);
             Game.StepUntil(() => false, 1);
-            A9_Devices.Look(-0.4f);
+            DevicesTests.Look(-0.4f);
             Game.Press("SecondaryFire", 0.5f);
             ExplosiveDynamicClient dynamite = null;
             Assert.True(Game.StepUntil(() => (dynamite = Object.FindObjectOfType<ExplosiveDynamicClient>()) != null, 5));
             // a Bor beside it as the fuse (3 s) runs out
-            A9_Devices.Look(0f);
+            DevicesTests.Look(0f);
             Game.StepUntil(() => false, 1);
             Game.Run("spawn AIBor");
             Vector3 ahead = game.FocusedPlayer.transform.position;
@@ -225,7 +225,7 @@ public class A4_Stats
             Game.Run("g " + (int)EItemCode.Arrow + " 7");
             Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.Arrow) == 7 && inventory.CountItem(155) == 5 && inventory.CountItem(314) == 1, 20));
             Inventory locker = Spawn("StorageCrate");
-            A9_Devices.Approach(locker.transform);
+            DevicesTests.Approach(locker.transform);
             Equip(inventory, 314);
             Rewired.ReInput.SetButton("PrimaryFire", true);
             Assert.True(Game.StepUntil(() => locker == null || !locker.gameObject.activeInHierarchy, 20), "not disassembled");
@@ -233,14 +233,14 @@ public class A4_Stats
             Assert.True(Game.StepUntil(() => inventory.CountItem((int)EItemCode.StorageLocker) == 1, 10), "no kit");
 
             Inventory crate = Spawn("StorageCrate");
-            A9_Devices.Approach(crate.transform);
-            Assert.True(A9_Devices.Press("Use", () => RemoteStorageWindow.Instance.IsOpen));
+            DevicesTests.Approach(crate.transform);
+            Assert.True(DevicesTests.Press("Use", () => RemoteStorageWindow.Instance.IsOpen));
             crate.MoveItem(inventory, 0, Slot(inventory, (int)EItemCode.Arrow));
             Assert.True(Game.StepUntil(() => crate.CountItem((int)EItemCode.Arrow) == 7, 5));
             RemoteStorageWindow.Instance.Close();
-            A9_Devices.Approach(crate.transform);
+            DevicesTests.Approach(crate.transform);
             Equip(inventory, 155);
-            A9_Devices.Look(-0.7f);
+            DevicesTests.Look(-0.7f);
             for (int i = 0; i < 5 && crate != null && crate.gameObject.activeInHierarchy; i++)
             {
                 Game.Press("SecondaryFire", 0.5f);
@@ -248,8 +248,8 @@ public class A4_Stats
             }
             Inventory cache = null;
             Assert.True(Game.StepUntil(() => (cache = Object.FindObjectsOfType<Inventory>().FirstOrDefault(i => i.name.StartsWith("WorldItemCache"))) != null, 10), "no cache");
-            A9_Devices.Approach(cache.transform);
-            Assert.True(A9_Devices.Press("Use", () => RemoteStorageWindow.Instance.IsOpen));
+            DevicesTests.Approach(cache.transform);
+            Assert.True(DevicesTests.Press("Use", () => RemoteStorageWindow.Instance.IsOpen));
             Assert.True(Game.StepUntil(() => cache.CountItem((int)EItemCode.Arrow) == 7, 5));
             lock (server.Output) Assert.DoesNotContain(server.Output, l => l.Contains("Exception"));
             Assert.False(Game.Logged("Exception"));
@@ -259,7 +259,7 @@ public class A4_Stats
     // The device the admin's client spawns level ahead (console "spawn"), its storage as this client holds it.
     private static Inventory Spawn(string prefab)
     {
-        A9_Devices.Look(0f);
+        DevicesTests.Look(0f);
         Game.Run("spawn " + prefab);
         Inventory device = null;
         Assert.True(Game.StepUntil(() => (device = Object.FindObjectsOfType<Inventory>().FirstOrDefault(i => i.name.StartsWith(prefab + "Proxy"))) != null, 20));
@@ -275,7 +275,7 @@ public class A4_Stats
     private static void Equip(PlayerInventory inventory, int item)
     {
         EquippedHandlerOwner equip = inventory.GetComponent<EquippedHandlerOwner>();
-        Assert.True(A9_Devices.Press("Hotbar" + (Slot(inventory, item) + 1), () => equip.GetEquippedItem() != null && equip.GetEquippedItem().Item.ItemId == item));
+        Assert.True(DevicesTests.Press("Hotbar" + (Slot(inventory, item) + 1), () => equip.GetEquippedItem() != null && equip.GetEquippedItem().Item.ItemId == item));
     }
 
     // Players in a campfire the admin's client lights (he stands in it and teleports the other player to
@@ -307,7 +307,7 @@ public class A4_Stats
                 CampfireMachine campfire = null;
                 Assert.True(Game.StepUntil(() => (campfire = Object.FindObjectOfType<CampfireMachine>()) != null && inventory.CountItem((int)EItemCode.Wood) == 1, 20));
                 MainMenuEvents.Instance.Resume();
-                A9_Devices.Approach(campfire.transform, 0.3f);
+                DevicesTests.Approach(campfire.transform, 0.3f);
                 for (int i = 0; i < 4 && !CampfireWindow.Instance.IsOpen; i++)
                 {
                     Rewired.ReInput.SetButton("Use", true);

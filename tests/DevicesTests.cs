@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class A9_Devices
+public class DevicesTests
 {
     // A stone pickaxe in hand (hotbar 1) before a rock the admin spawned ahead: held PrimaryFire swings it, the
     // server's swing mines the rock, and its loot (stone or iron ore) rolls into the holder's inventory before it breaks.
@@ -92,7 +92,7 @@ public class A9_Devices
     public void ServerTouchesTheUsableThePlayerLooksAt()
     {
         PlayerProcess client;
-        PlayerStatManager player = A4_Stats.Join(out client);
+        PlayerStatManager player = StatsTests.Join(out client);
         using (client)
         {
             GameObject door = HNetworkManager.Instance.NetInstantiate("WoodDoor", player.transform.position + new Vector3(0, 0, 4), Quaternion.identity, GameManager.GetSceneTime());
@@ -149,7 +149,7 @@ public class A9_Devices
     private static SleeperCrate DisconnectWithArrows(string command, out PlayerIdentity identity)
     {
         PlayerProcess client;
-        PlayerStatManager player = A4_Stats.Join(out client);
+        PlayerStatManager player = StatsTests.Join(out client);
         Game.Run(command);
         GlobalItemManager.Instance.GiveItem(EItemCode.Arrow, 5, player.Storage);
         identity = GameManager.Instance.GetSession(player.networkView.owner).Identity;
@@ -219,7 +219,7 @@ public class A9_Devices
         {
             PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
             MainMenuEvents.Instance.Resume();
-            CampfireMachine campfire = A7_Construction.PlaceKit<CampfireMachine>(EItemCode.Campfire);
+            CampfireMachine campfire = ConstructionTests.PlaceKit<CampfireMachine>(EItemCode.Campfire);
             foreach (EItemCode item in new[] { EItemCode.Wood, EItemCode.Coal, EItemCode.RawSteak, EItemCode.IronOre })
                 Game.Run("g " + (int)item + " 1");
             Approach(campfire.transform);
@@ -233,7 +233,7 @@ public class A9_Devices
             System.Action<ItemSlot, EItemCode> drop = (slot, item) =>
             {
                 Assert.True(Game.StepUntil(() => inventory.CountItem((int)item) == 1, 10));
-                slot.Storage.MoveItem(inventory, slot.SlotNumber, A7_Construction.Slot(inventory, item));
+                slot.Storage.MoveItem(inventory, slot.SlotNumber, ConstructionTests.Slot(inventory, item));
                 Assert.True(Game.StepUntil(() => storage.CountItem((int)item) == 1, 5));
             };
             drop(window.StorageSlots[0], EItemCode.RawSteak);
@@ -484,7 +484,7 @@ public class A9_Devices
     public void LootSpawnerPutsFilledCachesAtItsSpawnPointsOncePlayersAreOn()
     {
         PlayerProcess client;
-        A4_Stats.Join(out client);
+        StatsTests.Join(out client);
         using (client)
         {
             LootSpawner spawner = Object.FindObjectOfType<LootSpawner>();
@@ -651,7 +651,7 @@ public class A9_Devices
     public void TrapIgnoresAPlayerAlreadyInsideWhenItAppears()
     {
         PlayerProcess client;
-        PlayerStatManager player = A4_Stats.Join(out client);
+        PlayerStatManager player = StatsTests.Join(out client);
         using (client)
         {
             GameObject trap = HNetworkManager.Instance.NetInstantiate("SpawnerTrap", player.transform.position, Quaternion.identity, GameManager.GetSceneTime());
@@ -685,7 +685,7 @@ public class A9_Devices
     public void MedusaVineOnceRipeHitsAndPoisonsThePlayerTouchingIt()
     {
         PlayerProcess client;
-        PlayerStatManager player = A4_Stats.Join(out client);
+        PlayerStatManager player = StatsTests.Join(out client);
         using (client)
         {
             Object.Destroy(Object.FindObjectOfType<CreatureSpawnDirector>().gameObject);

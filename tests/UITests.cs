@@ -7,7 +7,7 @@ using Xunit;
 
 // The client's front end: the menu scene GameManager creates on a client (Resources/UIFocusManager), the
 // connection prompt, the console window, languages from Translations/*.csv chosen by the saved options.
-public class A13_UI : IDisposable
+public class UITests : IDisposable
 {
     private static readonly string Translations = Path.Combine(Application.dataPath, "..", "Translations");
 
@@ -171,7 +171,7 @@ public class A13_UI : IDisposable
             OwnershipStakeClient stake = null;
             Assert.True(Game.StepUntil(() => (stake = UnityEngine.Object.FindObjectOfType<OwnershipStakeClient>()) != null, 20));
             MainMenuEvents.Instance.Resume();
-            A9_Devices.Approach(stake.transform);
+            DevicesTests.Approach(stake.transform);
             OwnershipStakeWindow window = OwnershipStakeWindow.Instance;
             for (int i = 0; i < 4 && !window.IsOpen; i++)
             {
@@ -279,7 +279,7 @@ public class A13_UI : IDisposable
             Game.Run("spawn Roach");
             VehicleClientSimple roach = null;
             Assert.True(Game.StepUntil(() => (roach = UnityEngine.Object.FindObjectOfType<VehicleClientSimple>()) != null, 20));
-            A8_Vehicles.OpenWindow(roach);
+            VehiclesTests.OpenWindow(roach);
             RoachWindow.Instance.ToggleClaim();
             Assert.True(Game.StepUntil(() => roach.ClientClaimed, 10));
             RoachWindow.Instance.Close();
@@ -291,7 +291,7 @@ public class A13_UI : IDisposable
             CharacterOptionsWindow.Instance.UnclaimVehicle();
             Assert.True(Game.StepUntil(() => !VehicleOwnershipManagerClient.Instance.HasClaim() && unclaim.text == "No Current Claims", 10));
             Press("Inventory");
-            Assert.True(A9_Devices.Press("Use", () => RoachWindow.Instance.IsOpen));
+            Assert.True(DevicesTests.Press("Use", () => RoachWindow.Instance.IsOpen));
             Assert.True(Game.StepUntil(() => !roach.ClientClaimed, 10));
         }
     }
@@ -373,7 +373,7 @@ public class A13_UI : IDisposable
 
 // The main menu's parts fed by the master server stand-in. The changelog: every version block shown (the last too),
 // the menu badge until the window is opened, and an empty changelog shows nothing without failing.
-public class A13_UIChangelog : IClassFixture<MasterServerProcess>
+public class UIChangelogTests : IClassFixture<MasterServerProcess>
 {
     private static readonly string Served = Path.Combine(Path.GetTempPath(), "masterserver-" + Environment.ProcessId, "changelog.txt");
 

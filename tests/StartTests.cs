@@ -5,7 +5,7 @@ using Steamworks;
 using UnityEngine;
 using Xunit;
 
-public class A3_Start
+public class StartTests
 {
     private const ulong PlayerId = SteamUser.DefaultSteamId;
 

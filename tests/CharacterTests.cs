@@ -4,7 +4,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-public class A11_Character
+public class CharacterTests
 {
     // Frames at the pace of the server's clock, so that the client's ticks keep in step with it.
     private static void StepRealTime(double seconds)
@@ -129,13 +129,13 @@ public class A11_Character
     [Fact]
     public void WalkingOffAFloorDoesNoHarmButFallingOffAStairTopDoes()
     {
-        string folder = A7_Construction.NewSaveFolder();
+        string folder = ConstructionTests.NewSaveFolder();
         Game.Host();
         Game.Run("savepath " + folder);
-        A7_Construction.PlaceFloor(new Vector3(1025f, 0f, 1022f));
+        ConstructionTests.PlaceFloor(new Vector3(1025f, 0f, 1022f));
         for (int step = 1; step <= 8; step++)
         {
-            A7_Construction.PlaceFloor(new Vector3(1025f, 0.4f * step - 0.125f, 1027f + step));
+            ConstructionTests.PlaceFloor(new Vector3(1025f, 0.4f * step - 0.125f, 1027f + step));
         }
         Game.Run("saveserver a11stair");
         Assert.True(Game.StepUntil(() => Game.Logged("Writing to disk completed"), 20));

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class A7_Construction
+public class ConstructionTests
 {
     private static readonly Vector3 FloorPosition = new Vector3(10f, 5f, 10f);
 
@@ -201,11 +201,11 @@ public class A7_Construction
     {
         Game.Run("g " + (int)kit + " 1");
         Assert.True(Game.StepUntil(() => Count(kit) == 1, 20));
-        Assert.True(A9_Devices.Press("Hotbar1", () => Object.FindObjectOfType<ConstructionPrefabProxy>() != null), "no ghost");
-        A9_Devices.Look(look);
+        Assert.True(DevicesTests.Press("Hotbar1", () => Object.FindObjectOfType<ConstructionPrefabProxy>() != null), "no ghost");
+        DevicesTests.Look(look);
         Game.StepUntil(() => false, 1);
         T device = null;
-        Assert.True(A9_Devices.Press("PrimaryFire", () => (device = Object.FindObjectOfType<T>()) != null), "not placed");
+        Assert.True(DevicesTests.Press("PrimaryFire", () => (device = Object.FindObjectOfType<T>()) != null), "not placed");
         Assert.True(Game.StepUntil(() => Count(kit) == 0, 10));
         return device;
     }
@@ -226,7 +226,7 @@ public class A7_Construction
         {
             CampfireMachine furnace = PlaceKit<CampfireMachine>(EItemCode.Blastfurnace);
             Inventory storage = LightFire(furnace, "BLAST FURNACE", EItemCode.Coal, EItemCode.Metal2Ore);
-            Assert.True(A9_Devices.WithoutCreatures(server, () => storage.CountItem((int)EItemCode.ShapedMetal2) == 1, 60), "not smelted at " + furnace.Temperature);
+            Assert.True(DevicesTests.WithoutCreatures(server, () => storage.CountItem((int)EItemCode.ShapedMetal2) == 1, 60), "not smelted at " + furnace.Temperature);
             Assert.Equal(0, storage.CountItem((int)EItemCode.Metal2Ore));
             Assert.Equal(100f, game.FocusedPlayer.GetComponent<EntityStats>().GetFluidEffect(EEntityFluidEffectType.Health).GetValue());
         }
@@ -254,8 +254,8 @@ public class A7_Construction
     {
         PlayerInventory inventory = GameManager.Instance.FocusedPlayer.GetComponent<PlayerInventory>();
         foreach (EItemCode item in items) Game.Run("g " + (int)item + " 1");
-        A9_Devices.Approach(fire.transform);
-        Assert.True(A9_Devices.Press("Use", () => CampfireWindow.Instance.IsOpen));
+        DevicesTests.Approach(fire.transform);
+        Assert.True(DevicesTests.Press("Use", () => CampfireWindow.Instance.IsOpen));
         Assert.Equal(title, CampfireWindow.Instance.TitleText.text);
         Inventory storage = fire.GetComponent<Inventory>();
         for (int i = 0; i < items.Length; i++)
@@ -277,8 +277,8 @@ public class A7_Construction
         using (PlayerProcess server = JoinAsClient(out game))
         {
             WorkbenchProxy workbench = PlaceKit<WorkbenchProxy>(EItemCode.Workbench);
-            A9_Devices.Approach(workbench.transform);
-            Assert.True(A9_Devices.Press("Use", () => CrafterWindow.Instance.IsOpen));
+            DevicesTests.Approach(workbench.transform);
+            Assert.True(DevicesTests.Press("Use", () => CrafterWindow.Instance.IsOpen));
         }
     }
 
@@ -294,8 +294,8 @@ public class A7_Construction
         {
             PlaceKit<GenericDeviceUsableInterfaceClient>(EItemCode.StorageLocker);
             Game.Run("g " + (int)EItemCode.Arrow + " 5");
-            A9_Devices.Approach(crate().transform);
-            Assert.True(A9_Devices.Press("Use", () => RemoteStorageWindow.Instance.IsOpen));
+            DevicesTests.Approach(crate().transform);
+            Assert.True(DevicesTests.Press("Use", () => RemoteStorageWindow.Instance.IsOpen));
             PlayerInventory inventory = game.FocusedPlayer.GetComponent<PlayerInventory>();
             crate().MoveItem(inventory, 0, Slot(inventory, EItemCode.Arrow));
             Assert.True(Game.StepUntil(() => crate().CountItem((int)EItemCode.Arrow) == 5, 5));
@@ -312,8 +312,8 @@ public class A7_Construction
             Assert.True(Game.StepUntil(() => joined.GameState == EGameState.ClientReady && joined.FocusedPlayer != null && crate() != null, 60));
             MainMenuEvents.Instance.Resume();
             Game.StepUntil(() => false, 2);
-            A9_Devices.Approach(crate().transform);
-            Assert.True(A9_Devices.Press("Use", () => RemoteStorageWindow.Instance.IsOpen));
+            DevicesTests.Approach(crate().transform);
+            Assert.True(DevicesTests.Press("Use", () => RemoteStorageWindow.Instance.IsOpen));
             Assert.True(Game.StepUntil(() => crate().CountItem((int)EItemCode.Arrow) == 5, 5));
         }
     }
@@ -328,14 +328,14 @@ public class A7_Construction
         {
             server.Send("settime 0.95");
             FireTorchClient torch = PlaceKit<FireTorchClient>(EItemCode.WallTorch);
-            A9_Devices.Approach(torch.transform);
-            Assert.True(A9_Devices.Press("Use", () => torch.IsLit));
+            DevicesTests.Approach(torch.transform);
+            Assert.True(DevicesTests.Press("Use", () => torch.IsLit));
 
             DoorSingleClient shack = PlaceKit<DoorSingleClient>(EItemCode.BasicShack);
             Assert.StartsWith("ShackProxy", shack.name);
             Game.Run("g " + (int)EItemCode.BasicShack + " 1");
             Assert.True(Game.StepUntil(() => Count(EItemCode.BasicShack) == 1, 20));
-            Assert.True(A9_Devices.Press("Hotbar1", () => Object.FindObjectOfType<ConstructionPrefabProxy>() != null), "no ghost");
+            Assert.True(DevicesTests.Press("Hotbar1", () => Object.FindObjectOfType<ConstructionPrefabProxy>() != null), "no ghost");
             Game.Press("PrimaryFire", 0.3f);
             Assert.False(Game.StepUntil(() => Count(EItemCode.BasicShack) == 0, 3));
         }
@@ -423,7 +423,7 @@ public class A7_Construction
             Assert.Equal(1, wall.GetAttachmentCount());
             ExplosiveDynamicClient c4 = PlaceKit<ExplosiveDynamicClient>(EItemCode.C4Explosive, 0f);
             Assert.InRange(c4.transform.position.z, 1026.5f, 1027.2f);
-            Assert.True(A9_Devices.Hold("Use", () => c4.IsArmed));
+            Assert.True(DevicesTests.Hold("Use", () => c4.IsArmed));
             Assert.True(Game.StepUntil(() => wall == null || wall.GetAttachmentCount() == 0, 15));
         }
     }
