@@ -67,28 +67,28 @@ public class NetMovementClientOwner : NetworkEntityComponentBase
 
     public void UpdateToTick(double EntityTimeFluid)
     {
-        int num = System.Math.Max(0, (int)EntityTimeFluid);
-        double num2 = EntityTimeFluid - (double)num;
-        bool flag = _character.InsideVehicle == null;
-        int time = num + 1;
-        int time2 = num;
-        NetMovementServerPlayerOwned.ServerOwnedState timeAllowNull = _serverOwnedHistory.GetTime(time2, true);
-        NetMovementServerPlayerOwned.ServerOwnedState timeAllowNull2 = _serverOwnedHistory.GetTime(time, true);
-        CharMotorRewindDependantState timeAllowNull3 = _rewindDependantHistory.GetTime(time2, false);
-        CharMotorRewindDependantState timeAllowNull4 = _rewindDependantHistory.GetTime(time, false);
-        if (timeAllowNull == null || timeAllowNull == timeAllowNull2)
+        int tick = System.Math.Max(0, (int)EntityTimeFluid);
+        double fraction = EntityTimeFluid - (double)tick;
+        bool outsideVehicle = _character.InsideVehicle == null;
+        int toTime = tick + 1;
+        int fromTime = tick;
+        NetMovementServerPlayerOwned.ServerOwnedState fromServerState = _serverOwnedHistory.GetTime(fromTime, true);
+        NetMovementServerPlayerOwned.ServerOwnedState toServerState = _serverOwnedHistory.GetTime(toTime, true);
+        CharMotorRewindDependantState fromMotorState = _rewindDependantHistory.GetTime(fromTime, false);
+        CharMotorRewindDependantState toMotorState = _rewindDependantHistory.GetTime(toTime, false);
+        if (fromServerState == null || fromServerState == toServerState)
         {
             return;
         }
         _lastRenderDirection = _controller.GetDirectionVector();
         _character.DirectionVectorOffset = _lastRenderDirection;
         _character.UpdateCharacterDirection(true);
-        Vector3 zero = Vector3.zero;
-        float num3 = timeAllowNull3.CrouchHeight;
-        float num4 = timeAllowNull3.SightedAmount;
-        if (timeAllowNull2 != null)
+        Vector3 velocity = Vector3.zero;
+        float crouchHeight = fromMotorState.CrouchHeight;
+        float sightedAmount = fromMotorState.SightedAmount;
+        if (toServerState != null)
         {
-            _lastRenderPosition = Vector3.Lerp(timeAllowNull.Position, timeAllowNull2.Position, (float)num2);
+            _lastRenderPosition = Vector3.Lerp(fromServerState.Position, toServerState.Position, (float)fraction);
             if (_lastRenderPosition.IsNan())
             {
                 Debug.Log("_lastRenderPosition velocity nan" + _lastRenderPosition);
@@ -97,7 +97,7 @@ public class NetMovementClientOwner : NetworkEntityComponentBase
             {
                 Debug.Log("OffsetTransform velocity nan" + _lastRenderPosition);
             }
-            if (flag)
+            if (outsideVehicle)
             {
                 FrameExtrapolateTransform.position = _lastRenderPosition + OffsetTransform.localPosition;
             }
@@ -105,27 +105,27 @@ public class NetMovementClientOwner : NetworkEntityComponentBase
             {
                 FrameExtrapolateTransform.localPosition = Vector3.zero;
             }
-            zero = Vector3.Lerp(timeAllowNull3.PreMoveVelocity, timeAllowNull4.PreMoveVelocity, (float)num2);
-            num3 = Mathf.Lerp(timeAllowNull3.CrouchHeight, timeAllowNull4.CrouchHeight, (float)num2);
-            num4 = Mathf.Lerp(timeAllowNull3.SightedAmount, timeAllowNull4.SightedAmount, (float)num2);
+            velocity = Vector3.Lerp(fromMotorState.PreMoveVelocity, toMotorState.PreMoveVelocity, (float)fraction);
+            crouchHeight = Mathf.Lerp(fromMotorState.CrouchHeight, toMotorState.CrouchHeight, (float)fraction);
+            sightedAmount = Mathf.Lerp(fromMotorState.SightedAmount, toMotorState.SightedAmount, (float)fraction);
         }
         else
         {
             DebugHelper.Dump("Capping out client buffer", 187, DebugLoggingLevel.High);
         }
-        if (!flag)
+        if (!outsideVehicle)
         {
-            zero = Vector3.zero;
-            num3 = 1f;
+            velocity = Vector3.zero;
+            crouchHeight = 1f;
         }
         _animInputs.SetTargetDirection(_lastRenderDirection);
-        _animInputs.SetCrouchHeight(num3);
-        _animInputs.SetSightedAmount(num4);
-        _animInputs.SetVelocity(zero);
-        _animInputs.SetIsGrounded(timeAllowNull3.IsGrounded, timeAllowNull3.TicksSinceJump < 3);
-        _camPivot.SetCrouchHeight(num3);
-        _camPivot.SetSightedAmount(num4);
-        _animInputs.SetSprinting(timeAllowNull3.IsSprinting);
+        _animInputs.SetCrouchHeight(crouchHeight);
+        _animInputs.SetSightedAmount(sightedAmount);
+        _animInputs.SetVelocity(velocity);
+        _animInputs.SetIsGrounded(fromMotorState.IsGrounded, fromMotorState.TicksSinceJump < 3);
+        _camPivot.SetCrouchHeight(crouchHeight);
+        _camPivot.SetSightedAmount(sightedAmount);
+        _animInputs.SetSprinting(fromMotorState.IsSprinting);
     }
 
     private void ReduceOffset()
@@ -140,42 +140,42 @@ public class NetMovementClientOwner : NetworkEntityComponentBase
 
     public void ReadOwnerUpdate(int messageTime, uLink.BitStream stream, BitPacker packer, uLink.NetworkMessageInfo info)
     {
-        Vector3 a = stream.ReadVector3();
-        Vector3 vector = stream.ReadVector3();
-        bool flag = packer.ReadBit();
-        bool flag2 = packer.ReadBit();
+        Vector3 serverPosition = stream.ReadVector3();
+        Vector3 serverVelocity = stream.ReadVector3();
+        bool isCrouching = packer.ReadBit();
+        bool isFirstPerson = packer.ReadBit();
         if (_character.InsideVehicle != null)
         {
             return;
         }
         int entityTime = networkManager.EntityTime;
         Vector3 position = OffsetTransform.position;
-        int num = messageTime - entityTime;
-        if (num < -100 || num < -200)
+        int timeDelta = messageTime - entityTime;
+        if (timeDelta < -100 || timeDelta < -200)
         {
-            _transform.position = a;
-            _character.CurrentVelocity = vector;
+            _transform.position = serverPosition;
+            _character.CurrentVelocity = serverVelocity;
         }
         else
         {
             NetMovementServerPlayerOwned.ServerOwnedState serverOwnedState = _serverOwnedHistory.GetForSave(messageTime).Data;
-            if (Vector3.SqrMagnitude(serverOwnedState.Position - a) < 0.01f && Vector3.SqrMagnitude(serverOwnedState.Velocity - vector) < 0.01f && serverOwnedState.IsCrouching == flag && serverOwnedState.IsFirstPerson == flag2)
+            if (Vector3.SqrMagnitude(serverOwnedState.Position - serverPosition) < 0.01f && Vector3.SqrMagnitude(serverOwnedState.Velocity - serverVelocity) < 0.01f && serverOwnedState.IsCrouching == isCrouching && serverOwnedState.IsFirstPerson == isFirstPerson)
             {
                 return;
             }
             if (InstantDebug.IsDebug)
             {
-                DebugHelper.Dump("Executing a correction: " + num, 12, DebugLoggingLevel.High);
+                DebugHelper.Dump("Executing a correction: " + timeDelta, 12, DebugLoggingLevel.High);
             }
-            serverOwnedState.Position = a;
-            serverOwnedState.Velocity = vector;
-            serverOwnedState.IsCrouching = flag;
-            serverOwnedState.IsFirstPerson = flag2;
+            serverOwnedState.Position = serverPosition;
+            serverOwnedState.Velocity = serverVelocity;
+            serverOwnedState.IsCrouching = isCrouching;
+            serverOwnedState.IsFirstPerson = isFirstPerson;
             _networkManagerOwner.Rewind(messageTime);
-            _transform.position = a;
-            _character.CurrentVelocity = vector;
-            _character.State.IsCrouching = flag;
-            _character.State.Perspective = (flag2 ? EPerspective.FirstPerson : EPerspective.ThirdPerson);
+            _transform.position = serverPosition;
+            _character.CurrentVelocity = serverVelocity;
+            _character.State.IsCrouching = isCrouching;
+            _character.State.Perspective = (isFirstPerson ? EPerspective.FirstPerson : EPerspective.ThirdPerson);
             while (networkManager.EntityTime < entityTime)
             {
                 _networkManagerOwner.Replay();
@@ -191,10 +191,10 @@ public class NetMovementClientOwner : NetworkEntityComponentBase
 
     public void Rewind(int time)
     {
-        CharMotorRewindDependantState timeAllowNull = _rewindDependantHistory.GetTime(time, false);
-        _character.State.SetValuesFrom(timeAllowNull);
-        NetMovementServerPlayerOwned.ServerOwnedState timeAllowNull2 = _serverOwnedHistory.GetTime(time, false);
-        _character.CurrentVelocity = timeAllowNull2.Velocity;
+        CharMotorRewindDependantState rewindState = _rewindDependantHistory.GetTime(time, false);
+        _character.State.SetValuesFrom(rewindState);
+        NetMovementServerPlayerOwned.ServerOwnedState serverState = _serverOwnedHistory.GetTime(time, false);
+        _character.CurrentVelocity = serverState.Velocity;
     }
 
     public void BeginUpdate()
@@ -234,38 +234,38 @@ public class NetMovementClientOwner : NetworkEntityComponentBase
         {
             Debug.LogError("_networkManagerOwner.ClientOwnedHistory was null!", this);
         }
-        NetMovementServerPlayerOwned.ClientOwnedState timeAllowNull = _networkManagerOwner.ClientOwnedHistory.GetTime(networkManager.EntityTime - 1, false);
-        if (timeAllowNull == null)
+        NetMovementServerPlayerOwned.ClientOwnedState clientState = _networkManagerOwner.ClientOwnedHistory.GetTime(networkManager.EntityTime - 1, false);
+        if (clientState == null)
         {
             Debug.LogError(string.Format("Buffer from NetworkEntityManagerPlayerOwner.ClientOwnedHistory.GetTime({0}) was null!", networkManager.EntityTime - 1), this);
             Debug.Log("Head time is " + _networkManagerOwner.ClientOwnedHistory.HeadTime);
         }
         else
         {
-            _character.InputControls = timeAllowNull.InputControls;
+            _character.InputControls = clientState.InputControls;
         }
-        Vector3 position = _transform.position;
+        Vector3 positionBefore = _transform.position;
         _character.Simulate(tickSize);
-        Vector3 position2 = _transform.position;
-        Vector3 vector = position2 - position;
-        Vector3 vector2 = _transform.TransformVector(-OffsetTransform.localPosition);
-        Debug.DrawLine(position2, position2 - vector, Color.magenta);
-        Debug.DrawLine(position2, position2 + vector2, Color.cyan);
+        Vector3 positionAfter = _transform.position;
+        Vector3 movement = positionAfter - positionBefore;
+        Vector3 offset = _transform.TransformVector(-OffsetTransform.localPosition);
+        Debug.DrawLine(positionAfter, positionAfter - movement, Color.magenta);
+        Debug.DrawLine(positionAfter, positionAfter + offset, Color.cyan);
         if (!isRewind)
         {
-            if (Mathf.Abs(vector2.x) > Mathf.Abs(vector2.x + vector.x))
+            if (Mathf.Abs(offset.x) > Mathf.Abs(offset.x + movement.x))
             {
-                vector2.x = Mathf.Max(Mathf.Abs(vector2.x) - Mathf.Abs(vector.x), 0f) * Mathf.Sign(vector2.x);
+                offset.x = Mathf.Max(Mathf.Abs(offset.x) - Mathf.Abs(movement.x), 0f) * Mathf.Sign(offset.x);
             }
-            if (Mathf.Abs(vector2.z) > Mathf.Abs(vector2.z + vector.z))
+            if (Mathf.Abs(offset.z) > Mathf.Abs(offset.z + movement.z))
             {
-                vector2.z = Mathf.Max(Mathf.Abs(vector2.z) - Mathf.Abs(vector.z), 0f) * Mathf.Sign(vector2.z);
+                offset.z = Mathf.Max(Mathf.Abs(offset.z) - Mathf.Abs(movement.z), 0f) * Mathf.Sign(offset.z);
             }
-            if (Mathf.Abs(vector2.y) > Mathf.Abs(vector2.y + vector.y))
+            if (Mathf.Abs(offset.y) > Mathf.Abs(offset.y + movement.y))
             {
-                vector2.y = Mathf.Max(Mathf.Abs(vector2.y) - Mathf.Abs(vector.y), 0f) * Mathf.Sign(vector2.y);
+                offset.y = Mathf.Max(Mathf.Abs(offset.y) - Mathf.Abs(movement.y), 0f) * Mathf.Sign(offset.y);
             }
-            OffsetTransform.position = _transform.position - vector2;
+            OffsetTransform.position = _transform.position - offset;
         }
         SaveServerHistory();
         SaveRewindState();
