@@ -94,36 +94,36 @@ public class StatBarHealth : StatBar
             DisplayText.text = _currentAlertString.String;
         }
         var value = _fluidEffect.GetValue();
-        var num = _fluidEffect.GetRealVelocity();
+        var velocity = _fluidEffect.GetRealVelocity();
         float deltaTime = Time.deltaTime;
-        SetMaterialVelocity(num);
-        float num2 = value / _maxValue;
-        if (num2 > _lagValue)
+        SetMaterialVelocity(velocity);
+        float fillFraction = value / _maxValue;
+        if (fillFraction > _lagValue)
         {
-            _lagValue = num2;
+            _lagValue = fillFraction;
         }
         else
         {
-            if (_lagValue - num2 < LagValuePerSecond * deltaTime)
+            if (_lagValue - fillFraction < LagValuePerSecond * deltaTime)
             {
-                _lagValue = num2;
+                _lagValue = fillFraction;
             }
             else
             {
                 _lagValue -= LagValuePerSecond * deltaTime;
             }
         }
-        GoodSlider.value = num2;
+        GoodSlider.value = fillFraction;
         LaggedSlider.value = _lagValue;
-        if (num > 0f)
+        if (velocity > 0f)
         {
-            float num7 = _fluidEffect.GetTimeToRange(110f, 100f);
-            if (num7 < 300f)
+            float timeToFull = _fluidEffect.GetTimeToRange(110f, 100f);
+            if (timeToFull < 300f)
             {
                 ArrowDownSliderGO.SetActive(false);
                 ArrowUpSliderGO.SetActive(true);
-                ArrowUpSlider.value = 1f - Mathf.Clamp(num2 - UpArrowOffset, 0.05f, 0.91f);
-                SetTimeString(num7);
+                ArrowUpSlider.value = 1f - Mathf.Clamp(fillFraction - UpArrowOffset, 0.05f, 0.91f);
+                SetTimeString(timeToFull);
             }
             else
             {
@@ -131,15 +131,15 @@ public class StatBarHealth : StatBar
                 ArrowUpSliderGO.SetActive(false);
             }
         }
-        else if (num <= 0f)
+        else if (velocity <= 0f)
         {
-            float num8 = _fluidEffect.GetTimeToRange(0f, -10f);
-            if (num8 < 120f)
+            float timeToEmpty = _fluidEffect.GetTimeToRange(0f, -10f);
+            if (timeToEmpty < 120f)
             {
                 ArrowUpSliderGO.SetActive(false);
                 ArrowDownSliderGO.SetActive(true);
-                ArrowDownSlider.value = Mathf.Clamp(num2 + DownArrowOffset, 0.05f, 0.85f);
-                SetTimeString(num8);
+                ArrowDownSlider.value = Mathf.Clamp(fillFraction + DownArrowOffset, 0.05f, 0.85f);
+                SetTimeString(timeToEmpty);
             }
             else
             {
@@ -165,22 +165,22 @@ public class StatBarHealth : StatBar
     {
         if (((int)timeToRange != _currentTimeValue) && timeToRange < 100f || (timeToRange >= 100f && (_currentTimeValue < 100 || (int)(timeToRange / 60f) != (int)(_currentTimeValue / 60f))))
         {
-            string text;
+            string timeString;
             if (timeToRange > 9998f)
             {
-                text = System.Globalization.NumberFormatInfo.CurrentInfo.PositiveInfinitySymbol;
+                timeString = System.Globalization.NumberFormatInfo.CurrentInfo.PositiveInfinitySymbol;
             }
             else
             {
-                text = (timeToRange < 100f) ? timeToRange.ToString("####") + "s" : (timeToRange / 60f).ToString("####") + "m";
+                timeString = (timeToRange < 100f) ? timeToRange.ToString("####") + "s" : (timeToRange / 60f).ToString("####") + "m";
             }
             if (ArrowDownSliderGO != null)
             {
-                ArrowDownText.text = text;
+                ArrowDownText.text = timeString;
             }
             if (ArrowUpSliderGO != null)
             {
-                ArrowUpText.text = text;
+                ArrowUpText.text = timeString;
             }
         }
         _currentTimeValue = (int)timeToRange;
@@ -201,17 +201,17 @@ public class StatBarHealth : StatBar
 
     public void SetIsOpen()
     {
-        bool flag = _currentAlertLevel > 1;
-        if (flag != _lastIsOpen)
+        bool isOpen = _currentAlertLevel > 1;
+        if (isOpen != _lastIsOpen)
         {
-            _lastIsOpen = flag;
-            RectTransform rectTransform = IconImage.rectTransform;
-            rectTransform.anchoredPosition = new Vector2((!flag) ? 15 : 30, rectTransform.anchoredPosition.y);
-            SliderPanel.anchoredPosition = new Vector2((!flag) ? 15 : 30, SliderPanel.anchoredPosition.y);
-            rectTransform.sizeDelta = new Vector2((!flag) ? 30 : 60, rectTransform.sizeDelta.y);
-            SliderPanel.sizeDelta = new Vector2((!flag) ? -30 : -60, SliderPanel.sizeDelta.y);
-            DisplayText.gameObject.SetActive(flag);
-            LayoutElement.minHeight = (flag ? 60 : 30);
+            _lastIsOpen = isOpen;
+            RectTransform iconRect = IconImage.rectTransform;
+            iconRect.anchoredPosition = new Vector2((!isOpen) ? 15 : 30, iconRect.anchoredPosition.y);
+            SliderPanel.anchoredPosition = new Vector2((!isOpen) ? 15 : 30, SliderPanel.anchoredPosition.y);
+            iconRect.sizeDelta = new Vector2((!isOpen) ? 30 : 60, iconRect.sizeDelta.y);
+            SliderPanel.sizeDelta = new Vector2((!isOpen) ? -30 : -60, SliderPanel.sizeDelta.y);
+            DisplayText.gameObject.SetActive(isOpen);
+            LayoutElement.minHeight = (isOpen ? 60 : 30);
         }
     }
 
@@ -223,8 +223,8 @@ public class StatBarHealth : StatBar
     {
         if (eventData.EventType == EEntityEventType.SetAlertLevel)
         {
-            KeyValuePair<int, string> keyValuePair = (KeyValuePair<int, string>)eventData.Data;
-            ChangeAlertLevel(keyValuePair.Key, keyValuePair.Value);
+            KeyValuePair<int, string> alert = (KeyValuePair<int, string>)eventData.Data;
+            ChangeAlertLevel(alert.Key, alert.Value);
             return;
         }
         if (eventData.EventType == EEntityEventType.AttentionRequired)
