@@ -106,8 +106,8 @@ public class StatBarDanger : StatBar
     public virtual void Update()
     {
         float value = FluidEffect.GetValue();
-        float num = FluidEffect.GetRealVelocity();
-        SetMaterialVelocity(num);
+        float velocity = FluidEffect.GetRealVelocity();
+        SetMaterialVelocity(velocity);
         if (!_currentAlertString.Valid)
         {
             _currentAlertString.Recalculate();
@@ -115,16 +115,16 @@ public class StatBarDanger : StatBar
         }
         if (value < _dangerMin)
         {
-            float num2 = (value - _minValue) / (_dangerMin - _minValue);
-            GoodSlider.value = num2;
-            if (num > 0f)
+            float safeFraction = (value - _minValue) / (_dangerMin - _minValue);
+            GoodSlider.value = safeFraction;
+            if (velocity > 0f)
             {
                 var timeToRange = FluidEffect.GetTimeToRange(_dangerMax, _dangerMin);
                 if (timeToRange < 3600)
                 {
                     ArrowDownSliderGO.SetActive(false);
                     ArrowUpSliderGO.SetActive(true);
-                    ArrowUpSlider.value = 1f - Mathf.Clamp(num2 - UpArrowOffset, 0.05f, 0.91f);
+                    ArrowUpSlider.value = 1f - Mathf.Clamp(safeFraction - UpArrowOffset, 0.05f, 0.91f);
                     SetTimeString(timeToRange);
                 }
                 else
@@ -137,14 +137,14 @@ public class StatBarDanger : StatBar
             }
             else
             {
-                if (num <= 0)
+                if (velocity <= 0)
                 {
                     var timeToRange = FluidEffect.GetTimeToRange(_minValue, _minValue - 10f);
                     if (timeToRange < 3600)
                     {
                         ArrowUpSliderGO.SetActive(false);
                         ArrowDownSliderGO.SetActive(true);
-                        ArrowDownSlider.value = Mathf.Clamp(num2 + DownArrowOffset, 0.05f, 0.85f);
+                        ArrowDownSlider.value = Mathf.Clamp(safeFraction + DownArrowOffset, 0.05f, 0.85f);
                         SetTimeString(timeToRange);
                     }
                     else
@@ -158,23 +158,23 @@ public class StatBarDanger : StatBar
         else
         {
             GoodSlider.value = 1f;
-            float num3 = (value - _dangerMin) / (_dangerMax - _dangerMin);
-            BadSlider.value = num3;
-            if (num > _slowestVelocity)
+            float dangerFraction = (value - _dangerMin) / (_dangerMax - _dangerMin);
+            BadSlider.value = dangerFraction;
+            if (velocity > _slowestVelocity)
             {
                 ArrowDownSliderGO.SetActive(true);
                 ArrowUpSliderGO.SetActive(false);
-                ArrowDownSlider.value = Mathf.Clamp(num3 + DownArrowOffset, 0.05f, 0.85f);
+                ArrowDownSlider.value = Mathf.Clamp(dangerFraction + DownArrowOffset, 0.05f, 0.85f);
                 SetTimeString(9999f);
             }
             else
             {
-                if (num < _slowestVelocity)
+                if (velocity < _slowestVelocity)
                 {
                     var timeToRange = FluidEffect.GetTimeToRange(_dangerMin, _minValue);
                     ArrowUpSliderGO.SetActive(false);
                     ArrowDownSliderGO.SetActive(true);
-                    ArrowDownSlider.value = Mathf.Clamp(num3 + DownArrowOffset, 0.05f, 0.85f);
+                    ArrowDownSlider.value = Mathf.Clamp(dangerFraction + DownArrowOffset, 0.05f, 0.85f);
                     SetTimeString(timeToRange);
                 }
                 else
@@ -202,22 +202,22 @@ public class StatBarDanger : StatBar
     {
         if (((int)timeToRange != _currentTimeValue) && timeToRange < 100f || (timeToRange >= 100f && (_currentTimeValue < 100 || (int)(timeToRange / 60f) != (int)(_currentTimeValue / 60f))))
         {
-            string text;
+            string timeString;
             if (timeToRange > 9998f)
             {
-                text = System.Globalization.NumberFormatInfo.CurrentInfo.PositiveInfinitySymbol;
+                timeString = System.Globalization.NumberFormatInfo.CurrentInfo.PositiveInfinitySymbol;
             }
             else
             {
-                text = (timeToRange < 100f) ? timeToRange.ToString("####") + "s" : (timeToRange / 60f).ToString("####") + "m";
+                timeString = (timeToRange < 100f) ? timeToRange.ToString("####") + "s" : (timeToRange / 60f).ToString("####") + "m";
             }
             if (ArrowDownSliderGO != null)
             {
-                ArrowDownText.text = text;
+                ArrowDownText.text = timeString;
             }
             if (ArrowUpSliderGO != null)
             {
-                ArrowUpText.text = text;
+                ArrowUpText.text = timeString;
             }
         }
         _currentTimeValue = (int)timeToRange;
@@ -261,17 +261,17 @@ public class StatBarDanger : StatBar
 
     public void SetIsOpen()
     {
-        bool flag = _currentAlertLevel > 1;
-        if (flag != _lastIsOpen)
+        bool isOpen = _currentAlertLevel > 1;
+        if (isOpen != _lastIsOpen)
         {
-            _lastIsOpen = flag;
-            RectTransform rectTransform = IconImage.rectTransform;
-            rectTransform.anchoredPosition = new Vector2(flag ? 30 : 15, rectTransform.anchoredPosition.y);
-            SliderPanel.anchoredPosition = new Vector2(flag ? 30 : 15, SliderPanel.anchoredPosition.y);
-            rectTransform.sizeDelta = new Vector2(flag ? 60 : 30, rectTransform.sizeDelta.y);
-            SliderPanel.sizeDelta = new Vector2(flag ? -60 : -30, SliderPanel.sizeDelta.y);
-            DisplayText.gameObject.SetActive(flag);
-            LayoutElement.minHeight = (flag ? 60 : 30);
+            _lastIsOpen = isOpen;
+            RectTransform iconRect = IconImage.rectTransform;
+            iconRect.anchoredPosition = new Vector2(isOpen ? 30 : 15, iconRect.anchoredPosition.y);
+            SliderPanel.anchoredPosition = new Vector2(isOpen ? 30 : 15, SliderPanel.anchoredPosition.y);
+            iconRect.sizeDelta = new Vector2(isOpen ? 60 : 30, iconRect.sizeDelta.y);
+            SliderPanel.sizeDelta = new Vector2(isOpen ? -60 : -30, SliderPanel.sizeDelta.y);
+            DisplayText.gameObject.SetActive(isOpen);
+            LayoutElement.minHeight = (isOpen ? 60 : 30);
         }
     }
 
@@ -288,8 +288,8 @@ public class StatBarDanger : StatBar
     {
         if (eventData.EventType == EEntityEventType.SetAlertLevel)
         {
-            KeyValuePair<int, string> keyValuePair = (KeyValuePair<int, string>)eventData.Data;
-            ChangeAlertLevel(keyValuePair.Key, keyValuePair.Value);
+            KeyValuePair<int, string> alert = (KeyValuePair<int, string>)eventData.Data;
+            ChangeAlertLevel(alert.Key, alert.Value);
             return;
         }
         if (eventData.EventType == EEntityEventType.AttentionRequired)
