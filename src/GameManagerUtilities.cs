@@ -29,8 +29,8 @@ public static class GameManagerUtilities
 		Dictionary<NetworkPlayer, PlayerSession> sessions = Singleton<GameManager>.Instance.GetSessions();
 		bitStream.WriteInt16((short)sessions.Count);
 		bitStream.WriteInt16((short)Network.maxConnections);
-		double value = 0.0;
-		double value2 = 0.0;
+		double trafficIn = 0.0;
+		double trafficOut = 0.0;
 		foreach (KeyValuePair<NetworkPlayer, PlayerSession> current in sessions)
 		{
 			bitStream.WriteUInt64(current.Value.SteamId.m_SteamID);
@@ -38,11 +38,11 @@ public static class GameManagerUtilities
 			bitStream.WriteBoolean(current.Value.IsAdmin);
 			bitStream.WriteInt32(current.Key.averagePing);
 			bitStream.WriteString(current.Key.externalIP);
-			value += current.Key.statistics.bytesReceivedPerSecond;
-			value2 += current.Key.statistics.bytesSentPerSecond;
+			trafficIn += current.Key.statistics.bytesReceivedPerSecond;
+			trafficOut += current.Key.statistics.bytesSentPerSecond;
 		}
-		bitStream.WriteDouble(value);
-		bitStream.WriteDouble(value2);
+		bitStream.WriteDouble(trafficIn);
+		bitStream.WriteDouble(trafficOut);
 		bitStream.WriteInt32(Singleton<HNetworkManager>.Instance.BitStreamPool.GetCountInUse());
 		bitStream.WriteUInt32(Profiler.usedHeapSize);
 		bitStream.WriteInt32(Object.FindObjectsOfType<NetworkView>().Length);
@@ -96,12 +96,12 @@ public static class GameManagerUtilities
 		stringBuilder.AppendLine(" Colliders: " + serverStatusFrame.Colliders);
 		stringBuilder.AppendLine(string.Empty);
 		stringBuilder.AppendLine("    -CLIENTS- ");
-		int num = 0;
+		int clientIndex = 0;
 		foreach (GameManagerUtilities.ServerStatusFrame.ClientData current in serverStatusFrame.Connections)
 		{
 			stringBuilder.AppendLine(string.Concat(new object[]
 			{
-				num,
+				clientIndex,
 				":  ",
 				current.PlayerName,
 				" : ",
@@ -111,15 +111,15 @@ public static class GameManagerUtilities
 				"    ",
 				current.Ping
 			}));
-			num++;
+			clientIndex++;
 		}
 		stringBuilder.AppendLine(" ---- End Server Status ---- ");
 		stringBuilder.AppendLine("This text has been copied to your clipboard.");
-		string text = stringBuilder.ToString();
-		Debug.Log(text);
+		string statusText = stringBuilder.ToString();
+		Debug.Log(statusText);
 		TextEditor textEditor = new TextEditor
 		{
-			text = text
+			text = statusText
 		};
 		textEditor.SelectAll();
 		textEditor.Copy();
@@ -138,29 +138,29 @@ public static class GameManagerUtilities
 
 	public static void ExecuteFile(string autoExecPath)
 	{
-		string text = File.ReadAllText(autoExecPath, Encoding.Default);
-		if (!string.IsNullOrEmpty(text))
+		string fileText = File.ReadAllText(autoExecPath, Encoding.Default);
+		if (!string.IsNullOrEmpty(fileText))
 		{
-			string[] array = text.Split(new string[]
+			string[] commands = fileText.Split(new string[]
 			{
 				";",
 				"\n",
 				";\n",
 				";\r\n"
 			}, StringSplitOptions.RemoveEmptyEntries);
-			string[] array2 = array;
+			string[] array2 = commands;
 			for (int i = 0; i < array2.Length; i++)
 			{
-				string text2 = array2[i];
-				if (!string.IsNullOrEmpty(text2))
+				string command = array2[i];
+				if (!string.IsNullOrEmpty(command))
 				{
 					try
 					{
-						Singleton<ConsoleManager>.Instance.ExecuteCommand(text2);
+						Singleton<ConsoleManager>.Instance.ExecuteCommand(command);
 					}
 					catch (Exception)
 					{
-						Debug.LogError(string.Format("Error executing autoexec.cfg, line failed at '{0}'", text2));
+						Debug.LogError(string.Format("Error executing autoexec.cfg, line failed at '{0}'", command));
 						throw;
 					}
 				}
@@ -170,22 +170,22 @@ public static class GameManagerUtilities
 
 	public static void SyncPlayerEntity(BitStream playerStream, GameObject playerEnt, Vector3 spawnPosition, Quaternion spawnRotation, PlayerIdentity identity, int sceneTime, bool wasDead)
 	{
-		PlayerStatManager component = playerEnt.GetComponent<PlayerStatManager>();
-		component.AttachedIdentity = identity;
+		PlayerStatManager statManager = playerEnt.GetComponent<PlayerStatManager>();
+		statManager.AttachedIdentity = identity;
 		if (playerStream != null)
 		{
-			Inventory component2 = playerEnt.GetComponent<Inventory>();
-			component.SuspendStatTriggers(sceneTime + 10);
-			component2.ChangeCapacity(499);
-			component2.ReadItemsFromStream(playerStream);
+			Inventory inventory = playerEnt.GetComponent<Inventory>();
+			statManager.SuspendStatTriggers(sceneTime + 10);
+			inventory.ChangeCapacity(499);
+			inventory.ReadItemsFromStream(playerStream);
 			playerEnt.GetComponent<FPSInputControllerServer>().ResetViewAngleServer(spawnRotation);
-			int num = playerStream.ReadInt32();
-			playerEnt.GetComponent<EquippedHandlerServer>().SelectSlotSafe(num);
-			EntityStats component3 = playerEnt.GetComponent<EntityStats>();
-			component3.ReInitialize(true);
+			int slot = playerStream.ReadInt32();
+			playerEnt.GetComponent<EquippedHandlerServer>().SelectSlotSafe(slot);
+			EntityStats entityStats = playerEnt.GetComponent<EntityStats>();
+			entityStats.ReInitialize(true);
 			try
 			{
-				component3.ReadSaveDataServer(playerStream);
+				entityStats.ReadSaveDataServer(playerStream);
 			}
 			catch (Exception exception)
 			{
@@ -193,12 +193,12 @@ public static class GameManagerUtilities
 			}
 			if (wasDead)
 			{
-				component3.ReInitialize(false);
+				entityStats.ReInitialize(false);
 			}
-			IEntityFluidEffect fluidEffect = component3.GetFluidEffect(EEntityFluidEffectType.TimeAlive);
+			IEntityFluidEffect fluidEffect = entityStats.GetFluidEffect(EEntityFluidEffectType.TimeAlive);
 			fluidEffect.Reset(true);
 			fluidEffect.Think(1f);
-			component2.Invalidate(false);
+			inventory.Invalidate(false);
 			playerEnt.GetComponent<EquippedHandlerServer>().AggressiveInvalidate();
 		}
 		playerEnt.GetComponent<WorldItemInteractServer>().OwnerIdentity = identity;
