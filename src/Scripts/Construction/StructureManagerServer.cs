@@ -42,14 +42,14 @@ public class StructureManagerServer : StructureManager
 	private void RecalculateDynamicCost(EStructureCostType type)
 	{
 		StructureCosts[type] = 0u;
-		for (int num = _dynamicStructures.Count - 1; num >= 0; num--)
+		for (int index = _dynamicStructures.Count - 1; index >= 0; index--)
 		{
-			if (!_dynamicStructures[num] || !_dynamicStructures[num].isActiveAndEnabled)
+			if (!_dynamicStructures[index] || !_dynamicStructures[index].isActiveAndEnabled)
 			{
-				_dynamicStructures.RemoveAt(num);
+				_dynamicStructures.RemoveAt(index);
 				continue;
 			}
-			DynamicStructure dynamicStructure = _dynamicStructures[num];
+			DynamicStructure dynamicStructure = _dynamicStructures[index];
 			if (dynamicStructure.BuildLimitCostConfiguration.Type == type)
 			{
 				Dictionary<EStructureCostType, uint> structureCosts = StructureCosts;
@@ -223,40 +223,40 @@ public class StructureManagerServer : StructureManager
 		base.transform.position = container.Position.V3;
 		base.transform.rotation = container.Rotation.Q;
 		_lastModified = container.LastModified;
-		bool flag = false;
+		bool anyAttached = false;
 		for (int i = 0; i < container.AttachmentCount; i++)
 		{
 			StructureAttachment structureAttachment = container.Attachments[i];
-			Vector3 v = structureAttachment.Position.V3;
+			Vector3 attachmentPosition = structureAttachment.Position.V3;
 			try
 			{
-				StructureManagerServer structureManagerServer = Singleton<ConstructionManager>.Instance.GetOrCreateStructureCellManager(v) as StructureManagerServer;
+				StructureManagerServer structureManagerServer = Singleton<ConstructionManager>.Instance.GetOrCreateStructureCellManager(attachmentPosition) as StructureManagerServer;
 				if (structureManagerServer == null)
 				{
 					Debug.LogError("StructureManagerServer was null? This should never happen!");
 					return;
 				}
 				structureManagerServer.BeginBatchMode(false);
-				structureManagerServer.AttachPassiveObjectServer(structureAttachment.Identifier, v, structureAttachment.Rotation.Q, structureAttachment.Type, structureAttachment.LocalAttachmentIndex);
+				structureManagerServer.AttachPassiveObjectServer(structureAttachment.Identifier, attachmentPosition, structureAttachment.Rotation.Q, structureAttachment.Type, structureAttachment.LocalAttachmentIndex);
 				if (!structureAttachment.Properties.IsDefault)
 				{
 					IConstructionAttachment constructionAttachmentWorkingInstance = Singleton<ConstructionAttachmentManager>.Instance.GetConstructionAttachmentWorkingInstance(structureAttachment.Identifier, structureAttachment.Type);
 					AttachmentPoint attachmentPoint = constructionAttachmentWorkingInstance.GetLocalAttachmentPoints()[structureAttachment.LocalAttachmentIndex];
-					Vector3 v2 = structureAttachment.Position.V3;
-					Quaternion b = structureAttachment.Rotation.Q;
-					Quaternion rotation = b * attachmentPoint.Rotation;
-					Vector3 position = v2 - rotation * attachmentPoint.Position;
+					Vector3 anchorPosition = structureAttachment.Position.V3;
+					Quaternion anchorRotation = structureAttachment.Rotation.Q;
+					Quaternion rotation = anchorRotation * attachmentPoint.Rotation;
+					Vector3 position = anchorPosition - rotation * attachmentPoint.Position;
 					long removalPoint = GetRemovalPoint(position, rotation, constructionAttachmentWorkingInstance);
 					structureManagerServer.UpdateAttachmentServer(removalPoint, structureAttachment.Properties);
 				}
-				flag = true;
+				anyAttached = true;
 			}
 			catch (Exception ex)
 			{
 				Debug.LogException(ex);
 			}
 		}
-		if (!flag)
+		if (!anyAttached)
 		{
 			Debug.Log(string.Format("Cleaning empty structuremanager. Expected attachment count was {0}", container.AttachmentCount), this);
 			Singleton<HNetworkManager>.Instance.NetDestroy(base.networkView);
@@ -273,10 +273,10 @@ public class StructureManagerServer : StructureManager
 		List<AttachmentPoint> attachmentPoints = attachmentData.Prefab.GetAttachmentPoints();
 		for (int i = 0; i < attachmentPoints.Count; i++)
 		{
-			AttachmentPoint value = attachmentPoints[i];
-			if (value.Type == AttachmentPointTypeManager.Get("RemovalPoint"))
+			AttachmentPoint point = attachmentPoints[i];
+			if (point.Type == AttachmentPointTypeManager.Get("RemovalPoint"))
 			{
-				attachmentPoint = value;
+				attachmentPoint = point;
 				break;
 			}
 		}
@@ -288,13 +288,13 @@ public class StructureManagerServer : StructureManager
 		Vector3 objectPosition = attachmentData.ObjectPosition;
 		Quaternion objectRotation = attachmentData.ObjectRotation;
 		Vector3 position;
-		long num;
+		long cell;
 		AttachmentProperties properties;
 		StructureCommandBufferRow commandRow;
-		AttachmentPoint value2 = attachmentPoint.Value;
-		position = ConstructionUtilities.QuantizePosition(objectPosition + objectRotation * value2.Position);
-		num = ConstructionUtilities.GetCell(position);
-		if (!Singleton<ConstructionManager>.Instance.AttachmentPoints[AttachmentPointTypeManager.Get("RemovalPoint")].ContainsKey(num))
+		AttachmentPoint removalPoint = attachmentPoint.Value;
+		position = ConstructionUtilities.QuantizePosition(objectPosition + objectRotation * removalPoint.Position);
+		cell = ConstructionUtilities.GetCell(position);
+		if (!Singleton<ConstructionManager>.Instance.AttachmentPoints[AttachmentPointTypeManager.Get("RemovalPoint")].ContainsKey(cell))
 		{
 			Debug.LogError("No removal point found at " + position);
 			DebugHelper.DrawCube(position, Vector3.one * 0.125f, Quaternion.identity, Color.red, 500f);
@@ -302,14 +302,14 @@ public class StructureManagerServer : StructureManager
 		}
 		if (attachmentData.Properties.Health == ushort.MinValue)
 		{
-			RemoveAttachmentServer(num);
+			RemoveAttachmentServer(cell);
 			Singleton<EffectManagerServer>.Instance.DestructionServer(attachmentData.ObjectPosition, attachmentData.Prefab.GetMaterialType());
 			return true;
 		}
 		properties = attachmentData.Properties;
 		commandRow = new StructureCommandBufferRow
 		{
-			Cell = num,
+			Cell = cell,
 			CommandType = StructureCommandBufferRow.ECommandType.Update,
 			Properties = properties
 		};
@@ -320,7 +320,7 @@ public class StructureManagerServer : StructureManager
 		{
 			return false;
 		}
-		_updatePropertiesThisFrame[num] = properties;
+		_updatePropertiesThisFrame[cell] = properties;
 		return false;
 	}
 
@@ -345,14 +345,14 @@ public class StructureManagerServer : StructureManager
 		{
 			return 0f;
 		}
-		int num = DateTimeX.ToUtcInt(DateTime.UtcNow);
-		if (num < _lastModified + ConstructionManager.StructureDecayModifyTime)
+		int now = DateTimeX.ToUtcInt(DateTime.UtcNow);
+		if (now < _lastModified + ConstructionManager.StructureDecayModifyTime)
 		{
 			return 0f;
 		}
-		float num2 = ConstructionManager.StructureDecayFrequency / (float)DeploymentData.Count;
+		float decayInterval = ConstructionManager.StructureDecayFrequency / (float)DeploymentData.Count;
 		float time = Time.time;
-		if (time - num2 < _lastDecay)
+		if (time - decayInterval < _lastDecay)
 		{
 			return 0f;
 		}
@@ -382,11 +382,11 @@ public class StructureManagerServer : StructureManager
 			return;
 		}
 		OwnershipStakeServer ownerStake = Singleton<ConstructionManager>.Instance.GetOwnerStake(base.transform.position);
-		bool data = true;
+		bool authorized = true;
 		if (ownerStake != null)
 		{
-			data = ownerStake.AuthorizedPlayers.Contains(identity);
+			authorized = ownerStake.AuthorizedPlayers.Contains(identity);
 		}
-		this.RPC("SendAuthCheck", info.sender, data);
+		this.RPC("SendAuthCheck", info.sender, authorized);
 	}
 }
