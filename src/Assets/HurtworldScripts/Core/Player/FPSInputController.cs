@@ -321,12 +321,12 @@ public class FPSInputController : HurtMonoBehavior
     public void ResetViewAngle(Quaternion viewAngle)
     {
         _rotationX = viewAngle.eulerAngles.y;
-        float num = viewAngle.eulerAngles.x;
-        if (num > 180f)
+        float pitch = viewAngle.eulerAngles.x;
+        if (pitch > 180f)
         {
-            num -= 360f;
+            pitch -= 360f;
         }
-        _rotationY = -num;
+        _rotationY = -pitch;
     }
 
     private void OnApplicationFocus(bool focus)
@@ -360,10 +360,10 @@ public class FPSInputController : HurtMonoBehavior
         {
             _mouseBufferX += _playerInput.GetAxis("LookX");
             _mouseBufferY += _playerInput.GetAxis("LookY");
-            float num = _playerInput.GetAxis("Scroll");
-            if (Math.Abs(num) > 0.001)
+            float scroll = _playerInput.GetAxis("Scroll");
+            if (Math.Abs(scroll) > 0.001)
             {
-                _mouseWheelAccum = num > 0 ? Math.Max(num, _mouseWheelAccum + num) : Math.Min(num, _mouseWheelAccum + num);
+                _mouseWheelAccum = scroll > 0 ? Math.Max(scroll, _mouseWheelAccum + scroll) : Math.Min(scroll, _mouseWheelAccum + scroll);
             }
         }
 
@@ -374,9 +374,9 @@ public class FPSInputController : HurtMonoBehavior
     public Vector3 GetDirectionVector()
     {
         _lastMouseSample = new Vector2(_rotationX, _rotationY);
-        bool flag = _character.IsSighted();
-        _rotationX += _mouseBufferX * xSensitivity * (flag ? SightedSensitivityScale : 1f);
-        _rotationY += _mouseBufferY * ySensitivity * (flag ? SightedSensitivityScale : 1f);
+        bool isSighted = _character.IsSighted();
+        _rotationX += _mouseBufferX * xSensitivity * (isSighted ? SightedSensitivityScale : 1f);
+        _rotationY += _mouseBufferY * ySensitivity * (isSighted ? SightedSensitivityScale : 1f);
 
         _mouseBufferX = 0; _mouseBufferY = 0;
 
@@ -389,10 +389,10 @@ public class FPSInputController : HurtMonoBehavior
 
         Quaternion qX = Quaternion.AngleAxis((_rotationX * 0.70f + _lastMouseSample.x * 0.3f), Vector3.up);
         Quaternion qY = Quaternion.AngleAxis((_rotationY * 0.70f + _lastMouseSample.y * 0.3f), Vector3.left);
-        Vector3 vector3 = qY * _baseDirectionVector;
-        vector3 = qX * vector3;
+        Vector3 direction = qY * _baseDirectionVector;
+        direction = qX * direction;
 
-        return vector3;
+        return direction;
     }
 
     public InputControls SampleInput()
@@ -400,18 +400,18 @@ public class FPSInputController : HurtMonoBehavior
         InputControls lastInput = _lastInput;
         if (!Singleton<UIFocusManager>.Instance.UIFocused)
         {
-            bool flag;
-            bool flag2;
-            flag = false;
-            flag2 = false;
+            bool mouseWheelDown;
+            bool mouseWheelUp;
+            mouseWheelDown = false;
+            mouseWheelUp = false;
             if (_mouseWheelAccum >= (double)MouseWheelIncrementSize)
             {
-                flag2 = true;
+                mouseWheelUp = true;
                 _mouseWheelAccum -= MouseWheelIncrementSize;
             }
             if (_mouseWheelAccum <= -MouseWheelIncrementSize)
             {
-                flag = true;
+                mouseWheelDown = true;
                 _mouseWheelAccum += MouseWheelIncrementSize;
             }
 
@@ -442,8 +442,8 @@ public class FPSInputController : HurtMonoBehavior
                 Chat = _lastInput.Chat,
                 Use = _lastInput.Use,
                 ChangePerspective = _lastInput.ChangePerspective,
-                MouseWheelDown = flag,
-                MouseWheelUp = flag2
+                MouseWheelDown = mouseWheelDown,
+                MouseWheelUp = mouseWheelUp
             };
         }
         else
