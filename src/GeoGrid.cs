@@ -185,8 +185,7 @@ public class GeoGrid
 
     public GridPos[] GetGridPosArray()
     {
-        GridPos[] sectors = _trackedObjects.Keys.ToArray();
-        return sectors;
+        return _trackedObjects.Keys.ToArray();
     }
 
     public int GetPopulation(GridPos position)

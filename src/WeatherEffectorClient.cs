@@ -33,9 +33,7 @@ public class WeatherEffectorClient : WeatherEffector
             _effects[i].Tick(tickSizes);
         }
 
-        var returnSpread = Mathf.CeilToInt(_effects.Length/5.0f);
-
-        return returnSpread;
+        return Mathf.CeilToInt(_effects.Length/5.0f);
     }
 
     private void OnDisable()

@@ -144,8 +144,7 @@ public class StructureManagerServer : StructureManager
 			}
 			if (ConstructionManager.StructureSyncFramePacketCounter + thisPacketSize > deploymentPacketLimit)
 			{
-				int num = yieldCount + 1;
-				yieldCount = num;
+				yieldCount++;
 				yield return null;
 			}
 			BitStreamPooled stream = Singleton<HNetworkManager>.Instance.BitStreamPool.GetFrameLease();

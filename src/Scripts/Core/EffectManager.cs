@@ -34,8 +34,7 @@ public class EffectManager : Singleton<EffectManager>
 	public static bool AccumEffect()
 	{
 		Singleton<EffectManager>.Instance.EffectAccum++;
-		bool result = Singleton<EffectManager>.Instance.EffectAccum < Singleton<EffectManager>.Instance.EffectsPerFrame;
-		return result;
+		return Singleton<EffectManager>.Instance.EffectAccum < Singleton<EffectManager>.Instance.EffectsPerFrame;
 	}
 
 	public void Start()

@@ -196,8 +196,7 @@ public class CharacterControllerSlow : NetworkEntityComponentBase, ICharacterCon
         {
             return EMaterialType.Dirt;
         }
-        var mat = GetMaterial(LastGroundedTouch);
-        return mat; 
+        return GetMaterial(LastGroundedTouch); 
     }
 
     public void SetHeight(float height)

@@ -40,21 +40,18 @@ public class PostToSlackREST {
 
 	public static WWW POST(string url, byte[] data)
 	{
-		WWW www = new WWW(url, data);
-		return www;
+		return new WWW(url, data);
 	}
 	
 	public static WWW POST(string url)
 	{
-		WWW www = new WWW(url);
-		return www;
+		return new WWW(url);
 	}
 	
 	public static WWW POST(string url, string key, string value)
 	{
 		WWWForm form = new WWWForm();
 		form.AddField(key, value);
-		WWW www = new WWW(url, form);
-		return www;
+		return new WWW(url, form);
 	}
 }

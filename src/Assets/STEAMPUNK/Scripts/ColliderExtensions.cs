@@ -28,8 +28,7 @@ public static class ColliderExtensions {
 		var center = collider.transform.position + quat * collider.center;
 		var scale = collider.transform.lossyScale;
 
-		var bounds = new Bounds(center,  Vector3.one * collider.radius * 2f * Mathf.Max(scale.x, scale.y, scale.z));
-		return bounds;
+		return new Bounds(center,  Vector3.one * collider.radius * 2f * Mathf.Max(scale.x, scale.y, scale.z));
 	}
 
 	public static Bounds GenerateBounds(this MeshCollider collider) {

@@ -69,8 +69,7 @@ public abstract class SkyboxClientEffectSimple : HurtMonoBehavior, ISkyboxClient
 		}
 		float num = Vector3.Distance(position, base.transform.parent.position);
 		float b = 1f - Mathf.Clamp(num / Effector.Range, 0f, 1f);
-		float num2 = Mathf.Clamp(DistanceFalloff.Evaluate(b) * Bias.Evaluate(_currentWeight), 0f, 1f);
-		return num2;
+		return Mathf.Clamp(DistanceFalloff.Evaluate(b) * Bias.Evaluate(_currentWeight), 0f, 1f);
 	}
 
 	private void Update()

@@ -86,8 +86,7 @@ public abstract class WeatherEffector : SlowUpdater
 		}
 		float time = Mathf.Clamp(1f - distance / Range, 0f, 1f);
 		float num = DistanceFalloff.Evaluate(time);
-		float num2 = Mathf.Clamp(CurrentLifetimeWeight * num, 0f, 1f);
-		return num2;
+		return Mathf.Clamp(CurrentLifetimeWeight * num, 0f, 1f);
 	}
 
 	public float GetWeight(Vector3 position)

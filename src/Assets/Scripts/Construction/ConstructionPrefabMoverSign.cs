@@ -17,8 +17,7 @@ public class ConstructionPrefabMoverSign : ConstructionPrefabMover
     private ConstructionAttachmentIdentifier GetIdentifierWithMode(string mode)
     {
         var cachedIdentifier = ConstructionPrefab.CurrentIdentifier;
-        var result = new ConstructionAttachmentIdentifier(cachedIdentifier.PrefabKey, mode, cachedIdentifier.SizeKey, cachedIdentifier.MaterialKey, cachedIdentifier.Priority);
-        return result;
+        return new ConstructionAttachmentIdentifier(cachedIdentifier.PrefabKey, mode, cachedIdentifier.SizeKey, cachedIdentifier.MaterialKey, cachedIdentifier.Priority);
     }
 
     public override void UpdateGhostData(Vector3 eyePosition, Vector3 direction)

@@ -285,8 +285,7 @@ public class ExplosionServer : HurtMonoBehavior, IExplosion
             case 29:
             case 0:
                 skipFrame = true;
-                var processHit = ProcessHitStats(raycastHit, impactCount, ref direction, normalisedTotalDistance);
-                return processHit;
+                return ProcessHitStats(raycastHit, impactCount, ref direction, normalisedTotalDistance);
 
             default:
                 Debug.LogError("Unknown hit on ExplosionServer? Layer was " + raycastHit.transform.gameObject.layer);

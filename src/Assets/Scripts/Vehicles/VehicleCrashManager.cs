@@ -293,9 +293,7 @@ public class VehicleCrashManager : HurtMonoBehavior
         Quaternion spawnOrientation = _attachedBody != null ? _attachedBody.AttachedBody.rotation :
                                                               transform.rotation;
 
-        GameObject instantiate = Singleton<HNetworkManager>.Instance.NetInstantiate(uLink.NetworkPlayer.server, "CrashVehicle", spawnPosition, spawnOrientation, GameManager.GetSceneTime());
-
-        return instantiate;
+        return Singleton<HNetworkManager>.Instance.NetInstantiate(uLink.NetworkPlayer.server, "CrashVehicle", spawnPosition, spawnOrientation, GameManager.GetSceneTime());
     }
     #endregion Single Crash
 }

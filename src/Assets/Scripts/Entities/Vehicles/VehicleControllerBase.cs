@@ -261,8 +261,7 @@ public class VehicleControllerBase : HurtMonoBehavior, IVehicleController {
     }
 
     public virtual bool IsKittedOut() {
-        var kitted = _hasEngine && _hasGearbox;
-        return kitted;
+        return _hasEngine && _hasGearbox;
     }
 
     void ConsumeFuel() {

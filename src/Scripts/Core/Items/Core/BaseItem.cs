@@ -116,8 +116,7 @@ namespace Assets.Scripts.Core
 
         public virtual string GetEffectsString()
         {
-            string ret = String.Empty;
-            return ret;
+            return String.Empty;
         }
 
         public TLeafClass WorldItemPrefab(string prefabName)

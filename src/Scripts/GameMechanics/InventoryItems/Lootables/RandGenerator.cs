@@ -11,8 +11,7 @@ public class RandGenerator
 
     public double Next(double max)
     {
-        double rand = _random.NextDouble()*max;
-        return rand;
+        return _random.NextDouble()*max;
     }
 
     public float NextF(float max)
