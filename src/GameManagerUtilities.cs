@@ -59,8 +59,8 @@ public static class GameManagerUtilities
 		serverStatusFrame.MaxFrameFPS = stream.ReadSingle();
 		serverStatusFrame.LoadBalanceCycleRate = stream.ReadSingle();
 		serverStatusFrame.LoadBalanceGuaranteedCycleRate = stream.ReadSingle();
-		serverStatusFrame.ConnectionCount = (int)stream.ReadInt16();
-		serverStatusFrame.MaxConnections = (int)stream.ReadInt16();
+		serverStatusFrame.ConnectionCount = stream.ReadInt16();
+		serverStatusFrame.MaxConnections = stream.ReadInt16();
 		serverStatusFrame.Connections = new List<GameManagerUtilities.ServerStatusFrame.ClientData>(serverStatusFrame.ConnectionCount);
 		for (int i = 0; i < serverStatusFrame.ConnectionCount; i++)
 		{

@@ -202,7 +202,7 @@ public class ConstructionPrefabMover : HurtMonoBehavior, IConstructionPrefabMove
 
 	public void Reset()
 	{
-		LastCell = (long)0;
+		LastCell = 0;
 		LastPlacementPosition = Vector3.zero;
 		LastRotationKey = -1;
 

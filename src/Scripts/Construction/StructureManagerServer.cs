@@ -349,7 +349,7 @@ public class StructureManagerServer : StructureManager
 		{
 			return 0f;
 		}
-		float decayInterval = ConstructionManager.StructureDecayFrequency / (float)DeploymentData.Count;
+		float decayInterval = ConstructionManager.StructureDecayFrequency / DeploymentData.Count;
 		float time = Time.time;
 		if (time - decayInterval < _lastDecay)
 		{

@@ -218,7 +218,7 @@ public class StructureRenderer : HurtMonoBehavior, IStructureComponent, IStructu
 			uint vertexCount2 = originalRenderMeshData.ConstructionMesh.VertexCount;
 			AttachmentProperties properties = originalRenderMeshData.AttachmentData.Properties;
 			Color32 color = properties.Color;
-			byte b = (byte)Mathf.RoundToInt((float)(int)properties.Health / 65535f * 255f);
+			byte b = (byte)Mathf.RoundToInt((float)properties.Health / 65535f * 255f);
 			color = new Color32(color.r, color.g, color.b, b);
 			if (color != Color.white)
 			{

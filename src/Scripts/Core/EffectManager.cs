@@ -53,7 +53,7 @@ public class EffectManager : Singleton<EffectManager>
 		{
 			return;
 		}
-		OneShotParticleEffect oneShotParticleEffect = (((Singleton<EffectManager>.Instance._camera.position - position).sqrMagnitude > (float)LargeDistance) ? Singleton<EffectManager>.Instance.MaterialImpactsLarge[(int)type] : Singleton<EffectManager>.Instance.MaterialImpacts[(int)type]);
+		OneShotParticleEffect oneShotParticleEffect = (((Singleton<EffectManager>.Instance._camera.position - position).sqrMagnitude > LargeDistance) ? Singleton<EffectManager>.Instance.MaterialImpactsLarge[(int)type] : Singleton<EffectManager>.Instance.MaterialImpacts[(int)type]);
 		if (Mathf.Approximately(normal.magnitude, 0f))
 		{
 			Debug.LogWarning("Normal was zero");
@@ -177,7 +177,7 @@ public class EffectManager : Singleton<EffectManager>
 	[RPC]
 	public void CarImpact(Vector3 position, Quaternion normal, float scale, NetworkMessageInfo info)
 	{
-		if ((double)scale > 0.6)
+		if (scale > 0.6)
 		{
 			for (int i = 0; i < BuildPuffItems.Length; i++)
 			{

@@ -68,7 +68,7 @@ public class NetMovementClientOwner : NetworkEntityComponentBase
     public void UpdateToTick(double EntityTimeFluid)
     {
         int tick = System.Math.Max(0, (int)EntityTimeFluid);
-        double fraction = EntityTimeFluid - (double)tick;
+        double fraction = EntityTimeFluid - tick;
         bool outsideVehicle = _character.InsideVehicle == null;
         int toTime = tick + 1;
         int fromTime = tick;
@@ -133,7 +133,7 @@ public class NetMovementClientOwner : NetworkEntityComponentBase
         Vector3 localPosition = OffsetTransform.localPosition;
         if (localPosition != Vector3.zero)
         {
-            localPosition = Vector3.MoveTowards(localPosition, Vector3.zero, CorrectionSpeed * Time.deltaTime * (float)localPosition.magnitude);
+            localPosition = Vector3.MoveTowards(localPosition, Vector3.zero, CorrectionSpeed * Time.deltaTime * localPosition.magnitude);
             OffsetTransform.localPosition = localPosition;
         }
     }

@@ -23,7 +23,7 @@ public class HeatHazeEffect : MonoBehaviour
 			GameObject gameObject = Object.Instantiate(HeatHazePrefab);
 			HazeInstances.Add(gameObject);
 			gameObject.transform.localScale = Scale;
-			gameObject.transform.position = new Vector3(0f, (float)i * Scale.y, 0f);
+			gameObject.transform.position = new Vector3(0f, i * Scale.y, 0f);
 			gameObject.transform.parent = base.transform;
 		}
 	}
@@ -33,7 +33,7 @@ public class HeatHazeEffect : MonoBehaviour
 		for (int i = 0; i < HazeInstances.Count; i++)
 		{
 			GameObject gameObject = HazeInstances[i];
-			float num = gameObject.transform.localPosition.y / (Scale.y * (float)Steps);
+			float num = gameObject.transform.localPosition.y / (Scale.y * Steps);
 			if (num >= 1f)
 			{
 				gameObject.transform.localPosition = base.transform.localPosition;

@@ -259,7 +259,7 @@ public class SkyboxManager : Singleton<SkyboxManager>
 					{
 						_temporaryEffector.Copy(EnvironmentEffectsFrame.Default);
 					}
-					_temporaryEffector.Multiply((float)_biomeCellData.Weights[num] / 255f);
+					_temporaryEffector.Multiply(_biomeCellData.Weights[num] / 255f);
 					_finalEffector.Add(_temporaryEffector);
 				}
 			}

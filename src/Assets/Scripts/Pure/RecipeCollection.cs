@@ -24,7 +24,7 @@ public class RecipeCollection
 
 	public RecipeDefinition GetRecipeByIndex(ushort index)
 	{
-		return this._recipes[(int)index];
+		return this._recipes[index];
 	}
 
 	public int GetRecipeCount()

@@ -18,7 +18,7 @@ public class EntityStatsBuilderVehicle : EntityStatsBuilder
 			.MaxValue(Health)
 			.MinValue(0)
 			.VisibleRange(0, 99)
-			.DangerRange(0, (int)(20))
+			.DangerRange(0, 20)
 			.AddEventTrigger(new FluidEventTriggerDefinition()
 				.SetupStartEvent(EEntityEventType.Die)
 				.SetHighPriority()

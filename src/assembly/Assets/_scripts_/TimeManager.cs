@@ -206,7 +206,7 @@ public class TimeManager : Singleton<TimeManager>
     public GameTime GetGameTimeFromOffset()
     {
         double timeScale = global::uLink.NetworkTime.serverTime - this._serverStartRealTime;
-        timeScale = timeScale * (double)this.TimeScale;
+        timeScale = timeScale * this.TimeScale;
         return this.ServerStartGameTime + new GameTime(timeScale);
     }
 
