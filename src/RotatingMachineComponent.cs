@@ -35,13 +35,13 @@ public class RotatingMachineComponent : MonoBehaviour, IClientMachineComponent
 			return;
 		}
 		float deltaTime = Time.deltaTime;
-		float num = this.RotationChaseSpeed * deltaTime;
-		float num2 = this.RotationSpeed;
+		float maxSpeedDelta = this.RotationChaseSpeed * deltaTime;
+		float targetSpeed = this.RotationSpeed;
 		if (!this._powered)
 		{
-			num2 = 0f;
+			targetSpeed = 0f;
 		}
-		this._currentSpeed = Mathf.MoveTowards(this._currentSpeed, num2, num);
+		this._currentSpeed = Mathf.MoveTowards(this._currentSpeed, targetSpeed, maxSpeedDelta);
 		this.Transform.Rotate(this.Axis, this._currentSpeed * Time.deltaTime);
 	}
 
