@@ -10,9 +10,9 @@ public class LevelRootRegister : MonoBehaviour
 		{
 			Singleton<TimeManager>.Instance.DayLength = 9.999999E+06f;
 			Singleton<TimeManager>.Instance.NightLength = 9.999999E+06f;
-			int num = 86400;
-			float num2 = this.TimeOfDay * num;
-			Singleton<TimeManager>.Instance.InitialTimeOffset = num2;
+			int secondsPerDay = 86400;
+			float timeOffset = this.TimeOfDay * secondsPerDay;
+			Singleton<TimeManager>.Instance.InitialTimeOffset = timeOffset;
 		}
 	}
 
