@@ -47,18 +47,18 @@ public abstract class SkyboxClientEffectSimple : HurtMonoBehavior, ISkyboxClient
 		{
 			return _cachedPlayerWeight;
 		}
-		float num = 0f;
+		float weight = 0f;
 		if (!ScaleToPlayer)
 		{
-			num = Mathf.Clamp(Bias.Evaluate(_currentWeight), 0f, 1f);
+			weight = Mathf.Clamp(Bias.Evaluate(_currentWeight), 0f, 1f);
 		}
 		else
 		{
-			num = GetWeight(WeatherEffector.Player.transform.position);
+			weight = GetWeight(WeatherEffector.Player.transform.position);
 		}
-		_cachedPlayerWeight = num;
+		_cachedPlayerWeight = weight;
 		_hasCache = true;
-		return num;
+		return weight;
 	}
 
 	protected float GetWeight(Vector3 position)
@@ -67,8 +67,8 @@ public abstract class SkyboxClientEffectSimple : HurtMonoBehavior, ISkyboxClient
 		{
 			Effector = base.transform.GetComponentInAncestors<WeatherEffector>();
 		}
-		float num = Vector3.Distance(position, base.transform.parent.position);
-		float b = 1f - Mathf.Clamp(num / Effector.Range, 0f, 1f);
+		float distance = Vector3.Distance(position, base.transform.parent.position);
+		float b = 1f - Mathf.Clamp(distance / Effector.Range, 0f, 1f);
 		return Mathf.Clamp(DistanceFalloff.Evaluate(b) * Bias.Evaluate(_currentWeight), 0f, 1f);
 	}
 
