@@ -85,8 +85,8 @@ public abstract class WeatherEffector : SlowUpdater
 			return 0f;
 		}
 		float time = Mathf.Clamp(1f - distance / Range, 0f, 1f);
-		float num = DistanceFalloff.Evaluate(time);
-		return Mathf.Clamp(CurrentLifetimeWeight * num, 0f, 1f);
+		float falloff = DistanceFalloff.Evaluate(time);
+		return Mathf.Clamp(CurrentLifetimeWeight * falloff, 0f, 1f);
 	}
 
 	public float GetWeight(Vector3 position)
@@ -106,11 +106,11 @@ public abstract class WeatherEffector : SlowUpdater
 
 	public static Vector3 GetNormalizedFlatDir()
 	{
-		Vector3 vector = Vector3.zero;
-		while (vector == Vector3.zero)
+		Vector3 direction = Vector3.zero;
+		while (direction == Vector3.zero)
 		{
-			vector = new Vector3(Random.Range(-1f, 1f), 0f, Random.Range(-1f, 1f)).normalized;
+			direction = new Vector3(Random.Range(-1f, 1f), 0f, Random.Range(-1f, 1f)).normalized;
 		}
-		return vector;
+		return direction;
 	}
 }
