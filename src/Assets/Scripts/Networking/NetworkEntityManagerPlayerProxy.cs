@@ -67,13 +67,13 @@ public class NetworkEntityManagerPlayerProxy : NetworkEntityManagerBase
     private void RefreshCurrentTick()
     {
         var realTime = uLink.NetworkTime.serverTime;
-        double num2 = (realTime - _lastFrameNetworkTime) * 20.0;
+        double elapsedTicks = (realTime - _lastFrameNetworkTime) * 20.0;
 
-        if (num2 > 1)
-            num2 = 1;
+        if (elapsedTicks > 1)
+            elapsedTicks = 1;
 
-        EntityTimeFluid += num2;
-        _desiredTick += num2;
+        EntityTimeFluid += elapsedTicks;
+        _desiredTick += elapsedTicks;
         _lastFrameNetworkTime = realTime;
 
         var diffIdeal = _desiredTick - EntityTimeFluid;
@@ -81,22 +81,22 @@ public class NetworkEntityManagerPlayerProxy : NetworkEntityManagerBase
             EntityTimeFluid = _desiredTick;
             return;
         }
-        EntityTimeFluid = EntityTimeFluid + (diffIdeal * num2);
+        EntityTimeFluid = EntityTimeFluid + (diffIdeal * elapsedTicks);
     }
 
 
     private void RecalculateTargetTime(int time, NetworkMessageInfo info)
     {
-        var num = 0.05f;
-        var num2 = PredictionAmount / num;
-        _desiredTick = time - (TicksPerUpdate + num2);
+        var secondsPerTick = 0.05f;
+        var predictionTicks = PredictionAmount / secondsPerTick;
+        _desiredTick = time - (TicksPerUpdate + predictionTicks);
     }
 
     [uLink.RPC]
     public void P(BitStream stream, NetworkMessageInfo info) {
-        var num = stream.ReadInt32();
-        RecalculateTargetTime(num, info);
-        _movement.ReadServerUpdate(num, stream, info);
+        var time = stream.ReadInt32();
+        RecalculateTargetTime(time, info);
+        _movement.ReadServerUpdate(time, stream, info);
     }
 
     [uLink.RPC]
