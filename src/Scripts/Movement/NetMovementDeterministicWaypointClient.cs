@@ -70,8 +70,8 @@ public class NetMovementDeterministicWaypointClient : NetMovementDeterministicWa
         Vector3 position = Transform.position;
         if (_hasOffset)
         {
-            bool flag = !(_lod == null || _lod.Visible);
-            if (!flag)
+            bool isHidden = !(_lod == null || _lod.Visible);
+            if (!isHidden)
             {
                 if (TargetLock != null)
                 {
@@ -80,29 +80,29 @@ public class NetMovementDeterministicWaypointClient : NetMovementDeterministicWa
                 UpdateCharacterDirection();
             }
             _hasOffset = !(((_lastPosition - _targetPosition).sqrMagnitude / Time.deltaTime < 0.0001f) && Quaternion.Angle(_lastRotation, _targetRotation) < 3f);
-            Vector3 vector = new Vector3(_targetPosition.x, Mathf.Lerp(_lastPosition.y, _targetPosition.y, PositionLerpCoeficient * Time.deltaTime), _targetPosition.z);
+            Vector3 newPosition = new Vector3(_targetPosition.x, Mathf.Lerp(_lastPosition.y, _targetPosition.y, PositionLerpCoeficient * Time.deltaTime), _targetPosition.z);
             Quaternion q = Quaternion.Slerp(_lastRotation, _targetRotation, RotationLerpCoeficient * Time.deltaTime);
             if (!_hasOffset)
             {
-                vector = _targetPosition;
+                newPosition = _targetPosition;
                 q = _targetRotation;
                 _hasOffset = false;
                 _velocity = Vector3.zero;
             }
             else
             {
-                _velocity = (vector - position) / Time.deltaTime;
+                _velocity = (newPosition - position) / Time.deltaTime;
             }
-            if (!flag && _animInputs != null)
+            if (!isHidden && _animInputs != null)
             {
-                float num = (360f + q.eulerAngles.y) % 360f;
-                _animInputs.SetLean(Mathf.DeltaAngle(_lastYRot, num) / Time.deltaTime);
+                float yRotation = (360f + q.eulerAngles.y) % 360f;
+                _animInputs.SetLean(Mathf.DeltaAngle(_lastYRot, yRotation) / Time.deltaTime);
                 _animInputs.SetVelocity(_velocity);
-                _lastYRot = num;
+                _lastYRot = yRotation;
             }
-            if (_lastPosition != vector)
+            if (_lastPosition != newPosition)
             {
-                _lastPosition = vector;
+                _lastPosition = newPosition;
                 Transform.position = _lastPosition;
             }
             if (_lastRotation != q)
@@ -115,18 +115,18 @@ public class NetMovementDeterministicWaypointClient : NetMovementDeterministicWa
 
     public void UpdateCharacterDirection()
     {
-        Quaternion quaternion = Quaternion.AngleAxis(_pathState.Rotation.eulerAngles.y, Vector3.up);
+        Quaternion yawRotation = Quaternion.AngleAxis(_pathState.Rotation.eulerAngles.y, Vector3.up);
         if (AlignToGroundX)
         {
-            Vector3 upwards = Mathfx.QuakeClip(_groundNormal, quaternion * Vector3.left, 1.011f);
-            Quaternion quaternion2 = Quaternion.FromToRotation(Vector3.up, upwards);
-            _targetRotation = quaternion2;
+            Vector3 upwards = Mathfx.QuakeClip(_groundNormal, yawRotation * Vector3.left, 1.011f);
+            Quaternion groundAlignment = Quaternion.FromToRotation(Vector3.up, upwards);
+            _targetRotation = groundAlignment;
         }
         else
         {
             _targetRotation = Quaternion.identity;
         }
-        _targetRotation *= quaternion;
+        _targetRotation *= yawRotation;
     }
 
     public override float SetNewPath(List<Vector3> path, EAIIntentionUrgency urgency, float pathStartTime)
