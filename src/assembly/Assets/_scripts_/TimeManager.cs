@@ -153,10 +153,10 @@ public class TimeManager : Singleton<TimeManager>
 
     public static void ApplyTimeBias(ref AnimationCurve curve, float dayLengthInMinutes, float nightLengthInMinutes)
     {
-        float num = dayLengthInMinutes / (dayLengthInMinutes + nightLengthInMinutes);
-        float num2 = 12f - num / 2f * 24f;
-        float num3 = 12f + num / 2f * 24f;
-        Keyframe[] keyframeArray = new Keyframe[] { new Keyframe(0f, 0f), new Keyframe(num2, 6f), new Keyframe(num3, 18f), new Keyframe(24f, 24f) };
+        float dayFraction = dayLengthInMinutes / (dayLengthInMinutes + nightLengthInMinutes);
+        float sunriseHour = 12f - dayFraction / 2f * 24f;
+        float sunsetHour = 12f + dayFraction / 2f * 24f;
+        Keyframe[] keyframeArray = new Keyframe[] { new Keyframe(0f, 0f), new Keyframe(sunriseHour, 6f), new Keyframe(sunsetHour, 18f), new Keyframe(24f, 24f) };
         curve.keys = keyframeArray;
         curve.preWrapMode = WrapMode.Clamp;
         curve.postWrapMode = WrapMode.Clamp;
@@ -205,9 +205,9 @@ public class TimeManager : Singleton<TimeManager>
 
     public GameTime GetGameTimeFromOffset()
     {
-        double timeScale = global::uLink.NetworkTime.serverTime - this._serverStartRealTime;
-        timeScale = timeScale * this.TimeScale;
-        return this.ServerStartGameTime + new GameTime(timeScale);
+        double elapsedTime = global::uLink.NetworkTime.serverTime - this._serverStartRealTime;
+        elapsedTime = elapsedTime * this.TimeScale;
+        return this.ServerStartGameTime + new GameTime(elapsedTime);
     }
 
     [global::uLink.RPC]
