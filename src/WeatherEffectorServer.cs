@@ -116,11 +116,11 @@ public class WeatherEffectorServer : WeatherEffector
             {
                 //remove objects which have left the volume in update lists
                 var coll = _objectsToRemove.Dequeue();
-                IBiomeAffectedObject obj;
-                if (!_colliderEntityMapping.TryGetValue(coll, out obj))
+                IBiomeAffectedObject biomeObj;
+                if (!_colliderEntityMapping.TryGetValue(coll, out biomeObj))
                     continue; //entity not in list as probably removed explicitly by death and removal from lists
 
-                RemoveEntity(obj, coll);
+                RemoveEntity(biomeObj, coll);
             }
             yield return null;
         }
@@ -144,15 +144,15 @@ public class WeatherEffectorServer : WeatherEffector
         for (var i = 0; i < _players.Count; i++)
         {
             //always update players in wind first for clear feedback
-            var obj = _players[i];
-            if (obj == null || obj.Equals(null))
+            var player = _players[i];
+            if (player == null || player.Equals(null))
             {
-                _players.Remove(obj);
+                _players.Remove(player);
                 continue;
             }
 
-            var weight = GetWeight(obj.GetPosition());
-            Apply(obj, weight);
+            var weight = GetWeight(player.GetPosition());
+            Apply(player, weight);
         }
         
         if (_updateList.Count == 0) //reqpopulate update q as iterated
@@ -212,9 +212,9 @@ public class WeatherEffectorServer : WeatherEffector
     private System.Collections.IEnumerator TearDown()
     {
         //coroutine to terminate slowly so queues of both lists can be emptied without being added to again
-        foreach (var obj in _colliderEntityMapping)
+        foreach (var entry in _colliderEntityMapping)
         {
-            _objectsToRemove.Enqueue(obj.Key);
+            _objectsToRemove.Enqueue(entry.Key);
         }
 
         while (_objectsToRemove.Count > 0)
@@ -269,11 +269,11 @@ public class WeatherEffectorServer : WeatherEffector
             _colliderEntityMapping.Remove(coll);
         else
         {
-            foreach (var obj in _colliderEntityMapping)
+            foreach (var entry in _colliderEntityMapping)
             {
-                if (obj.Value == biomeObject)
+                if (entry.Value == biomeObject)
                 {
-                    _colliderEntityMapping.Remove(obj.Key);
+                    _colliderEntityMapping.Remove(entry.Key);
                     return;
                 }
             }
