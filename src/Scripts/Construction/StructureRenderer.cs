@@ -96,13 +96,13 @@ public class StructureRenderer : HurtMonoBehavior, IStructureComponent, IStructu
 			Debug.LogError("Attachment was null!");
 			return;
 		}
-		List<OriginalRenderChunk> value;
-		if (_attachmentRenderMapping.TryGetValue(attachment, out value))
+		List<OriginalRenderChunk> renderChunks;
+		if (_attachmentRenderMapping.TryGetValue(attachment, out renderChunks))
 		{
-			for (int i = 0; i < value.Count; i++)
+			for (int i = 0; i < renderChunks.Count; i++)
 			{
-				OriginalRenderChunk item = value[i];
-				_dirtyPropertyChunks.Add(item);
+				OriginalRenderChunk renderChunk = renderChunks[i];
+				_dirtyPropertyChunks.Add(renderChunk);
 			}
 		}
 		InvalidateDirtyColors();
@@ -145,9 +145,9 @@ public class StructureRenderer : HurtMonoBehavior, IStructureComponent, IStructu
 		{
 			return;
 		}
-		for (int num = _dirtyMeshes.Count - 1; num >= 0; num--)
+		for (int index = _dirtyMeshes.Count - 1; index >= 0; index--)
 		{
-			OriginalRenderChunk originalRenderChunk = _dirtyMeshes[num];
+			OriginalRenderChunk originalRenderChunk = _dirtyMeshes[index];
 			if (originalRenderChunk == null)
 			{
 				Debug.LogError("Dirty meshes contained null OriginalRenderChunk!", this);
@@ -159,14 +159,14 @@ public class StructureRenderer : HurtMonoBehavior, IStructureComponent, IStructu
 				DisposeRenderChunk(originalRenderChunk);
 				continue;
 			}
-			CombineInstance[] array = new CombineInstance[renderData.Count];
+			CombineInstance[] combineInstances = new CombineInstance[renderData.Count];
 			RenderMeshData renderMesh = originalRenderChunk.RenderMesh;
 			for (int i = 0; i < renderData.Count; i++)
 			{
-				array[i].mesh = renderData[i].ConstructionMesh.Mesh;
-				array[i].transform = renderData[i].Transform;
+				combineInstances[i].mesh = renderData[i].ConstructionMesh.Mesh;
+				combineInstances[i].transform = renderData[i].Transform;
 			}
-			renderMesh.ConstructionMesh.Mesh.CombineMeshes(array, mergeSubMeshes: true);
+			renderMesh.ConstructionMesh.Mesh.CombineMeshes(combineInstances, mergeSubMeshes: true);
 			renderMesh.ConstructionMesh.Mesh.RecalculateBounds();
 			InvalidateColor(originalRenderChunk);
 		}
@@ -202,54 +202,54 @@ public class StructureRenderer : HurtMonoBehavior, IStructureComponent, IStructu
 	{
 		Mesh mesh = originalRenderChunk.RenderMesh.ConstructionMesh.Mesh;
 		int vertexCount = mesh.vertexCount;
-		Color32[] value;
-		if (!_colorCache.TryGetValue(originalRenderChunk, out value) || value.Length != vertexCount)
+		Color32[] colors;
+		if (!_colorCache.TryGetValue(originalRenderChunk, out colors) || colors.Length != vertexCount)
 		{
-			value = new Color32[vertexCount];
-			for (int i = 0; i < value.Length; i++)
+			colors = new Color32[vertexCount];
+			for (int i = 0; i < colors.Length; i++)
 			{
-				value[i] = Color.white;
+				colors[i] = Color.white;
 			}
 		}
-		uint num = 0u;
+		uint vertexOffset = 0u;
 		for (int j = 0; j < originalRenderChunk.RenderData.Count; j++)
 		{
 			OriginalRenderMeshData originalRenderMeshData = originalRenderChunk.RenderData[j];
-			uint vertexCount2 = originalRenderMeshData.ConstructionMesh.VertexCount;
+			uint partVertexCount = originalRenderMeshData.ConstructionMesh.VertexCount;
 			AttachmentProperties properties = originalRenderMeshData.AttachmentData.Properties;
 			Color32 color = properties.Color;
-			byte b = (byte)Mathf.RoundToInt((float)properties.Health / 65535f * 255f);
-			color = new Color32(color.r, color.g, color.b, b);
+			byte alpha = (byte)Mathf.RoundToInt((float)properties.Health / 65535f * 255f);
+			color = new Color32(color.r, color.g, color.b, alpha);
 			if (color != Color.white)
 			{
-				for (uint num2 = num; num2 < num + vertexCount2; num2++)
+				for (uint vertexIndex = vertexOffset; vertexIndex < vertexOffset + partVertexCount; vertexIndex++)
 				{
 					try
 					{
-						value[(int)num2] = color;
+						colors[(int)vertexIndex] = color;
 					}
 					catch (IndexOutOfRangeException)
 					{
-						Debug.LogError(string.Format("Exception updating at {0}. VertCount = {1}. VertCounter = {2}. Total verts = {3}", num2, vertexCount2, num, originalRenderChunk.VertCount), originalRenderChunk.MeshFilter);
+						Debug.LogError(string.Format("Exception updating at {0}. VertCount = {1}. VertCounter = {2}. Total verts = {3}", vertexIndex, partVertexCount, vertexOffset, originalRenderChunk.VertCount), originalRenderChunk.MeshFilter);
 					}
 				}
 			}
-			num += vertexCount2;
+			vertexOffset += partVertexCount;
 		}
-		mesh.colors32 = value;
+		mesh.colors32 = colors;
 	}
 
 	public void RemoveAttachment(AttachmentData attachmentData)
 	{
-		List<OriginalRenderChunk> value;
-		if (!_attachmentRenderMapping.TryGetValue(attachmentData, out value))
+		List<OriginalRenderChunk> renderChunks;
+		if (!_attachmentRenderMapping.TryGetValue(attachmentData, out renderChunks))
 		{
 			Debug.LogError("Failed to removed attachment");
 			return;
 		}
-		for (int i = 0; i < value.Count; i++)
+		for (int i = 0; i < renderChunks.Count; i++)
 		{
-			OriginalRenderChunk originalRenderChunk = value[i];
+			OriginalRenderChunk originalRenderChunk = renderChunks[i];
 			List<OriginalRenderMeshData> meshRendererAttachments = attachmentData.MeshRendererAttachments;
 			for (int j = 0; j < meshRendererAttachments.Count; j++)
 			{
@@ -271,7 +271,7 @@ public class StructureRenderer : HurtMonoBehavior, IStructureComponent, IStructu
 		{
 			Debug.LogError("Attachment Render Mapping already contained AttachmentData!");
 		}
-		List<OriginalRenderChunk> list = new List<OriginalRenderChunk>();
+		List<OriginalRenderChunk> renderChunks = new List<OriginalRenderChunk>();
 		for (int i = 0; i < meshFilters.Length; i++)
 		{
 			MeshFilter meshFilter = meshFilters[i];
@@ -301,30 +301,30 @@ public class StructureRenderer : HurtMonoBehavior, IStructureComponent, IStructu
 			{
 				_dirtyMeshes.Add(renderChunk);
 			}
-			list.Add(renderChunk);
+			renderChunks.Add(renderChunk);
 		}
-		_attachmentRenderMapping[attachmentData] = list;
+		_attachmentRenderMapping[attachmentData] = renderChunks;
 		Rebuild();
 	}
 
 	public OriginalRenderChunk GetRenderChunk(Vector3 position, Material material)
 	{
 		GridPos3 gridPos = GetGridPos(position);
-		List<OriginalRenderChunk> value;
-		if (!_meshOriginals.TryGetValue(gridPos, out value))
+		List<OriginalRenderChunk> renderChunks;
+		if (!_meshOriginals.TryGetValue(gridPos, out renderChunks))
 		{
 			_meshOriginals[gridPos] = new List<OriginalRenderChunk>();
-			value = _meshOriginals[gridPos];
+			renderChunks = _meshOriginals[gridPos];
 		}
-		for (int num = value.Count - 1; num >= 0; num--)
+		for (int index = renderChunks.Count - 1; index >= 0; index--)
 		{
-			OriginalRenderChunk originalRenderChunk = value[num];
+			OriginalRenderChunk originalRenderChunk = renderChunks[index];
 			if (originalRenderChunk.Material == material && originalRenderChunk.VertCount < 10000)
 			{
 				return originalRenderChunk;
 			}
 		}
-		return CreateNewRenderChunk(material, gridPos, value);
+		return CreateNewRenderChunk(material, gridPos, renderChunks);
 	}
 
 	private OriginalRenderChunk CreateNewRenderChunk(Material material, GridPos3 gridPos, List<OriginalRenderChunk> originalMeshData)
@@ -338,27 +338,27 @@ public class StructureRenderer : HurtMonoBehavior, IStructureComponent, IStructu
 				return null;
 			}
 		}
-		int count = originalMeshData.Count;
-		GameObject gameObject = new GameObject("RenderObject_" + gridPos + "_" + material.name);
-		gameObject.gameObject.layer = 22;
-		gameObject.transform.SetParent(base.transform);
-		gameObject.transform.localPosition = Vector3.zero;
-		MeshFilter meshFilter = gameObject.AddComponent<MeshFilter>();
+		int chunkIndex = originalMeshData.Count;
+		GameObject renderObject = new GameObject("RenderObject_" + gridPos + "_" + material.name);
+		renderObject.gameObject.layer = 22;
+		renderObject.transform.SetParent(base.transform);
+		renderObject.transform.localPosition = Vector3.zero;
+		MeshFilter meshFilter = renderObject.AddComponent<MeshFilter>();
 		meshFilter.sharedMesh = new Mesh();
 		meshFilter.sharedMesh.RecalculateBounds();
-		MeshRenderer meshRenderer = gameObject.AddComponent<MeshRenderer>();
+		MeshRenderer meshRenderer = renderObject.AddComponent<MeshRenderer>();
 		meshRenderer.sharedMaterial = material;
-		RenderMeshData item = new RenderMeshData(new ConstructionMesh(meshFilter.sharedMesh), Matrix4x4.TRS(Vector3.zero, Quaternion.identity, Vector3.one), material);
+		RenderMeshData renderMesh = new RenderMeshData(new ConstructionMesh(meshFilter.sharedMesh), Matrix4x4.TRS(Vector3.zero, Quaternion.identity, Vector3.one), material);
 		OriginalRenderChunk originalRenderChunk = new OriginalRenderChunk
 		{
 			RenderData = new List<OriginalRenderMeshData>(),
-			ChunkIndex = count,
+			ChunkIndex = chunkIndex,
 			GridPos = gridPos,
 			Material = material,
-			RenderMesh = item,
+			RenderMesh = renderMesh,
 			MeshFilter = meshFilter
 		};
-		CombinedMeshes.Add(item);
+		CombinedMeshes.Add(renderMesh);
 		originalMeshData.Add(originalRenderChunk);
 		if (OnRenderChunkCreated != null)
 		{
