@@ -97,10 +97,10 @@ public class SpearItem : WeaponBaseItem<SpearItem, SpearItemEquippedState>, INet
 		}
 		if (!state.HasInitialized)
 		{
-			string text = "EquipmentHUD/SpearContext".TryTranslation();
+			string contextFormat = "EquipmentHUD/SpearContext".TryTranslation();
 			string translatedMapping = string.Format("UI/InputElements/{0}", Singleton<OptionsManager>.Instance.ControlMappingQuery.GetMapping("Reload")).TryTranslation();
 			string translatedMapping2 = string.Format("UI/InputElements/{0}", Singleton<OptionsManager>.Instance.ControlMappingQuery.GetMapping("SecondaryFire")).TryTranslation();
-			Singleton<EquipmentContextHUD>.Instance.SetTextRaw(string.Format(text, translatedMapping, translatedMapping2));
+			Singleton<EquipmentContextHUD>.Instance.SetTextRaw(string.Format(contextFormat, translatedMapping, translatedMapping2));
 			state.HasInitialized = true;
 		}
 		if (state.IsRaised)
@@ -162,8 +162,8 @@ public class SpearItem : WeaponBaseItem<SpearItem, SpearItemEquippedState>, INet
 
 	protected virtual void FireClient(EquippedHandlerOwner handler, SpearItemEquippedState state)
 	{
-		Vector3 vector = state.OwnerMovement.ActualFireRotation * Vector3.forward;
-		Vector3 vector2 = state.OwnerMovement.ActualFirePosition;
+		Vector3 direction = state.OwnerMovement.ActualFireRotation * Vector3.forward;
+		Vector3 origin = state.OwnerMovement.ActualFirePosition;
 		if (state.IsRaised)
 		{
 			if (state.PreloadedProjectile != null)
@@ -173,21 +173,21 @@ public class SpearItem : WeaponBaseItem<SpearItem, SpearItemEquippedState>, INet
 				{
 					return;
 				}
-				preloadedProjectile.Launch(vector2, Quaternion.LookRotation(vector), vector * _shotPower + Vector3.up * 5f, handler.gameObject, true, 0f);
+				preloadedProjectile.Launch(origin, Quaternion.LookRotation(direction), direction * _shotPower + Vector3.up * 5f, handler.gameObject, true, 0f);
 				state.PreloadedProjectile = null;
 			}
 			state.Character.DisableSprintTimeout(0.5f);
 			return;
 		}
-		RaycastHit? raycastHit = RaycastScene(state, vector2, vector, _bladelength);
+		RaycastHit? raycastHit = RaycastScene(state, origin, direction, _bladelength);
 		if (!raycastHit.HasValue)
 		{
 			return;
 		}
-		RaycastHit value = raycastHit.Value;
+		RaycastHit hit = raycastHit.Value;
 		EMaterialType type;
 		bool isGood = false;
-		AttachmentData attachment = StructureManager.GetAttachment(new HitInfo(value));
+		AttachmentData attachment = StructureManager.GetAttachment(new HitInfo(hit));
 		if (attachment != null)
 		{
 			type = attachment.Prefab.GetMaterialType();
@@ -198,30 +198,30 @@ public class SpearItem : WeaponBaseItem<SpearItem, SpearItemEquippedState>, INet
 		}
 		else
 		{
-			MaterialConfig componentInAncestors = value.collider.transform.GetComponentInAncestors<MaterialConfig>();
-			if (componentInAncestors == null)
+			MaterialConfig materialConfig = hit.collider.transform.GetComponentInAncestors<MaterialConfig>();
+			if (materialConfig == null)
 			{
 				type = EMaterialType.Dirt;
 			}
 			else
 			{
-				type = componentInAncestors.Material;
-				if (componentInAncestors.MinableEffect == EEntityFluidEffectType.Damage)
+				type = materialConfig.Material;
+				if (materialConfig.MinableEffect == EEntityFluidEffectType.Damage)
 				{
 					isGood = true;
 				}
 			}
 		}
-		HitMaterial(handler, type, value.point, Vector3.Reflect(vector, value.normal), isGood);
-		HitboxIdentifier component = raycastHit.Value.transform.GetComponent<HitboxIdentifier>();
-		if (component != null && component.RequiresAntilag)
+		HitMaterial(handler, type, hit.point, Vector3.Reflect(direction, hit.normal), isGood);
+		HitboxIdentifier hitbox = raycastHit.Value.transform.GetComponent<HitboxIdentifier>();
+		if (hitbox != null && hitbox.RequiresAntilag)
 		{
-			ClaimAntilagHit(handler, state, component);
+			ClaimAntilagHit(handler, state, hitbox);
 		}
-		EntityStats componentInAncestors2 = raycastHit.Value.transform.GetComponentInAncestors<EntityStats>();
-		if (componentInAncestors2 != null)
+		EntityStats entityStats = raycastHit.Value.transform.GetComponentInAncestors<EntityStats>();
+		if (entityStats != null)
 		{
-			ApplyEffects(handler, componentInAncestors2, value.point, value.normal, vector, EHitboxItem.None);
+			ApplyEffects(handler, entityStats, hit.point, hit.normal, direction, EHitboxItem.None);
 		}
 		state.TimeTillFire = -1f;
 		state.TimeTillReady = 0.2f;
@@ -299,13 +299,13 @@ public class SpearItem : WeaponBaseItem<SpearItem, SpearItemEquippedState>, INet
 		}
 		if (state.PreloadedProjectile == null)
 		{
-			GameObject gameObject = Singleton<HNetworkManager>.Instance.NetInstantiate(_projectilePrefab, Vector3.zero, Quaternion.identity, GameManager.GetSceneTime());
-			IProjectile componentByInterface = gameObject.GetComponentByInterface<IProjectile>();
-			ReclaimableProjectileImpactBehavior component = gameObject.GetComponent<ReclaimableProjectileImpactBehavior>();
-			component.ReclaimItem = itemInstance.Item;
-			componentByInterface.SetData(false, handler.gameObject);
-			state.PreloadedProjectile = componentByInterface;
-			PreloadOwner(gameObject, handler);
+			GameObject projectileObject = Singleton<HNetworkManager>.Instance.NetInstantiate(_projectilePrefab, Vector3.zero, Quaternion.identity, GameManager.GetSceneTime());
+			IProjectile projectile = projectileObject.GetComponentByInterface<IProjectile>();
+			ReclaimableProjectileImpactBehavior reclaimBehavior = projectileObject.GetComponent<ReclaimableProjectileImpactBehavior>();
+			reclaimBehavior.ReclaimItem = itemInstance.Item;
+			projectile.SetData(false, handler.gameObject);
+			state.PreloadedProjectile = projectile;
+			PreloadOwner(projectileObject, handler);
 		}
 		if (!state.HasInitialized)
 		{
@@ -363,9 +363,9 @@ public class SpearItem : WeaponBaseItem<SpearItem, SpearItemEquippedState>, INet
 			if (!state.IsRaised)
 			{
 				handler.AddEquipNetworkEvent(new NetworkEventTriggerFire());
-				Vector3 vector = state.CamPivot.rotation * Vector3.forward;
-				Vector3 vector2 = state.CamPivot.position;
-				if (Physics.Raycast(vector2, vector, out var hitInfo, 3f, (int)LayerMaskManager.Rigidbodies))
+				Vector3 direction = state.CamPivot.rotation * Vector3.forward;
+				Vector3 origin = state.CamPivot.position;
+				if (Physics.Raycast(origin, direction, out var hitInfo, 3f, (int)LayerMaskManager.Rigidbodies))
 				{
 					Rigidbody rigidbody = hitInfo.collider.transform.GetComponentInAncestors<Rigidbody>();
 					if (rigidbody != null && hitInfo.collider.transform.parent != null && rigidbody.isKinematic)
@@ -374,9 +374,9 @@ public class SpearItem : WeaponBaseItem<SpearItem, SpearItemEquippedState>, INet
 					}
 					if (rigidbody != null)
 					{
-						float num = 300f;
-						float num2 = rigidbody.mass * 2f;
-						Vector3 force = (vector + Vector3.up / 2.5f).normalized * (num + num2);
+						float baseForce = 300f;
+						float massForce = rigidbody.mass * 2f;
+						Vector3 force = (direction + Vector3.up / 2.5f).normalized * (baseForce + massForce);
 						rigidbody.AddForceAtPosition(force, hitInfo.point, ForceMode.Impulse);
 					}
 				}
@@ -388,42 +388,42 @@ public class SpearItem : WeaponBaseItem<SpearItem, SpearItemEquippedState>, INet
 
 	protected virtual void FireServer(EquippedHandlerServer handler, SpearItemEquippedState state)
 	{
-		Vector3 vector = state.CamPivot.rotation * Vector3.forward;
-		Vector3 vector2 = state.CamPivot.position;
+		Vector3 direction = state.CamPivot.rotation * Vector3.forward;
+		Vector3 origin = state.CamPivot.position;
 		if (state.IsRaised)
 		{
 			IProjectile preloadedProjectile = state.PreloadedProjectile;
 			preloadedProjectile.GetImpactBehavior().EntityEffects = _entityEffects;
-			preloadedProjectile.Launch(vector2, Quaternion.LookRotation(vector), vector * _shotPower + Vector3.up * 5f, handler.gameObject);
+			preloadedProjectile.Launch(origin, Quaternion.LookRotation(direction), direction * _shotPower + Vector3.up * 5f, handler.gameObject);
 			state.PreloadedProjectile = null;
 			state.TimeTillReady = 1f;
 			state.Character.DisableSprintTimeout(0.5f);
 			return;
 		}
-		RaycastHit? raycastHit = RaycastScene(state, vector2, vector, _bladelength);
+		RaycastHit? raycastHit = RaycastScene(state, origin, direction, _bladelength);
 		if (!raycastHit.HasValue)
 		{
 			return;
 		}
-		RaycastHit value = raycastHit.Value;
-		MaterialConfig componentInAncestors = value.collider.transform.GetComponentInAncestors<MaterialConfig>();
+		RaycastHit hit = raycastHit.Value;
+		MaterialConfig materialConfig = hit.collider.transform.GetComponentInAncestors<MaterialConfig>();
 		EMaterialType type;
 		bool isGood;
-		if (componentInAncestors == null)
+		if (materialConfig == null)
 		{
 			type = EMaterialType.Dirt;
 			isGood = false;
 		}
 		else
 		{
-			type = componentInAncestors.Material;
+			type = materialConfig.Material;
 			isGood = false;
-			if (componentInAncestors.MinableEffect == EEntityFluidEffectType.Damage)
+			if (materialConfig.MinableEffect == EEntityFluidEffectType.Damage)
 			{
 				isGood = true;
 			}
 		}
-		AttachmentData attachment = StructureManager.GetAttachment(new HitInfo(value));
+		AttachmentData attachment = StructureManager.GetAttachment(new HitInfo(hit));
 		if (attachment != null)
 		{
 			type = attachment.Prefab.GetMaterialType();
@@ -432,27 +432,27 @@ public class SpearItem : WeaponBaseItem<SpearItem, SpearItemEquippedState>, INet
 		handler.AddEquipNetworkEvent(new NetworkEventMaterialHit
 		{
 			Material = type,
-			Position = value.point,
-			Normal = Vector3.Reflect(vector, value.normal),
+			Position = hit.point,
+			Normal = Vector3.Reflect(direction, hit.normal),
 			IsGood = isGood
 		});
-		Transform transform = value.transform;
-		HitboxIdentifier component = transform.GetComponent<HitboxIdentifier>();
-		EntityStats componentInAncestors2 = transform.GetComponentInAncestors<EntityStats>();
-		if (component != null)
+		Transform transform = hit.transform;
+		HitboxIdentifier hitbox = transform.GetComponent<HitboxIdentifier>();
+		EntityStats entityStats = transform.GetComponentInAncestors<EntityStats>();
+		if (hitbox != null)
 		{
-			if (!component.RequiresAntilag && componentInAncestors2 != null)
+			if (!hitbox.RequiresAntilag && entityStats != null)
 			{
-				ApplyEffects(handler, componentInAncestors2, value.point, value.normal, vector, EHitboxItem.None);
+				ApplyEffects(handler, entityStats, hit.point, hit.normal, direction, EHitboxItem.None);
 			}
 		}
-		else if (componentInAncestors2 != null)
+		else if (entityStats != null)
 		{
-			ApplyEffects(handler, componentInAncestors2, value.point, value.normal, vector, EHitboxItem.None);
-			PlayerAudioManagerServer component2 = componentInAncestors2.GetComponent<PlayerAudioManagerServer>();
-			if (component2 != null)
+			ApplyEffects(handler, entityStats, hit.point, hit.normal, direction, EHitboxItem.None);
+			PlayerAudioManagerServer audioManager = entityStats.GetComponent<PlayerAudioManagerServer>();
+			if (audioManager != null)
 			{
-				component2.PlaySoundServerFootstepSource(ESoundGroupType.ArrowHit);
+				audioManager.PlaySoundServerFootstepSource(ESoundGroupType.ArrowHit);
 			}
 		}
 		state.TimeTillFire = -1f;
