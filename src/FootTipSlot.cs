@@ -31,33 +31,33 @@ public class SpringDouble
 
     public void RK4Spring(double target, ref double current, ref double velocity, double deltaTime)
     {
-        double num = current - target;
-        double v = num;
-        double v2 = velocity;
-        double num2 = deltaTime;
+        double displacement = current - target;
+        double stageX = displacement;
+        double stageV = velocity;
+        double step = deltaTime;
         double t = 0.0;
-        double num3 = this.dx(t, v, v2);
-        double num4 = this.dv(t, v, v2);
-        v = num + num2 / 2.0 * num3;
-        v2 = velocity + num2 / 2.0 * num4;
-        double num5 = this.dx(t + num2 / 2.0, v, v2);
-        double num6 = this.dv(t + num2 / 2.0, v, v2);
-        v = num + num2 / 2.0 * num5;
-        v2 = velocity + num2 / 2.0 * num6;
-        double num7 = this.dx(t + num2 / 2.0, v, v2);
-        double num8 = this.dv(t + num2 / 2.0, v, v2);
-        v = num + num2 * num7;
-        v2 = velocity + num2 * num8;
-        double num9 = this.dx(t + num2, v, v2);
-        double num10 = this.dv(t + num2, v, v2);
-        num += num2 / 6.0 * (num3 + num5 * 2.0 + num7 * 2.0 + num9);
-        velocity += num2 / 6.0 * (num4 + num6 * 2.0 + num8 * 2.0 + num10);
-        num += target;
-        if (Mathfx.Approx(num, current, 0.0001))
+        double k1x = this.dx(t, stageX, stageV);
+        double k1v = this.dv(t, stageX, stageV);
+        stageX = displacement + step / 2.0 * k1x;
+        stageV = velocity + step / 2.0 * k1v;
+        double k2x = this.dx(t + step / 2.0, stageX, stageV);
+        double k2v = this.dv(t + step / 2.0, stageX, stageV);
+        stageX = displacement + step / 2.0 * k2x;
+        stageV = velocity + step / 2.0 * k2v;
+        double k3x = this.dx(t + step / 2.0, stageX, stageV);
+        double k3v = this.dv(t + step / 2.0, stageX, stageV);
+        stageX = displacement + step * k3x;
+        stageV = velocity + step * k3v;
+        double k4x = this.dx(t + step, stageX, stageV);
+        double k4v = this.dv(t + step, stageX, stageV);
+        displacement += step / 6.0 * (k1x + k2x * 2.0 + k3x * 2.0 + k4x);
+        velocity += step / 6.0 * (k1v + k2v * 2.0 + k3v * 2.0 + k4v);
+        displacement += target;
+        if (Mathfx.Approx(displacement, current, 0.0001))
         {
             velocity = 0.0;
         }
-        current = num;
+        current = displacement;
     }
 
     private double dv(double t, double x, double v)
@@ -278,8 +278,8 @@ public class MeteorController : MonoBehaviour
         if (Network.isClient)
         {
             float sqrMagnitude = (base.transform.position - this._camera.transform.position).sqrMagnitude;
-            float num = this._camera.farClipPlane * this._camera.farClipPlane;
-            if (sqrMagnitude < num && !this._impactBehavior.IsDone())
+            float farClipSqr = this._camera.farClipPlane * this._camera.farClipPlane;
+            if (sqrMagnitude < farClipSqr && !this._impactBehavior.IsDone())
             {
                 this.DoTrail();
             }
@@ -288,8 +288,8 @@ public class MeteorController : MonoBehaviour
 
     private void DoTrail()
     {
-        Vector3 a = this._lastPosition - base.transform.position;
-        float sqrMagnitude = a.sqrMagnitude;
+        Vector3 displacement = this._lastPosition - base.transform.position;
+        float sqrMagnitude = displacement.sqrMagnitude;
         if (sqrMagnitude < 1f)
         {
             return;
@@ -468,13 +468,13 @@ public class AFKManager : Singleton<AFKManager>
 
     private void PlayerSpawned(PlayerSession session)
     {
-        MemoryObjectPlayer component = session.WorldPlayerEntity.GetComponent<MemoryObjectPlayer>();
-        if (component == null || component.Equals(null))
+        MemoryObjectPlayer memoryObject = session.WorldPlayerEntity.GetComponent<MemoryObjectPlayer>();
+        if (memoryObject == null || memoryObject.Equals(null))
         {
             Debug.LogError("Failed to get memory object on player!", session.WorldPlayerEntity);
         }
         this._trackedSessions.Add(session);
-        this._playerMemoryObjects.Add(session, component);
+        this._playerMemoryObjects.Add(session, memoryObject);
     }
 
     private void PlayerDisconnected(PlayerSession session)
@@ -489,8 +489,8 @@ public class AFKManager : Singleton<AFKManager>
             this._playerMemoryObjects.Remove(session);
             return;
         }
-        MemoryObjectPlayer component = session.WorldPlayerEntity.GetComponent<MemoryObjectPlayer>();
-        if (component == null || component.Equals(null))
+        MemoryObjectPlayer memoryObject = session.WorldPlayerEntity.GetComponent<MemoryObjectPlayer>();
+        if (memoryObject == null || memoryObject.Equals(null))
         {
             Debug.LogError("Failed to get memory object on player!", session.WorldPlayerEntity);
         }
@@ -761,8 +761,8 @@ public class LootSpawner : HurtMonoBehavior
             {
                 this.SpawnItem();
             }
-            float num = this.SecondsPerSpawn / playerCount;
-            this._nextSpawn += num;
+            float spawnInterval = this.SecondsPerSpawn / playerCount;
+            this._nextSpawn += spawnInterval;
             if (this._spawnedList.Count < this.MinimumSpawnCount)
             {
                 this._nextSpawn = 1f;
@@ -806,41 +806,41 @@ public class LootSpawner : HurtMonoBehavior
             if (Physics.Raycast(position, Vector3.down, out raycastHit, 10f, 2097152))
             {
                 Debug.DrawLine(position, raycastHit.point, Color.red, 5f);
-                bool flag = false;
-                Collider[] array = Physics.OverlapSphere(raycastHit.point, 3f);
-                for (int j = 0; j < array.Length; j++)
+                bool cacheNearby = false;
+                Collider[] nearbyColliders = Physics.OverlapSphere(raycastHit.point, 3f);
+                for (int j = 0; j < nearbyColliders.Length; j++)
                 {
-                    if (array[j].gameObject.name.Contains("LootCache"))
+                    if (nearbyColliders[j].gameObject.name.Contains("LootCache"))
                     {
-                        flag = true;
+                        cacheNearby = true;
                     }
                 }
-                if (!flag)
+                if (!cacheNearby)
                 {
                     Quaternion rotation = Quaternion.Euler(0f, Random.Range(0, 360), 0f);
-                    Vector3 position2 = raycastHit.point + this.Offset;
-                    GameObject gameObject = Singleton<HNetworkManager>.Instance.NetInstantiate(NetworkPlayer.server, randomSpawn.PrefabName, position2, rotation, GameManager.GetSceneTime());
-                    this._spawnedList.Add(gameObject);
-                    if (gameObject == null)
+                    Vector3 spawnPosition = raycastHit.point + this.Offset;
+                    GameObject cacheObject = Singleton<HNetworkManager>.Instance.NetInstantiate(NetworkPlayer.server, randomSpawn.PrefabName, spawnPosition, rotation, GameManager.GetSceneTime());
+                    this._spawnedList.Add(cacheObject);
+                    if (cacheObject == null)
                     {
                         Debug.LogError("Failed to instantiate cache object!");
                         return;
                     }
-                    if (gameObject.transform.parent == null && this.ChildToSelf)
+                    if (cacheObject.transform.parent == null && this.ChildToSelf)
                     {
-                        gameObject.transform.parent = base.transform;
+                        cacheObject.transform.parent = base.transform;
                     }
-                    IStorable componentByInterface = gameObject.GetComponentByInterface<IStorable>();
-                    if (componentByInterface == null || componentByInterface.Equals(null))
+                    IStorable storage = cacheObject.GetComponentByInterface<IStorable>();
+                    if (storage == null || storage.Equals(null))
                     {
                         Debug.LogError("Cache object has no inventory!");
                         return;
                     }
-                    ItemInstance[] array2 = LootCalculator.Instance.RollConfig(randomSpawn.LootConfig).ToArray<ItemInstance>();
-                    componentByInterface.Capacity = array2.Length;
-                    for (int k = 0; k < array2.Length; k++)
+                    ItemInstance[] items = LootCalculator.Instance.RollConfig(randomSpawn.LootConfig).ToArray<ItemInstance>();
+                    storage.Capacity = items.Length;
+                    for (int k = 0; k < items.Length; k++)
                     {
-                        Singleton<GlobalItemManager>.Instance.GiveItem(array2[k].Item, array2[k].StackSize, componentByInterface);
+                        Singleton<GlobalItemManager>.Instance.GiveItem(items[k].Item, items[k].StackSize, storage);
                     }
                     break;
                 }
