@@ -137,8 +137,7 @@ public class CrafterWindow : InteractionWindowBase<CrafterWindow>
             nextRecipeButton.onClick.RemoveAllListeners();
             ushort closureIndex = i;
             nextRecipeButton.onClick.AddListener(() => { SelectRecipe(closureIndex); });
-            string recipeCategory = recipeDefinitions.GetRecipeByIndex(i).Category;
-            _categoryButtonMap[string.IsNullOrEmpty(recipeCategory) ? "Uncategorised" : recipeCategory].Value.Add(nextRecipeButton);
+            CategoryButtons(recipeDefinitions.GetRecipeByIndex(i).Category).Value.Add(nextRecipeButton);
             _recipeButtonMap[i] = nextRecipeButton;
             nextRecipeButton.gameObject.SetActive(false);
             ChangeButtonSelected(nextRecipeButton, false);
@@ -147,6 +146,11 @@ public class CrafterWindow : InteractionWindowBase<CrafterWindow>
         {
             _recipesGameObjects[k].SetActive(false);
         }
+    }
+
+    private KeyValuePair<Button, List<Button>> CategoryButtons(string category)
+    {
+        return _categoryButtonMap[string.IsNullOrEmpty(category) ? "Uncategorised" : category];
     }
 
     private Button GetNextCategoryButton(int categoryIndex)
@@ -230,7 +234,7 @@ public class CrafterWindow : InteractionWindowBase<CrafterWindow>
         {
             if (_selectedRecipe != null)
             {
-                KeyValuePair<Button, List<Button>> keyValuePair = _categoryButtonMap[string.IsNullOrEmpty(_selectedRecipe.Category) ? "Uncategorised" : _selectedRecipe.Category];
+                KeyValuePair<Button, List<Button>> keyValuePair = CategoryButtons(_selectedRecipe.Category);
                 ChangeButtonSelected(keyValuePair.Key, false);
                 foreach (Button button in keyValuePair.Value)
                 {
@@ -240,7 +244,7 @@ public class CrafterWindow : InteractionWindowBase<CrafterWindow>
             _selectedRecipe = recipeByIndex;
             if (_selectedRecipe != null)
             {
-                KeyValuePair<Button, List<Button>> keyValuePair2 = _categoryButtonMap[string.IsNullOrEmpty(_selectedRecipe.Category) ? "Uncategorised" : _selectedRecipe.Category];
+                KeyValuePair<Button, List<Button>> keyValuePair2 = CategoryButtons(_selectedRecipe.Category);
                 ChangeButtonSelected(keyValuePair2.Key, true);
                 foreach (Button button2 in keyValuePair2.Value)
                 {
