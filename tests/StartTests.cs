@@ -93,11 +93,8 @@ public class StartTests
         using (PlayerProcess server = Game.JoinAsAdminClient(out game))
         {
             server.Send("savepath " + saves);
-            MainMenuEvents.Instance.Resume();
-            Game.Run("g " + (int)EItemCode.Sunscreen + " 1");
+            WeaponsTests.Equip(game, (int)EItemCode.Sunscreen);
             EntityStats stats = game.FocusedPlayer.GetComponent<EntityStats>();
-            Assert.True(Game.StepUntil(() => game.FocusedPlayer.GetComponent<PlayerInventory>().CountItem((int)EItemCode.Sunscreen) == 1, 20));
-            Assert.True(Game.Press("Hotbar1", () => game.FocusedPlayer.GetComponent<EquippedHandlerOwner>().GetEquippedItem() != null));
             Assert.True(Game.Press("PrimaryFire", () => stats.HasBinaryEffect(EEntityBinaryEffectType.Sunscreen)));
             server.Send("saveserver A3Save");
             Assert.True(server.WaitFor("Writing to disk completed"));

@@ -37,7 +37,7 @@ public class WeaponsTests
     }
 
     // The admin's client, its main menu closed, given the item (and more, a "g" command) and holding it (hotbar key 1).
-    private static EquippedHandlerOwner Equip(GameManager game, int item, string more = null)
+    internal static EquippedHandlerOwner Equip(GameManager game, int item, string more = null)
     {
         MainMenuEvents.Instance.Resume();
         Game.Run("g " + item + " 1");
