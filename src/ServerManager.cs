@@ -457,6 +457,7 @@ public class ServerManager : Singleton<ServerManager>
 
         if (!netInfo.HasValue)
         {
+            _currentRuleRefreshingServer = null;
             return;
         }
         
