@@ -23,13 +23,13 @@ public class SteamUGCDownloadRequest
     public SteamUGCDownloadRequest(ulong id, bool skipQuery)
     {          
         PublishedFileId = new PublishedFileId_t(id);
+        if (_downloadItemResult == null)
+        {
+            _downloadItemResult = Callback<DownloadItemResult_t>.Create(DownloadItemResult);
+        }
+
         if (!skipQuery)
         {
-            if (_downloadItemResult == null)
-            {
-                _downloadItemResult = Callback<DownloadItemResult_t>.Create(DownloadItemResult);
-            }
-
             _queryCompleted = CallResult<SteamUGCQueryCompleted_t>.Create(QueryCompleted);
                 
             var handle = SteamUGC.CreateQueryUGCDetailsRequest(new[] { PublishedFileId }, 1);
