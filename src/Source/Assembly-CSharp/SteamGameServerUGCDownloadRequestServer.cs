@@ -23,13 +23,13 @@ public class SteamGameServerUGCDownloadRequestServer
     public SteamGameServerUGCDownloadRequestServer(ulong id, bool skipQuery)
     {
         PublishedFileId = new PublishedFileId_t(id);
+        if (_downloadItemResult == null)
+        {
+            _downloadItemResult = Callback<DownloadItemResult_t>.CreateGameServer(DownloadItemResult);
+        }
+
         if (!skipQuery)
         {
-            if (_downloadItemResult == null)
-            {
-                _downloadItemResult = Callback<DownloadItemResult_t>.CreateGameServer(DownloadItemResult);
-            }
-
             _queryCompleted = CallResult<SteamUGCQueryCompleted_t>.Create(QueryCompleted);
                 
             var handle = SteamGameServerUGC.CreateQueryUGCDetailsRequest(new[] { PublishedFileId }, 1);
