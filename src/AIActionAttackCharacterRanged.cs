@@ -53,6 +53,10 @@ class AIActionAttackCharacterRanged : AIBaseAction, IAIIntention, IIntentionAtta
             _combatAdapter.AttackTarget(_target);
             Success();
         }
+        else
+        {
+            _moveAdapter.MoveTowards(targetPos, EAIIntentionUrgency.Urgent);
+        }
 
         _timer+=deltaTime;
         if(_timer > _timeLimit)
