@@ -59,6 +59,7 @@ public class VehicleControllerCrash : VehicleControllerBase {
     void StatsOnEventPublished(EntityEventData eventData, EntityEffectSourceData sourceData) {
         if (eventData.EventType == EEntityEventType.Damaged && _passengerStats != null) {
             _dmgEffect.OveriddenSourceData = sourceData;
+            _dmgEffect.SetAmount((float)eventData.Data);
             _dmgEffect.Apply(_passengerStats, EHitboxItem.None, 1);
         }
     }
