@@ -70,6 +70,7 @@ public class ExplosiveProjectileImpactBehavior : NetworkEntityComponentBase, IPr
                     normal = directionHit.normal;
                 }
 
+                _effectSource.EntitySource = source;
                 _effectSource.Location = location;
                 _effectSource.Normal = normal;
                 _effectSource.HasLocation = true;
