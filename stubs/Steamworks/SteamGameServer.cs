@@ -1,4 +1,4 @@
-// Stand-in for Steamworks.NET GameServer/SteamGameServer (the game server's Steam listing, absent here): what the server sets is advertised in a file of the registry SteamServers/ beside the executable, which SteamMatchmakingServers reads.
+// Stand-in for Steamworks.NET GameServer/SteamGameServer (the game server's Steam listing and auth sessions, absent here; a ticket is checked as SteamUser makes it): what the server sets is advertised in a file of the registry SteamServers/ beside the executable, which SteamMatchmakingServers reads.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -62,6 +62,24 @@ namespace Steamworks
             Users[steamIDUser] = pchPlayerName;
             Write();
             return true;
+        }
+
+        public static EBeginAuthSessionResult BeginAuthSession(byte[] pAuthTicket, int cbAuthTicket, CSteamID steamID)
+        {
+            if (cbAuthTicket != 8 || BitConverter.ToUInt64(pAuthTicket, 0) != steamID.m_SteamID)
+            {
+                return EBeginAuthSessionResult.k_EBeginAuthSessionResultInvalidTicket;
+            }
+            Callback<ValidateAuthTicketResponse_t>.Raise(new ValidateAuthTicketResponse_t
+            {
+                m_SteamID = steamID,
+                m_eAuthSessionResponse = EAuthSessionResponse.k_EAuthSessionResponseOK
+            });
+            return EBeginAuthSessionResult.k_EBeginAuthSessionResultOK;
+        }
+
+        public static void EndAuthSession(CSteamID steamID)
+        {
         }
 
         public static void SendUserDisconnect(CSteamID steamIDUser)

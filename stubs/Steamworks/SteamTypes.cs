@@ -87,6 +87,22 @@ namespace Steamworks
         public EResult m_eResult;
     }
 
+    public struct HAuthTicket
+    {
+        public uint m_HAuthTicket;
+
+        public HAuthTicket(uint value)
+        {
+            m_HAuthTicket = value;
+        }
+    }
+
+    public struct ValidateAuthTicketResponse_t
+    {
+        public CSteamID m_SteamID;
+        public EAuthSessionResponse m_eAuthSessionResponse;
+    }
+
     public struct SteamUGCDetails_t
     {
         public PublishedFileId_t m_nPublishedFileId;
@@ -113,6 +129,12 @@ namespace Steamworks
         k_EItemStateNeedsUpdate = 8,
         k_EItemStateDownloading = 16,
         k_EItemStateDownloadPending = 32,
+    }
+
+    public enum EBeginAuthSessionResult
+    {
+        k_EBeginAuthSessionResultOK = 0,
+        k_EBeginAuthSessionResultInvalidTicket = 1,
     }
 
     public enum EAuthSessionResponse

@@ -73,6 +73,7 @@ public class GameManager : Singleton<GameManager>
     private string _disconnectReason;
     private Guid? _masterGameId;
     private ServerPersistentVariables _persistentVariables;
+    private Callback<ValidateAuthTicketResponse_t> _validateAuthTicket;
 
     public static int GetSceneTime()
     {
@@ -198,6 +199,7 @@ public class GameManager : Singleton<GameManager>
             return;
         }
         _serverSingletonsCreated = true;
+        _validateAuthTicket = Callback<ValidateAuthTicketResponse_t>.CreateGameServer(OnValidateAuthTicket);
         _persistentVariables = ServerPersistentVariables.Load();
         gameObject.AddComponent<ChatManagerServer>();
         gameObject.AddComponent<EffectManagerServer>();
@@ -396,7 +398,11 @@ public class GameManager : Singleton<GameManager>
         _disconnectReason = null;
         string playerName = PlayerPrefs.GetString("PlayerName", SteamFriends.GetPersonaName());
         Debug.Log("Connecting to " + _currentServer);
-        NetworkConnectionError error = Network.Connect(host, port, LocalIdentifier.m_SteamID, playerName, Version.ToString());
+        byte[] ticket = new byte[1024];
+        uint ticketSize;
+        SteamUser.GetAuthSessionTicket(ticket, ticket.Length, out ticketSize);
+        Array.Resize(ref ticket, (int)ticketSize);
+        NetworkConnectionError error = Network.Connect(host, port, LocalIdentifier.m_SteamID, playerName, Version.ToString(), ticket);
         if (error != NetworkConnectionError.NoError)
         {
             Debug.LogError("Failed to connect: " + error);
@@ -675,12 +681,14 @@ public class GameManager : Singleton<GameManager>
         ulong steamId;
         string playerName;
         string version;
+        byte[] ticket;
         try
         {
             BitStream loginData = player.loginData;
             steamId = loginData.ReadUInt64();
             playerName = loginData.ReadString();
             version = loginData.ReadString();
+            ticket = loginData.ReadBytes();
         }
         catch (Exception)
         {
@@ -704,6 +712,10 @@ public class GameManager : Singleton<GameManager>
         else if (GetNetworkPlayerBySteamId(id) != null)
         {
             reason = "Already connected";
+        }
+        else if (SteamGameServer.BeginAuthSession(ticket, ticket.Length, id) != EBeginAuthSessionResult.k_EBeginAuthSessionResultOK)
+        {
+            reason = "Steam authentication failed";
         }
         if (reason != null)
         {
@@ -849,6 +861,7 @@ public class GameManager : Singleton<GameManager>
         Singleton<HNetworkManager>.Instance.FinalDestroyPlayerObjects(player);
         _sessions.Remove(player);
         SteamGameServer.SendUserDisconnect(session.SteamId);
+        SteamGameServer.EndAuthSession(session.SteamId);
         identity.ConnectedSession = null;
         session.WorldPlayerEntity = null;
         if (session.IsLoaded)
@@ -1082,6 +1095,21 @@ public class GameManager : Singleton<GameManager>
             }
         }
         return null;
+    }
+
+    private void OnValidateAuthTicket(ValidateAuthTicketResponse_t response)
+    {
+        NetworkPlayer? player = GetNetworkPlayerBySteamId(response.m_SteamID);
+        if (player == null)
+        {
+            return;
+        }
+        PlayerSession session = GetSession(player.Value);
+        session.ValidationResponse = response.m_eAuthSessionResponse;
+        if (response.m_eAuthSessionResponse != EAuthSessionResponse.k_EAuthSessionResponseOK)
+        {
+            KickPlayer(session, "Steam authentication failed: " + response.m_eAuthSessionResponse);
+        }
     }
 
     public void OverwriteIdentity(CSteamID steamId, PlayerIdentity identity)
